@@ -1,0 +1,7 @@
+namespace CmnGeneral
+{
+    public interface IArchiveable
+    {
+        void Serialize(Archive ar);
+    }
+}

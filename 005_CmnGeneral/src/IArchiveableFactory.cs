@@ -1,0 +1,8 @@
+namespace CmnGeneral
+{
+    public interface IArchiveableFactory<TBase> : IArchiveable where TBase : IArchiveable
+    {
+        TBase CreateEmptyObject();
+        IArchiveableFactory<TBase> CreateEmptyFactory();
+    }
+}

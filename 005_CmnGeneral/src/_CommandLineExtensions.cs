@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+
+namespace CmnGeneral
+{
+    public static class _CommandLineExtensions
+    {
+        [Flags]
+        public enum SWITCH_TYPE
+        {
+            NONE = 0,
+            SLASH = 1,
+            DASH = 2,
+            DOUBLE_DASH = 3
+        };
+
+        public class ArgumentInfo
+        {
+            public string Name { get; set; }
+            public SWITCH_TYPE SwitchType { get; set; }
+            public string Value { get; set; }
+
+            public ArgumentInfo()
+            {
+                Name = null;
+                SwitchType = SWITCH_TYPE.NONE;
+                Value = null;
+            }
+
+            public ArgumentInfo(string arg)
+            {
+                if (arg.StartsWith("--"))
+                {
+                    SwitchType = SWITCH_TYPE.DOUBLE_DASH;
+                    arg = arg.Remove(0, 2);
+                }
+                else if (arg.StartsWith("-"))
+                {
+                    SwitchType = SWITCH_TYPE.DASH;
+                    arg = arg.Remove(0, 1);
+                }
+                else if (arg.StartsWith("/"))
+                {
+                    SwitchType = SWITCH_TYPE.SLASH;
+                    arg = arg.Remove(0, 1);
+                }
+                else 
+                {
+                    SwitchType = SWITCH_TYPE.NONE;
+                }
+
+                int eqidx = arg.IndexOf('=');
+                if (eqidx >= 0)
+                {
+                    Name = arg.Substring(0, eqidx);
+                    Value = arg.Remove(0, eqidx + 1);               
+                }
+                else
+                {
+                    Name = arg;
+                    Value = null;
+                }        
+            }
+
+            public bool IsMatch(string optionName, bool bCaseSensitive = false)
+            {
+                return String.Compare(Name, optionName, bCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) == 0;
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelmeVio
+{
+    public class Comment
+    {
+        public string comment { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelmeVio
+{
+    public class Comment2
+    {
+        public string comment { get; set; }
+    }
+}

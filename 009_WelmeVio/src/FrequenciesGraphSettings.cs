@@ -1,0 +1,7 @@
+namespace WelmeVio
+{
+    public class FrequenciesGraphSettings
+    {
+        public float? leftAxisType { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace WelmeVio
+{
+    public class Settings7
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace WelmeVio
+{
+    public class Setup
+    {
+        public float? standard { get; set; }
+        public float? fromIndex { get; set; }
+        public float? testIndex { get; set; }
+        public float? toIndex { get; set; }
+        public float? testObjectType { get; set; }
+        public float? resultsSortOrder { get; set; }
+        public bool alternatingTaps { get; set; }
+        public float? testVoltage { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace WelmeVio
+{
+    public class Setup7
+    {
+        public float? resultsSortOrder { get; set; }
+        public bool alternatingTaps { get; set; }
+        public float? standard { get; set; }
+        public float? testFrequency { get; set; }
+        public float? testVoltage { get; set; }
+        public float? fromIndex { get; set; }
+        public float? testIndex { get; set; }
+        public float? testObjectType { get; set; }
+    }
+}

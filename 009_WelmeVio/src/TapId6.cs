@@ -1,0 +1,9 @@
+namespace WelmeVio
+{
+    public class TapId6
+    {
+        public float? index { get; set; }
+        public bool manual { get; set; }
+        public float? winding { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace WelmeVio
+{
+    public class VoltageTransformer
+    {
+        public List<Transformer3> transformers { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace WelmeVio
+{
+    public class WindingConfigurationId6
+    {
+        public string config { get; set; }
+        public float? coreLeg { get; set; }
+        public float? fromWinding { get; set; }
+        public float? source { get; set; }
+        public bool impedanceNameplate { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PelneRix
+{
+  public enum BreakerTypeEnum
+  {
+    AIR_FRAME,
+    MOLDED_CASE,
+    GENERIC
+  }
+}

@@ -1,0 +1,10 @@
+namespace PelneRix
+{
+  public enum PFE
+  {
+    PASS,
+    FAIL,
+    EMPTY,
+    CANCEL
+  }
+}

@@ -1,0 +1,8 @@
+namespace PelneRix.PdfUtility
+{
+  public enum OutputMode
+  {
+    SaveToPDF,
+    Print
+  }
+}

@@ -1,0 +1,82 @@
+namespace PelneRix
+{
+  public enum ScriptObjMembers
+  {
+    LT_PICKUP,
+    LT_CURVE,
+
+    LT_MIN_PU_TOL,
+    LT_MAX_PU_TOL,
+
+
+    LT_OPTIONS_CURVE,
+    LT_OPTIONS_PICKUP,
+
+
+    ST_PICKUP,
+    ST_CURVE,
+    ST_MIN_PU_TOL,
+    ST_MAX_PU_TOL,
+
+    ST_OPTIONS_CURVE,
+    ST_OPTIONS_PICKUP,
+
+    INST_PICKUP,
+    INST_MIN_PU_TOL,
+    INST_MAX_PU_TOL,
+
+    INST_OPTIONS_PICKUP,
+
+
+    GND_PICKUP,
+    GND_CURVE,
+    GND_MIN_PU_TOL,
+    GND_MAX_PU_TOL,
+
+
+    GND_OPTIONS_CURVE,
+    GND_OPTIONS_PICKUP,
+
+
+    I2T_IN_PHASE,
+    I2T_IN_GND,
+
+    SENSOR_RATING_PHASE,
+    SENOR_RATING_GND,
+
+
+    I2T_OPTIONS_PHASE,
+    I2T_OPTIONS_GND,
+
+   
+    GND_SENSOR_ENABLED,
+    IS_AMP_CURVE,
+    IS_GND_AMP_CURVE,
+    ALLOW_PICKUP_ENTRY,
+    ALLOW_DELAY_ENTRY,
+
+
+
+    LABEL_PICKUP,
+    LABEL_CURVE,
+    LABEL_SENSOR_RATING,
+
+
+    PLUG_RATING_ENABLED,
+    PLUG_RATING,
+
+
+    FRAME_AS_MULT_ENABLED,
+    FRAME_SIZE,
+    LABEL_GROUND_SENSOR_RATING,
+    IS_PICKUP_IN_AMPS,
+    IS_GROUND_PICKUP_IN_AMPS,
+    LABEL_FRAME_SIZE,
+    LABEL_PLUG_RATING,
+
+
+
+    IS_ST_MULT_OF_LT,            // we must know if a labeled amount is an actual amount or a multiple of another element
+    IS_INST_MULT_OF_LT
+  }
+}

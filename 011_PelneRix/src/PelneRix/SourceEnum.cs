@@ -1,0 +1,10 @@
+namespace PelneRix
+{
+  public enum SourceEnum
+  {
+    GENERIC,
+    IMPORTED,
+    SCRIPT,
+    LIBRARY
+  }
+}

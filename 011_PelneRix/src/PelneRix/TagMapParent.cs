@@ -1,0 +1,7 @@
+namespace PelneRix
+{
+    public class TagMapParent
+    {
+        public string m_Suffix = "";
+    }
+}
