@@ -741,13 +741,13 @@ namespace MCE.Controllers
                 Models.Zone TheZone = ZoneIDAsKey.Value;
                 Dictionary<string, string> TempZoneStringMapping = new Dictionary<string, string>();
                 int tempFaultCat = 0;
-                if (TheZone.FaultLoop == (int)Models.eFaultLoops.A || TheZone.FaultLoop == (int)Models.eFaultLoops.B 
-                    || TheZone.FaultLoop == (int)Models.eFaultLoops.C || TheZone.FaultLoop == (int)Models.eFaultLoops.C)
+                if (TheZone.FaultLoop == (int)Models.eFaultLoops.L1N || TheZone.FaultLoop == (int)Models.eFaultLoops.L2N 
+                    || TheZone.FaultLoop == (int)Models.eFaultLoops.L3N || TheZone.FaultLoop == (int)Models.eFaultLoops.LN)
                 {
                     tempFaultCat = 0;
                 }
-                else if (TheZone.FaultLoop == (int)Models.eFaultLoops.AB || TheZone.FaultLoop == (int)Models.eFaultLoops.BC
-                    || TheZone.FaultLoop == (int)Models.eFaultLoops.CA || TheZone.FaultLoop == (int)Models.eFaultLoops.PHASE)
+                else if (TheZone.FaultLoop == (int)Models.eFaultLoops.L1L2 || TheZone.FaultLoop == (int)Models.eFaultLoops.L2L3
+                    || TheZone.FaultLoop == (int)Models.eFaultLoops.L3L1 || TheZone.FaultLoop == (int)Models.eFaultLoops.LL)
                 {
                     tempFaultCat = 1;
                 }

@@ -132,7 +132,7 @@ namespace MCE.Models
         public bool bARCRES
         {
             get { return m_bARCRES; }
-            set { m_bARCRES = value; Notify("ARCRES"); }
+            set { m_bARCRES = value; Notify("bARCRES"); }
         }
         public double dTTOLREL
         {

@@ -13,8 +13,6 @@ using System.Xml.Schema;
 using System.Xml.XPath;
 using System.Xml.Serialization;
 
-using RtmsLib;
-
 namespace MCE.Models
 {
     class Zone : _BASE

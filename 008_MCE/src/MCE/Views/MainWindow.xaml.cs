@@ -115,6 +115,7 @@ namespace MCE.Views
             SetBinding(dTTOLPLUS, "dTTOLPLUS", MainTestObjectController.MainTestObject);
             SetBinding(dTTOLMINUS, "dTTOLMINUS", MainTestObjectController.MainTestObject);
             SetBinding(dZTOLABS, "dZTOLABS", MainTestObjectController.MainTestObject);
+            SetBinding(bARCRES, "bARCRES", MainTestObjectController.MainTestObject);
 
             // VT Config
             SetBinding(bIMPPRIM, "bIMPPRIM", MainTestObjectController.MainTestObject);
@@ -1507,6 +1508,10 @@ namespace MCE.Views
         /// <param name="e"></param>
         private void OnChangeGroundingFactorEvent(object sender, RoutedEventArgs e)
         {
+            eGroundingFactors factor = (eGroundingFactors)GroundingFactors.SelectedIndex;
+            dKL_Mag_Grid.Visibility = dKL_Angle_Grid.Visibility = (factor == eGroundingFactors.KL) ? Visibility.Visible : Visibility.Collapsed;
+            dRERL_Grid.Visibility = dXEXL_Grid.Visibility = (factor == eGroundingFactors.RERL_XEXL) ? Visibility.Visible : Visibility.Collapsed;
+            dZ0Z1_Mag_Grid.Visibility = dZ0Z1_Angle_Grid.Visibility = (factor == eGroundingFactors.Z0Z1) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>

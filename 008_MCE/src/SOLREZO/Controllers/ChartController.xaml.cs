@@ -5,9 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using SOLREZO.Models;
+using MCE.Models;
 
-namespace SOLREZO.Controllers
+namespace MCE.Controllers
 {
     internal class ChartController : _BASE
     {
@@ -448,7 +448,7 @@ namespace SOLREZO.Controllers
                     element.Stroke = ColorsSchema.ChartInActiveColor;
                     element.StrokeThickness = m_DrawingThickness;
                 }
-                else if (MainTestObjectController.MainTestObject.GetZone(zone_id).DistanceType == (int)eDistanceTypes.NON_TRIPPING)
+                else if (MainTestObjectController.MainTestObject.GetZone(zone_id).DistanceType == (int)eDistanceTypes.NONTRIPPING)
                 {
                     element.Stroke = ColorsSchema.ChartNonTrippingColor;
                     element.StrokeThickness = m_DrawingThickness;

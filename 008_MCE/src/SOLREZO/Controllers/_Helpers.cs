@@ -18,7 +18,7 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using System.Windows.Shapes;
 
-namespace SOLREZO.Controllers
+namespace MCE.Controllers
 {
     public static class _HELPERS
     {
