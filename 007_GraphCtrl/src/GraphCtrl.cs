@@ -4297,7 +4297,7 @@ namespace GraphCtrl
 				{
 					fMax = fTemp;
 				}
-				else if (fTemp < fMin)
+				if (fTemp < fMin)
 				{
 					fMin = fTemp;
 				}

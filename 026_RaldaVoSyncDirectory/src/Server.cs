@@ -33,7 +33,7 @@ namespace RaldaVo.Sync.Directory
 
 
     /// <summary>Get list of sync directory sources</summary>
-    public DirSource[] GetSyncDirSources()
+    public virtual DirSource[] GetSyncDirSources()
     {
       string sources;
 
