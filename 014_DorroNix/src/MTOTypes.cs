@@ -320,5 +320,33 @@ namespace DorroNix
     ADAPTER_CANT_BE_CHANGED = -2
   };
 
+  // ADC channels and current-control levels that the simulator compares with
+  // m_uActiveAdcChannel and m_uCurrentCtrlLevel (clsHWIO c_uChannel1/4, c_uCurrentControlXXX).
+  public enum eADCChannel
+  {
+    PHASE_IMP_HIMP = 1,   // Ch 1 - H winding
+    PHASE_IMP_XIMP = 4,   // Ch 4 - X winding
+    CURRENT_10_MA = 0x01,
+    CURRENT_100_MA = 0x02,
+    CURRENT_1_A = 0x04,
+    CURRENT_10_A = 0x08
+  }
+
+  // Gain bits of control reg2 at 0x310 (clsHWIO c_uRefGain, c_uVoltGain, c_uVoltGainCh2).
+  public enum eVoltGain
+  {
+    VOLTAGE_GAIN_LOW = 0x40,      // 25V reference
+    VOLTAGE_GAIN_MEDIUM = 0x80,   // 2.5V, Ch1 gain
+    VOLTAGE_GAIN_HIGH = 0x90      // 2.5V, Ch1 and Ch2 gain
+  }
+
+  // Current-control relay bits that the simulator strips from the relay word.
+  public enum eControlRelay : uint
+  {
+    ICTRL_RLY_RNG_BIT = 0x20000000,
+    ICTRL_RLY_L_BIT = 0x40000000,
+    ICTRL_RLY_H_BIT = 0x80000000
+  }
+
 
 } // End Namespace

@@ -144,7 +144,7 @@ namespace DorroNix
           vRaise_sts_event("Turn off MTO via serial port " + m_ispc.PortName);
         }
 
-        if (m_ispc.MuxState == IPSC.IPSCMuxState.FAULT)
+        if (m_ispc.MuxState == IPSC.IPSCMuxState.COMERR)
         {
           eConnSts = eMWAConnSts.NO_CONNECTION;
           m_bMTOSerialPortFound = false;
@@ -357,11 +357,11 @@ namespace DorroNix
       if (bFind_MTO_serial_port())
       {
         eIPSCIntLockState = m_ispc.InterlockStatus;
-        if (eIPSCIntLockState == AldeVan.IPSC.IPSCIntLockState.INTLOCKIN)
+        if (eIPSCIntLockState == AldeVan.IPSC.IPSCIntLockState.I_LOCK_OK)
         {
           eRet = eMWAInterlockSts.IN;
         }
-        else if (eIPSCIntLockState == AldeVan.IPSC.IPSCIntLockState.INTLOCKOUT)
+        else if (eIPSCIntLockState == AldeVan.IPSC.IPSCIntLockState.I_LOCK_MISSING)
         {
           eRet = eMWAInterlockSts.OUT;
         }
