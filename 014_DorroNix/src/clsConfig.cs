@@ -653,7 +653,7 @@ namespace DorroNix
                                 case c_strCurrentLevel:
                                     m_strCurrentLevel = strValue;
                                     break;
-                                case c_strResStabLevelPct:
+                                case c_strResStabLevel:
                                     m_strResStabLevelPct = strValue;
                                     try
                                     {
@@ -1185,7 +1185,7 @@ namespace DorroNix
                                 case c_strCurrentLevel:
                                     l_lst[0].InnerText = m_strCurrentLevel;
                                     break;
-                                case c_strResStabLevelPct:
+                                case c_strResStabLevel:
                                     l_lst[0].InnerText = m_strResStabLevelPct;
                                     break;
                                 case c_strResStabLevelLastDig:
