@@ -3,7 +3,7 @@
  * 014 clsCheckEthernet asks for /client.shtml to find the instrument and time its replies. It
  * listens on 127.0.0.1 only. Each connection gets one request (sent without a line end), one
  * HTML reply naming the page, then the send side is shut and the client's acknowledgements are
- * read until it closes.
+ * read until it closes. m_iDelayMs makes it answer as slowly as an instrument on a slow network.
  */
 using System;
 using System.Net;
@@ -16,6 +16,7 @@ namespace MTOWebServer
     public class clsMTOWebServer
     {
         public int m_iRequests;
+        public int m_iDelayMs;
         private TcpListener m_tlListen;
         private Thread m_thRun;
 
@@ -62,6 +63,7 @@ namespace MTOWebServer
                 sClient.ReceiveTimeout = 2000;
                 string strReq = Encoding.UTF8.GetString(baBuf, 0, sClient.Receive(baBuf));
                 Interlocked.Increment(ref m_iRequests);
+                Thread.Sleep(m_iDelayMs);
                 string[] straReq = strReq.Split(' ');
                 string strReply;
                 if (straReq.Length > 1 && straReq[0] == "GET")
