@@ -171,6 +171,8 @@ namespace OilLabFormatter
             {
                 LabFormatColumns = new ObservableCollection<string>();
                 LabFormatColumns.Add("");
+                // The check above read the template to its end.
+                PRILELIXTemplate.Position = 0;
                 Mappings = templateToData(PRILELIXTemplate);
                 FilePath = "";
 
