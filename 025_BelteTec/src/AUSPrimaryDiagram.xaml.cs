@@ -84,7 +84,7 @@ namespace BelteTec
             if (PrimaryDiagram == "AutoTransformer")
             {
                 m_bAutoTransformer = true;
-                PrimaryDiagram = "3PhAuto";
+                PrimaryDiagram = "3phAuto";
             }
             else
                 m_bAutoTransformer = false;
