@@ -331,8 +331,8 @@ namespace CmnGeneral
             // Sort the member list
             Comparison<MemberInfo> comparison = delegate(MemberInfo x, MemberInfo y)
             {
-                int xVal = x.GetCustomAttribute<ArchiveFieldAttribute>().SortOrder;
-                int yVal = y.GetCustomAttribute<ArchiveFieldAttribute>().SortOrder;
+                int xVal = x.GetCustomAttributes<ArchiveFieldAttribute>().Min(a => a.SortOrder);
+                int yVal = y.GetCustomAttributes<ArchiveFieldAttribute>().Min(a => a.SortOrder);
 
                 if(xVal == yVal)
                     throw DebugHelp.NEW_EXCEPTION("Sort order values must be unique!");

@@ -99,4 +99,49 @@ namespace CmnGeneral
             }
         }
     }
+
+    /// <summary>
+    /// Native layout of the WinVerifyTrust data block for a file check: no UI, no revocation
+    /// check, the file info marshalled to its own HGlobal block that Dispose frees.
+    /// </summary>
+    internal struct WINTRUST_DATA : IDisposable
+    {
+        public UInt32 cbStruct;
+        public IntPtr pPolicyCallbackData;
+        public IntPtr pSIPClientData;
+        public UInt32 dwUIChoice;
+        public UInt32 fdwRevocationChecks;
+        public UInt32 dwUnionChoice;
+        public IntPtr pFile;
+        public UInt32 dwStateAction;
+        public IntPtr hWVTStateData;
+        public IntPtr pwszURLReference;
+        public UInt32 dwProvFlags;
+        public UInt32 dwUIContext;
+        public WINTRUST_DATA(WINTRUST_FILE_INFO fileInfo)
+        {
+            cbStruct = (uint)Marshal.SizeOf(typeof(WINTRUST_DATA));
+            pPolicyCallbackData = IntPtr.Zero;
+            pSIPClientData = IntPtr.Zero;
+            dwUIChoice = 2;             // WTD_UI_NONE
+            fdwRevocationChecks = 0;    // WTD_REVOKE_NONE
+            dwUnionChoice = 1;          // WTD_CHOICE_FILE
+            pFile = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WINTRUST_FILE_INFO)));
+            Marshal.StructureToPtr(fileInfo, pFile, false);
+            dwStateAction = 0;          // WTD_STATEACTION_IGNORE
+            hWVTStateData = IntPtr.Zero;
+            pwszURLReference = IntPtr.Zero;
+            dwProvFlags = 0x10;         // WTD_REVOCATION_CHECK_NONE
+            dwUIContext = 0;            // WTD_UICONTEXT_EXECUTE
+        }
+        public void Dispose()
+        {
+            if (pFile != IntPtr.Zero)
+            {
+                Marshal.DestroyStructure(pFile, typeof(WINTRUST_FILE_INFO));
+                Marshal.FreeHGlobal(pFile);
+                pFile = IntPtr.Zero;
+            }
+        }
+    }
 }
