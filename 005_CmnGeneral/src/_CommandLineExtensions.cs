@@ -1,10 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace CmnGeneral
 {
     public static class _CommandLineExtensions
     {
+        /// <summary>
+        /// Quotes one argument for a Windows command line: its quotes are escaped, and the
+        /// backslashes before a quote or the end doubled.
+        /// </summary>
+        public static string QuoteArgument(string argument)
+        {
+            return "\"" + Regex.Replace(Regex.Replace(argument, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\"";
+        }
+
         [Flags]
         public enum SWITCH_TYPE
         {
