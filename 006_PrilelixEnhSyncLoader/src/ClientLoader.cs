@@ -274,7 +274,7 @@ namespace PrilelixEnhSyncLoader
             ProcessStartInfo startInfo = new ProcessStartInfo();
 
             startInfo.FileName = MakeBinaryPath(clientManifest, "PrilelixDatabaseUtility.exe", null);
-            startInfo.ArgumentList.Add(args.ToString());
+            startInfo.Arguments = _CommandLineExtensions.QuoteArgument(args.ToString());
             startInfo.UseShellExecute = false;
 
             using (Process clientProcess = Process.Start(startInfo))

@@ -150,8 +150,18 @@ namespace PrilelixSyncClientLib
 				Process.Start(startInfo).Dispose();
 
 				m_StartupClient = new StartupIPC_Client(startupPipeName);
-				Guid	operationID = m_StartupClient.Proxy.Start(GetOwnerCenter(owner), syncPipeName);
-				await WaitForCompletionAsync(m_StartupClient.Proxy, operationID, owner);
+				try
+				{
+					Guid	operationID = m_StartupClient.Proxy.Start(GetOwnerCenter(owner), syncPipeName);
+					await WaitForCompletionAsync(m_StartupClient.Proxy, operationID, owner);
+				}
+				catch
+				{
+					// A loader that never answered has nothing to release.
+					m_StartupClient.Dispose();
+					m_StartupClient = null;
+					throw;
+				}
 
 				m_SyncClient = new SyncOperationIPC_Client(syncPipeName);
 				m_KeepAliveTimer = new System.Threading.Timer(KeepAlive, null, KEEP_ALIVE_INTERVAL_MS, KEEP_ALIVE_INTERVAL_MS);

@@ -4,7 +4,8 @@
  * the loader (which adds InstallFolder), it hosts the sync operations on PipeName. Started in the
  * loader's place (by 023's EnhancedSyncClient_HWND), it hosts the startup interface on PipeName,
  * and Start hosts the sync operations on the pipe that Start names, as the helper would. It runs
- * until every client has stopped sending keep-alives.
+ * until every client has stopped sending keep-alives. Started with no PipeName, it has no one to
+ * serve and ends at once.
  */
 using System;
 using System.Threading.Tasks;
@@ -19,6 +20,10 @@ namespace PrilelixDatabaseUtility
         {
             JObject options = JObject.Parse(string.Join(" ", args));
             string pipeName = (string)options["PipeName"];
+            if (string.IsNullOrEmpty(pipeName))
+            {
+                return 0;
+            }
             Run(pipeName, options["InstallFolder"] == null).GetAwaiter().GetResult();
             return 0;
         }
