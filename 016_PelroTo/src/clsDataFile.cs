@@ -248,21 +248,21 @@ namespace PelroTo
                             // Write calib information
                             xw.WriteStartElement(c_strCalibData);
                             xw.WriteElementString(c_strCalibDate, Program.clsEEPrm.m_strCalibDate);
-                            if (Program.s_eMTOModel != Program.eMTOModel.MTO1004)
+                            if (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
                             {
                                 xw.WriteElementString(c_str10mA, Program.clsEEPrm.m_fCalICtrlLevLow.ToString("N7", Program.s_nfiUS));
                                 xw.WriteElementString(c_str100mA, Program.clsEEPrm.m_fCalICtrlLevMedLow.ToString("N7", Program.s_nfiUS));
                             }
                             xw.WriteElementString(c_str1A, Program.clsEEPrm.m_fCalICtrlLevMedHi.ToString("N7", Program.s_nfiUS));
                             xw.WriteElementString(c_str10A, Program.clsEEPrm.m_fCalICtrlLevHi.ToString("N7", Program.s_nfiUS));
-                            if (Program.s_eMTOModel == Program.eMTOModel.MTO1004)
+                            if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                             {
                                 xw.WriteElementString(c_str25A, Program.clsEEPrm.m_fCalICtrlLevHi25A.ToString("N7", Program.s_nfiUS));
                                 xw.WriteElementString(c_str50A, Program.clsEEPrm.m_fCalICtrlLevHi.ToString("N7", Program.s_nfiUS));
                             }
                             xw.WriteElementString(c_str2_5V, Program.clsEEPrm.m_fCal2_5V.ToString("N7", Program.s_nfiUS));
                             xw.WriteElementString(c_str25V, Program.clsEEPrm.m_fCal25V.ToString("N7", Program.s_nfiUS));
-                            if (Program.s_eMTOModel == Program.eMTOModel.MTO1004)
+                            if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                             {
                                 xw.WriteElementString(c_str2_5V_LowSide, Program.clsEEPrm.m_fCal2_5V_LowSide.ToString("N7", Program.s_nfiUS));
                                 xw.WriteElementString(c_str25V_LowSide, Program.clsEEPrm.m_fCal25V_LowSide.ToString("N7", Program.s_nfiUS));
@@ -496,7 +496,7 @@ namespace PelroTo
                             }
                             else
                             {
-                                this.m_strErr = Program.s_clsErr.strGet_error(DorroNix.eError.DATA_FILE_TEMP_OPEN_ERR) + "\n" +
+                                this.m_strErr = Program.s_clsErr.strGet_error(DorroNix.eError.ERR_DATA_FILE) + "\n" +
                                                 Program.s_clsLang.strGet_text(eLanguageID.DATA_CANT_BE_SAVED);
                                 break;
                             }
@@ -1019,7 +1019,7 @@ namespace PelroTo
                         }
                         else
                         {
-                            this.m_strErr = Program.s_clsErr.strGet_error(DorroNix.eError.DATA_READY_FILE_OPEN_ERR) + "\n" +
+                            this.m_strErr = Program.s_clsErr.strGet_error(DorroNix.eError.ERR_DATA_READY_FILE) + "\n" +
                                             Program.s_clsLang.strGet_text(eLanguageID.DATA_CANT_BE_SAVED);
                             break;
                         }
@@ -1061,11 +1061,11 @@ namespace PelroTo
 
             if (this.m_clsaTapData == null)
             {
-                DorroNix.clsLog.vLog("clsDataFile: vSet_taps(): m_clsaTapData: null, strTaps: " + strTaps);
+                clsLog.vLog("clsDataFile: vSet_taps(): m_clsaTapData: null, strTaps: " + strTaps);
             }
             else
             {
-                DorroNix.clsLog.vLog("clsDataFile: vSet_taps(): m_clsaTapData: " + this.m_clsaTapData.Length.ToString(Program.s_nfiUS) + ", strTaps: " + strTaps);
+                clsLog.vLog("clsDataFile: vSet_taps(): m_clsaTapData: " + this.m_clsaTapData.Length.ToString(Program.s_nfiUS) + ", strTaps: " + strTaps);
             }
 
             if ((this.m_clsaTapData != null) && (strTaps != ""))
@@ -1111,7 +1111,7 @@ namespace PelroTo
             sw.WriteLine("       SerialNumber: " + this.m_strSerialNumber);
             sw.WriteLine("     CalibData:");
             sw.WriteLine("       Date: " + Program.clsEEPrm.m_strCalibDate);
-            if (Program.s_eMTOModel != Program.eMTOModel.MTO1004)
+            if (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
             {
                 sw.WriteLine("       Calib10mA: " + Program.clsEEPrm.m_fCalICtrlLevLow.ToString("N7", Program.s_nfiUS));
                 sw.WriteLine("       Calib100mA: " + Program.clsEEPrm.m_fCalICtrlLevMedLow.ToString("N7", Program.s_nfiUS));

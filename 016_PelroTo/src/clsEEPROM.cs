@@ -93,12 +93,12 @@ namespace PelroTo
         //_____________________________________________________________________________
         public eError iWrite ()
         {
-            eError iStatus = eError.NONE;
+            eError iStatus = eError.ERR_NONE;
             string Data = "";
 
             if (Program.s_bUseFW)
             {
-                if (Program.s_eMTOType == eMTOType.IBOX)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     Data = clsMConvert.lConvert_float_to_long_bytes (m_fCalICtrlLevLow).ToString (Program.s_nfiUS) + "," +
                         clsMConvert.lConvert_float_to_long_bytes (m_fCalICtrlLevMedLow).ToString (Program.s_nfiUS) + "," +
@@ -121,80 +121,80 @@ namespace PelroTo
                         clsMConvert.lConvert_float_to_long_bytes(m_fCal25V).ToString(Program.s_nfiUS) + "," +
                             m_strSerialNum + "," + m_strCalibDate + "," + m_strIPAddr;
                 }
-                if ((iStatus = Program.s_clsIO.iSend_cmd("zEEPROMAllW", Data)) == eError.NONE)
+                if ((iStatus = Program.s_clsIO.iSend_cmd("zEEPROMAllW", Data)) == eError.ERR_NONE)
                 {
                 }
             }
             else
             {
-                if ((iStatus = iWrite(eEEPROMData.SERIAL_NUM, m_strSerialNum)) == eError.NONE)
+                if ((iStatus = iWrite(eEEPROMData.EEP_SN, m_strSerialNum)) == eError.ERR_NONE)
                 {
                     Thread.Sleep(25);
 
-                    if (Program.s_eMTOType == eMTOType.IBOX && Program.s_uMTOVersion > 800)
+                    if (Program.s_eMTOType == eMTOType.MTO_250 && Program.s_uMTOVersion > 800)
                     {
-                        if ((iStatus = iWrite(eEEPROMData.CTRL_LEVEL_MEDLOW, m_fCalICtrlLevLow)) == eError.NONE)  // units of 100mV, example 9.87 => 10.813A
+                        if ((iStatus = iWrite(eEEPROMData.EEP_CAL_100MA, m_fCalICtrlLevLow)) == eError.ERR_NONE)  // units of 100mV, example 9.87 => 10.813A
                         {
                             Thread.Sleep(25);
-                            if ((iStatus = iWrite(eEEPROMData.CTRL_LEVEL_MEDHI, m_fCalICtrlLevMedLow)) == eError.NONE)
+                            if ((iStatus = iWrite(eEEPROMData.EEP_CAL_1A, m_fCalICtrlLevMedLow)) == eError.ERR_NONE)
                             {
                                 Thread.Sleep(25);
-                                if ((iStatus = iWrite(eEEPROMData.CTRL_LEVEL_HI, m_fCalICtrlLevMedHi)) == eError.NONE)
+                                if ((iStatus = iWrite(eEEPROMData.EEP_CAL_10A, m_fCalICtrlLevMedHi)) == eError.ERR_NONE)
                                 {
                                     Thread.Sleep(25);
-                                    if ((iStatus = iWrite(eEEPROMData.CTRL_LEVEL_HI_25A, m_fCalICtrlLevHi25A)) == eError.NONE)
+                                    if ((iStatus = iWrite(eEEPROMData.EEP_CAL_25A, m_fCalICtrlLevHi25A)) == eError.ERR_NONE)
                                     {
                                         Thread.Sleep(25);
-                                        iStatus = iWrite(eEEPROMData.CTRL_LEVEL_HI_50A, m_fCalICtrlLevHi);
+                                        iStatus = iWrite(eEEPROMData.EEP_CAL_50A, m_fCalICtrlLevHi);
                                     }
                                 }
                             }
                         }
 
-                        if (iStatus == eError.NONE)
+                        if (iStatus == eError.ERR_NONE)
                         {
                             Thread.Sleep(25);
-                            if ((iStatus = iWrite(eEEPROMData.CAL_2_5V_LOWSIDE, m_fCal2_5V_LowSide)) == eError.NONE)      // 2.5VDC "
+                            if ((iStatus = iWrite(eEEPROMData.EEP_CAL_2_5V_LOWSIDE, m_fCal2_5V_LowSide)) == eError.ERR_NONE)      // 2.5VDC "
                             {
                                 Thread.Sleep(25);
-                                iStatus = iWrite(eEEPROMData.CAL_25V_LOWSIDE, m_fCal25V_LowSide);
+                                iStatus = iWrite(eEEPROMData.EEP_CAL_25V_LOWSIDE, m_fCal25V_LowSide);
                             }
                         }
                     }
                     else
                     {
-                        if ((iStatus = iWrite(eEEPROMData.CTRL_LEVEL_LOW, m_fCalICtrlLevLow)) == eError.NONE)
+                        if ((iStatus = iWrite(eEEPROMData.EEP_CAL_10MA, m_fCalICtrlLevLow)) == eError.ERR_NONE)
                         {
                             Thread.Sleep(25);
-                            if ((iStatus = iWrite(eEEPROMData.CTRL_LEVEL_MEDLOW, m_fCalICtrlLevMedLow)) == eError.NONE)
+                            if ((iStatus = iWrite(eEEPROMData.EEP_CAL_100MA, m_fCalICtrlLevMedLow)) == eError.ERR_NONE)
                             {
                                 Thread.Sleep(25);
-                                if ((iStatus = iWrite(eEEPROMData.CTRL_LEVEL_MEDHI, m_fCalICtrlLevMedHi)) == eError.NONE)
+                                if ((iStatus = iWrite(eEEPROMData.EEP_CAL_1A, m_fCalICtrlLevMedHi)) == eError.ERR_NONE)
                                 {
                                     Thread.Sleep(25);
-                                    iStatus = iWrite(eEEPROMData.CTRL_LEVEL_HI, m_fCalICtrlLevHi);
+                                    iStatus = iWrite(eEEPROMData.EEP_CAL_10A, m_fCalICtrlLevHi);
                                 }
                             }
                         }
                     }
                 }
-                if (iStatus == eError.NONE)
+                if (iStatus == eError.ERR_NONE)
                 {
                     Thread.Sleep(25);
-                    if ((iStatus = iWrite(eEEPROMData.CAL_2_5V, m_fCal2_5V)) == eError.NONE)         // 2.5VDC
+                    if ((iStatus = iWrite(eEEPROMData.EEP_CAL_2_5V, m_fCal2_5V)) == eError.ERR_NONE)         // 2.5VDC
                     {
                         Thread.Sleep(25);
-                        iStatus = iWrite(eEEPROMData.CAL_25V, m_fCal25V);
+                        iStatus = iWrite(eEEPROMData.EEP_CAL_25V, m_fCal25V);
                     }
                 }
                 
-                if (iStatus == eError.NONE)
+                if (iStatus == eError.ERR_NONE)
                 {
                     Thread.Sleep(25);
-                    if ((iStatus = iWrite(eEEPROMData.CALIB_DATE, m_strCalibDate)) == eError.NONE)
+                    if ((iStatus = iWrite(eEEPROMData.EEP_CAL_DATE, m_strCalibDate)) == eError.ERR_NONE)
                     {
                         Thread.Sleep(25);
-                        iStatus = iWrite(eEEPROMData.IP_ADDRESS, m_strIPAddr);
+                        iStatus = iWrite(eEEPROMData.EEP_IP_ADDR, m_strIPAddr);
                     }
                 }
             }
@@ -205,7 +205,7 @@ namespace PelroTo
         //_____________________________________________________________________________
         public eError iRead (ushort uVersion)
         {
-            eError iStatus = eError.NONE;
+            eError iStatus = eError.ERR_NONE;
             string strResponse;
             string[] straValues;
             int i, j;
@@ -215,7 +215,7 @@ namespace PelroTo
 
             if (Program.s_bUseFW)
             {
-                if ((iStatus = Program.s_clsIO.iSend_cmd ("zEEPROMAllR", 0)) == eError.NONE)
+                if ((iStatus = Program.s_clsIO.iSend_cmd ("zEEPROMAllR", 0)) == eError.ERR_NONE)
                 {
                     if ((i = Program.s_clsIO.Response.IndexOf ("zEEPROMAllR")) >= 0)
                     {
@@ -229,12 +229,12 @@ namespace PelroTo
                                 if (straValues[1].ToLower ().IndexOf ("error") >= 0)
                                 {
                                     m_strErrMsg = straValues[2];
-                                    iStatus = eError.EEPROM_DATA_ERROR;
+                                    iStatus = eError.ERR_INV_DATA;
                                     clsLog.vLog ("EEPROM Read error: " + m_strErrMsg);
                                 }
                                 else
                                 {
-                                    if (Program.s_eMTOType == eMTOType.IBOX)
+                                    if (Program.s_eMTOType == eMTOType.MTO_250)
                                     {
                                         m_fCalICtrlLevLow = clsMConvert.fConvert_long_to_float_bytes (straValues[1]);
                                         m_fCalICtrlLevMedLow = clsMConvert.fConvert_long_to_float_bytes (straValues[2]);
@@ -269,7 +269,7 @@ namespace PelroTo
                             }
                             catch (Exception ex)
                             {
-                                iStatus = eError.EEPROM_DATA_ERROR;
+                                iStatus = eError.ERR_INV_DATA;
                                 clsLog.vLog ("Error in parsing EEPROM data from MTO: " + iStatus + ": " + ex.Message);
                                 clsLog.vLog ("    Response: " + Program.s_clsIO.Response);
                                 if (straValues != null)
@@ -290,25 +290,25 @@ namespace PelroTo
             }
             else
             {
-                if ((iStatus = iRead (eEEPROMData.SERIAL_NUM, out m_strSerialNum)) == eError.NONE && !Program.m_bCancelTest)
+                if ((iStatus = iRead (eEEPROMData.EEP_SN, out m_strSerialNum)) == eError.ERR_NONE && !Program.m_bCancelTest)
                 {
                     Thread.Sleep (25);
 
-                    if (Program.s_eMTOType == eMTOType.IBOX && uVersion >= 816)
+                    if (Program.s_eMTOType == eMTOType.MTO_250 && uVersion >= 816)
                     {
-                        if ((iStatus = iRead(eEEPROMData.CTRL_LEVEL_MEDLOW, out m_fCalICtrlLevLow)) == eError.NONE && !Program.m_bCancelTest)  // units of 100mV, example 9.87 => 10.813A
+                        if ((iStatus = iRead(eEEPROMData.EEP_CAL_100MA, out m_fCalICtrlLevLow)) == eError.ERR_NONE && !Program.m_bCancelTest)  // units of 100mV, example 9.87 => 10.813A
                         {
                             Thread.Sleep(25);
-                            if ((iStatus = iRead(eEEPROMData.CTRL_LEVEL_MEDHI, out m_fCalICtrlLevMedLow)) == eError.NONE && !Program.m_bCancelTest)
+                            if ((iStatus = iRead(eEEPROMData.EEP_CAL_1A, out m_fCalICtrlLevMedLow)) == eError.ERR_NONE && !Program.m_bCancelTest)
                             {
                                 Thread.Sleep(25);
-                                if ((iStatus = iRead(eEEPROMData.CTRL_LEVEL_HI, out m_fCalICtrlLevMedHi)) == eError.NONE && !Program.m_bCancelTest)
+                                if ((iStatus = iRead(eEEPROMData.EEP_CAL_10A, out m_fCalICtrlLevMedHi)) == eError.ERR_NONE && !Program.m_bCancelTest)
                                 {
                                     Thread.Sleep(25);
-                                    if ((iStatus = iRead(eEEPROMData.CTRL_LEVEL_HI_25A, out m_fCalICtrlLevHi25A)) == eError.NONE && !Program.m_bCancelTest)
+                                    if ((iStatus = iRead(eEEPROMData.EEP_CAL_25A, out m_fCalICtrlLevHi25A)) == eError.ERR_NONE && !Program.m_bCancelTest)
                                     {
                                         Thread.Sleep(25);
-                                        iStatus = iRead(eEEPROMData.CTRL_LEVEL_HI_50A, out m_fCalICtrlLevHi);
+                                        iStatus = iRead(eEEPROMData.EEP_CAL_50A, out m_fCalICtrlLevHi);
                                     }
                                 }
                             }
@@ -316,51 +316,51 @@ namespace PelroTo
                     }
                     else
                     {
-                        if ((iStatus = iRead(eEEPROMData.CTRL_LEVEL_LOW, out m_fCalICtrlLevLow)) == eError.NONE && !Program.m_bCancelTest)  // units of 100mV, example 9.87 => 10.813A
+                        if ((iStatus = iRead(eEEPROMData.EEP_CAL_10MA, out m_fCalICtrlLevLow)) == eError.ERR_NONE && !Program.m_bCancelTest)  // units of 100mV, example 9.87 => 10.813A
                         {
                             Thread.Sleep (25);
-                            if ((iStatus = iRead (eEEPROMData.CTRL_LEVEL_MEDLOW, out m_fCalICtrlLevMedLow)) == eError.NONE && !Program.m_bCancelTest)
+                            if ((iStatus = iRead (eEEPROMData.EEP_CAL_100MA, out m_fCalICtrlLevMedLow)) == eError.ERR_NONE && !Program.m_bCancelTest)
                             {
                                 Thread.Sleep (25);
-                                if ((iStatus = iRead (eEEPROMData.CTRL_LEVEL_MEDHI, out m_fCalICtrlLevMedHi)) == eError.NONE && !Program.m_bCancelTest)
+                                if ((iStatus = iRead (eEEPROMData.EEP_CAL_1A, out m_fCalICtrlLevMedHi)) == eError.ERR_NONE && !Program.m_bCancelTest)
                                 {
                                     Thread.Sleep (25);
-                                    iStatus = iRead (eEEPROMData.CTRL_LEVEL_HI, out m_fCalICtrlLevHi);
+                                    iStatus = iRead (eEEPROMData.EEP_CAL_10A, out m_fCalICtrlLevHi);
                                 }
                             }
                         }
                     }
                 }
 
-                if (iStatus == eError.NONE && !Program.m_bCancelTest)
+                if (iStatus == eError.ERR_NONE && !Program.m_bCancelTest)
                 {
                     Thread.Sleep (25);
-                    if ((iStatus = iRead (eEEPROMData.CAL_2_5V, out m_fCal2_5V)) == eError.NONE && !Program.m_bCancelTest)
+                    if ((iStatus = iRead (eEEPROMData.EEP_CAL_2_5V, out m_fCal2_5V)) == eError.ERR_NONE && !Program.m_bCancelTest)
                     {
                         Thread.Sleep (25);
-                        iStatus = iRead (eEEPROMData.CAL_25V, out m_fCal25V);
+                        iStatus = iRead (eEEPROMData.EEP_CAL_25V, out m_fCal25V);
                     }
 
-                    if (Program.s_eMTOType == eMTOType.IBOX && uVersion >= 816)
+                    if (Program.s_eMTOType == eMTOType.MTO_250 && uVersion >= 816)
                     {
                         Thread.Sleep(25);
-                        if ((iStatus = iRead(eEEPROMData.CAL_2_5V_LOWSIDE, out m_fCal2_5V_LowSide)) == eError.NONE && !Program.m_bCancelTest)
+                        if ((iStatus = iRead(eEEPROMData.EEP_CAL_2_5V_LOWSIDE, out m_fCal2_5V_LowSide)) == eError.ERR_NONE && !Program.m_bCancelTest)
                         {
                             Thread.Sleep(25);
-                            iStatus = iRead(eEEPROMData.CAL_25V_LOWSIDE, out m_fCal25V_LowSide);
+                            iStatus = iRead(eEEPROMData.EEP_CAL_25V_LOWSIDE, out m_fCal25V_LowSide);
                         }
                     }
                 }
 
-                if (iStatus == eError.NONE && !Program.m_bCancelTest)
+                if (iStatus == eError.ERR_NONE && !Program.m_bCancelTest)
                 {
                     Thread.Sleep (25);
-                    iStatus = iRead (eEEPROMData.CALIB_DATE, out m_strCalibDate);
+                    iStatus = iRead (eEEPROMData.EEP_CAL_DATE, out m_strCalibDate);
                 }
-                if (iStatus == eError.NONE && !Program.m_bCancelTest && uVersion > 800)
+                if (iStatus == eError.ERR_NONE && !Program.m_bCancelTest && uVersion > 800)
                 {
                     Thread.Sleep (25);
-                    iStatus = iRead (eEEPROMData.IP_ADDRESS, out m_strIPAddr);
+                    iStatus = iRead (eEEPROMData.EEP_IP_ADDR, out m_strIPAddr);
                 }
             }
 
@@ -370,14 +370,14 @@ namespace PelroTo
         //_____________________________________________________________________________
         public eError iRead (eEEPROMData eType, out float fValue)
         {
-            eError iStatus = eError.NONE;
+            eError iStatus = eError.ERR_NONE;
             string strResponse;
             bool bExecute = true;
 
             fValue = 0;
             strResponse = "";
 
-            if (eType == eEEPROMData.CTRL_LEVEL_HI_25A && Program.s_uMTOVersion < 870)
+            if (eType == eEEPROMData.EEP_CAL_25A && Program.s_uMTOVersion < 870)
             {
                 bExecute = false;
             }
@@ -385,37 +385,37 @@ namespace PelroTo
             {
                 iStatus = Program.s_clsIO.iRead_eeprom(eType, out fValue, out strResponse);
 
-                if (iStatus == eError.EEPROM_READ_ERROR)
+                if (iStatus == eError.ERR_EEPROM_UNINITIALIZED)
                 {
-                    if (Program.s_eMTOType == eMTOType.IBOX)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         switch (eType)
                         {
-                            case eEEPROMData.CTRL_LEVEL_MEDLOW:
+                            case eEEPROMData.EEP_CAL_100MA:
                                 fValue = c_fCal100mADef50A;
                                 break;
-                            case eEEPROMData.CTRL_LEVEL_MEDHI:
+                            case eEEPROMData.EEP_CAL_1A:
                                 fValue = c_fCal1ADef50A;
                                 break;
-                            case eEEPROMData.CTRL_LEVEL_HI:
+                            case eEEPROMData.EEP_CAL_10A:
                                 fValue = c_fCal10ADef50A;
                                 break;
-                            case eEEPROMData.CTRL_LEVEL_HI_50A:
+                            case eEEPROMData.EEP_CAL_50A:
                                 fValue = c_fCal50ADef50A;
                                 break;
-                            case eEEPROMData.CTRL_LEVEL_HI_25A:
+                            case eEEPROMData.EEP_CAL_25A:
                                 fValue = c_fCal25ADef50A;
                                 break;
-                            case eEEPROMData.CAL_2_5V:
+                            case eEEPROMData.EEP_CAL_2_5V:
                                 fValue = c_fCal2_5VDef;
                                 break;
-                            case eEEPROMData.CAL_25V:
+                            case eEEPROMData.EEP_CAL_25V:
                                 fValue = c_fCal25VDef;
                                 break;
-                            case eEEPROMData.CAL_2_5V_LOWSIDE:
+                            case eEEPROMData.EEP_CAL_2_5V_LOWSIDE:
                                 fValue = c_fCal2_5VDef;
                                 break;
-                            case eEEPROMData.CAL_25V_LOWSIDE:
+                            case eEEPROMData.EEP_CAL_25V_LOWSIDE:
                                 fValue = c_fCal25VDef;
                                 break;
                         }
@@ -424,22 +424,22 @@ namespace PelroTo
                     {
                         switch (eType)
                         {
-                            case eEEPROMData.CTRL_LEVEL_LOW:
+                            case eEEPROMData.EEP_CAL_10MA:
                                 fValue = c_fCal10mADef;
                                 break;
-                            case eEEPROMData.CTRL_LEVEL_MEDLOW:
+                            case eEEPROMData.EEP_CAL_100MA:
                                 fValue = c_fCal100mADef;
                                 break;
-                            case eEEPROMData.CTRL_LEVEL_MEDHI:
+                            case eEEPROMData.EEP_CAL_1A:
                                 fValue = c_fCal1ADef;
                                 break;
-                            case eEEPROMData.CTRL_LEVEL_HI:
+                            case eEEPROMData.EEP_CAL_10A:
                                 fValue = c_fCal10ADef;
                                 break;
-                            case eEEPROMData.CAL_2_5V:
+                            case eEEPROMData.EEP_CAL_2_5V:
                                 fValue = c_fCal2_5VDef;
                                 break;
-                            case eEEPROMData.CAL_25V:
+                            case eEEPROMData.EEP_CAL_25V:
                                 fValue = c_fCal25VDef;
                                 break;
                         }
@@ -448,7 +448,7 @@ namespace PelroTo
                     // If simulated, ignore errors
                     if (clsLibMain.s_clsSim.m_iSimulate != 0)
                     {
-                        iStatus = eError.NONE;
+                        iStatus = eError.ERR_NONE;
                     }
                 }
             }
@@ -457,13 +457,13 @@ namespace PelroTo
         //_____________________________________________________________________________
         public eError iRead(eEEPROMData eType, out string strValue)
         {
-            eError iStatus = eError.NONE;
+            eError iStatus = eError.ERR_NONE;
             float fVal;
             bool bExecute = true;
 
             strValue = "";
             fVal = 0;
-            if (eType == eEEPROMData.CTRL_LEVEL_HI_25A && Program.s_uMTOVersion < 870)
+            if (eType == eEEPROMData.EEP_CAL_25A && Program.s_uMTOVersion < 870)
             {
                 bExecute = false;
             }
@@ -471,7 +471,7 @@ namespace PelroTo
             {
                 iStatus = Program.s_clsIO.iRead_eeprom(eType, out fVal, out strValue);
 
-                if (iStatus == eError.EEPROM_READ_ERROR)
+                if (iStatus == eError.ERR_EEPROM_UNINITIALIZED)
                 {
                     strValue = "";
                 }
@@ -483,10 +483,10 @@ namespace PelroTo
         //_____________________________________________________________________________
         public eError iWrite (eEEPROMData eType, float fValue)
         {
-            eError iStatus = eError.NONE;
+            eError iStatus = eError.ERR_NONE;
             bool bExecute = true;
 
-            if (eType == eEEPROMData.CTRL_LEVEL_HI_25A && Program.s_uMTOVersion < 870)
+            if (eType == eEEPROMData.EEP_CAL_25A && Program.s_uMTOVersion < 870)
             {
                 bExecute = false;
             }
@@ -500,10 +500,10 @@ namespace PelroTo
         //_____________________________________________________________________________
         public eError iWrite (eEEPROMData eType, string strValue)
         {
-            eError iStatus = eError.NONE;
+            eError iStatus = eError.ERR_NONE;
             bool bExecute = true;
 
-            if (eType == eEEPROMData.CTRL_LEVEL_HI_25A && Program.s_uMTOVersion < 870)
+            if (eType == eEEPROMData.EEP_CAL_25A && Program.s_uMTOVersion < 870)
             {
                 bExecute = false;
             }
@@ -584,7 +584,7 @@ namespace PelroTo
                                 m_fCalICtrlLevLow = clsMConvert.fConvert_to_single_US (strValue);
                                 break;
                             case c_strChnl3FSMultiplier100mA:
-                                if (Program.s_eMTOType == eMTOType.IBOX)
+                                if (Program.s_eMTOType == eMTOType.MTO_250)
                                 {
                                     m_fCalICtrlLevLow = clsMConvert.fConvert_to_single_US(strValue);
                                 }
@@ -594,7 +594,7 @@ namespace PelroTo
                                 }
                                 break;
                             case c_strChnl3FSMultiplier1A:
-                                if (Program.s_eMTOType == eMTOType.IBOX)
+                                if (Program.s_eMTOType == eMTOType.MTO_250)
                                 {
                                     m_fCalICtrlLevMedLow = clsMConvert.fConvert_to_single_US(strValue);
                                 }
@@ -604,7 +604,7 @@ namespace PelroTo
                                 }
                                 break;
                             case c_strChnl3FSMultiplier10A:
-                                if (Program.s_eMTOType == eMTOType.IBOX)
+                                if (Program.s_eMTOType == eMTOType.MTO_250)
                                 {
                                     m_fCalICtrlLevMedHi = clsMConvert.fConvert_to_single_US(strValue);
                                 }
@@ -693,7 +693,7 @@ namespace PelroTo
                 str = c_strSerialNumber + c_cSeparator + m_strSerialNum;
                 objFile.WriteLine (str);
 
-                if (Program.s_eMTOType == eMTOType.IBOX)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     str = c_strChnl3FSMultiplier100mA + c_cSeparator + m_fCalICtrlLevLow.ToString ("N6", Program.s_nfiUS);
                     objFile.WriteLine(str);

@@ -87,8 +87,7 @@ namespace PelroTo
 			// Copy the Log file so that during a multi-action sequence it won't be deleted.
 			// Only copy it if there was an error.
 			/////////////////////////////////////////////////////////////////////////////////
-			if ((m_eErr != eError.None) && (m_eErr != eError.TdpValidationFilterErrorCrit) && (m_eErr != eError.TdpValidationFailed)
-				&& (m_eErr != eError.TdtValidationFilterErrorCrit))
+			if (m_eErr != eError.ERR_NONE)
 			{
 				try
 				{
@@ -96,7 +95,7 @@ namespace PelroTo
 				}
 				catch (Exception exc)
 				{
-					Program.eShowMsgBox("Error while creating the error log: \n" + exc.Message, MMessageBox.eMBMsgType.Warning, MMessageBox.eMBButtons.OK);
+					Program.eShowMsgBox("Error while creating the error log: \n" + exc.Message, MMessageBox.eMBMsgType.WARNING, MMessageBox.eMBButtons.OK);
 				}
 			}
 			return bReturn;

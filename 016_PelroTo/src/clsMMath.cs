@@ -1,4 +1,5 @@
 using System;
+using DorroNix;
 
 namespace PelroTo
 {
@@ -114,7 +115,7 @@ namespace PelroTo
             float fCalibFactor = 0;
 
             // Determine internal reference and PGA
-            if (Program.s_eMTOType != eMTOType.VOX)
+            if (Program.s_eMTOType != eMTOType.MTO_250)
             {
                 if ((uRefGain & 0x40) != 0 || uRefGain == 0)
                 {
@@ -182,7 +183,7 @@ namespace PelroTo
 
                 // 12V channel
                 case 2:
-                    if (Program.s_eMTOType != eMTOType.VOX)
+                    if (Program.s_eMTOType != eMTOType.MTO_250)
                     {
                         dRetVal *= 21;
                     }
@@ -194,7 +195,7 @@ namespace PelroTo
 
                 // 48V channel
                 case 3:
-                    if (Program.s_eMTOType != eMTOType.VOX)
+                    if (Program.s_eMTOType != eMTOType.MTO_250)
                     {
                         dRetVal *= 21;
                     }
@@ -207,7 +208,7 @@ namespace PelroTo
                 // Low side voltage drop
                 case 4:
 
-                    if (Program.s_eMTOType == eMTOType.VOX)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         dRetVal *= 3;
                     }
@@ -346,7 +347,7 @@ namespace PelroTo
             ushort uRetVal;
 
             // VOX
-            if (Program.s_eMTOType == eMTOType.VOX)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 uRetVal = clsVOX.uCalc_DAC_cnts(fVolt);
             }
@@ -387,7 +388,7 @@ namespace PelroTo
             float fRetVal;
 
             // VOX
-            if (Program.s_eMTOType == eMTOType.VOX)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 fRetVal = clsVOX.fGet_Volts(uVolt, clsVOX.ModulesEnabled);
 
@@ -492,7 +493,7 @@ namespace PelroTo
                 dResistanceNoGain = dAverageVoltage / dI;
 
                 // VOX
-                if (Program.s_eMTOType == eMTOType.VOX)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
 
                     double dResistanceWithGain;
@@ -790,7 +791,7 @@ namespace PelroTo
         {
             double dRetVal = dI;
 
-            if (Program.s_eMTOType == eMTOType.VOX)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 if (uICtrl == 1)
                 {
@@ -811,7 +812,7 @@ namespace PelroTo
         {
             double dRetVal = dI;
 
-            if (Program.s_eMTOType == eMTOType.VOX)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 if (uICtrl == 1)
                 {
@@ -832,7 +833,7 @@ namespace PelroTo
         {
             eMeasurementUnits eRetVal = eMeasurementUnits.AMPS;
 
-            if (Program.s_eMTOType == eMTOType.VOX)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 if (uICtrl == 1)
                 {

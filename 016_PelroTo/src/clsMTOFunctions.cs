@@ -68,11 +68,11 @@ namespace PelroTo
       ushort uVRly;
       uint uiVRlyReg = Program.s_clsIO.VRly;
 
-      if (Program.s_eMTOType == eMTOType.MUT20)
+      if (Program.s_eMTOType == eMTOType.MTO_210P)
       {
         uVRly = 27;
       }
-      else if (Program.s_eMTOType == eMTOType.Standard)
+      else if (Program.s_eMTOType == eMTOType.MTO_3XX)
       {
         uVRly = 32;
       }
@@ -104,7 +104,7 @@ namespace PelroTo
               vRaise_status_event("    Zero calib: " + Program.clsRW.m_uCalZero.ToString());
               if (Program.clsRW.m_uCalZero < m_uiCalibZeroMin || Program.clsRW.m_uCalZero > m_uiCalibZeroMax)
               {
-                iErr = eError.ERROR_201;
+                iErr = eError.ERR_ADC_SYS_ZERO_CAL;
                 vRaise_error_event(iErr);
               }
               vRaise_status_event("Restore CTRL reg to 0x" + uCtrl.ToString("X"));
@@ -144,11 +144,11 @@ namespace PelroTo
       ushort uVRly;
       uint uiVRlyReg = Program.s_clsIO.VRly;
       uVRly = 0;
-      if (Program.s_eMTOType == eMTOType.MUT20)
+      if (Program.s_eMTOType == eMTOType.MTO_210P)
       {
         uVRly = 28;
       }
-      else if (Program.s_eMTOType == eMTOType.Standard)
+      else if (Program.s_eMTOType == eMTOType.MTO_3XX)
       {
         uVRly = 33;
       }
@@ -182,7 +182,7 @@ namespace PelroTo
               vRaise_status_event("    Full Scale calib: " + Program.clsRW.m_uCalFull.ToString());
               if (Program.clsRW.m_uCalFull < 5000000 || Program.clsRW.m_uCalFull > m_uiCalibFullScaleMax)
               {
-                iErr = eError.ERROR_202;
+                iErr = eError.ERR_ADC_SYS_FS_CAL;
                 vRaise_error_event(iErr);
               }
               vRaise_status_event("Restore CTRL reg to 0x" + uCtrl.ToString("X"));
@@ -233,7 +233,7 @@ namespace PelroTo
           vRaise_status_event("    Zero calib: " + Program.clsRW.m_uCalZero.ToString());
           if (Program.clsRW.m_uCalZero < m_uiCalibZeroMin || Program.clsRW.m_uCalZero > m_uiCalibZeroMax)
           {
-            iErr = eError.ERROR_201;
+            iErr = eError.ERR_ADC_SYS_ZERO_CAL;
             vRaise_error_event(iErr);
           }
           vRaise_status_event("Restore VMUX: " + uMux.ToString("X"));
@@ -271,7 +271,7 @@ namespace PelroTo
           vRaise_status_event("    Full Scale calib: " + Program.clsRW.m_uCalFull.ToString());
           if (Program.clsRW.m_uCalFull < 5000000 || Program.clsRW.m_uCalFull > m_uiCalibFullScaleMax)
           {
-            iErr = eError.ERROR_202;
+            iErr = eError.ERR_ADC_SYS_FS_CAL;
             vRaise_error_event(iErr);
           }
           vRaise_status_event("Restore VMUX: " + uMux.ToString("X"));
@@ -291,7 +291,7 @@ namespace PelroTo
       double dIRefVal;
       switch (Program.s_eMTOType)
       {
-        case eMTOType.MTO250:
+        case eMTOType.MTO_250:
           {
             switch (uIRef)
             {
@@ -363,7 +363,7 @@ namespace PelroTo
 
       eError iErr;
 
-      if (Program.s_eMTOType == eMTOType.MTO250)
+      if (Program.s_eMTOType == eMTOType.MTO_250)
       {
         vRaise_status_event("Test Setup for 50A.");
 
@@ -487,7 +487,7 @@ namespace PelroTo
                           ushort uReg = 138;
                           if ((iErr = Program.clsRW.iWait_for_Status_read(uReg,
                             128,
-                            uTimeOutInMs, out m_uChargeTime, eError.ERROR_475)) != 0)
+                            uTimeOutInMs, out m_uChargeTime, eError.ERR_ISENSE_FAIL)) != 0)
                           {
                             vRaise_error_event(iErr);
                             vRaise_status_event("Discharge");
@@ -563,7 +563,7 @@ namespace PelroTo
       {
         if (Program.s_clsIO.StsRegESD == true)
         {
-          iErr = eError.ERROR_494;
+          iErr = eError.ERR_HW_RCVD_ABORT_ESD;
           if ((int)Program.s_eMTOModel == 1005)
           {
             iErr = Program.clsRW.eGet_MWA_Interlock_status();
@@ -729,7 +729,7 @@ namespace PelroTo
       {
         if (Program.s_clsIO.StsRegESD == true)
         {
-          iErr = eError.ERROR_494;
+          iErr = eError.ERR_HW_RCVD_ABORT_ESD;
           if ((int)Program.s_eMTOModel == 1005)
           {
             iErr = Program.clsRW.eGet_MWA_Interlock_status();
@@ -832,7 +832,7 @@ namespace PelroTo
 
               if (v <= 0.5)
               {
-                iErr = eError.ERROR_244;
+                iErr = eError.ERR_VICOR_TEMP_OUT_OF_RANGE_HIGH;
               }
             }
           }
@@ -890,7 +890,7 @@ namespace PelroTo
           // Send discharge command and wait for done status ready.
           eError iErrTmp = Program.s_clsIO.iSend_cmd("Opcode", 25);
           iErr = iErrTmp;
-          if (iErrTmp == 0 || iErrTmp == eError.ERROR_494 || iErrTmp == eError.ERROR_517)
+          if (iErrTmp == 0 || iErrTmp == eError.ERR_HW_RCVD_ABORT_ESD || iErrTmp == eError.ERR_HW_ABORT_INTERLOCK)
           {
 
             Program.s_DischargeSnsPollTimer.Reset();
@@ -905,7 +905,7 @@ namespace PelroTo
                 int iPos;
                 if (Program.s_clsIO.Response.IndexOf("ESD") >= 0)
                 {
-                  iErr = eError.ERROR_494;
+                  iErr = eError.ERR_HW_RCVD_ABORT_ESD;
                   if ((int)Program.s_eMTOModel == 1005)
                   {
                     iErr = Program.clsRW.eGet_MWA_Interlock_status();
@@ -923,7 +923,7 @@ namespace PelroTo
                   }
                   if (Program.s_DischargeSnsPollTimer.Expired == true)
                   {
-                    if ((Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.STATUSDIN_REQUEST) & 0x40) == 0x40)
+                    if ((Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.SV_INP) & 0x40) == 0x40)
                     {
                       bDone = true;
                       Program.s_DischargeSnsPollTimer.Reset();
@@ -962,7 +962,7 @@ namespace PelroTo
           }
         }
         // MTO250 version
-        else if (Program.s_eMTOType == eMTOType.MTO250)
+        else if (Program.s_eMTOType == eMTOType.MTO_250)
         {
           iErr = iDischarge_50();
         }
@@ -1120,7 +1120,7 @@ namespace PelroTo
                 }
               }
             }
-            if (iErrFinal == eError.ERROR_494 || iErrFinal == eError.ERROR_517 && Program.s_clsErr.bEthernet_err(iErrFinal) == false)
+            if (iErrFinal == eError.ERR_HW_RCVD_ABORT_ESD || iErrFinal == eError.ERR_HW_ABORT_INTERLOCK && Program.s_clsErr.bEthernet_err(iErrFinal) == false)
             {
               if (Program.clsFnc.m_bDeMagnetize == false)
               {
@@ -1259,7 +1259,7 @@ namespace PelroTo
           }
         }
 
-        if (iErr == eError.ERROR_494 || iErr == eError.ERROR_517 && Program.s_clsErr.bEthernet_err(iErr) == false)
+        if (iErr == eError.ERR_HW_RCVD_ABORT_ESD || iErr == eError.ERR_HW_ABORT_INTERLOCK && Program.s_clsErr.bEthernet_err(iErr) == false)
         {
           Thread.Sleep(10000);
 
@@ -1280,7 +1280,7 @@ namespace PelroTo
     }
     public eError iWait_for_Discharge()
     {
-      eError iErr = eError.NO_ERROR;
+      eError iErr = eError.ERR_NONE;
 
       // Take a few converted values and ananlyze the average for 
       // discharge completion.
@@ -1300,7 +1300,7 @@ namespace PelroTo
 
       uint uElapsedTime;
 
-      if (Program.s_eMTOType == eMTOType.MTO250)
+      if (Program.s_eMTOType == eMTOType.MTO_250)
       {
         switch ((int)Program.s_clsIO.m_uIControl & 15)
         {
@@ -1503,7 +1503,7 @@ namespace PelroTo
         {
           vRaise_status_event("Sel V: Avg: " + v.ToString("N7"));
           vRaise_status_event("Sel V: StdDev: " + v2.ToString("N7"));
-          if (Program.s_eMTOType == eMTOType.MTO250)
+          if (Program.s_eMTOType == eMTOType.MTO_250)
           {
             if (Math.Abs(v) < 2.1)
             {
@@ -1587,7 +1587,7 @@ namespace PelroTo
             vRaise_status_event("!!! ERROR (DISPLAY ER1.4) " + iErr.ToString() + " !!!!!!!!!!!!!!!!!!!!!!!!!!!!!");
           }
         }
-        if (Program.s_eMTOType == eMTOType.MTO250)
+        if (Program.s_eMTOType == eMTOType.MTO_250)
         {
           if (Program.s_clsErr.bEthernet_err(iErr) == false)
           {
@@ -1684,7 +1684,7 @@ namespace PelroTo
           }
         }
 
-        if (Program.s_eMTOType == eMTOType.MTO250 && (Program.clsFnc.m_bDeMagnetize == false && Program.s_bMTO250HasTopPanel == true))
+        if (Program.s_eMTOType == eMTOType.MTO_250 && (Program.clsFnc.m_bDeMagnetize == false && Program.s_bMTO250HasTopPanel == true))
         {
           vRaise_status_event("MTO250: Reset demag lamp.");
           Program.s_clsIO.eSend_250_demaglamp(false);
@@ -1696,7 +1696,7 @@ namespace PelroTo
       {
         if ((iErr = Program.s_clsIO.iSend_cmd("ResetRegs", 0)) == 0)
         {
-          if (Program.s_eMTOType == eMTOType.MTO250 && Program.s_bMTO250HasTopPanel == true)
+          if (Program.s_eMTOType == eMTOType.MTO_250 && Program.s_bMTO250HasTopPanel == true)
           {
             iErr = Program.s_clsIO.eSend_250_all_lamps(false);
           }
@@ -1722,7 +1722,7 @@ namespace PelroTo
     public eError iShutdown_power_supply()
     {
       eError iErr;
-      if (Program.s_eMTOType == eMTOType.MTO250)
+      if (Program.s_eMTOType == eMTOType.MTO_250)
       {
         iErr = Program.clsRW.iSet_power_bits(0);
       }
@@ -1805,7 +1805,7 @@ namespace PelroTo
     {
       float fCurrent;
 
-      if (Program.s_eMTOType == eMTOType.MTO250)
+      if (Program.s_eMTOType == eMTOType.MTO_250)
       {
         fCurrent = Program.s_clsCfg.m_fMaxCurrent;
         if (Program.s_bEngineeringInterface == false && Program.clsFnc.m_bDeMagnetize == false)
@@ -1923,7 +1923,7 @@ namespace PelroTo
     {
       float fFullScale;
 
-      if (Program.s_eMTOType == eMTOType.MTO250)
+      if (Program.s_eMTOType == eMTOType.MTO_250)
       {
         switch (Program.s_clsIO.m_uIControl)
         {
@@ -1980,7 +1980,7 @@ namespace PelroTo
     public float fGet_starting_current_level()
     {
       float fLevel;
-      if (Program.s_eMTOType == eMTOType.MTO250)
+      if (Program.s_eMTOType == eMTOType.MTO_250)
       {
         switch (Program.s_clsIO.m_uIControl)
         {
@@ -2070,7 +2070,7 @@ namespace PelroTo
           }
           if ((iErr = Program.clsRW.iSet_volt_ref_gain(Program.clsTD.m_uVoltGainX)) == 0)
           {
-            if (Program.s_eMTOType == eMTOType.MTO250)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
               vRaise_status_event("Set channel to 4");
               iErr = Program.clsRW.iSet_channel(4);
@@ -2146,7 +2146,7 @@ namespace PelroTo
       clsLog.vLog("Start Idle Loop messaging.");
       if (uErrCntVolt == 0)
       {
-        Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.CONTROLDIN_REQUEST);
+        Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.SV_ALL);
         if (Program.s_clsIO.StsRegESD == true)
         {
           clsLog.vLog("               s_clsIO get status Response: " + Program.s_clsIO.Response);
@@ -2155,19 +2155,19 @@ namespace PelroTo
         {
           iErr = Program.clsRW.eGet_MWA_Interlock_status();
         }
-        if (Program.s_clsIO.Error != "" || Program.s_clsIO.StsRegESD == true || iErr == eError.ERROR_517)
+        if (Program.s_clsIO.Error != "" || Program.s_clsIO.StsRegESD == true || iErr == eError.ERR_HW_ABORT_INTERLOCK)
         {
           if (Program.s_clsIO.StsRegESD == true)
           {
-            iErr = eError.ERROR_494;
+            iErr = eError.ERR_HW_RCVD_ABORT_ESD;
           }
-          if (iErr == eError.ERROR_517 || iErr == eError.ERROR_494)
+          if (iErr == eError.ERR_HW_ABORT_INTERLOCK || iErr == eError.ERR_HW_RCVD_ABORT_ESD)
           {
             uErrCntSts = 3;
           }
-          if (++uErrCntSts > 3 && iErr == eError.NO_ERROR)
+          if (++uErrCntSts > 3 && iErr == eError.ERR_NONE)
           {
-            iErr = eError.ERROR_106;
+            iErr = eError.ERR_ETHERNET_CMD_FAIL;
           }
           clsLog.vLog("Idle Loop error, uErrCntSts: " + uErrCntSts.ToString() + ", iErr: " + iErr.ToString());
           clsLog.vLog("               s_clsIO.Error: " + Program.s_clsIO.Error);
@@ -2184,7 +2184,7 @@ namespace PelroTo
       }
 
       double dVoltPos;
-      if (iErr == eError.NO_ERROR)
+      if (iErr == eError.ERR_NONE)
       {
         if (uErrCntSts == 0)
         {
@@ -2201,7 +2201,7 @@ namespace PelroTo
               {
                 iErr = Program.clsRW.eGet_MWA_Interlock_status();
               }
-              if (iErr == eError.ERROR_517 || iErr == eError.ERROR_494)
+              if (iErr == eError.ERR_HW_ABORT_INTERLOCK || iErr == eError.ERR_HW_RCVD_ABORT_ESD)
               {
                 uErrCntVolt = 3;
               }
@@ -2210,7 +2210,7 @@ namespace PelroTo
               clsLog.vLog("               s_clsIO.Response: " + Program.s_clsIO.Response);
               if (++uErrCntVolt <= 3)
               {
-                iErr = eError.NO_ERROR;
+                iErr = eError.ERR_NONE;
               }
             }
           }
@@ -2228,7 +2228,7 @@ namespace PelroTo
 
     public eError iMTO_delay(uint uiSeconds)
     {
-      eError iErr = eError.NO_ERROR;
+      eError iErr = eError.ERR_NONE;
       uint uLoopcnt;
       ushort uStatusReg = 0;
 
@@ -2239,11 +2239,11 @@ namespace PelroTo
 
         if (Program.s_clsIO.StsRegESD == true || (uStatusReg & 0x20) != 0)
         {
-          if (iErr == eError.ERROR_517)
+          if (iErr == eError.ERR_HW_ABORT_INTERLOCK)
           {
             break;
           }
-          iErr = eError.ERROR_494;
+          iErr = eError.ERR_HW_RCVD_ABORT_ESD;
           break;
         }
         else if (iErr != 0)
@@ -2265,7 +2265,7 @@ namespace PelroTo
       if (uLevel == 0)
       {
         dCurrent = clsMConvert.dConvert_to_double_US(strCurrentCtrl);
-        if (Program.s_eMTOType == eMTOType.MTO250)
+        if (Program.s_eMTOType == eMTOType.MTO_250)
         {
           if (dCurrent <= 0.1)
           {
@@ -2318,7 +2318,7 @@ namespace PelroTo
           eLangID = eLanguageID.MILLI_AMPS;
           break;
         case 2:
-          if (Program.s_eMTOType == eMTOType.MTO250)
+          if (Program.s_eMTOType == eMTOType.MTO_250)
           {
             eLangID = eLanguageID.A_AMP;
           }
@@ -2364,7 +2364,7 @@ namespace PelroTo
     {
       string strLevel;
       float fCurrent = Math.Abs(clsMConvert.fConvert_to_single(strCurrent));
-      if (Program.s_eMTOType == eMTOType.MTO250)
+      if (Program.s_eMTOType == eMTOType.MTO_250)
       {
         if (fCurrent > 10.0f)
         {
@@ -2408,7 +2408,7 @@ namespace PelroTo
     public bool bValidate_test_current(eMTOType eType, ref float fI)
     {
       bool bChanged = false;
-      if (eType == eMTOType.MTO250)
+      if (eType == eMTOType.MTO_250)
       {
         if (fI < 1.0f || fI > 50.0f)
         {

@@ -158,7 +158,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 if (uReg != 0)
                 {
@@ -170,7 +170,7 @@ namespace PelroTo
                     System.Threading.Thread.Sleep(uDelay);
                 }
 
-                if (iError == eError.NoError)
+                if (iError == eError.ERR_NONE)
                 {
                     iError = iRead_volt(out dAvg, out dStd, c_uNumADCSamples);
                 }
@@ -188,11 +188,11 @@ namespace PelroTo
 
             dV = 0;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 for (i = 0; i < uADCTmp.Length; i++)
                 {
-                    if ((iError = iReadADC_data(out uADCData)) != eError.NoError)
+                    if ((iError = iReadADC_data(out uADCData)) != eError.ERR_NONE)
                     {
                         break;
                     }
@@ -201,7 +201,7 @@ namespace PelroTo
                     System.Threading.Thread.Sleep(10);
                 }
 
-                if (iError == eError.NoError)
+                if (iError == eError.ERR_NONE)
                 {
                     Array.Sort(uADCTmp);
                     vRaise_status_event("iRead_volt: " + uADCTmp[0].ToString() + ", " +
@@ -220,7 +220,7 @@ namespace PelroTo
 
                     if (Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Unipolar)
                     {
-                        if (Program.s_eMTOType == eMTOType.MTO340)
+                        if (Program.s_eMTOType == eMTOType.MTO_250)
                         {
                             Program.s_clsIO.m_uVoltGain = Program.clsTD.m_uVoltGainH;
                         }
@@ -236,7 +236,7 @@ namespace PelroTo
                     }
                     else if (Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Drain)
                     {
-                        if (Program.s_eMTOType == eMTOType.MTO340)
+                        if (Program.s_eMTOType == eMTOType.MTO_250)
                         {
                             Program.s_clsIO.m_uVoltGain = Program.clsTD.m_uVoltGainX;
                             dV = clsMMath.dScaleData_1(uADCData, Program.s_clsIO.m_uVoltGain);
@@ -266,9 +266,9 @@ namespace PelroTo
 
             dV = 0;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
-                if ((iError = iReadADC_data(out uADCData, uChannel)) == eError.NoError)
+                if ((iError = iReadADC_data(out uADCData, uChannel)) == eError.ERR_NONE)
                 {
                     m_uiRawADC = uADCData;
 
@@ -282,7 +282,7 @@ namespace PelroTo
                     }
                     else if (Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Drain)
                     {
-                        if (Program.s_eMTOType == eMTOType.MTO340)
+                        if (Program.s_eMTOType == eMTOType.MTO_250)
                         {
                             dV = clsMMath.dScaleData_1(uADCData, Program.s_clsIO.m_uVoltGain);
                         }
@@ -303,7 +303,7 @@ namespace PelroTo
 
         public eError iRead_volt(out double dV, out double dStdDev, UInt16 uNumReadings)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt32 uADCData = 0;
 
             m_dVolt = new double[uNumReadings];
@@ -311,9 +311,9 @@ namespace PelroTo
             for (int i = 0; i < uNumReadings; i++)
             {
                 Application.DoEvents();
-                if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest) break;
+                if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest) break;
                 if (i > 0) System.Threading.Thread.Sleep(125);
-                if ((iError = iReadADC_data(out uADCData)) != eError.NoError) break;
+                if ((iError = iReadADC_data(out uADCData)) != eError.ERR_NONE) break;
                 if (Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Unipolar)
                 {
                     m_dVolt[i] = clsMMath.dScaleData_1(uADCData, Program.s_clsIO.m_uVoltGain);
@@ -324,7 +324,7 @@ namespace PelroTo
                 }
                 else if (Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Drain)
                 {
-                    if (Program.s_eMTOType == eMTOType.MTO340)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         m_dVolt[i] = clsMMath.dScaleData_1(uADCData, Program.s_clsIO.m_uVoltGain);
                     }
@@ -350,7 +350,7 @@ namespace PelroTo
         public eError iRead_volt(out double dV, out double dStdDev, UInt16 uNumReadings,
             double dPctStdDev, UInt32 uTimeout)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt32 uADCData = 0;
             dStdDev = 0;
             UInt32 uElapsedTime;
@@ -362,13 +362,13 @@ namespace PelroTo
             while (true)
             {
                 Application.DoEvents();
-                if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest) break;
-                if ((iError = iReadADC_data(out uADCData)) != eError.NoError) break;
+                if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest) break;
+                if ((iError = iReadADC_data(out uADCData)) != eError.ERR_NONE) break;
                 m_uiRawADC = uADCData;
 
                 if ((Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Unipolar && uADCData > 0) ||
                     (Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Bipolar && uADCData >= 0) ||
-                    (Program.s_eMTOType == eMTOType.MTO340 && Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Drain
+                    (Program.s_eMTOType == eMTOType.MTO_250 && Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Drain
                     && uADCData >= 0))
                 {
                     double dReading;
@@ -383,7 +383,7 @@ namespace PelroTo
                     }
                     else if (Program.s_clsIO.m_uChannel == (UInt16)ADCChannel.Drain)
                     {
-                        if (Program.s_eMTOType == eMTOType.MTO340)
+                        if (Program.s_eMTOType == eMTOType.MTO_250)
                         {
                             dReading = clsMMath.dScaleData_1(uADCData, Program.s_clsIO.m_uVoltGain);
                         }
@@ -465,7 +465,7 @@ namespace PelroTo
             {
                 while (uNumAttemps < 3)
                 {
-                    if ((iError = iReadADC_data(out uADCData)) != eError.NoError)
+                    if ((iError = iReadADC_data(out uADCData)) != eError.ERR_NONE)
                     {
                         break;
                     }
@@ -478,7 +478,7 @@ namespace PelroTo
                         uNumAttemps++;
 
                         if ((iError = Program.s_clsIO.iSend(Registers.WrZeroCalib,
-                            0x00ffffff, false)) == eError.NoError)
+                            0x00ffffff, false)) == eError.ERR_NONE)
                         {
                             iError = iSet_adc_norm_op_mode();
                             System.Threading.Thread.Sleep(100);
@@ -490,7 +490,7 @@ namespace PelroTo
                         m_uiRawADC = uADCData;
                         dI = clsMMath.dScaleData_3(uADCData, Program.s_clsIO.m_uIControl);
 
-                        if (Program.s_eMTOModel == eMTOModel.MTO250)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                         {
                             vRaise_status_event("iRead_current: uADCData = " + uADCData.ToString() +
                                 ", Calib factor = " + clsMMath.s_fCalibFactor.ToString("N5"));
@@ -522,15 +522,15 @@ namespace PelroTo
 
                 if (uNumAttemps >= 3)
                 {
-                    iError = eError.ErrorReadingCurrent;
+                    iError = eError.ERR_HW_ADC_CHAN_3;
                 }
 
                 if (Program.m_bESD)
                 {
-                    iError = eError.ESDIsSet;
+                    iError = eError.ERR_HW_RCVD_ABORT_ESD;
 
                     // Check to see what is the interlock status
-                    if (Program.s_eMTOModel == eMTOModel.MTO250_Peltier)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
                     {
                         iError = Program.clsRW.eGet_MWA_Interlock_status();
                     }
@@ -538,7 +538,7 @@ namespace PelroTo
             }
             else
             {
-                iError = eError.NoError;
+                iError = eError.ERR_NONE;
             }
 
             return iError;
@@ -546,7 +546,7 @@ namespace PelroTo
 
         public eError iRead_current(out double dI, out double dStdDev, UInt16 uNumReadings)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt32 uADCData = 0;
             double[] m_dI = new double[uNumReadings];
 
@@ -554,8 +554,8 @@ namespace PelroTo
             {
                 if (i > 0) System.Threading.Thread.Sleep(125);
                 Application.DoEvents();
-                if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest) break;
-                if ((iError = iReadADC_data(out uADCData)) != eError.NoError) break;
+                if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest) break;
+                if ((iError = iReadADC_data(out uADCData)) != eError.ERR_NONE) break;
                 m_dI[i] = clsMMath.dScaleData_3(uADCData, Program.s_clsIO.m_uIControl);
                 vRaise_status_event(m_dI[i].ToString("N7"));
             }
@@ -568,40 +568,40 @@ namespace PelroTo
 
         public eError iFull_scale_calib(UInt16 uModeReg)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
 
             for (int i = 0; i < 3; i++)
             {
-                if ((iError = iGet_ESD()) != eError.NoError)
+                if ((iError = iGet_ESD()) != eError.ERR_NONE)
                 {
                     break;
                 }
 
                 uModeReg |= (UInt16)(ADCMODECONTROL.ModeBits0_2Mask);
 
-                if ((iError = Program.s_clsIO.iSetADC(RegisterSelect.ADC_Mode, uModeReg,
-                    true)) == eError.NoError)
+                if ((iError = Program.s_clsIO.iSetADC(RegisterSelect.MODE, uModeReg,
+                    true)) == eError.ERR_NONE)
                 {
                     m_uCalFull = Program.s_clsIO.uiRespValue;
 
-                    iError = Program.s_clsIO.iSetADC(RegisterSelect.ADC_Mode, 7, false);
+                    iError = Program.s_clsIO.iSetADC(RegisterSelect.MODE, 7, false);
 
-                    if (iError == eError.NoError)
+                    if (iError == eError.ERR_NONE)
                     {
                         if (m_uCalFull < 5000000)
                         {
-                            iError = eError.ZeroLFTooLow;
+                            iError = eError.ERR_ADC_SYS_FS_CAL;
                         }
                         else if (m_uCalFull > 6000000)
                         {
-                            iError = eError.ZeroLFTooLow;
+                            iError = eError.ERR_ADC_SYS_FS_CAL;
                         }
                     }
 
                     System.Threading.Thread.Sleep(200);
                 }
 
-                if (iError == eError.NoError)
+                if (iError == eError.ERR_NONE)
                 {
                     break;
                 }
@@ -616,15 +616,15 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 uModeReg |= (UInt16)(ADCMODECONTROL.ModeBits0_2Mask);
 
-                if ((iError = Program.s_clsIO.iSetADC(RegisterSelect.ADC_Mode, uModeReg,
-                    true)) == eError.NoError)
+                if ((iError = Program.s_clsIO.iSetADC(RegisterSelect.MODE, uModeReg,
+                    true)) == eError.ERR_NONE)
                 {
                     m_uCalZero = Program.s_clsIO.uiRespValue;
-                    iError = Program.s_clsIO.iSetADC(RegisterSelect.ADC_Mode, 7, false);
+                    iError = Program.s_clsIO.iSetADC(RegisterSelect.MODE, 7, false);
                 }
             }
 
@@ -635,14 +635,14 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uVRlyA = Program.clsXFD.m_uVRly30A[uRlyIndex];
                 UInt16 uVRlyB = Program.clsXFD.m_uVRly308[uRlyIndex];
 
                 if (bTestLamp)
                 {
-                    if (Program.s_eMTOType == eMTOType.MTO340)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         uVRlyB |= 0x8000;
                     }
@@ -693,7 +693,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt32 uiVRly = uiFmt_relay_bits((UInt32)(uVRly2 << 16 | uVRly1));
                 iError = Program.s_clsIO.iSend(Registers.SetVRlys, uiVRly, true);
@@ -706,7 +706,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 uiVRly = uiFmt_relay_bits(uiVRly);
                 iError = Program.s_clsIO.iSend(Registers.SetVRlys, uiVRly, true);
@@ -721,7 +721,7 @@ namespace PelroTo
 
             if (m_bTestLampOn)
             {
-                if (Program.s_eMTOType == eMTOType.MTO340)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     uiNewValue |= 0x8000;
                 }
@@ -731,10 +731,10 @@ namespace PelroTo
                 }
             }
 
-            if (Program.s_eMTOType != eMTOType.MTO340 &&
+            if (Program.s_eMTOType != eMTOType.MTO_250 &&
                     Program.clsRW.bIs_20K_resistor(Program.s_clsIO.VRly))
             {
-                if (Program.s_eMTOType == eMTOType.MRT310)
+                if (Program.s_eMTOType == eMTOType.MTO_210P)
                 {
                     uiNewValue |= (UInt32)Program.clsXFD.m_uVRly308[34];
                 }
@@ -749,16 +749,16 @@ namespace PelroTo
 
         public eError iSet_20K_resistor(bool bOn)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt32 uiVRly;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
-                if (Program.s_eMTOType != eMTOType.MTO340)
+                if (Program.s_eMTOType != eMTOType.MTO_250)
                 {
                     if (bOn)
                     {
-                        if (Program.s_eMTOType == eMTOType.MRT310)
+                        if (Program.s_eMTOType == eMTOType.MTO_210P)
                         {
                             uiVRly = Program.s_clsIO.VRly | (UInt32)Program.clsXFD.m_uVRly308[34];
                         }
@@ -772,7 +772,7 @@ namespace PelroTo
                     }
                     else
                     {
-                        if (Program.s_eMTOType == eMTOType.MRT310)
+                        if (Program.s_eMTOType == eMTOType.MTO_210P)
                         {
                             uiVRly = Program.s_clsIO.VRly & ~((UInt32)Program.clsXFD.m_uVRly308[34]);
                         }
@@ -796,7 +796,7 @@ namespace PelroTo
         {
             bool bOn;
 
-            if (Program.s_eMTOType == eMTOType.MRT310)
+            if (Program.s_eMTOType == eMTOType.MTO_210P)
             {
                 if ((uiVRly & (UInt32)Program.clsXFD.m_uVRly308[34]) > 0)
                 {
@@ -828,14 +828,14 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uCs;
                 UInt16 uCtrl = (UInt16)(Program.s_clsIO.Ctrl & 0xfff0);
                 uCtrl |= uCurrentLevel;
 
                 if ((iError = Program.s_clsIO.iSend(Registers.CurrCtrl, uCtrl, true))
-                    == eError.NoError)
+                    == eError.ERR_NONE)
                 {
                     Program.s_clsIO.m_uIControl = uCurrentLevel;
                     uCs = clsMMath.uCalc_ISense(uCurrentLevel);
@@ -861,7 +861,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uPwr;
 
@@ -884,7 +884,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uPwr;
 
@@ -907,7 +907,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uPwr;
 
@@ -930,9 +930,9 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
-                if ((iError = iSet_voltage(fVolt)) == eError.NoError)
+                if ((iError = iSet_voltage(fVolt)) == eError.ERR_NONE)
                 {
                     UInt16 uPwr = (UInt16)(Program.s_clsIO.Power & 0xff74);
                     uPwr = (UInt16)(uPwr | uBits );
@@ -948,11 +948,11 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uPwr;
 
-                if (Program.s_eMTOType == eMTOType.MTO340)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     // Clear power
                     uPwr = 0;
@@ -974,7 +974,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 m_fVicor = fVolt;
                 m_uVoltageSetting = clsMMath.uCalc_power_supply_volt(fVolt);
@@ -989,7 +989,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 m_uVoltageSetting = uCnts;
                 iError = Program.s_clsIO.iSend(Registers.SetVicor, uCnts, true);
@@ -1002,14 +1002,14 @@ namespace PelroTo
 
         public eError iSet_vicor_volt_ramp(float fVolt, UInt16 uBits)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt16 i;
             float fDiff;
             float fRampV = 0;
 
             iError = iSet_vicor(5.0f, uBits);
 
-            if (iError == eError.NoError)
+            if (iError == eError.ERR_NONE)
             {
                 fDiff = (fVolt - 5.0f) / (20.0f);
                 fRampV = 5.0f;
@@ -1023,7 +1023,7 @@ namespace PelroTo
                         fRampV = fVolt;
                     }
 
-                    if ((iError = iGet_ESD()) != eError.NoError)
+                    if ((iError = iGet_ESD()) != eError.ERR_NONE)
                     {
                         break;
                     }
@@ -1032,7 +1032,7 @@ namespace PelroTo
                     m_uVoltageSetting = clsMMath.uCalc_power_supply_volt(fRampV);
                     
                     if ((iError = Program.s_clsIO.iSend(Registers.SetVicor,
-                        m_uVoltageSetting, true)) != eError.NoError || fRampV >= fVolt)
+                        m_uVoltageSetting, true)) != eError.ERR_NONE || fRampV >= fVolt)
                     {
                         break;
                     }
@@ -1075,7 +1075,7 @@ namespace PelroTo
             uSts = 0;
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 iError = Program.s_clsIO.iRead(Registers.RdStatus, ref uSts);
             }
@@ -1091,7 +1091,7 @@ namespace PelroTo
         public eError iWait_for_Status(UInt16 uStatusBit, UInt16 uState, UInt32 uWaitTime,
             out UInt32 uElapsedTime, eError eErr)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt16 uStsReg = 0;
             UInt16 uSuccessfulReadCount;    // count of successful read goes in this variable
             UInt16 uTimesToConfirm = 2; // times to let '2 successful read pass' from reading start,else mark read fail
@@ -1105,8 +1105,8 @@ namespace PelroTo
             do
             {
                 Application.DoEvents();
-                if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest) break;
-                if ((iError = Program.s_clsIO.iRead(Registers.RdStatus, ref uStsReg)) != eError.NoError)
+                if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest) break;
+                if ((iError = Program.s_clsIO.iRead(Registers.RdStatus, ref uStsReg)) != eError.ERR_NONE)
                 {
                     break;
                 }
@@ -1151,7 +1151,7 @@ namespace PelroTo
         public eError iWait_for_Status_read(UInt16 uStatusBit, UInt16 uState, UInt32 uWaitTime,
             out UInt32 uElapsedTime, eError eErr)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt16 uStsReg = 0;
 
             UInt16 uReadGoodCount = 0;      // used for count of good read results from status register read
@@ -1184,14 +1184,14 @@ namespace PelroTo
             {
                 Application.DoEvents();
 
-                if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest)
+                if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest)
                 {
                     break;
                 }
 
                 if (uStatusBit != 0)
                 {
-                    if ((iError = Program.s_clsIO.iRead(Registers.RdStatus, ref uStsReg)) != eError.NoError)
+                    if ((iError = Program.s_clsIO.iRead(Registers.RdStatus, ref uStsReg)) != eError.ERR_NONE)
                     {
                         break;
                     }
@@ -1300,7 +1300,7 @@ namespace PelroTo
         public eError iVerify_Status(UInt16 uStatusBit, UInt16 uState, UInt32 uWaitTime,
             out UInt32 uElapsedTime, eError eErr)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt16 uStsReg = 0;
             DateTime dtStart = DateTime.Now;
 
@@ -1310,9 +1310,9 @@ namespace PelroTo
             do
             {
                 Application.DoEvents();
-                if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest) break;
+                if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest) break;
                 if ((iError = Program.s_clsIO.iRead(Registers.RdStatus, ref uStsReg))
-                    != eError.NoError)
+                    != eError.ERR_NONE)
                 {
                     break;
                 }
@@ -1343,10 +1343,10 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 Program.s_clsIO.m_uChannel = uChannel;
-                iError = Program.s_clsIO.iSetADC(RegisterSelect.ADC_Control, uChannel, true);
+                iError = Program.s_clsIO.iSetADC(RegisterSelect.CONFIG, uChannel, true);
             }
 
             return iError;
@@ -1356,7 +1356,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 iError = Program.s_clsIO.iSend(Registers.SetIRlys, uiIRly, true);
                 System.Threading.Thread.Sleep(250);
@@ -1367,7 +1367,7 @@ namespace PelroTo
 
         public eError iSet_current_start(float fI, float fFractI, bool bRampup)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
 
             m_fStartIRef = fI * fFractI;
 
@@ -1387,7 +1387,7 @@ namespace PelroTo
 
         public eError iSet_current_start_250(float fI, float fFractI)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
 
             vRaise_status_event("iSet_current_start_250(): fI = " + fI.ToString("N2") +
                 ", fFractI = " + fFractI.ToString("N2"));
@@ -1411,7 +1411,7 @@ namespace PelroTo
 
             m_dIStart = m_fStartIRef;
 
-            if (iError != eError.NoError)
+            if (iError != eError.ERR_NONE)
             {
                 vRaise_status_event("  start current error: " + iError.ToString());
             }
@@ -1421,7 +1421,7 @@ namespace PelroTo
 
         public eError iSet_current(float fI, bool bRampUp, bool bLowerVolt)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             bool bVoltLowered = false;
 
             vRaise_status_event("iSet_current(), final I-Ref: " + fI.ToString("N4"));
@@ -1464,19 +1464,19 @@ namespace PelroTo
                 iError = iWait_I(dTargetI, dMaxI, ref uiElapsedTime, out dCurrent, true);
                 vRaise_status_event("  Done waiting for first 10% current: error=" + iError.ToString());
 
-                if (iError == eError.ErrorReachingTarget)
+                if (iError == eError.ERR_HW_I_NOT_HIGH_ENOUGH)
                 {
-                    iError = eError.ClTestErrNoRampup;
+                    iError = eError.ERR_VICOR_FAIL_I_RAMPUP;
                 }
-                else if (iError == eError.ClTestErrNoCurrent)
+                else if (iError == eError.ERR_NO_CURRENT)
                 {
-                    iError = eError.NoError;
+                    iError = eError.ERR_NONE;
                 }
 
                 vShow_current(dCurrent, true, "  Start current I: ");
             }
 
-            if (iError == eError.NoError && bRampUp && uStepsRampup > 0)
+            if (iError == eError.ERR_NONE && bRampUp && uStepsRampup > 0)
             {
                 vRaise_status_event("  Max I: " + dMaxI.ToString("N3"));
 
@@ -1498,7 +1498,7 @@ namespace PelroTo
 
                     iError = iRamp_I(dTargetI, dMaxI, dIInc, dTargetCurrPct, fCurrentInc, fValue, fI, out dCurrent);
 
-                    if (iError == eError.NoError)
+                    if (iError == eError.ERR_NONE)
                     {
                         iTime = (DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond) - iTime;
                         vRaise_status_event("  Total time to charge: " + iTime);
@@ -1507,26 +1507,26 @@ namespace PelroTo
                         {
                             vRaise_status_event("  Resistance too High, I = " + dCurrent.ToString("N7") +
                                 ", MaxI = " + dMaxI.ToString("N7"));
-                            iError = eError.ResistanceTooHigh;
+                            iError = eError.ERR_RESISTANCE_TOO_HI;
                         }
 
-                        if (iError == eError.NoError)
+                        if (iError == eError.ERR_NONE)
                         {
                             if (bLowerVolt && !Program.clsFnc.m_bDeMagnetize &&
                                 !Program.m_bCancelTest)
                             {
-                                if ((iError = iWait_for_volt_stable()) == eError.NoError &&
+                                if ((iError = iWait_for_volt_stable()) == eError.ERR_NONE &&
                                         !Program.m_bCancelTest)
                                 {
                                     if ((iError = iLower_voltage(out bVoltLowered)) ==
-                                            eError.NoError && !Program.m_bCancelTest)
+                                            eError.ERR_NONE && !Program.m_bCancelTest)
                                     {
                                         if (bVoltLowered)
                                         {
                                             iError = iLower_current(fI, dMaxI);
                                         }
 
-                                        if (iError == eError.NoError)
+                                        if (iError == eError.ERR_NONE)
                                         {
                                             iError = iCheck_current(dMaxI);
                                         }
@@ -1539,7 +1539,7 @@ namespace PelroTo
             }
             else
             {
-                if (iError == eError.NoError && !Program.m_bCancelTest)
+                if (iError == eError.ERR_NONE && !Program.m_bCancelTest)
                 {
                     vRaise_status_event("      No ramp up, set current: " + fI.ToString("N3"));
                     iError = iSet_IDAC(fI);
@@ -1558,9 +1558,9 @@ namespace PelroTo
                 }
             }
 
-            if (iError == eError.NoError && !Program.m_bCancelTest)
+            if (iError == eError.ERR_NONE && !Program.m_bCancelTest)
             {
-                if ((iError = iRead_current(out m_dISet)) == eError.NoError)
+                if ((iError = iRead_current(out m_dISet)) == eError.ERR_NONE)
                 {
                     dCurrent = clsMMath.dScale_mAmp_to_Amp((UInt16)
                         (Program.s_clsIO.m_uIControl & 0xf), m_dISet);
@@ -1573,7 +1573,7 @@ namespace PelroTo
 
         public eError iSet_current_250(float fI, bool bRampUp, bool bLowerVolt)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             bool bVoltLowered = false;
 
             vRaise_status_event("iSet_current_210_50(), final I-Ref: " + fI.ToString("N4"));
@@ -1615,13 +1615,13 @@ namespace PelroTo
                 iError = iWait_I(dTargetI, fDACCurrentLevel, ref uiElapsedTime, out dCurrent, true);
                 vRaise_status_event("  Done waiting for first 10% current: error=" + iError.ToString());
 
-                if (iError == eError.ErrorReachingTarget)
+                if (iError == eError.ERR_HW_I_NOT_HIGH_ENOUGH)
                 {
-                    iError = eError.ClTestErrNoRampup;
+                    iError = eError.ERR_VICOR_FAIL_I_RAMPUP;
                 }
-                else if (iError == eError.ClTestErrNoCurrent)
+                else if (iError == eError.ERR_NO_CURRENT)
                 {
-                    iError = eError.NoError;
+                    iError = eError.ERR_NONE;
                 }
 
                 vShow_current(dCurrent, true, "  Start current I: ");
@@ -1629,7 +1629,7 @@ namespace PelroTo
                 // Calculate correction factor, because iWait_I above causes the current to get close to the end result
                 // Wait for the current to settle and then read it again and calculate correction factor
 
-                if (!Program.m_bCancelTest && iError == eError.NoError)
+                if (!Program.m_bCancelTest && iError == eError.ERR_NONE)
                 {
                     clsRunningAverage clsRAvg = new clsRunningAverage(5);
                     clsRAvg.dRunningAvg(dCurrent);
@@ -1642,7 +1642,7 @@ namespace PelroTo
                             break;
                         }
 
-                        if ((iError = iGet_ESD()) != eError.NoError)
+                        if ((iError = iGet_ESD()) != eError.ERR_NONE)
                         {
                             break;
                         }
@@ -1650,14 +1650,14 @@ namespace PelroTo
                         System.Threading.Thread.Sleep(20);
 
                         // Re read the current
-                        if ((iError = iRead_current(out dCurrent)) != eError.NoError)
+                        if ((iError = iRead_current(out dCurrent)) != eError.ERR_NONE)
                         {
                             break;
                         }
 
                         if (dCurrent == 0)
                         {
-                            iError = eError.ClTestErrNoRampup;
+                            iError = eError.ERR_VICOR_FAIL_I_RAMPUP;
                             break;
                         }
 
@@ -1694,7 +1694,7 @@ namespace PelroTo
                 }
             }
 
-            if (iError == eError.NoError && bRampUp && uStepsRampup > 0)
+            if (iError == eError.ERR_NONE && bRampUp && uStepsRampup > 0)
             {
                 vRaise_status_event("  Max I: " + fDACCurrentLevel.ToString("N3"));
 
@@ -1714,7 +1714,7 @@ namespace PelroTo
                     vRaise_status_event("  Current Inc: " + fCurrentInc.ToString("N3") +
                         ", Target Inc: " + dIInc.ToString("N3"));
                     iError = iRamp_I(dTargetI, fDACCurrentLevel, dIInc, dTargetCurrPct, fCurrentInc, fValue, fI, out dCurrent);
-                    if (iError == eError.NoError)
+                    if (iError == eError.ERR_NONE)
                     {
                         iTime = (DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond) - iTime;
                         vRaise_status_event("  Total time to charge: " + iTime);
@@ -1723,26 +1723,26 @@ namespace PelroTo
                         {
                             vRaise_status_event("  Resistance too High, I = " + dCurrent.ToString("N7") +
                                 ", MaxI = " + fDACCurrentLevel.ToString("N7"));
-                            iError = eError.ResistanceTooHigh;
+                            iError = eError.ERR_RESISTANCE_TOO_HI;
                         }
                         vShow_current(dCurrent, true, "Final I: ");
                         Application.DoEvents();
 
-                        if (iError == eError.NoError)
+                        if (iError == eError.ERR_NONE)
                         {
                             if (bLowerVolt && !Program.m_bCancelTest)
                             {
-                                if ((iError = iWait_for_volt_stable()) == eError.NoError &&
+                                if ((iError = iWait_for_volt_stable()) == eError.ERR_NONE &&
                                         !Program.m_bCancelTest)
                                 {
                                     if ((iError = iLower_voltage(out bVoltLowered)) ==
-                                            eError.NoError && !Program.m_bCancelTest)
+                                            eError.ERR_NONE && !Program.m_bCancelTest)
                                     {
                                         if (Program.s_clsCfg.m_fMaxCurrent > 1)
                                         {
                                             iError = iCheck_current(fDACCurrentLevel);
                                         }
-                                        else if ((iError = iRead_current(out dCurrent)) == eError.NoError &&
+                                        else if ((iError = iRead_current(out dCurrent)) == eError.ERR_NONE &&
                                             dCurrent < Program.s_clsCfg.m_dCurrentLevelToStopBB4M)
                                         {
                                             Program.s_clsIO.AlwaysSkipBB4M = true;
@@ -1756,7 +1756,7 @@ namespace PelroTo
             }
             else
             {
-                if (iError == eError.NoError && !Program.m_bCancelTest)
+                if (iError == eError.ERR_NONE && !Program.m_bCancelTest)
                 {
                     vRaise_status_event("      No ramp up, set current: " + fI.ToString("N3"));
                     fI = (float)Math.Abs(Program.clsRW.m_dDeMagILevel);
@@ -1772,15 +1772,15 @@ namespace PelroTo
                             {
                                 Application.DoEvents();
 
-                                if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest)
+                                if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest)
                                 {
                                     break;
                                 }
 
-                                if ((iError = iSet_vox_current(uVoxCalcCntsCur)) == eError.NoError)
+                                if ((iError = iSet_vox_current(uVoxCalcCntsCur)) == eError.ERR_NONE)
                                 {
                                     System.Threading.Thread.Sleep(50);
-                                    if ((iError = iRead_current(out dCurrent)) == eError.NoError)
+                                    if ((iError = iRead_current(out dCurrent)) == eError.ERR_NONE)
                                     {
                                         if (Program.clsFnc.m_bDeMagnetize)
                                         {
@@ -1820,12 +1820,12 @@ namespace PelroTo
                             {
                                 Application.DoEvents();
 
-                                if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest)
+                                if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest)
                                 {
                                     break;
                                 }
 
-                                if ((iError = iSet_vox_current(uVoxCalcCntsCur)) == eError.NoError)
+                                if ((iError = iSet_vox_current(uVoxCalcCntsCur)) == eError.ERR_NONE)
                                 {
                                     if (uVoxCalcCntsCur < m_u250ZeroCnts100mA)
                                     {
@@ -1836,7 +1836,7 @@ namespace PelroTo
                                     {
                                         System.Threading.Thread.Sleep(50);
 
-                                        if ((iError = iRead_current(out dCurrent)) == eError.NoError)
+                                        if ((iError = iRead_current(out dCurrent)) == eError.ERR_NONE)
                                         {
                                             if (Program.clsFnc.m_bDeMagnetize)
                                             {
@@ -1861,9 +1861,9 @@ namespace PelroTo
                 }
             }
 
-            if (iError == eError.NoError && !Program.m_bCancelTest)
+            if (iError == eError.ERR_NONE && !Program.m_bCancelTest)
             {
-                if ((iError = iRead_current(out m_dISet)) == eError.NoError)
+                if ((iError = iRead_current(out m_dISet)) == eError.ERR_NONE)
                 {
                     dCurrent = clsMMath.dScale_mAmp_to_Amp((UInt16)
                         (Program.s_clsIO.m_uIControl & 0xf), m_dISet);
@@ -1876,7 +1876,7 @@ namespace PelroTo
 
         private eError iLower_current(float fIREF, double dMaxI)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             float fTmpIREF;
             UInt16 uSts;
 
@@ -1886,7 +1886,7 @@ namespace PelroTo
             double dI, dInc;
             double dCurrent;
 
-            if ((iError = iRead_current(out dCurrent)) == eError.NoError)
+            if ((iError = iRead_current(out dCurrent)) == eError.ERR_NONE)
             {
                 dI = clsMMath.dScale_Amp_to_mAmp(Program.s_clsIO.m_uIControl, dMaxI);
                 dI *= 0.01;
@@ -1897,7 +1897,7 @@ namespace PelroTo
                 vRaise_status_event("    Lower current, start from: " + dCurrent.ToString("N7"));
                 uCount = 0;
 
-                while ((iError == eError.NoError) && !Program.m_bCancelTest &&
+                while ((iError == eError.ERR_NONE) && !Program.m_bCancelTest &&
                     uCount < uTries)
                 {
                     fTmpIREF = clsMMath.fCalc_IREF_from_I(dInc, fIREF);
@@ -1907,7 +1907,7 @@ namespace PelroTo
                         vRaise_status_event("    Setting IDAC to: " + fTmpIREF.ToString("N3") +
                             " (I = " + dInc.ToString("N7") + ")");
 
-                        if ((iError = iSet_IDAC(fTmpIREF)) != eError.NoError)
+                        if ((iError = iSet_IDAC(fTmpIREF)) != eError.ERR_NONE)
                         {
                             vRaise_status_event("    Error Setting IDAC: " + iError);
                         }
@@ -1915,7 +1915,7 @@ namespace PelroTo
 
                     System.Threading.Thread.Sleep(100);
 
-                    if ((iError = iRead_current(out dCurrent)) == eError.NoError)
+                    if ((iError = iRead_current(out dCurrent)) == eError.ERR_NONE)
                     {
                         dCurrent = clsMMath.dScale_mAmp_to_Amp(Program.s_clsIO.m_uIControl,
                             dCurrent);
@@ -1929,7 +1929,7 @@ namespace PelroTo
                         vRaise_status_event("    Error reading current: " + iError);
                     }
 
-                    if ((iError = iGet_status(out uSts)) == eError.NoError)
+                    if ((iError = iGet_status(out uSts)) == eError.ERR_NONE)
                     {
                         vRaise_status_event("    Check UNDER to be reset, sts: 0x" + uSts.ToString("X"));
                         if ((uSts & (UInt16)HardwareStsAndCtrl.UndervoltageBit) != 0 &&
@@ -1955,7 +1955,7 @@ namespace PelroTo
                     {
                         vRaise_status_event("  Resistance too High, I = " + dCurrent.ToString("N7") +
                             ", MaxI = " + dMaxI.ToString("N7"));
-                        iError = eError.ResistanceTooHigh;
+                        iError = eError.ERR_RESISTANCE_TOO_HI;
                     }
 
                     dInc -= dI;
@@ -1963,7 +1963,7 @@ namespace PelroTo
                     {
                         vRaise_status_event("  Resistance too High, I = " + dInc.ToString("N7") +
                             ", MaxI = " + dMaxI.ToString("N7"));
-                        iError = eError.ResistanceTooHigh;
+                        iError = eError.ERR_RESISTANCE_TOO_HI;
                         break;
 
                     }
@@ -1979,10 +1979,10 @@ namespace PelroTo
 
         public eError iCheck_current(double dMaxI)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             double dI;
 
-            if ((iError = iRead_current(out dI)) == eError.NoError)
+            if ((iError = iRead_current(out dI)) == eError.ERR_NONE)
             {
                 dI = clsMMath.dScale_mAmp_to_Amp(Program.s_clsIO.m_uIControl, dI);
                 vShow_current(dI, true, "    Current: ");
@@ -1990,7 +1990,7 @@ namespace PelroTo
                 if (dI < dMaxI * c_dMinIPct)
                 {
                     vShow_current(dI, false, "  Resistance too High, I = ");
-                    iError = eError.ResistanceTooHigh;
+                    iError = eError.ERR_RESISTANCE_TOO_HI;
                 }
             }
 
@@ -2014,12 +2014,12 @@ namespace PelroTo
             vRaise_status_event("    Set VMux = 0x" +
                 ((UInt16)ADCInputMuxSetup.CH8).ToString("X"));
 
-            if ((iError = iSet_mux_input((UInt16)ADCInputMuxSetup.CH8)) == eError.NoError)
+            if ((iError = iSet_mux_input((UInt16)ADCInputMuxSetup.CH8)) == eError.ERR_NONE)
             {
                 System.Threading.Thread.Sleep(100);
                 vRaise_status_event("    Set channel 2, unipolar");
 
-                if ((iError = iSet_channel((UInt16)ADCChannel.Bipolar)) == eError.NoError)
+                if ((iError = iSet_channel((UInt16)ADCChannel.Bipolar)) == eError.ERR_NONE)
                 {
                     bool bFirstTry, bFirstDelta, bVoltStabilizing;
 
@@ -2032,9 +2032,9 @@ namespace PelroTo
                     double dSumVolt = 0;
                     dPrevAverage = double.MinValue;
 
-                    while ((iError = iGet_ESD()) == eError.NoError && !Program.m_bCancelTest)
+                    while ((iError = iGet_ESD()) == eError.ERR_NONE && !Program.m_bCancelTest)
                     {
-                        if ((iError = iRead_volt(out dVolt)) != eError.NoError)
+                        if ((iError = iRead_volt(out dVolt)) != eError.ERR_NONE)
                         {
                             if (++uCount <= 5)
                             {
@@ -2115,7 +2115,7 @@ namespace PelroTo
 
                 iError = iSet_mux_input(uMux);
 
-                if (iError == eError.NoError && uChannel != (UInt16)ADCChannel.Invalid)
+                if (iError == eError.ERR_NONE && uChannel != (UInt16)ADCChannel.Invalid)
                 {
                     iError = iSet_channel(uChannel);
                 }
@@ -2134,7 +2134,7 @@ namespace PelroTo
             UInt16 uLowerVoltValue;
             UInt16 uVoxCalcCntsCur = 0;
 
-            if ((iError = iRead_pos_volt_ch2(out dPosV)) == eError.NoError)
+            if ((iError = iRead_pos_volt_ch2(out dPosV)) == eError.ERR_NONE)
             {
                 dTargetPosV = Program.s_clsCfg.uiGet_pos_volt_min_limit(Program.s_eMTOType);
                 vRaise_status_event("  Pos V: " + dPosV.ToString("N3"));
@@ -2145,7 +2145,7 @@ namespace PelroTo
                     m_bVicorAdjusted = true;
                     vRaise_status_event("  Lowering voltage to " + dTargetPosV.ToString ("N2") + "V");
 
-                    if (Program.s_eMTOModel == eMTOModel.MTO250)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         uVoxCalcCntsCur = m_uVOXCntsFinal;
                         uLowerVoltValue = Program.s_clsCfg.m_uVOXLowerVoltCnt;
@@ -2160,14 +2160,14 @@ namespace PelroTo
                         dDec = c_dMinIPct;
                     }
 
-                    while ((iError = iGet_ESD()) == eError.NoError && !Program.m_bCancelTest)
+                    while ((iError = iGet_ESD()) == eError.ERR_NONE && !Program.m_bCancelTest)
                     {
-                        if (Program.s_eMTOModel == eMTOModel.MTO250)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                         {
                             uVoxCalcCntsCur -= uLowerVoltValue;
                             vRaise_status_event("    Set VOX counts to " + uVoxCalcCntsCur.ToString());
 
-                            if ((iError = iSet_vox_current(uVoxCalcCntsCur)) != eError.NoError)
+                            if ((iError = iSet_vox_current(uVoxCalcCntsCur)) != eError.ERR_NONE)
                             {
                                 break;
                             }
@@ -2183,7 +2183,7 @@ namespace PelroTo
 
                             vRaise_status_event("    Set voltage: " + dPosV.ToString("N3"));
 
-                            if ((iError = iSet_voltage((float)dPosV)) != eError.NoError)
+                            if ((iError = iSet_voltage((float)dPosV)) != eError.ERR_NONE)
                             {
                                 break;
                             }
@@ -2191,10 +2191,10 @@ namespace PelroTo
 
                         System.Threading.Thread.Sleep(50);
 
-                        if (Program.s_eMTOModel == eMTOModel.MTO250)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                         {
                             // Now read the current voltage
-                            if ((iError = iRead_pos_volt_ch2(out dPosV)) != eError.NoError)
+                            if ((iError = iRead_pos_volt_ch2(out dPosV)) != eError.ERR_NONE)
                             {
                                 break;
                             }
@@ -2230,7 +2230,7 @@ namespace PelroTo
         private eError iRamp_I(double dTargetI, double dMaxI, double dTargetIInc,
             double dTargetIPct, float fCurrentInc, float fValue, float fI, out double dI)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             int i;
             UInt32 uiSlope;
             double dTargetIChk;
@@ -2241,7 +2241,7 @@ namespace PelroTo
             dI = 0;
             double dActualMaxI;
 
-            if (Program.s_eMTOType == eMTOType.MTO340)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 if (!Program.clsFnc.m_bDeMagnetize)
                 {
@@ -2267,23 +2267,23 @@ namespace PelroTo
                 UInt16 uFinalCounts = clsMMath.uCalc_power_supply_volt(Program.clsFnc.fGet_max_current());
                 UInt16 uTargetCnts = uCounts;
 
-                if ((iError = iRead_current(out dI)) == eError.NoError)
+                if ((iError = iRead_current(out dI)) == eError.ERR_NONE)
                 {
                     while (true)
                     {
                         Application.DoEvents();
-                        if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest) break;
+                        if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest) break;
                         if (Program.bIs_MTO250())
                         {
                             Program.clsRW.vRequest_250_status();
                             if (!Program.s_clsIO.m_b250InterLock)
                             {
-                                iError = eError.InterlockOpen;
+                                iError = eError.ERR_HW_ABORT_INTERLOCK;
                                 break;
                             }
                         }
 
-                        if (Program.s_eMTOType == eMTOType.MTO340)
+                        if (Program.s_eMTOType == eMTOType.MTO_250)
                         {
                             if (Program.s_clsCfg.m_bUseCounts)
                             {
@@ -2299,7 +2299,7 @@ namespace PelroTo
                             {
                                 System.Threading.Thread.Sleep(50);
                                 double tempdI;
-                                if ((iError = iRead_current(out tempdI)) == eError.NoError)
+                                if ((iError = iRead_current(out tempdI)) == eError.ERR_NONE)
                                 {
                                     dI = tempdI;
                                 }
@@ -2338,13 +2338,13 @@ namespace PelroTo
                                 + Program.s_clsCfg.m_dPctMaxI10A * dActualMaxI;
                         }
                         
-                        if (Program.s_eMTOType == eMTOType.MTO340)
+                        if (Program.s_eMTOType == eMTOType.MTO_250)
                         {
                             if (Program.s_clsCfg.m_bUseCounts)
                             {
                                 vRaise_status_event("  Set VOX: " + uTargetCnts.ToString());
 
-                                if ((iError = iSet_vox_current(uTargetCnts)) != eError.NoError)
+                                if ((iError = iSet_vox_current(uTargetCnts)) != eError.ERR_NONE)
                                 {
                                     break;
                                 }
@@ -2364,7 +2364,7 @@ namespace PelroTo
                                     break;
                                 }
 
-                                if ((iError = iSet_vox_current(m_uVOXCntsFinal)) != eError.NoError)
+                                if ((iError = iSet_vox_current(m_uVOXCntsFinal)) != eError.ERR_NONE)
                                 {
                                     break;
                                 }
@@ -2376,7 +2376,7 @@ namespace PelroTo
                             vRaise_status_event("  Set I: " + dTargetI.ToString("N3") +
                                 ", " + fValue.ToString());
 
-                            if ((iError = iSet_IDAC(fValue)) != eError.NoError)
+                            if ((iError = iSet_IDAC(fValue)) != eError.ERR_NONE)
                             {
                                 break;
                             }
@@ -2386,18 +2386,18 @@ namespace PelroTo
 
                         vRaise_status_event("  Target I: " + dTargetI.ToString("N7") +
                             ", check for: " + dTargetIChk.ToString("N7"));
-                        if (Program.s_eMTOModel == eMTOModel.MTO250 && Program.clsFnc.m_bDeMagnetize)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 && Program.clsFnc.m_bDeMagnetize)
                         {
                             clsLog.vLog_demag("       Target I: " + dTargetIChk.ToString("N3"));
                         }
 
                         if ((iError = iWait_I(dTargetIChk, dActualMaxI, ref uiSlope, out dI, true)) !=
-                                eError.NoError)
+                                eError.ERR_NONE)
                         {
-                            if (iError == eError.ErrorReachingTarget)
+                            if (iError == eError.ERR_HW_I_NOT_HIGH_ENOUGH)
                             {
                                 // BCAD-88
-                                iError = eError.NoError;
+                                iError = eError.ERR_NONE;
                             }
 
                             break;
@@ -2405,7 +2405,7 @@ namespace PelroTo
 
                         vShow_current(dI, true, "");
 
-                        if (Program.s_eMTOType == eMTOType.MTO340)
+                        if (Program.s_eMTOType == eMTOType.MTO_250)
                         {
                             if (Program.clsFnc.m_bDeMagnetize)
                             {
@@ -2450,7 +2450,7 @@ namespace PelroTo
                 vRaise_status_event("  Ramping up current with steps.");
 
                 UInt16 uStepsRampup = Program.s_clsCfg.uGet_current_rampup_steps(Program.s_clsCfg.m_strCurrentLevel, Program.s_eMTOType);
-                if (Program.s_eMTOType == eMTOType.MTO340)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     if (Program.s_clsIO.m_uIControl == (UInt16)ISenseGain.Gain310mA || Program.s_clsIO.m_uIControl == (UInt16)ISenseGain.Gain50)
                     {
@@ -2461,11 +2461,11 @@ namespace PelroTo
                 for (i = 0; i <= uStepsRampup; i++)
                 {
                     Application.DoEvents();
-                    if ((iError = iGet_ESD()) != eError.NoError || Program.m_bCancelTest) break;
+                    if ((iError = iGet_ESD()) != eError.ERR_NONE || Program.m_bCancelTest) break;
                     fValue += fCurrentInc;
                     dTargetI += dTargetIInc;
 
-                    if (Program.s_eMTOType == eMTOType.MTO340)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         vRaise_status_event("  Set VOX: " + fValue.ToString("N3") + ", " +
                             clsMMath.uCalc_power_supply_volt(fValue).ToString() + ", DAC: " +
@@ -2478,7 +2478,7 @@ namespace PelroTo
                             break;
                         }
 
-                        if ((iError = iSet_voltage(fValue)) != eError.NoError)
+                        if ((iError = iSet_voltage(fValue)) != eError.ERR_NONE)
                         {
                             break;
                         }
@@ -2507,7 +2507,7 @@ namespace PelroTo
 
                         }
 
-                        if ((iError = iSet_IDAC(fValue)) != eError.NoError)
+                        if ((iError = iSet_IDAC(fValue)) != eError.ERR_NONE)
                         {
                             break;
                         }
@@ -2517,12 +2517,12 @@ namespace PelroTo
                     vRaise_status_event("  Target I: " + dTargetI.ToString("N7") +
                         ", check for: " + dTargetIChk.ToString("N7"));
                     if ((iError = iWait_I(dTargetIChk, dActualMaxI, ref uiSlope,
-                        out dI, true)) != eError.NoError)
+                        out dI, true)) != eError.ERR_NONE)
                     {
-                        if (iError == eError.ErrorReachingTarget)
+                        if (iError == eError.ERR_HW_I_NOT_HIGH_ENOUGH)
                         {
                             // BCAD-88
-                            iError = eError.NoError;
+                            iError = eError.ERR_NONE;
                         }
 
                         break;
@@ -2530,7 +2530,7 @@ namespace PelroTo
 
                     vShow_current(dI, true, "");
 
-                    if (Program.s_eMTOType == eMTOType.MTO340)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         if (dI >= dActualMaxI)
                         {
@@ -2567,7 +2567,7 @@ namespace PelroTo
 
         public eError iWait_I(double dTargetI, double dMaxI, ref UInt32 uiElapsedTime, out double dI, bool bRising)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             const UInt16 uiAvgCount = 30;
 
             vRaise_status_event("iWait_I(): dTargetI = " + dTargetI.ToString("N3") +
@@ -2631,11 +2631,11 @@ namespace PelroTo
             dITime = 1;
             uiPrintCount = 0;
 
-            while ((iError = iGet_ESD()) == eError.NoError && !Program.m_bCancelTest)
+            while ((iError = iGet_ESD()) == eError.ERR_NONE && !Program.m_bCancelTest)
             {
                 dPrevI = dI;
 
-                if ((iError = iRead_current(out dI)) != eError.NoError)
+                if ((iError = iRead_current(out dI)) != eError.ERR_NONE)
                 {
                     break;
                 }
@@ -2727,7 +2727,7 @@ namespace PelroTo
                     {
                         uiSlopeReadElapsedTime = 0;
 
-                        if ((iError = Program.s_clsIO.iReadADC(RegisterSelect.ADC_Status, out uiADCStatus)) == eError.NoError)
+                        if ((iError = Program.s_clsIO.iReadADC(RegisterSelect.STATUS, out uiADCStatus)) == eError.ERR_NONE)
                         {
                             vRaise_status_event("      ADC Status: 0x" + uiADCStatus.ToString("X"));
                         }
@@ -2737,9 +2737,9 @@ namespace PelroTo
                             break;
                         }
 
-                        if (Program.s_eMTOType != eMTOType.MTO340)
+                        if (Program.s_eMTOType != eMTOType.MTO_250)
                         {
-                            if ((iError = iRead_pos_volt_ch2(out dPosV)) != eError.NoError)
+                            if ((iError = iRead_pos_volt_ch2(out dPosV)) != eError.ERR_NONE)
                             {
                                 vRaise_status_event("      Error reading PosV: " + iError.ToString());
                                 break;
@@ -2751,14 +2751,14 @@ namespace PelroTo
                             {
                                 System.Threading.Thread.Sleep(50);
 
-                                if ((iError = iRead_pos_volt_ch2(out dPosV)) == eError.NoError)
+                                if ((iError = iRead_pos_volt_ch2(out dPosV)) == eError.ERR_NONE)
                                 {
                                     vRaise_status_event("      PosV: " + dPosV.ToString("N7"));
 
                                     if (dPosV < Program.s_clsCfg.m_dMinPosVolt)
                                     {
                                         vRaise_status_event("      ERROR: " + iError.ToString());
-                                        iError = eError.LowPositiveVoltage;
+                                        iError = eError.ERR_VOLT_TOO_LOW;
                                         break;
                                     }
                                 }
@@ -2770,7 +2770,7 @@ namespace PelroTo
                         if (++uErrCnt >= uMaxReadsToReachTarget)
                         {
                             vRaise_status_event("    ERROR: No current");
-                            iError = eError.ClTestErrNoRampup;
+                            iError = eError.ERR_VICOR_FAIL_I_RAMPUP;
                             break;
                         }
 
@@ -2841,9 +2841,9 @@ namespace PelroTo
 
                                     vRaise_status_event("      Setting up current again.");
 
-                                    if (Program.s_eMTOType != eMTOType.MTO340)
+                                    if (Program.s_eMTOType != eMTOType.MTO_250)
                                     {
-                                        if ((iError = iRead_pos_volt_ch2(out dPosV)) != eError.NoError)
+                                        if ((iError = iRead_pos_volt_ch2(out dPosV)) != eError.ERR_NONE)
                                         {
                                             vRaise_status_event("      Error reading PosV: " + iError.ToString());
                                             break;
@@ -2855,14 +2855,14 @@ namespace PelroTo
                                         {
                                             System.Threading.Thread.Sleep(50);
 
-                                            if ((iError = iRead_pos_volt_ch2(out dPosV)) == eError.NoError)
+                                            if ((iError = iRead_pos_volt_ch2(out dPosV)) == eError.ERR_NONE)
                                             {
                                                 vRaise_status_event("      PosV: " + dPosV.ToString("N7"));
 
                                                 if (dPosV < Program.s_clsCfg.m_dMinPosVolt)
                                                 {
                                                     vRaise_status_event("      ERROR: " + iError.ToString());
-                                                    iError = eError.LowPositiveVoltage;
+                                                    iError = eError.ERR_VOLT_TOO_LOW;
                                                     break;
                                                 }
                                             }
@@ -2874,7 +2874,7 @@ namespace PelroTo
                                             if (++uiBadReads >= uiMaxSlopeTrys || uNegSlope > Program.s_clsCfg.m_uiRisingIWithNegSlopeRetries)
                                             {
                                                 // Detect case that current wasn't able to go above the minimum value
-                                                iError = eError.ErrorReachingTarget;
+                                                iError = eError.ERR_HW_I_NOT_HIGH_ENOUGH;
                                                 vRaise_status_event("      ERROR: " + iError.ToString());
                                                 break;
                                             }
@@ -2889,7 +2889,7 @@ namespace PelroTo
                                         if (++uiBadReads >= uiMaxSlopeTrys)
                                         {
                                             // Detect case that current wasn't able to go above the minimum value
-                                            iError = eError.ErrorReachingTarget;
+                                            iError = eError.ERR_HW_I_NOT_HIGH_ENOUGH;
                                             vRaise_status_event("      ERROR: " + iError.ToString());
                                             break;
                                         }
@@ -2904,7 +2904,7 @@ namespace PelroTo
 
                                     if (++uiBadReads >= uiMaxSlopeTrys)
                                     {
-                                        iError = eError.ErrorReachingTarget;
+                                        iError = eError.ERR_HW_I_NOT_HIGH_ENOUGH;
                                         vRaise_status_event("      ERROR: " + iError.ToString());
                                         break;
                                     }
@@ -2946,7 +2946,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uCtrl = (UInt16)(Program.s_clsIO.Ctrl & 0xff2f);
                 uCtrl |= uGain;
@@ -2963,9 +2963,9 @@ namespace PelroTo
             UInt16 uCtrl = 0;
             UInt16 uExistingGain = 0;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
-                if (Program.s_eMTOType == eMTOType.MTO340)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     vRaise_status_event("    Program.s_clsIO.Ctrl now = 0x" + Program.s_clsIO.Ctrl.ToString("X") +
                         ", Set gain to = 0x" + uGain.ToString("X") + ", Channel = " + Program.s_clsIO.m_uChannel.ToString());
@@ -3001,7 +3001,7 @@ namespace PelroTo
 
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt32 uiVRly = Program.s_clsIO.VRly;
 
@@ -3034,7 +3034,7 @@ namespace PelroTo
                     m_bTestLampOn = bOnOff;
                     iError = Program.s_clsIO.iSend_lamp_cmd(bOnOff, uiVRly, false);
 
-                    if (Program.s_eMTOModel == eMTOModel.MTO250_Peltier)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
                     {
                         clsLog.vLog("Turning on beacon.");
 
@@ -3059,11 +3059,11 @@ namespace PelroTo
 
         public eError iTurn_on_remote_lamp(bool bOnOff)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
-                if (Program.s_eMTOModel == eMTOModel.MTO250)
+                if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                 {
                     if (!bOnOff)
                     {
@@ -3093,7 +3093,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 if (bOnOff)
                 {
@@ -3117,7 +3117,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uCs = (UInt16)(Program.s_clsIO.Cs & 0xffc7);
                 uCs |= uResistor;
@@ -3130,7 +3130,7 @@ namespace PelroTo
 
         public eError iGet_ESD_state()
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
 
             if (!Program.clsFnc.m_bInDischargeMode && (Program.s_clsIO.Inp &
                 (UInt16)(HardwareStsAndCtrl.ESD_Bit)) != 0)
@@ -3157,8 +3157,8 @@ namespace PelroTo
 
             switch (iError)
             {
-                case eError.ESDIsSet:
-                case eError.InterlockOpen:
+                case eError.ERR_HW_RCVD_ABORT_ESD:
+                case eError.ERR_HW_ABORT_INTERLOCK:
                     Program.m_bESD = true;
                     break;
 
@@ -3173,16 +3173,16 @@ namespace PelroTo
                     break;
             }
 
-            iError = eError.NoError;
+            iError = eError.ERR_NONE;
             return iError;
         }
 
         public eError iGet_ESD()
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt16 uStatus;
 
-            if ((iError = iGet_status(out uStatus)) == eError.NoError)
+            if ((iError = iGet_status(out uStatus)) == eError.ERR_NONE)
             {
                 if (!Program.clsFnc.m_bInDischargeMode && (Program.s_clsIO.Inp &
                     (UInt16)(HardwareStsAndCtrl.ESD_Bit)) != 0)
@@ -3193,7 +3193,7 @@ namespace PelroTo
 
                     vRaise_status_event("            Sts Reg = 0x" + Program.s_clsIO.Inp.ToString("X"));
 
-                    if (iError == eError.ESDPressed || ((Program.s_clsIO.Inp &
+                    if (iError == eError.ERR_HW_RCVD_ABORT_ESD || ((Program.s_clsIO.Inp &
                         (UInt16)HardwareStsAndCtrl.ESD_Bit) > 0))
                     {
                         Program.m_bESD = true;
@@ -3223,7 +3223,7 @@ namespace PelroTo
 
         public eError iPoll_ESD_state(UInt16 uBit, UInt16 uBitValue)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
 
             UInt16 i, j, uStsReg;
             UInt16 uTries = 6;
@@ -3233,7 +3233,7 @@ namespace PelroTo
 
             for (i = 0; i < uTries; i++)
             {
-                if ((iError = Program.s_clsIO.iRead(Registers.RdStatus, ref uStsReg)) == eError.NoError)
+                if ((iError = Program.s_clsIO.iRead(Registers.RdStatus, ref uStsReg)) == eError.ERR_NONE)
                 {
                     if ((uStsReg & uBit) != uBitValue)
                     {
@@ -3248,11 +3248,11 @@ namespace PelroTo
             {
                 if (uBit == (UInt16)HardwareStsAndCtrl.ESD_Bit)
                 {
-                    iError = eError.ESDPressed;
+                    iError = eError.ERR_HW_RCVD_ABORT_ESD;
                 }
                 else
                 {
-                    iError = eError.StatusBitStuck;
+                    iError = eError.ERR_TIMEOUT;
                 }
             }
 
@@ -3263,7 +3263,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 iError = Program.s_clsIO.iSend(ftFWRegisters.SetMux, uValue, true);
             }
@@ -3275,7 +3275,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uMux = (UInt16)(Program.s_clsIO.Mux & ~(UInt16)MTO25XVMuxControl.VoltageMuxBitMask);
                 uMux |= uValue;
@@ -3289,7 +3289,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 UInt16 uMux = (UInt16)(Program.s_clsIO.Mux &
                     ~(UInt16)MTO25XVMuxControl.InternalMuxSetupMask);
@@ -3305,7 +3305,7 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
                 iError = Program.s_clsIO.iWrite_calib(uZero, uFullScale);
             }
@@ -3317,9 +3317,9 @@ namespace PelroTo
         {
             eError iError;
 
-            if ((iError = iGet_ESD_state()) == eError.NoError)
+            if ((iError = iGet_ESD_state()) == eError.ERR_NONE)
             {
-                iError = Program.s_clsIO.iSetADC(RegisterSelect.ADC_Mode, 7, false);
+                iError = Program.s_clsIO.iSetADC(RegisterSelect.MODE, 7, false);
             }
 
             return iError;
@@ -3356,13 +3356,13 @@ namespace PelroTo
             vRaise_status_event("    Set VMux = 0x" +
                 ((UInt16)ADCInputMuxSetup.CH8).ToString("X"));
 
-            if ((iError = iSet_mux_input((UInt16)ADCInputMuxSetup.CH8)) == eError.NoError)
+            if ((iError = iSet_mux_input((UInt16)ADCInputMuxSetup.CH8)) == eError.ERR_NONE)
             {
                 m_bRemSwitchPressed = Program.s_clsIO.RemoteSwitchPressed;
                 System.Threading.Thread.Sleep(100);
                 vRaise_status_event("    Set channel 2, unipolar");
 
-                if ((iError = iSet_channel((UInt16)ADCChannel.Bipolar)) == eError.NoError)
+                if ((iError = iSet_channel((UInt16)ADCChannel.Bipolar)) == eError.ERR_NONE)
                 {
                     if (!m_bRemSwitchPressed)
                     {
@@ -3372,17 +3372,17 @@ namespace PelroTo
                     vRaise_status_event("    Read positive voltage, timeout: " + uTimeOut.ToString());
 
                     if ((iError = iRead_volt(out dVolt, out dStdDev, c_uNumADCSamples, 
-                        0.01, uTimeOut)) != eError.NoError)
+                        0.01, uTimeOut)) != eError.ERR_NONE)
                     {
                         vRaise_status_event("      Error: " + iError.ToString());
 
                         if (Program.clsFnc.m_bDeMagnetize)
                         {
-                            iError = eError.NoError;
+                            iError = eError.ERR_NONE;
                         }
                     }
 
-                    if (iError == eError.NoError)
+                    if (iError == eError.ERR_NONE)
                     {
                         if (!m_bRemSwitchPressed)
                         {
@@ -3398,7 +3398,7 @@ namespace PelroTo
                     }
                 }
 
-                if (iError == eError.NoError && uChannel != (UInt16)ADCChannel.Invalid)
+                if (iError == eError.ERR_NONE && uChannel != (UInt16)ADCChannel.Invalid)
                 {
                     iError = iSet_channel(uChannel);
                 }
@@ -3442,17 +3442,17 @@ namespace PelroTo
             vRaise_status_event("    Set VMux = 0x" + 
                 ((UInt16)ADCInputMuxSetup.CH8).ToString ("X"));
 
-            if ((iError = iSet_mux_input((UInt16)ADCInputMuxSetup.CH8)) == eError.NoError)
+            if ((iError = iSet_mux_input((UInt16)ADCInputMuxSetup.CH8)) == eError.ERR_NONE)
             {
                 System.Threading.Thread.Sleep(100);
                 vRaise_status_event("    Set channel 2, unipolar");
 
-                if ((iError = iSet_channel((UInt16)ADCChannel.Bipolar)) == eError.NoError)
+                if ((iError = iSet_channel((UInt16)ADCChannel.Bipolar)) == eError.ERR_NONE)
                 {
                     vRaise_status_event("    Read positive voltage, timeout: " + uTimeOut.ToString());
 
                     if ((iError = iRead_volt(out dVolt, out dStdDev, c_uNumADCSamples,
-                        0.01, uTimeOut)) != eError.NoError)
+                        0.01, uTimeOut)) != eError.ERR_NONE)
                     {
                         vRaise_status_event("      Error: " + iError.ToString());
 
@@ -3461,17 +3461,17 @@ namespace PelroTo
                             // It takes a long time to charge the cap, so sometimes the reading might not be there
                             // when you want it.  If the resistance is small enough or the cap is big enough, then lets
                             // assume that the cap charged up
-                            iError = eError.NoError;
+                            iError = eError.ERR_NONE;
                         }
                     }
 
-                    if (iError == eError.NoError)
+                    if (iError == eError.ERR_NONE)
                     {
                         iError = iSet_mux_input(uMux);
                     }
                 }
 
-                if (iError == eError.NoError && uChannel != (UInt16)ADCChannel.Invalid)
+                if (iError == eError.ERR_NONE && uChannel != (UInt16)ADCChannel.Invalid)
                 {
                     iError = iSet_channel(uChannel);
                 }
@@ -3499,12 +3499,12 @@ namespace PelroTo
             vRaise_status_event("    Set VMux = 0x" +
                 ((UInt16)ADCInputMuxSetup.CH8).ToString("X"));
 
-            if ((iError = iSet_mux_input((UInt16)ADCInputMuxSetup.CH8)) == eError.NoError)
+            if ((iError = iSet_mux_input((UInt16)ADCInputMuxSetup.CH8)) == eError.ERR_NONE)
             {
                 System.Threading.Thread.Sleep(100);
                 vRaise_status_event("    Set channel 2, unipolar");
 
-                if ((iError = iSet_channel((UInt16)ADCChannel.Bipolar)) == eError.NoError)
+                if ((iError = iSet_channel((UInt16)ADCChannel.Bipolar)) == eError.ERR_NONE)
                 {
                     System.Threading.Thread.Sleep(100);
                     vRaise_status_event("    Read positive voltage");
@@ -3512,7 +3512,7 @@ namespace PelroTo
 
                     for (n = 0; n < Program.s_clsCfg.m_uiPosVoltNumOfReads; n++)
                     {
-                        if ((iError = iRead_volt(out dPosVoltRead[n])) != eError.NoError)
+                        if ((iError = iRead_volt(out dPosVoltRead[n])) != eError.ERR_NONE)
                         {
                             break;
                         }
@@ -3543,7 +3543,7 @@ namespace PelroTo
                     dFuturePosVolt = dSlope * 10000 + dPosVoltRead[3];
                     vRaise_status_event("          Volt(10sec) = " + dFuturePosVolt.ToString("N7"));
 
-                    if (iError != eError.NoError)
+                    if (iError != eError.ERR_NONE)
                     {
                         vRaise_status_event("      Error: " + iError.ToString());
                     }
@@ -3553,7 +3553,7 @@ namespace PelroTo
                     }
                 }
 
-                if (iError == eError.NoError)
+                if (iError == eError.ERR_NONE)
                 {
                     iError = iSet_channel(uChannel);
                 }
@@ -3571,12 +3571,12 @@ namespace PelroTo
 
             vRaise_status_event("    Set channel 4, bipolar");
 
-            if ((iError = Program.clsRW.iSet_channel((UInt16)ADCChannel.Drain)) == eError.NoError)
+            if ((iError = Program.clsRW.iSet_channel((UInt16)ADCChannel.Drain)) == eError.ERR_NONE)
             {
                 vRaise_status_event("    Read drain voltage");
 
                 if ((iError = Program.clsRW.iRead_volt(out dVolt, out dStdDev, c_uNumADCSamples,
-                    0.01, 10000)) != eError.NoError)
+                    0.01, 10000)) != eError.ERR_NONE)
                 {
                     vRaise_status_event("      Error: " + iError.ToString());
                 }
@@ -3602,7 +3602,7 @@ namespace PelroTo
             eError iError;
 
             if ((iError = Program.s_clsIO.iSend(Registers.SetIRef,
-                clsMMath.uCalc_IREF(fValue), true)) == eError.NoError)
+                clsMMath.uCalc_IREF(fValue), true)) == eError.ERR_NONE)
             {
                 m_fIRef = fValue;
             }
@@ -3626,7 +3626,7 @@ namespace PelroTo
             UInt16 uSteps = Program.s_clsCfg.uGet_current_rampup_steps(Program.s_clsCfg.m_strCurrentLevel, Program.s_eMTOType);
 
             vRaise_status_event("Set channel to 3");
-            if ((iError = iSet_channel((UInt16)ADCChannel.ISense)) != eError.NoError)
+            if ((iError = iSet_channel((UInt16)ADCChannel.ISense)) != eError.ERR_NONE)
             {
                 bNoCurrent = true;
                 vRaise_status_event("    Error: " + iError.ToString());
@@ -3642,11 +3642,11 @@ namespace PelroTo
             dMinVolt = 5;
             vRaise_status_event("    V decrement: " + dDec.ToString("N3"));
 
-            if ((iError = iRead_pos_volt_ch2(out dVolt)) == eError.NoError)
+            if ((iError = iRead_pos_volt_ch2(out dVolt)) == eError.ERR_NONE)
             {
                 vRaise_status_event("    VICOR start volt: " + dVolt.ToString("N3"));
 
-                while ((iError = iGet_ESD()) == eError.NoError && !Program.m_bCancelTest)
+                while ((iError = iGet_ESD()) == eError.ERR_NONE && !Program.m_bCancelTest)
                 {
                     dVolt -= dDec;
 
@@ -3656,14 +3656,14 @@ namespace PelroTo
                     }
 
                     vRaise_status_event("    Set VICOR: " + dVolt.ToString("N3"));
-                    if ((iError = iSet_voltage((float)dVolt)) != eError.NoError)
+                    if ((iError = iSet_voltage((float)dVolt)) != eError.ERR_NONE)
                     {
                         break;
                     }
 
                     if (!bNoCurrent)
                     {
-                        if ((iError = iRead_current(out dCurrent)) != eError.NoError)
+                        if ((iError = iRead_current(out dCurrent)) != eError.ERR_NONE)
                         {
                             break;
                         }
@@ -3710,7 +3710,7 @@ namespace PelroTo
 
                 vRaise_status_event("    Setting IDAC to (" + i.ToString() + ") : " + fCurrIDACSetting.ToString("N3"));
 
-                if ((iError = iSet_IDAC(fCurrIDACSetting)) != eError.NoError)
+                if ((iError = iSet_IDAC(fCurrIDACSetting)) != eError.ERR_NONE)
                 {
                     vRaise_status_event("    Error: " + iError.ToString() + ", iSet_IDAC to " + fCurrIDACSetting.ToString("N2"));
                     break;
@@ -3718,7 +3718,7 @@ namespace PelroTo
 
                 if (!bNoCurrent)
                 {
-                    if ((iError = iRead_current(out dCurrent)) != eError.NoError)
+                    if ((iError = iRead_current(out dCurrent)) != eError.ERR_NONE)
                     {
                         break;
                     }
@@ -3755,22 +3755,22 @@ namespace PelroTo
 
         public eError iReadADC_data(out UInt32 uADCData)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt16 uTries = 0;
 
             uADCData = 0;
             
             for (; uTries < 3; uTries++)
             {
-                if ((iError = Program.s_clsIO.iReadADC(RegisterSelect.ADC_Data,
-                    out uADCData)) == eError.NoError)
+                if ((iError = Program.s_clsIO.iReadADC(RegisterSelect.DATA,
+                    out uADCData)) == eError.ERR_NONE)
                 {
                     break;
                 }
 
                 vRaise_status_event("iReadADC_data(): Error: " + iError.ToString());
                 if ((iError = Program.s_clsIO.iSend(Registers.WrZeroCalib,
-                    0x00ffffff, false)) == eError.NoError)
+                    0x00ffffff, false)) == eError.ERR_NONE)
                 {
                     iError = iSet_adc_norm_op_mode();
                     System.Threading.Thread.Sleep(100);
@@ -3782,21 +3782,21 @@ namespace PelroTo
 
         public eError iReadADC_data(out UInt32 uADCData, UInt16 uChannel)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             UInt16 uTries = 0;
 
             uADCData = 0;
 
             for (; uTries < 3; uTries++)
             {
-                if ((iError = Program.s_clsIO.iReadADC(RegisterSelect.ADC_Data,
-                    out uADCData, uChannel)) == eError.NoError)
+                if ((iError = Program.s_clsIO.iReadADC(RegisterSelect.DATA,
+                    out uADCData, uChannel)) == eError.ERR_NONE)
                 {
                     break;
                 }
 
                 if ((iError = Program.s_clsIO.iSend(Registers.WrZeroCalib,
-                    0x00ffffff, false)) == eError.NoError)
+                    0x00ffffff, false)) == eError.ERR_NONE)
                 {
                     iError = iSet_adc_norm_op_mode();
                     System.Threading.Thread.Sleep(100);
@@ -3809,12 +3809,12 @@ namespace PelroTo
         public eError iSchedule_remote_test_lamp(UInt16 uLampState, UInt32 uiBlinkRate,
             UInt32 uiTimeOn, UInt32 uiTimeOff)
         {
-            eError iError = eError.NoError;
+            eError iError = eError.ERR_NONE;
             string strCmd;
 
             if (m_bHaveRemTestLamp)
             {
-                if (Program.s_eMTOType == eMTOType.MTO340)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     strCmd = uLampState.ToString() + "," + uiBlinkRate.ToString() +
                             "," + uiTimeOn.ToString() + "," + uiTimeOff.ToString();
@@ -3823,7 +3823,7 @@ namespace PelroTo
 
                     iError = Program.s_clsIO.iSend_cmd("SchedRemTestLamp", strCmd);
                 }
-                else if (Program.s_eMTOModel == eMTOModel.MTO250)
+                else if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                 {
                     vRaise_status_event("MTO250: set remote lamp: " + uLampState.ToString());
                     iError = Program.s_clsIO.eSend_250_remotelamp(uLampState);
@@ -3836,9 +3836,9 @@ namespace PelroTo
 
         public eError eSet_LTC_lamp(clsHWIO.eRemoteLampStates eState)
         {
-            eError eError = eError.NoError;
+            eError eError = eError.ERR_NONE;
 
-            if (Program.s_eMTOType == eMTOType.MTO250)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 Program.s_clsIO.BB4MLampSts = (UInt16)eState;
                 eError = Program.s_clsIO.eSend_250_sts_cmd();
@@ -3901,25 +3901,25 @@ namespace PelroTo
                 }
 
                 clsMWA.eMWAInterlockSts eSts;
-                if ((eSts = Program.s_clsMWA.eGet_interlock_status()) == clsMWA.eMWAInterlockSts.Closed)
+                if ((eSts = Program.s_clsMWA.eGet_interlock_status()) == clsMWA.eMWAInterlockSts.IN)
                 {
-                    eError = eError.NoError;
+                    eError = eError.ERR_NONE;
                     clsLog.vLog("Interlock is in");
                 }
-                else if (eSts == clsMWA.eMWAInterlockSts.Open)
+                else if (eSts == clsMWA.eMWAInterlockSts.OUT)
                 {
-                    eError = eError.InterlockOpen;
+                    eError = eError.ERR_HW_ABORT_INTERLOCK;
                     clsLog.vLog("Interlock is out");
                 }
                 else
                 {
-                    eError = eError.ErrorReadingInterlockStatus;
+                    eError = eError.ERR_SERIAL_PORT;
                     clsLog.vLog("Error getting interlock status, error: " + Program.s_clsMWA.Error);
                 }
             }
             else
             {
-                eError = eError.NoError;
+                eError = eError.ERR_NONE;
                 clsLog.vLog("Interlock is in (simulate mode)");
             }
             

@@ -138,7 +138,7 @@ namespace PelroTo
         /// <returns>eError</returns>
         public eError iMeasure_setup()
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
 
             if (!Program.s_bUseStop)
             {
@@ -146,21 +146,21 @@ namespace PelroTo
             }
 
             m_eThisMeasurement = eMTODataType.MRD_NONE;
-            if ((iErr == eError.NONE) && (!Program.m_bCancelTest))
+            if ((iErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
             {
                 // reset A/D
                 vRaise_debug_event("Reset A/D");
-                if ((iErr = Program.s_clsIO.iSend(0x0302, 0x00FFFFFF, false)) == eError.NONE)
+                if ((iErr = Program.s_clsIO.iSend(0x0302, 0x00FFFFFF, false)) == eError.ERR_NONE)
                 {
                     vRaise_debug_event("Set A/D to normal op mode");
-                    if ((iErr = Program.s_clsIO.iSetADC(RegisterSelect.RWAD__CNVRT, 7, false)) == eError.NONE)
+                    if ((iErr = Program.s_clsIO.iSetADC(RegisterSelect.MODE, 7, false)) == eError.ERR_NONE)
                     {
-                        if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                         {
-                            Program.clsRW.iSchedule_remote_test_lamp((uint)brTestLampCmd.AUDIO_STEADY, 0, 0, 0);
+                            Program.clsRW.iSchedule_remote_test_lamp((ushort)brTestLampCmd.AUDIO_STEADY, 0, 0, 0);
                         }
                         vRaise_debug_event("Turn on test lamp");
-                        if ((iErr = Program.clsRW.iTurn_on_test_lamp(true)) == eError.NONE)
+                        if ((iErr = Program.clsRW.iTurn_on_test_lamp(true)) == eError.ERR_NONE)
                         {
                             // H resistance only if there is an H side windings
                             if (Program.clsTD.m_uVPosRlyIndexH != ushort.MaxValue)
@@ -176,7 +176,7 @@ namespace PelroTo
                             }
                         }
 
-                        if (iErr != eError.NONE)
+                        if (iErr != eError.ERR_NONE)
                         {
                             vRaise_debug_event(iErr.ToString());
                         }
@@ -184,7 +184,7 @@ namespace PelroTo
                 }
 
                 // X resistance only if there is an X side windings
-                if ((iErr == eError.NONE) && (!Program.m_bCancelTest))
+                if ((iErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                 {
                     if (Program.clsTD.m_uVPosRlyIndexX != ushort.MaxValue)
                     {
@@ -208,17 +208,17 @@ namespace PelroTo
                     }
                 }
 
-                if (iErr != eError.NONE)
+                if (iErr != eError.ERR_NONE)
                 {
                     vRaise_debug_event(iErr.ToString());
                 }
             }
 
-            if ((iErr == eError.NONE) && (!Program.m_bCancelTest))
+            if ((iErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
             {
                 bool bIs20K;
 
-                if (Program.s_eMTOType != eMTOType.MTO50A)
+                if (Program.s_eMTOType != eMTOType.MTO_250)
                 {
                     // If 20K resistor is in on the V relay board, take it out for the 
                     // internal calibration.
@@ -238,22 +238,22 @@ namespace PelroTo
                 }
 
                 // Calibrate the A/D voltage channel
-                if (iErr == eError.NONE)
+                if (iErr == eError.ERR_NONE)
                 {
                     vRaise_debug_event("CALIBRATE VOLTAGE");
 
-                    if (Program.s_eMTOType == eMTOType.MTO50A)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         // Calibrate channel 1.
                         if (Program.clsTD.m_uVPosRlyIndexH != ushort.MaxValue)
                         {
-                            iErr = iCalib_volt_channel(clsRW.cuChannel1, 0x0080);
+                            iErr = iCalib_volt_channel(clsHWIO.c_uChannel1, 0x0080);
                         }
 
                         // Calibrate channel 4.
                         if (Program.clsTD.m_uVPosRlyIndexX != ushort.MaxValue)
                         {
-                            iErr = iCalib_volt_channel(clsRW.cuChannel4, 0x0010);
+                            iErr = iCalib_volt_channel(clsHWIO.c_uChannel4, 0x0010);
                         }
 
                         Program.clsRW.iSet_volt_ref_gain(Program.clsTD.m_uVoltGainX);
@@ -261,11 +261,11 @@ namespace PelroTo
                     }
                     else
                     {
-                        iErr = iCalib_volt_channel(clsRW.cuChannel1, 0x0080);
+                        iErr = iCalib_volt_channel(clsHWIO.c_uChannel1, 0x0080);
                     }
                 }
 
-                if (iErr != eError.NONE)
+                if (iErr != eError.ERR_NONE)
                 {
                     vRaise_debug_event("Error during calibration: " + iErr.ToString());
                 }
@@ -273,7 +273,7 @@ namespace PelroTo
                 {
                     System.Threading.Thread.Sleep(500);
 
-                    if (Program.s_eMTOType != eMTOType.MTO50A)
+                    if (Program.s_eMTOType != eMTOType.MTO_250)
                     {
                         if (bIs20K)
                         {
@@ -312,14 +312,14 @@ namespace PelroTo
 
             eError iErr;
             // The relay settings here, may need to changed.
-            if ((iErr = Program.clsRW.iSet_channel(uChannel)) == eError.NONE)
+            if ((iErr = Program.clsRW.iSet_channel(uChannel)) == eError.ERR_NONE)
             {
                 vRaise_debug_event("Zero calibration for 2.5V");
-                if ((iErr = Program.clsFnc.iZeroCalib_1(uGain, true)) == eError.NONE)
+                if ((iErr = Program.clsFnc.iZeroCalib_1(uGain, true)) == eError.ERR_NONE)
                 {
-                    if (Program.s_eMTOType == eMTOType.MTO50A)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
-                        if (uChannel == clsRW.cuChannel1)
+                        if (uChannel == clsHWIO.c_uChannel1)
                         {
                             Program.clsTD.m_uZeroCalibVoltGain = Program.clsRW.m_uCalZero;
                         }
@@ -334,11 +334,11 @@ namespace PelroTo
                     }
 
                     vRaise_debug_event("Full scale calibration for 2.5V");
-                    if ((iErr = Program.clsFnc.iFullCalib_1(uGain, true)) == eError.NONE)
+                    if ((iErr = Program.clsFnc.iFullCalib_1(uGain, true)) == eError.ERR_NONE)
                     {
-                        if (Program.s_eMTOType == eMTOType.MTO50A)
+                        if (Program.s_eMTOType == eMTOType.MTO_250)
                         {
-                            if (uChannel == clsRW.cuChannel1)
+                            if (uChannel == clsHWIO.c_uChannel1)
                             {
                                 Program.clsTD.m_uFullScaleCalibVoltGain = Program.clsRW.m_uCalFull;
                             }
@@ -354,14 +354,14 @@ namespace PelroTo
                     }
                 }
 
-                if ((iErr == eError.NONE) && (!Program.m_bCancelTest))
+                if ((iErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                 {
                     vRaise_debug_event("Zero calibration for 25V");
-                    if ((iErr = Program.clsFnc.iZeroCalib_1(0x0040, true)) == eError.NONE)
+                    if ((iErr = Program.clsFnc.iZeroCalib_1(0x0040, true)) == eError.ERR_NONE)
                     {
-                        if (Program.s_eMTOType == eMTOType.MTO50A)
+                        if (Program.s_eMTOType == eMTOType.MTO_250)
                         {
-                            if (uChannel == clsRW.cuChannel1)
+                            if (uChannel == clsHWIO.c_uChannel1)
                             {
                                 Program.clsTD.m_uZeroCalibRefGain = Program.clsRW.m_uCalZero;
                             }
@@ -376,11 +376,11 @@ namespace PelroTo
                         }
 
                         vRaise_debug_event("Full scale calibration for 25V");
-                        if ((iErr = Program.clsFnc.iFullCalib_1(0x0040, true)) == eError.NONE)
+                        if ((iErr = Program.clsFnc.iFullCalib_1(0x0040, true)) == eError.ERR_NONE)
                         {
-                            if (Program.s_eMTOType == eMTOType.MTO50A)
+                            if (Program.s_eMTOType == eMTOType.MTO_250)
                             {
-                                if (uChannel == clsRW.cuChannel1)
+                                if (uChannel == clsHWIO.c_uChannel1)
                                 {
                                     Program.clsTD.m_uFullScaleCalibRefGain = Program.clsRW.m_uCalFull;
                                 }
@@ -397,7 +397,7 @@ namespace PelroTo
                     }
                 }
 
-                if ((iErr == eError.NONE) && (!Program.m_bCancelTest))
+                if ((iErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                 {
                     // Setup gain calibration data
                     m_ertResType = eResistanceType.RT_RH;
@@ -406,14 +406,14 @@ namespace PelroTo
                     m_ertResType = eResistanceType.RT_RX;
                     vSetup_gain_calib(Program.clsTD.m_uVoltGainX, m_ertResType);
 
-                    if (Program.s_eMTOType == eMTOType.MTO50A)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
-                        if ((Program.clsTD.m_uVoltGainX != 0) && (uChannel == clsRW.cuChannel4))
+                        if ((Program.clsTD.m_uVoltGainX != 0) && (uChannel == clsHWIO.c_uChannel4))
                         {
                             iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RX, true);
                             m_uLastGain = Program.clsTD.m_uVoltGainX;
                         }
-                        else if ((Program.clsTD.m_uVoltGainH != 0) && (uChannel == clsRW.cuChannel1))
+                        else if ((Program.clsTD.m_uVoltGainH != 0) && (uChannel == clsHWIO.c_uChannel1))
                         {
                             iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RH, true);
                             m_uLastGain = Program.clsTD.m_uVoltGainH;
@@ -444,9 +444,9 @@ namespace PelroTo
         /// <returns>eError</returns>
         public eError iMeasure()
         {
-            eError iErr = eError.NONE;
-            eError iErr1 = eError.NONE;
-            eError iErr2 = eError.NONE;
+            eError iErr = eError.ERR_NONE;
+            eError iErr1 = eError.ERR_NONE;
+            eError iErr2 = eError.ERR_NONE;
             ushort uBBMCount;
             long lTimeInMilliSec;
             long lSetupTime;
@@ -492,21 +492,21 @@ namespace PelroTo
             if (!m_bDischargeOnly)
             {
                 vRaise_debug_event(clsMMath.strGet_time() + "  Start Resistance Test");
-                if ((iErr = Program.s_clsIO.iStart_stop_test(true)) != eError.NONE)
+                if ((iErr = Program.s_clsIO.iStart_stop_test(true)) != eError.ERR_NONE)
                 {
                     vRaise_debug_event("  Error telling MTO resistance measurement is starting: " + iErr.ToString());
                 }
                 else
                 {
-                    if (Program.s_eMTOType != eMTOType.MTO50A)
+                    if (Program.s_eMTOType != eMTOType.MTO_250)
                     {
                         double dTemp;
-                        if ((iErr = Program.clsFnc.iRead_vicor_temp(out dTemp)) != eError.NONE)
+                        if ((iErr = Program.clsFnc.iRead_vicor_temp(out dTemp)) != eError.ERR_NONE)
                         {
                             vRaise_debug_event("  Vicor temperature: " + dTemp.ToString("N2") + ", Error: " + iErr.ToString());
                         }
                     }
-                    if ((iErr == eError.NONE) && (!Program.m_bCancelTest))
+                    if ((iErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                     {
                         if (!m_bCalibVerification)
                         {
@@ -527,7 +527,7 @@ namespace PelroTo
                         else
                         {
                             vRaise_debug_event("Set Register 0x314 to VMUX IM_S1");
-                            if ((iErr = Program.clsRW.iSet_mux_input(0x20)) != eError.NONE)
+                            if ((iErr = Program.clsRW.iSet_mux_input(0x20)) != eError.ERR_NONE)
                             {
                                 vRaise_debug_event(iErr.ToString());
                             }
@@ -544,7 +544,7 @@ namespace PelroTo
             }
             Application.DoEvents();
 
-            if ((iErr == eError.NONE) && (!Program.m_bCancelTest))
+            if ((iErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
             {
                 if (!m_bDischargeOnly)
                 {
@@ -582,11 +582,11 @@ namespace PelroTo
                     vRaise_debug_event("  Reset soft and hard break before make flags.");
                     Program.s_clsIO.iGet_break_before_make(true, true, out uBBMCount);
                     Program.s_clsIO.iGet_break_before_make(false, true, out uBBMCount);
-                    if (Program.s_eMTOType == eMTOType.MTO50A)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         // Get the actual current
                         vRaise_debug_event("iMeasure: setting channel to 3.");
-                        if ((iErr = Program.clsRW.iSet_channel(clsRW.cuChannel3)) == eError.NONE)
+                        if ((iErr = Program.clsRW.iSet_channel(clsHWIO.c_uChannel3)) == eError.ERR_NONE)
                         {
                             double dCurrent;
                             vRaise_debug_event("iMeasure: reading current.");
@@ -596,7 +596,7 @@ namespace PelroTo
                             {
                                 iErr = Program.clsRW.iSet_IDAC((float)dCurrent/Program.clsFnc.fGet_full_scale_current());
                             }
-                            iErr = eError.NONE;
+                            iErr = eError.ERR_NONE;
                         }
                     }
 
@@ -611,17 +611,17 @@ namespace PelroTo
                     }
 
                     m_bMeasureResistance = true;
-                    while ((m_bMeasureResistance) && (!Program.m_bCancelTest) && (iErr == eError.NONE))
+                    while ((m_bMeasureResistance) && (!Program.m_bCancelTest) && (iErr == eError.ERR_NONE))
                     {
                         double dValue = 0;
                         // If power supply voltage needs to be set...
-                        if ((Program.s_eMTOModel != eMTOModel.MTO_250) && (m_bSetPowerSupplyVolt) && (!m_bPowerSupplyVoltLowered))
+                        if ((Program.s_eMTOModel != eMTOModel.MODEL_MTO_250) && (m_bSetPowerSupplyVolt) && (!m_bPowerSupplyVoltLowered))
                         {
                             m_bSetPowerSupplyVolt = false;
 
                             clsLog.vLog("Set power supply to: " + m_fPowerSupply.ToString("N2"));
                             eError iErrPwr = Program.clsRW.iSet_voltage(m_fPowerSupply);
-                            if (iErrPwr != eError.NONE)
+                            if (iErrPwr != eError.ERR_NONE)
                             {
                                 clsLog.vLog("Error setting power supply voltage: " + iErrPwr.ToString());
                             }
@@ -646,7 +646,7 @@ namespace PelroTo
 
                                 vRaise_debug_event("Read Current");
                                 iErr = iResistance_meter(ushort.MaxValue, eMeasType.MT_CURRENT, Program.clsTD.m_clsRACurrent);
-                                if (iErr == eError.NONE)
+                                if (iErr == eError.ERR_NONE)
                                 {
                                     dValue = clsMMath.dScale_mAmp_to_Amp(Program.s_clsIO.m_uIControl, Program.clsTD.m_clsRACurrent.dAvg);
                                     m_dLastMeasI = dValue;
@@ -655,7 +655,7 @@ namespace PelroTo
 
                                     if (!m_bCalibVerification)
                                     {
-                                        if ((Program.s_eMTOModel == eMTOModel.MTO_10A) || (Program.s_eMTOModel == eMTOModel.MTO_50A))
+                                        if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_300) || (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250))
                                         {
                                             if ((Program.clsTD.m_clsRACurrent.dAvg < c_dMinIPercent * Program.clsRW.m_dISet) ||
                                                 (Program.clsTD.m_clsRACurrent.dAvg > c_dMaxIPercent * Program.clsRW.m_dISet))
@@ -675,7 +675,7 @@ namespace PelroTo
                                     }
 
                                     // Check for instability
-                                    if (iCheck_stddev(Program.clsTD.m_clsRACurrent, 0.05) != eError.NONE)
+                                    if (iCheck_stddev(Program.clsTD.m_clsRACurrent, 0.05) != eError.ERR_NONE)
                                     {
                                         Program.m_bCancelTest = true;
                                     }
@@ -689,10 +689,10 @@ namespace PelroTo
                                     vSet_active_label(m_eState);
                                     vRaise_debug_event("Read Pos X Volt: Idx=" + Program.clsTD.m_uVPosRlyIndexX.ToString());
                                     iErr = iResistance_meter(Program.clsTD.m_uVPosRlyIndexX, eMeasType.MT_POS_VOLT, Program.clsTD.m_clsRAPosVoltX);
-                                    if (iErr == eError.NONE)
+                                    if (iErr == eError.ERR_NONE)
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltX, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltX, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -707,10 +707,10 @@ namespace PelroTo
                                     vSet_active_label(m_eState);
                                     vRaise_debug_event("Read Neg X Volt: Idx=" + Program.clsTD.m_uVNegRlyIndexX.ToString());
                                     iErr = iResistance_meter(Program.clsTD.m_uVNegRlyIndexX, eMeasType.MT_NEG_VOLT, Program.clsTD.m_clsRANegVoltX);
-                                    if (iErr == eError.NONE)
+                                    if (iErr == eError.ERR_NONE)
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltX, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltX, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -754,10 +754,10 @@ namespace PelroTo
                                     vSet_active_label(m_eState);
                                     vRaise_debug_event("Read Pos X Volt winding 2: Idx=" + Program.clsTD.m_uVPosRlyIndexXWinding2.ToString());
                                     iErr = iResistance_meter(Program.clsTD.m_uVPosRlyIndexXWinding2, eMeasType.MT_POS_VOLT, Program.clsTD.m_clsRAPosVoltXWinding2);
-                                    if (iErr == eError.NONE)
+                                    if (iErr == eError.ERR_NONE)
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltXWinding2, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltXWinding2, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -772,10 +772,10 @@ namespace PelroTo
                                     vSet_active_label(m_eState);
                                     vRaise_debug_event("Read Neg X Volt winding 2: Idx=" + Program.clsTD.m_uVNegRlyIndexXWinding2.ToString());
                                     iErr = iResistance_meter(Program.clsTD.m_uVNegRlyIndexXWinding2, eMeasType.MT_NEG_VOLT, Program.clsTD.m_clsRANegVoltXWinding2);
-                                    if (iErr == eError.NONE)
+                                    if (iErr == eError.ERR_NONE)
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltXWinding2, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltXWinding2, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -818,10 +818,10 @@ namespace PelroTo
                                     vSet_active_label(m_eState);
                                     vRaise_debug_event("Read Pos H Volt: Idx=" + Program.clsTD.m_uVPosRlyIndexH.ToString());
                                     iErr = iResistance_meter(Program.clsTD.m_uVPosRlyIndexH, eMeasType.MT_POS_VOLT, Program.clsTD.m_clsRAPosVoltH);
-                                    if (iErr == eError.NONE)
+                                    if (iErr == eError.ERR_NONE)
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltH, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltH, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -838,10 +838,10 @@ namespace PelroTo
                                     vSet_active_label(m_eState);
                                     vRaise_debug_event("Read Neg H Volt: Idx=" + Program.clsTD.m_uVNegRlyIndexH.ToString());
                                     iErr = iResistance_meter(Program.clsTD.m_uVNegRlyIndexH, eMeasType.MT_NEG_VOLT, Program.clsTD.m_clsRANegVoltH);
-                                    if (iErr == eError.NONE)
+                                    if (iErr == eError.ERR_NONE)
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltH, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltH, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -886,10 +886,10 @@ namespace PelroTo
                                     vSet_active_label(m_eState);
                                     vRaise_debug_event("Read Pos H Volt winding 2: Idx=" + Program.clsTD.m_uVPosRlyIndexHWinding2.ToString());
                                     iErr = iResistance_meter(Program.clsTD.m_uVPosRlyIndexHWinding2, eMeasType.MT_POS_VOLT, Program.clsTD.m_clsRAPosVoltHWinding2);
-                                    if (iErr == eError.NONE)
+                                    if (iErr == eError.ERR_NONE)
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltHWinding2, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltHWinding2, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -906,10 +906,10 @@ namespace PelroTo
                                     vSet_active_label(m_eState);
                                     vRaise_debug_event("Read Neg H Volt winding 2: Idx=" + Program.clsTD.m_uVNegRlyIndexHWinding2.ToString());
                                     iErr = iResistance_meter(Program.clsTD.m_uVNegRlyIndexHWinding2, eMeasType.MT_NEG_VOLT, Program.clsTD.m_clsRANegVoltHWinding2);
-                                    if (iErr == eError.NONE)
+                                    if (iErr == eError.ERR_NONE)
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltHWinding2, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltHWinding2, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -948,17 +948,17 @@ namespace PelroTo
                                 // Read Pos Volt H and X
                                 iErr = iDo_reading_volt_50(Program.clsTD.m_uVPosRlyIndexH, Program.clsTD.m_uVPosRlyIndexX, Program.clsTD.m_clsRAPosVoltH, 
                                 Program.clsTD.m_clsRAPosVoltX);
-                                if (iErr == eError.NONE)
+                                if (iErr == eError.ERR_NONE)
                                 {
                                     vRaise_debug_event("Read Pos H Volt: Idx=" + Program.clsTD.m_uVPosRlyIndexH.ToString());
                                     vRaise_debug_event("Read Pos X Volt: Idx=" + Program.clsTD.m_uVPosRlyIndexX.ToString());
 
                                     // Check for instability
-                                    if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltH, 0.2) != eError.NONE)
+                                    if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltH, 0.2) != eError.ERR_NONE)
                                     {
                                         Program.m_bCancelTest = true;
                                     }
-                                    else if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltX, 0.2) != eError.NONE)
+                                    else if (iCheck_stddev(Program.clsTD.m_clsRAPosVoltX, 0.2) != eError.ERR_NONE)
                                     {
                                         Program.m_bCancelTest = true;
                                     }
@@ -991,7 +991,7 @@ namespace PelroTo
                                 vSet_active_label(eMeterState.MS_NEG_VOLT_H_X);
 
                                 iErr = iDo_reading_volt_50(uIndexH, uIndexX, Program.clsTD.m_clsRANegVoltH, Program.clsTD.m_clsRANegVoltX);
-                                if (iErr == eError.NONE)
+                                if (iErr == eError.ERR_NONE)
                                 {
                                     vRaise_debug_event("Read Neg H Volt: Idx=" + Program.clsTD.m_uVNegRlyIndexH.ToString());
                                     vRaise_debug_event("Read Neg X Volt: Idx=" + Program.clsTD.m_uVNegRlyIndexX.ToString());
@@ -999,7 +999,7 @@ namespace PelroTo
                                     if (uIndexH != ushort.MaxValue)
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltH, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltH, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -1036,7 +1036,7 @@ namespace PelroTo
                                     if ((!Program.m_bCancelTest) && (uIndexX != ushort.MaxValue))
                                     {
                                         // Check for instability
-                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltX, 0.2) != eError.NONE)
+                                        if (iCheck_stddev(Program.clsTD.m_clsRANegVoltX, 0.2) != eError.ERR_NONE)
                                         {
                                             Program.m_bCancelTest = true;
                                         }
@@ -1088,7 +1088,7 @@ namespace PelroTo
                                 (iErr != (eError)MTOErr.RC_RES_TOO_HIGH) &&
                                 (!m_bCalibVerification))
                             {
-                                if (((iErr = Program.s_clsIO.iGet_break_before_make(true, false, out uBBMCount)) == eError.NONE) && (uBBMCount > 0))
+                                if (((iErr = Program.s_clsIO.iGet_break_before_make(true, false, out uBBMCount)) == eError.ERR_NONE) && (uBBMCount > 0))
                                 {
                                     vRaise_debug_event("Got long break before make: " + uBBMCount.ToString());
                                     vRaise_debug_event("      " + Program.s_clsIO.Response);
@@ -1101,18 +1101,18 @@ namespace PelroTo
 
                                 if (!bBB4MTriggered)
                                 {
-                                    if (((iErr = Program.s_clsIO.iGet_break_before_make(false, false, out uBBMCount)) == eError.NONE) && (uBBMCount > 0))
+                                    if (((iErr = Program.s_clsIO.iGet_break_before_make(false, false, out uBBMCount)) == eError.ERR_NONE) && (uBBMCount > 0))
                                     {
                                         vRaise_debug_event("Got short break before make.");
                                         bBB4MTriggered = true;
-                                        iErr = eError.NONE;
+                                        iErr = eError.ERR_NONE;
                                         Program.s_clsIO.iGet_break_before_make(false, true, out uBBMCount);
                                     }
                                 }
 
                                 if (((int)iErr == (int)MTOErr.RC_BB4M_LONG) || bBB4MTriggered)
                                 {
-                                    if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                                     {
                                         if ((int)iErr == (int)MTOErr.RC_BB4M_LONG)
                                         {
@@ -1168,7 +1168,7 @@ namespace PelroTo
                             }
                         }
 
-                        if (iErr == eError.NONE)
+                        if (iErr == eError.ERR_NONE)
                         {
                             m_eState = m_eStates[++m_iStateIndex];
                             if (m_eState == eMeterState.MS_NONE)
@@ -1184,7 +1184,7 @@ namespace PelroTo
                             }
                         }
 
-                        if ((Program.s_eMTOModel == eMTOModel.MTO_250) && (Program.s_clsIO.m_b250HaveRemote))
+                        if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && (Program.s_clsIO.m_b250HaveRemote))
                         {
                             // Small delay gives the 250 remote hand switch a little time to respond.
                             System.Threading.Thread.Sleep(Program.s_clsCfg.m_iRemoteSwitchLoopDelay);
@@ -1215,9 +1215,9 @@ namespace PelroTo
             vRaise_active_label_event(eActiveLabel.AL_RESET, true);
             if (!Program.s_clsErr.bEthernet_err(iErr))
             {
-                if (Program.s_eMTOModel != eMTOModel.MTO_250)
+                if (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
                 {
-                    Program.clsRW.iSchedule_remote_test_lamp((uint)brTestLampCmd.OFF, 700, 0, 0);
+                    Program.clsRW.iSchedule_remote_test_lamp((ushort)brTestLampCmd.OFF, 700, 0, 0);
                 }
 
                 Program.s_clsIO.iGet_break_before_make(true, true, out uBBMCount);
@@ -1229,7 +1229,7 @@ namespace PelroTo
 
                 if (Program.m_bCancelTest)
                 {
-                    if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         if (!Program.s_clsIO.m_b250InterLock)
                         {
@@ -1264,7 +1264,7 @@ namespace PelroTo
                         (Program.s_clsIO.StsRegESD))
                     {
                         vRaise_debug_event("  Tell the MTO that resistance measurement has stopped.");
-                        if ((iErr2 = Program.s_clsIO.iStart_stop_test(false)) != eError.NONE)
+                        if ((iErr2 = Program.s_clsIO.iStart_stop_test(false)) != eError.ERR_NONE)
                         {
                             vRaise_debug_event("  Error telling MTO measurement has stopped: " + iErr2.ToString());
                         }
@@ -1274,15 +1274,15 @@ namespace PelroTo
                 }
             }
 
-            if ((iErr1 == eError.NONE) && (!Program.s_clsErr.bEthernet_err(iErr)) && (!Program.s_clsErr.bEthernet_err(iErr2)))
+            if ((iErr1 == eError.ERR_NONE) && (!Program.s_clsErr.bEthernet_err(iErr)) && (!Program.s_clsErr.bEthernet_err(iErr2)))
             {
                 iErr1 = Program.clsRW.iGet_ESD();
             }
 
-            if (iErr1 == eError.NONE)
+            if (iErr1 == eError.ERR_NONE)
             {
                 iErr1 = iErr;
-                if (iErr1 == eError.NONE)
+                if (iErr1 == eError.ERR_NONE)
                 {
                     iErr1 = iErr2;
                 }
@@ -1303,12 +1303,12 @@ namespace PelroTo
         /// <returns>eError</returns>
         public eError iMeasureTerm()
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
 
             m_bInTerm = true;
 
             iErr = Program.clsFnc.iDischarge();
-            if (iErr != eError.NONE)
+            if (iErr != eError.ERR_NONE)
             {
                 vRaise_debug_event(iErr.ToString());
                 if ((iErr == (eError)MTOErr.RC_ESD) || (iErr == (eError)MTOErr.RC_INTERLOCK))
@@ -1327,7 +1327,7 @@ namespace PelroTo
 
                 vRaise_status_event(eStatusMsgs.SM_TURN_OFF_TEST_LAMP);
                 vRaise_debug_event("Turn off test lamp");
-                if ((iErr = Program.clsRW.iTurn_on_test_lamp(false)) == eError.NONE)
+                if ((iErr = Program.clsRW.iTurn_on_test_lamp(false)) == eError.ERR_NONE)
                 {
                     iErr = Program.clsRW.iSet_VRly(0);
                 }
@@ -1350,7 +1350,7 @@ namespace PelroTo
         /// <returns></returns>
         public eError iTest_setup(uint uIRelay, ushort uVRlyIndexPos, ushort uVRlyIndexNeg)
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
             m_bDontShowCalibStatus = true;
 
             if (uIRelay != uint.MaxValue)
@@ -1374,14 +1374,14 @@ namespace PelroTo
             if (uIRelay != uint.MaxValue)
             {
                 if ((iErr = Program.clsFnc.iTest_setup(m_uIControl, m_fStartVicor, m_fStartIRef, uIRelay,
-                                                                m_bUseNoiseResistors, m_bAdjVicor, true, true)) != eError.NONE)
+                                                                m_bUseNoiseResistors, m_bAdjVicor, true, true)) != eError.ERR_NONE)
                 {
                     vRaise_debug_event(iErr.ToString());
                 }
             }
             m_bDontShowCalibStatus = false;
 
-            if ((iErr == eError.NONE) && (!Program.m_bCancelTest))
+            if ((iErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
             {
                 vRaise_status_event(eStatusMsgs.SM_WAIT_FOR_STABLE);
                 if (Program.clsTD.m_clsRACurrent != null)
@@ -1396,44 +1396,44 @@ namespace PelroTo
                     iErr = Program.clsFnc.iCalib_current();
                 }
 
-                if ((iErr == eError.NONE) && (!Program.m_bCancelTest))
+                if ((iErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                 {
                     System.Threading.Thread.Sleep(100);
                     ushort uVChannel;
 
-                    if (Program.s_eMTOType == eMTOType.MTO50A)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         if (m_ertResType == eResistanceType.RT_RH)
                         {
-                            uVChannel = clsRW.cuChannel1;
+                            uVChannel = clsHWIO.c_uChannel1;
                         }
                         else
                         {
-                            uVChannel = clsRW.cuChannel4;
+                            uVChannel = clsHWIO.c_uChannel4;
                         }
                     }
                     else
                     {
-                        uVChannel = clsRW.cuChannel1;
+                        uVChannel = clsHWIO.c_uChannel1;
                     }
 
                     // Set ADC up for H,X voltage 
                     vRaise_debug_event("Set Channel = " + uVChannel.ToString());
-                    if ((iErr = Program.clsRW.iSet_channel(uVChannel)) == eError.NONE)
+                    if ((iErr = Program.clsRW.iSet_channel(uVChannel)) == eError.ERR_NONE)
                     {
                         System.Threading.Thread.Sleep(100);
 
                         vRaise_debug_event("Set V Rly: 0x" + Program.clsXFD.m_uVRly308[uVRlyIndexPos].ToString("X") +
                                     ", 0x" + Program.clsXFD.m_uVRly30A[uVRlyIndexPos].ToString("X"));
                         // set voltage meter relays
-                        if ((iErr = Program.clsRW.iSet_voltage_relays(uVRlyIndexPos, true)) == eError.NONE)
+                        if ((iErr = Program.clsRW.iSet_voltage_relays(uVRlyIndexPos, true)) == eError.ERR_NONE)
                         {
                             if (!Program.m_bCancelTest)
                             {
                                 System.Threading.Thread.Sleep(500);
 
                                 // select the gain based on the resistance type
-                                if ((iErr = Program.clsFnc.iSelect_volt_gain(m_ertResType)) == eError.NONE)
+                                if ((iErr = Program.clsFnc.iSelect_volt_gain(m_ertResType)) == eError.ERR_NONE)
                                 {
                                     if (m_ertResType == eResistanceType.RT_RX)
                                     {
@@ -1449,12 +1449,12 @@ namespace PelroTo
                     }
                 }
             }
-            else if (iErr == eError.RC_NO_CHARGE)
+            else if (iErr == eError.ERR_NO_CURRENT)
             {
                 Program.clsFnc.iDischarge();
             }
 
-            if (iErr != eError.NONE)
+            if (iErr != eError.ERR_NONE)
             {   
                 vRaise_debug_event(iErr.ToString());
             }
@@ -1469,7 +1469,7 @@ namespace PelroTo
                 if ((uGain == 0x40) || (uGain == 0x00))
                 {
                     vRaise_data_event(eMTODataType.MRD_GAINX, "(25)", 25);
-                    if (Program.s_eMTOType == eMTOType.MTO50A)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         Program.clsTD.m_uFullScaleCalibX = Program.clsTD.m_uFullScaleCalibRefGainCh2;
                         Program.clsTD.m_uZeroCalibX = Program.clsTD.m_uZeroCalibRefGainCh2;
@@ -1483,7 +1483,7 @@ namespace PelroTo
                 else
                 {
                     vRaise_data_event(eMTODataType.MRD_GAINX, "(2.5)", 2.5);
-                    if (Program.s_eMTOType == eMTOType.MTO50A)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         Program.clsTD.m_uFullScaleCalibX = Program.clsTD.m_uFullScaleCalibVoltGainCh2;
                         Program.clsTD.m_uZeroCalibX = Program.clsTD.m_uZeroCalibVoltGainCh2;
@@ -1521,28 +1521,28 @@ namespace PelroTo
 
         private eError iResistance_meter(ushort uVRlyIndex, eMeasType eMT, clsRunningAverage clsRA)
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
             double dValue;
 
             if (eMT == eMeasType.MT_POS_VOLT)
             {
-                if(Program.s_eMTOType == eMTOType.MTO50A)
+                if(Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     if (m_eState == eMeterState.MS_POS_VOLT_H)
                     {
-                        iErr = iDo_reading(clsRW.cuChannel1, uVRlyIndex, out dValue);
+                        iErr = iDo_reading(clsHWIO.c_uChannel1, uVRlyIndex, out dValue);
                     }
                     else
                     {
-                        iErr = iDo_reading(clsRW.cuChannel4, uVRlyIndex, out dValue);
+                        iErr = iDo_reading(clsHWIO.c_uChannel4, uVRlyIndex, out dValue);
                     }
                 }
                 else
                 {
-                    iErr = iDo_reading(clsRW.cuChannel1, uVRlyIndex, out dValue);
+                    iErr = iDo_reading(clsHWIO.c_uChannel1, uVRlyIndex, out dValue);
                 }
 
-                if (iErr == eError.NONE)
+                if (iErr == eError.ERR_NONE)
                 {
                     clsRA.dRunningAvg(dValue);
                     vRaise_debug_event(">> Pos Volt avg: " + clsRA.dAvg.ToString("N7") +
@@ -1551,7 +1551,7 @@ namespace PelroTo
             }
             else if (eMT == eMeasType.MT_CURRENT)
             {
-                if ((iErr = iDo_reading(clsRW.cuChannel3, 0, out dValue)) == eError.NONE)
+                if ((iErr = iDo_reading(clsHWIO.c_uChannel3, 0, out dValue)) == eError.ERR_NONE)
                 {
                     clsRA.dRunningAvg(dValue);
                     vRaise_debug_event(">> I: " + clsRA.dAvg.ToString("N7") + "  <<");
@@ -1564,23 +1564,23 @@ namespace PelroTo
             }
             else
             {
-                if (Program.s_eMTOType == eMTOType.MTO50A)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     if (m_eState == eMeterState.MS_NEG_VOLT_H)
                     {
-                        iErr = iDo_reading(clsRW.cuChannel1, uVRlyIndex, out dValue);
+                        iErr = iDo_reading(clsHWIO.c_uChannel1, uVRlyIndex, out dValue);
                     }
                     else
                     {
-                        iErr = iDo_reading(clsRW.cuChannel4, uVRlyIndex, out dValue);
+                        iErr = iDo_reading(clsHWIO.c_uChannel4, uVRlyIndex, out dValue);
                     }
                 }
                 else
                 {
-                    iErr = iDo_reading(clsRW.cuChannel1, uVRlyIndex, out dValue);
+                    iErr = iDo_reading(clsHWIO.c_uChannel1, uVRlyIndex, out dValue);
                 }
 
-                if (iErr == eError.NONE)
+                if (iErr == eError.ERR_NONE)
                 {
                     clsRA.dRunningAvg(dValue);
                     vRaise_debug_event(">> Neg Volt avg: " + clsRA.dAvg.ToString("N7") +
@@ -1592,7 +1592,7 @@ namespace PelroTo
                 vCheck_set_volt_gain(dValue, m_eState, m_ertResType);
             }
 
-            if (iErr != eError.NONE)
+            if (iErr != eError.ERR_NONE)
             {
                 vRaise_debug_event("    !!!!!!! Error: " + iErr.ToString());
             }
@@ -1612,7 +1612,7 @@ namespace PelroTo
                 uGain = Program.clsTD.m_uVoltGainH;
             }
 
-            if (Program.s_eMTOType == eMTOType.MTO50A)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 vRaise_debug_event("vCheck_set_volt_gain: dValue = " + dValue.ToString() + ", eState = " +
                     eState.ToString() + ", ertResType = " + ertResType.ToString());
@@ -1698,13 +1698,13 @@ namespace PelroTo
         private eError iDo_reading(ushort uChannel, ushort uVRlyIndex,
             out double dValue)
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
             dValue = 0.0;
 
-            if (uChannel == clsRW.cuChannel3)
+            if (uChannel == clsHWIO.c_uChannel3)
             {
                 vRaise_debug_event("Set channel to 3");
-                if ((iErr = Program.clsRW.iSet_channel(clsRW.cuChannel3)) != eError.NONE)
+                if ((iErr = Program.clsRW.iSet_channel(clsHWIO.c_uChannel3)) != eError.ERR_NONE)
                 {
                     vRaise_debug_event(iErr.ToString());
                 }
@@ -1712,7 +1712,7 @@ namespace PelroTo
                 {
                     vRaise_debug_event("Read ADC for current");
                     System.Threading.Thread.Sleep(new clsConst().CurrentAdcReadDelay);
-                    if ((iErr = Program.clsRW.iRead_current(out dValue)) != eError.NONE)
+                    if ((iErr = Program.clsRW.iRead_current(out dValue)) != eError.ERR_NONE)
                     {
                         vRaise_debug_event(iErr.ToString());
                     }
@@ -1729,7 +1729,7 @@ namespace PelroTo
                 // If the gain change higher because of the next channel read, change it now.
                 if (eChgGain == eVoltRefGainChange.VRGC_TO_HIGHER)
                 {
-                    if ((iErr = Program.clsFnc.iChange_volt_gain(m_ertResType, false)) != eError.NONE)
+                    if ((iErr = Program.clsFnc.iChange_volt_gain(m_ertResType, false)) != eError.ERR_NONE)
                     {
                         vRaise_debug_event(iErr.ToString());
                     }
@@ -1738,7 +1738,7 @@ namespace PelroTo
                 vRaise_debug_event("Set VRly: Idx: " + uVRlyIndex.ToString() + ", 0x" + 
                             Program.clsXFD.m_uVRly308[uVRlyIndex].ToString("X") +
                             ", 0x" + Program.clsXFD.m_uVRly30A[uVRlyIndex].ToString("X"));
-                if ((iErr = Program.clsRW.iSet_voltage_relays(uVRlyIndex, true)) != eError.NONE)
+                if ((iErr = Program.clsRW.iSet_voltage_relays(uVRlyIndex, true)) != eError.ERR_NONE)
                 {
                     vRaise_debug_event(iErr.ToString());
                 }
@@ -1748,7 +1748,7 @@ namespace PelroTo
                     {
                         // Improve resolution of reads, it the current requirement isn't too high.
                         // If the gain change lower because of the next channel read, change now.
-                        if ((iErr = Program.clsFnc.iChange_volt_gain(m_ertResType, false)) != eError.NONE)
+                        if ((iErr = Program.clsFnc.iChange_volt_gain(m_ertResType, false)) != eError.ERR_NONE)
                         {
                             vRaise_debug_event(iErr.ToString());
                         }
@@ -1768,7 +1768,7 @@ namespace PelroTo
 
 
                     vRaise_debug_event("Set channel to " + uChannel.ToString());
-                    if ((iErr = Program.clsRW.iSet_channel(uChannel)) != eError.NONE)
+                    if ((iErr = Program.clsRW.iSet_channel(uChannel)) != eError.ERR_NONE)
                     {
                         vRaise_debug_event(iErr.ToString());
                     }
@@ -1777,7 +1777,7 @@ namespace PelroTo
                         System.Threading.Thread.Sleep(new clsConst().VoltageAdcReadDelay);
 
                         vRaise_debug_event("Read ADC for voltage");
-                        if ((iErr = Program.clsRW.iRead_volt(out dValue)) != eError.NONE)
+                        if ((iErr = Program.clsRW.iRead_volt(out dValue)) != eError.ERR_NONE)
                         {
                             vRaise_debug_event(iErr.ToString());
                         }
@@ -1818,7 +1818,7 @@ namespace PelroTo
         private eError iDo_reading_volt_50(ushort uVRlyIndexH, ushort uVRlyIndexX, 
             clsRunningAverage clsRAH, clsRunningAverage clsRAX)
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
             ushort uRelayHigh;
             ushort uRelayLow;
             ushort uPosTempX, uNegTempX;
@@ -1857,13 +1857,13 @@ namespace PelroTo
                 if (eGainChangeH == eVoltRefGainChange.VRGC_TO_HIGHER)
                 {
                     vRaise_debug_event("Set channel to 1");
-                    if ((iErr = Program.clsRW.iSet_channel(clsRW.cuChannel1)) != eError.NONE)
+                    if ((iErr = Program.clsRW.iSet_channel(clsHWIO.c_uChannel1)) != eError.ERR_NONE)
                     {
                         vRaise_debug_event(iErr.ToString());
                     }
                     // Improve resolution of reads, it the current requirement isn't too high.
                     // If the gain change higher because of the next channel read, change it now.
-                    else if ((iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RH, false)) != eError.NONE)
+                    else if ((iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RH, false)) != eError.ERR_NONE)
                     {
                         vRaise_debug_event(iErr.ToString());
                     }
@@ -1886,13 +1886,13 @@ namespace PelroTo
                 if (eGainChangeX == eVoltRefGainChange.VRGC_TO_HIGHER)
                 {
                     vRaise_debug_event("Set channel to 4");
-                    if ((iErr = Program.clsRW.iSet_channel(clsRW.cuChannel4)) != eError.NONE)
+                    if ((iErr = Program.clsRW.iSet_channel(clsHWIO.c_uChannel4)) != eError.ERR_NONE)
                     {
                         vRaise_debug_event(iErr.ToString());
                     }
                     // Improve resolution of reads, it the current requirement isn't too high.
                     // If the gain change higher because of the next channel read, change now.
-                    else if ((iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RX, false)) != eError.NONE)
+                    else if ((iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RX, false)) != eError.ERR_NONE)
                     {
                         vRaise_debug_event(iErr.ToString());
                     }
@@ -1907,11 +1907,11 @@ namespace PelroTo
                 }
             }
 
-            if (iErr == eError.NONE)
+            if (iErr == eError.ERR_NONE)
             {
                 vRaise_debug_event("Set uRelayLow: 0x" + uRelayLow.ToString("X") + ", uRelayHigh: 0x" +
                             uRelayHigh.ToString("X"));
-                if ((iErr = Program.clsRW.iSet_VRly(uRelayLow, uRelayHigh)) != eError.NONE)
+                if ((iErr = Program.clsRW.iSet_VRly(uRelayLow, uRelayHigh)) != eError.ERR_NONE)
                 {
                     vRaise_debug_event(iErr.ToString());
                 }
@@ -1927,11 +1927,11 @@ namespace PelroTo
                         if (eGainChangeH == eVoltRefGainChange.VRGC_TO_LOWER)
                         {
                             vRaise_debug_event("Set channel to 1");
-                            if ((iErr = Program.clsRW.iSet_channel(clsRW.cuChannel1)) != eError.NONE)
+                            if ((iErr = Program.clsRW.iSet_channel(clsHWIO.c_uChannel1)) != eError.ERR_NONE)
                             {
                                 vRaise_debug_event(iErr.ToString());
                             }
-                            else if ((iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RH, false)) != eError.NONE)
+                            else if ((iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RH, false)) != eError.ERR_NONE)
                             {
                                 vRaise_debug_event(iErr.ToString());
                             }
@@ -1953,11 +1953,11 @@ namespace PelroTo
                         if (eGainChangeX == eVoltRefGainChange.VRGC_TO_LOWER)
                         {
                             vRaise_debug_event("Set channel to 4");
-                            if ((iErr = Program.clsRW.iSet_channel(clsRW.cuChannel4)) != eError.NONE)
+                            if ((iErr = Program.clsRW.iSet_channel(clsHWIO.c_uChannel4)) != eError.ERR_NONE)
                             {
                                 vRaise_debug_event(iErr.ToString());
                             }
-                            else if ((iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RX, false)) != eError.NONE)
+                            else if ((iErr = Program.clsFnc.iChange_volt_gain(eResistanceType.RT_RX, false)) != eError.ERR_NONE)
                             {
                                 vRaise_debug_event(iErr.ToString());
                             }
@@ -1978,7 +1978,7 @@ namespace PelroTo
                     if (uVRlyIndexH != ushort.MaxValue)
                     {
                         vRaise_debug_event("Set channel to 1");
-                        if ((iErr = Program.clsRW.iSet_channel(clsRW.cuChannel1)) != eError.NONE)
+                        if ((iErr = Program.clsRW.iSet_channel(clsHWIO.c_uChannel1)) != eError.ERR_NONE)
                         {
                             vRaise_debug_event(iErr.ToString());
                         }
@@ -1988,14 +1988,14 @@ namespace PelroTo
 
                             vRaise_debug_event("Read ADC for H voltage, gain = 0x" + Program.clsTD.m_uVoltGainH.ToString("X"));
                             Program.s_clsIO.m_uVoltGain = Program.clsTD.m_uVoltGainH;
-                            if ((iErr = Program.clsRW.iRead_volt(out dVH)) != eError.NONE)
+                            if ((iErr = Program.clsRW.iRead_volt(out dVH)) != eError.ERR_NONE)
                             {
                                 vRaise_debug_event(iErr.ToString());
                             }
                             else
                             {
                                 vCheck_volt_reading(dVH, clsRAH, eResistanceType.RT_RH);
-                                if ((iErr == eError.NONE) && (!m_bPosVoltResetH))
+                                if ((iErr == eError.ERR_NONE) && (!m_bPosVoltResetH))
                                 {
                                     clsRAH.dRunningAvg(dVH);
                                     if (m_eState == eMeterState.MS_POS_VOLT_H_X)
@@ -2020,7 +2020,7 @@ namespace PelroTo
                     if (uVRlyIndexX != ushort.MaxValue)
                     {
                         vRaise_debug_event("Set channel to 4");
-                        if ((iErr = Program.clsRW.iSet_channel(clsRW.cuChannel4)) != eError.NONE)
+                        if ((iErr = Program.clsRW.iSet_channel(clsHWIO.c_uChannel4)) != eError.ERR_NONE)
                         {
                             vRaise_debug_event(iErr.ToString());
                         }
@@ -2030,14 +2030,14 @@ namespace PelroTo
 
                             vRaise_debug_event("Read ADC for X voltage, gain = 0x" + Program.clsTD.m_uVoltGainX.ToString("X"));
                             Program.s_clsIO.m_uVoltGain = Program.clsTD.m_uVoltGainX;
-                            if ((iErr = Program.clsRW.iRead_volt(out dVX)) != eError.NONE)
+                            if ((iErr = Program.clsRW.iRead_volt(out dVX)) != eError.ERR_NONE)
                             {
                                 vRaise_debug_event(iErr.ToString());
                             }
                             else
                             {
                                 vCheck_volt_reading(dVX, clsRAX, eResistanceType.RT_RX);
-                                if ((iErr == eError.NONE) && (!m_bPosVoltResetX))
+                                if ((iErr == eError.ERR_NONE) && (!m_bPosVoltResetX))
                                 {
                                     clsRAX.dRunningAvg(dVX);
                                     if (m_eState == eMeterState.MS_POS_VOLT_H_X)
@@ -2077,7 +2077,7 @@ namespace PelroTo
                     System.Threading.Thread.Sleep(50);
 
                     double dV;
-                    if ((iErr = Program.clsRW.iRead_volt(out dV)) != eError.NONE)
+                    if ((iErr = Program.clsRW.iRead_volt(out dV)) != eError.ERR_NONE)
                     {
                         vRaise_debug_event(iErr.ToString());
                     }
@@ -2119,7 +2119,7 @@ namespace PelroTo
             eVoltRefGainChange retVal = eVoltRefGainChange.VRGC_NONE;
 
             // The gain of 0x00 refers to the 50 amp unit
-            if (Program.s_eMTOType == eMTOType.MTO50A)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 if (ertType == eResistanceType.RT_RX)
                 {
@@ -2202,7 +2202,7 @@ namespace PelroTo
             {
                 // 50A ranges from 0.1 to 50, so it needs translating.
 
-                if (Program.s_eMTOType == eMTOType.MTO50A)
+                if (Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     if (m_uIControl == 1)
                     {
@@ -2326,7 +2326,7 @@ namespace PelroTo
 
         private eError iCheck_stddev(clsRunningAverage clsRA, double dPctStdDev)
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
             if (clsRA.uNumValues == clsRA.uMaxPtsToAvg)
             {
                 double dSDv;
@@ -2399,7 +2399,7 @@ namespace PelroTo
                         if (bHIsSettled)
                         {
                             vRaise_debug_event("Turn remote on steady.");
-                            Program.clsRW.iSchedule_remote_test_lamp((uint)brTestLampCmd.ON_STEADY, 0, 0, 0);
+                            Program.clsRW.iSchedule_remote_test_lamp((ushort)brTestLampCmd.ON_STEADY, 0, 0, 0);
                         }
                     }
                 }
@@ -2423,7 +2423,7 @@ namespace PelroTo
                                 strData = Program.s_clsCfg.m_fStabilizeReadingsDrainVoltTooHigh.ToString("N2") + "," +
                                     Program.s_clsCfg.m_uiFWDelayBeforeSetLoopOff.ToString() + "," +
                                     Program.s_clsCfg.m_uiFWDelayBeforeResetLoopOff.ToString();
-                                if (Program.s_clsIO.iSend_cmd("Stabilize", strData) == eError.NONE)
+                                if (Program.s_clsIO.iSend_cmd("Stabilize", strData) == eError.ERR_NONE)
                                 {
                                     m_dtStartMeas = DateTime.Now;
                                 }
@@ -2588,7 +2588,7 @@ namespace PelroTo
                 vRaise_data_event(eMTDataTypeSettling, dPct.ToString("N2"), dPct);
                 if (m_b2WindingsAtOnce)
                 {
-                    if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         bIsSettled = m_bHSettledWinding1 || m_bXSettledWinding1;
                     }
@@ -2633,7 +2633,7 @@ namespace PelroTo
                     m_uiHStableStartTime = 0;
 
                     // For AA2
-                    if ((Program.s_eMTOModel == eMTOModel.MTO_250) && m_b2HWindings)
+                    if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2HWindings)
                     {
                         m_uiXStableStartTime = 0;
                     }
@@ -2652,7 +2652,7 @@ namespace PelroTo
 
                     bool bRMT_TestDone = false;
 
-                    if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         if (m_b2WindingsAtOnce)
                         {
@@ -2730,7 +2730,7 @@ namespace PelroTo
                 // Oscillation correction, only on non-250 MTOs.
                 // If the resistance is 75% into its settle range, then disable and
                 // reenable power supply.
-                if (Program.s_eMTOModel != eMTOModel.MTO_250)
+                if (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
                 {
                     if (Program.s_clsCfg.m_bOscillationCorrection)
                     {
@@ -2797,7 +2797,7 @@ namespace PelroTo
                 vRaise_data_event(eMTDataTypeSettling, dPct.ToString("N2"), dPct);
                 if (m_b2WindingsAtOnce)
                 {
-                    if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         bIsSettled = m_bXSettledWinding1 || m_bHSettledWinding1;
                     }
@@ -2843,7 +2843,7 @@ namespace PelroTo
                     m_uiXStableStartTime = 0;
 
                     // For AA2
-                    if ((Program.s_eMTOModel == eMTOModel.MTO_250) && m_b2XWindings)
+                    if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2XWindings)
                     {
                         m_uiHStableStartTime = 0;
                     }
@@ -2862,7 +2862,7 @@ namespace PelroTo
 
                     bool bRMT_TestDone = false;
 
-                    if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         if (m_b2WindingsAtOnce)
                         {
@@ -2938,7 +2938,7 @@ namespace PelroTo
                 // Oscillation correction, only on non-250 MTOs.
                 // If the resistance is 75% into its settle range, then disable and
                 // reenable power supply.
-                if (Program.s_eMTOModel != eMTOModel.MTO_250)
+                if (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
                 {
                     if (Program.s_clsCfg.m_bOscillationCorrection)
                     {
@@ -3171,7 +3171,7 @@ namespace PelroTo
 
                     if (m_b2WindingsAtOnce)
                     {
-                        if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                         {
                             bIsSettled = m_bHSettledWinding1 || m_bXSettledWinding1;
                         }
@@ -3252,7 +3252,7 @@ namespace PelroTo
                         m_uiHStableStartTime = 0;
 
                         // For AA2
-                        if ((Program.s_eMTOModel == eMTOModel.MTO_250) && m_b2HWindings)
+                        if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2HWindings)
                         {
                             m_uiXStableStartTime = 0;
                         }
@@ -3271,7 +3271,7 @@ namespace PelroTo
                         bool bRMT_TestDone = false;
 
 
-                        if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                         {
                             if (m_b2WindingsAtOnce)
                             {
@@ -3348,7 +3348,7 @@ namespace PelroTo
                     // Oscillation correction, only on non-250 MTOs.
                     // If the resistance is 75% into its settle range, then disable and
                     // reenable power supply.
-                    if (Program.s_eMTOModel != eMTOModel.MTO_250)
+                    if (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
                     {
                         if (Program.s_clsCfg.m_bOscillationCorrection)
                         {
@@ -3453,7 +3453,7 @@ namespace PelroTo
 
                     if (m_b2WindingsAtOnce)
                     {
-                        if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                         {
                             bIsSettled = m_bHSettledWinding1 || m_bXSettledWinding1;
                         }
@@ -3536,7 +3536,7 @@ namespace PelroTo
                         m_uiXStableStartTime = 0;
 
                         // For AA2
-                        if ((Program.s_eMTOModel == eMTOModel.MTO_250) && m_b2XWindings)
+                        if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2XWindings)
                         {
                             m_uiHStableStartTime = 0;
                         }
@@ -3553,7 +3553,7 @@ namespace PelroTo
                         }
 
                         bool bRMT_TestDone = false;
-                        if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                         {
                             if (m_b2WindingsAtOnce)
                             {
@@ -3631,7 +3631,7 @@ namespace PelroTo
                     // Oscillation correction, only on non-250 MTOs.
                     // If the resistance is 75% into its settle range, then disable and
                     // reenable power supply.
-                    if (Program.s_eMTOModel != eMTOModel.MTO_250)
+                    if (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
                     {
                         if (Program.s_clsCfg.m_bOscillationCorrection)
                         {
@@ -3695,10 +3695,10 @@ namespace PelroTo
         public eError iDeMagnetizeNew2(string strWinding, string strCurrent, string strCurrentCtrl,
             float fIDac, float fVICOR, string strXfrmrStd, bool bDemagHighSide)
         {
-            eError iErr = eError.NONE;
-            eError iReportedErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
+            eError iReportedErr = eError.ERR_NONE;
 
-            if ((iErr = Program.s_clsIO.iStart_stop_test(true)) != eError.NONE)
+            if ((iErr = Program.s_clsIO.iStart_stop_test(true)) != eError.ERR_NONE)
             {
                 iReportedErr = iErr;
                 vRaise_debug_event("  Error telling MTO Demag is starting: " + iErr.ToString());
@@ -3712,7 +3712,7 @@ namespace PelroTo
                 if (bDemagHighSide)
                 {
                     // Get the current and voltage relays and relay indexes
-                    if (Program.s_eMTOType == eMTOType.MTO10A)
+                    if (Program.s_eMTOType == eMTOType.MTO_3XX)
                     {
                         Program.clsTD.m_uIPosRelay = Program.clsXFD.uiGet_IRelays(strWinding, "", true);
                         Program.clsTD.m_uINegRelay = Program.clsXFD.uiGet_IRelays(strWinding, "", false);
@@ -3732,7 +3732,7 @@ namespace PelroTo
                 else
                 {
                     // Get the current and voltage relays and relay indexes
-                    if (Program.s_eMTOType == eMTOType.MTO10A)
+                    if (Program.s_eMTOType == eMTOType.MTO_3XX)
                     {
                         Program.clsTD.m_uIPosRelay = Program.clsXFD.uiGet_IRelays("", strWinding, true);
                         Program.clsTD.m_uINegRelay = Program.clsXFD.uiGet_IRelays("", strWinding, false);
@@ -3752,7 +3752,7 @@ namespace PelroTo
                 
                 vRaise_debug_event("iDeMagnetizeNew2(): strWinding = " + strWinding);
 
-                if (iErr == eError.NONE)
+                if (iErr == eError.ERR_NONE)
                 {
                     uint uiCurrentRelay;
                     ushort uICtrl;
@@ -3820,7 +3820,7 @@ namespace PelroTo
                         iErr = iDoDemag(uiCurrentRelay, uICtrl, fIDac, fVICOR);
                     }
 
-                    if (iErr != eError.NONE)
+                    if (iErr != eError.ERR_NONE)
                     {
                         iReportedErr = iErr;
                     }
@@ -3828,7 +3828,7 @@ namespace PelroTo
                     if (!Program.s_clsErr.bEthernet_err(iErr))
                     {
                         iErr = Program.clsFnc.iReset_registers();
-                        if ((iErr != eError.NONE) && (iReportedErr == eError.NONE))
+                        if ((iErr != eError.ERR_NONE) && (iReportedErr == eError.ERR_NONE))
                         {
                             iReportedErr = iErr;
                         }
@@ -3839,7 +3839,7 @@ namespace PelroTo
                             if ((clsLibMain.s_clsSim.m_iSimulate == 0) && (!Program.s_clsIO.StsRegESD) && (!Program.s_bUseFW))
                             {
                                 iErr = Program.clsFnc.iMTO_delay(Program.s_clsCfg.m_uiDischargeDelay / 1000);
-                                if (iReportedErr == eError.NONE)
+                                if (iReportedErr == eError.ERR_NONE)
                                 {
                                     iReportedErr = iErr;
                                 }
@@ -3847,10 +3847,10 @@ namespace PelroTo
 
                             // Stop the demagnetization
                             vRaise_debug_event("  iDeMagnetizeNew2: Tell the MTO that Demag has stopped.");
-                            if ((iErr = Program.s_clsIO.iStart_stop_test(false)) != eError.NONE)
+                            if ((iErr = Program.s_clsIO.iStart_stop_test(false)) != eError.ERR_NONE)
                             {
                                 vRaise_debug_event("  Error telling MTO Demag has stopped: " + iErr.ToString());
-                                if (iReportedErr == eError.NONE)
+                                if (iReportedErr == eError.ERR_NONE)
                                 {
                                     iReportedErr = iErr;
                                 }
@@ -3864,14 +3864,14 @@ namespace PelroTo
                             {
                                 iErr = Program.clsRW.iTurn_on_test_lamp(false);
 
-                                if ((iErr != eError.NONE) && (iReportedErr == eError.NONE))
+                                if ((iErr != eError.ERR_NONE) && (iReportedErr == eError.ERR_NONE))
                                 {
                                     iReportedErr = iErr;
                                 }
 
                                 if (Program.m_bCancelTest)
                                 {
-                                    if(Program.s_eMTOModel == eMTOModel.MTO_250)
+                                    if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                                     {
                                         Program.s_clsIO.eSend_250_demaglamp(false);
                                     }
@@ -3890,7 +3890,7 @@ namespace PelroTo
                                     if (Program.clsRW.bIs_vicor_on())
                                     {
                                         iErr = Program.clsRW.iTurn_vicor_off();
-                                        if ((iErr != eError.NONE) && (iReportedErr == eError.NONE))
+                                        if ((iErr != eError.ERR_NONE) && (iReportedErr == eError.ERR_NONE))
                                         {
 
                                             iReportedErr = iErr;
@@ -3912,10 +3912,10 @@ namespace PelroTo
 
                 // If a measurement was canceled during the charge, make sure the transformer
                 // is discharged before exiting.
-                if ((iReportedErr != eError.NONE) && !Program.s_clsErr.bEthernet_err(iReportedErr) && (Program.m_bXfrmrCharged))
+                if ((iReportedErr != eError.ERR_NONE) && !Program.s_clsErr.bEthernet_err(iReportedErr) && (Program.m_bXfrmrCharged))
                 {
                     iErr = Program.clsFnc.iDischarge();
-                    if ((iErr != eError.NONE) && (iReportedErr == eError.NONE))
+                    if ((iErr != eError.ERR_NONE) && (iReportedErr == eError.ERR_NONE))
                     {
                         iReportedErr = iErr;
                     }
@@ -3931,7 +3931,7 @@ namespace PelroTo
             Program.clsFnc.m_bDischargeSenseTimeOut = true;
             eError iErr;
 
-            if ((iErr = Program.clsFnc.iReset_registers()) == eError.NONE)
+            if ((iErr = Program.clsFnc.iReset_registers()) == eError.ERR_NONE)
             {
                 Program.m_bXfrmrCharged = true;
                 vRaise_status_event(eStatusMsgs.SM_CHARGING);
@@ -3941,7 +3941,7 @@ namespace PelroTo
 
                 Program.clsFnc.m_bDeMagCharging = true;
                 if ((iErr = Program.clsFnc.iTest_setup(uICtrl, fVICOR, fIDac, uiIRelay,
-                    false, false, true, false)) == eError.NONE)
+                    false, false, true, false)) == eError.ERR_NONE)
                 {
                     Program.clsFnc.m_bDeMagCharging = false;
                     if (!Program.m_bCancelTest)
@@ -3951,7 +3951,7 @@ namespace PelroTo
 
                         vRaise_status_event(eStatusMsgs.SM_DISCHARGE);
                         vRaise_debug_event("  Discharge winding");
-                        if ((iErr = Program.clsFnc.iDischarge()) == eError.NONE)
+                        if ((iErr = Program.clsFnc.iDischarge()) == eError.ERR_NONE)
                         {
                             Program.clsRW.vEnable_DischargeSense_checks(false);
                             vRaise_data_event(eMTODataType.MRD_I, "", 0);
@@ -3965,10 +3965,10 @@ namespace PelroTo
             Program.clsFnc.m_bDischargeSenseTimeOut = false;
             Application.DoEvents();
 
-            if ((iErr != eError.NONE) && Program.s_clsIO.StsRegESD)
+            if ((iErr != eError.ERR_NONE) && Program.s_clsIO.StsRegESD)
             {
-                iErr = eError.RC_ESD;
-                if (Program.s_eMTOModel == eMTOModel.MTO_MWA)
+                iErr = eError.ERR_HW_RCVD_ABORT_ESD;
+                if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
                 {
                     iErr = Program.clsRW.eGet_MWA_Interlock_status();
                 }
@@ -3980,23 +3980,23 @@ namespace PelroTo
         public eError iDoDemag_FW(string strCurrent, ushort uICtrl,
             uint uiRelay)
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
             bool bDemagDone = false;
 
             if ((iErr = Program.s_clsIO.iDemag_setup(DorroNix.clsMConvert.dConvert_to_double(strCurrent),
-                uICtrl, uiRelay)) == eError.NONE)
+                uICtrl, uiRelay)) == eError.ERR_NONE)
             {
                 Program.clsRW.vEnable_DischargeSense_checks(true);
                 Program.s_clsIO.m_uIControl = uICtrl;
                 Program.clsRW.vDisable_BB4M(m_bDisableBB4M);
-                if (Program.s_clsIO.iSend_cmd("Opcode", 20u) == eError.NONE)
+                if (Program.s_clsIO.iSend_cmd("Opcode", 20u) == eError.ERR_NONE)
                 {
                     Program.m_bXfrmrCharged = true;
                     vRaise_status_event(eStatusMsgs.SM_CHARGING);
 
-                    while ((!Program.m_bCancelTest) && (iErr == eError.NONE) && (!bDemagDone))
+                    while ((!Program.m_bCancelTest) && (iErr == eError.ERR_NONE) && (!bDemagDone))
                     {
-                        if (Program.s_clsIO.iPoll_for_all_responses(100) == eError.NONE)
+                        if (Program.s_clsIO.iPoll_for_all_responses(100) == eError.ERR_NONE)
                         {
                             String[] Items;
                             Items = Program.s_clsIO.Response.ToLower().Split(new String[] { "<br>" }, StringSplitOptions.RemoveEmptyEntries);
@@ -4012,8 +4012,8 @@ namespace PelroTo
 
                                 if (item.IndexOf("esd") >= 0)
                                 {
-                                    iErr = eError.RC_ESD;
-                                    if (Program.s_eMTOModel == eMTOModel.MTO_MWA)
+                                    iErr = eError.ERR_HW_RCVD_ABORT_ESD;
+                                    if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
                                     {
                                         iErr = Program.clsRW.eGet_MWA_Interlock_status();
                                     }
@@ -4046,7 +4046,7 @@ namespace PelroTo
                                         }
                                     }
 
-                                    if (iErr != eError.NONE)
+                                    if (iErr != eError.ERR_NONE)
                                     {
                                         Program.m_bCancelTest = true;
                                     }
@@ -4090,7 +4090,7 @@ namespace PelroTo
                             vRaise_debug_event("iDoDemag_FW: 250 status: " + Program.s_clsIO.Response);
                             if (Program.s_clsIO.m_b250InterLock == false)
                             {
-                                iErr = eError.RC_INTERLOCK;
+                                iErr = eError.ERR_HW_ABORT_INTERLOCK;
                             }
                         }
 
@@ -4144,7 +4144,7 @@ namespace PelroTo
             string strUnits;
             string strLbl;
 
-            if (Program.s_eMTOType == eMTOType.MTO50A)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 switch (uICtrl)
                 {
@@ -4239,7 +4239,7 @@ namespace PelroTo
 
         public eError iWait_for_demag_continue()
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
 
             if (Program.m_bUseDemagContinue)
             {
@@ -4248,7 +4248,7 @@ namespace PelroTo
                 while ((!Program.m_bCancelTest) && (!Program.m_bDemagContinue))
                 {
                     Application.DoEvents();
-                    if ((iErr = Program.clsRW.iGet_ESD()) == eError.RC_CANCEL_TEST)
+                    if ((iErr = Program.clsRW.iGet_ESD()) == eError.ERR_HW_RCVD_ABORT)
                     {
                         break;
                     }
@@ -4274,7 +4274,7 @@ namespace PelroTo
 
             if (Program.bIs_10A())
             {
-                if (Program.clsRW.iGet_status(out uStatus) == eError.NONE)
+                if (Program.clsRW.iGet_status(out uStatus) == eError.ERR_NONE)
                 {
                     if ((uStatus & 0x10) == 0)
                     {
@@ -4300,7 +4300,7 @@ namespace PelroTo
             }
 
             i = 1;
-            if (Program.s_eMTOType != eMTOType.MTO50A)
+            if (Program.s_eMTOType != eMTOType.MTO_250)
             {
                 if (Program.clsTD.m_uVPosRlyIndexX != ushort.MaxValue)
                 {
@@ -4394,7 +4394,7 @@ namespace PelroTo
                 {
                     clsLibMain.s_clsSim.m_fMaxCurrent = Program.clsFnc.fGet_max_current();
 
-                    if (Program.s_eMTOType == eMTOType.MTO50A)
+                    if (Program.s_eMTOType == eMTOType.MTO_250)
                     {
                         clsLibMain.s_clsSim.m_bMTO50A = true;
                         clsLibMain.s_clsSim.m_fPct = 0.1f;
@@ -4531,8 +4531,8 @@ namespace PelroTo
 
         public eError iMeasure_FW()
         {
-            eError iErr = eError.NONE;
-            eError iReportedErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
+            eError iReportedErr = eError.ERR_NONE;
             string strCmd;
             bool bDoMTOTerminate = true;
 
@@ -4670,7 +4670,7 @@ namespace PelroTo
                     strCmd += ",1"; // Temperature compensation, always default to 1.
                     vRaise_debug_event("Test setup parameters: " + strCmd);
 
-                    if ((iReportedErr = Program.s_clsIO.iSend_cmd("TestSetup", strCmd)) != eError.NONE)
+                    if ((iReportedErr = Program.s_clsIO.iSend_cmd("TestSetup", strCmd)) != eError.ERR_NONE)
                     {
                         vRaise_debug_event("Error setting up for resistance measurement: " + iReportedErr.ToString());
                     }
@@ -4690,7 +4690,7 @@ namespace PelroTo
 
                             case 2:
                             {
-                                if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                                if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                                 {
                                     uiIRange = 0x000E;
                                 }
@@ -4704,7 +4704,7 @@ namespace PelroTo
 
                             case 4:
                             {
-                                if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                                if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                                 {
                                     uiIRange = 0x000F;
                                 }
@@ -4718,7 +4718,7 @@ namespace PelroTo
 
                             case 8:
                             {
-                                if (Program.s_eMTOType != eMTOType.MTO50A)
+                                if (Program.s_eMTOType != eMTOType.MTO_250)
                                 {
                                     uiIRange = 0x0011;
                                 }
@@ -4746,17 +4746,17 @@ namespace PelroTo
                         vRaise_debug_event("Set up which current level is being tested: 0x" + uiIRange.ToString("X"));
 
 
-                        if ((iReportedErr = Program.clsRW.iTurn_on_test_lamp(true)) == eError.NONE)
+                        if ((iReportedErr = Program.clsRW.iTurn_on_test_lamp(true)) == eError.ERR_NONE)
                         {
-                            if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                            if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                             {
-                                iReportedErr = Program.clsRW.iSchedule_remote_test_lamp((uint)brTestLampCmd.AUDIO_STEADY, 0, 0, 0);
+                                iReportedErr = Program.clsRW.iSchedule_remote_test_lamp((ushort)brTestLampCmd.AUDIO_STEADY, 0, 0, 0);
                             }
-                            if (iReportedErr == eError.NONE)
+                            if (iReportedErr == eError.ERR_NONE)
                             {
                                 iReportedErr = Program.s_clsIO.iSend_cmd("Opcode", uiIRange);
                             }
-                            if (iReportedErr == eError.NONE)
+                            if (iReportedErr == eError.ERR_NONE)
                             {
                                 vRaise_status_event(eStatusMsgs.SM_CHARGING);
                                 m_eTestState = eStatusMsgs.SM_CHARGING;
@@ -4767,14 +4767,14 @@ namespace PelroTo
                 else
                 {
                     vRaise_debug_event("Resume resistance measurement after pause.");
-                    if ((iReportedErr = Program.s_clsIO.iSend_cmd("PauseTest", 0u)) == eError.NONE)
+                    if ((iReportedErr = Program.s_clsIO.iSend_cmd("PauseTest", 0u)) == eError.ERR_NONE)
                     {
                         m_eTestState = eStatusMsgs.SM_TESTING;
                         vRaise_status_event(eStatusMsgs.SM_TESTING);
                     }
                 }
 
-                if (iReportedErr == eError.NONE)
+                if (iReportedErr == eError.ERR_NONE)
                 {
                     DateTime dtRTLCheckStartTime;
                     bool bOKToCheckRTL;
@@ -4786,7 +4786,7 @@ namespace PelroTo
                     vRaise_debug_event("Enter resistance loop: m_bMeasureResistance: " +
                     m_bMeasureResistance.ToString() + ", m_bCancelTest: " + Program.m_bCancelTest.ToString() +
                     ", iErr: " + iErr.ToString());
-                    while ((m_bMeasureResistance) && (!Program.m_bCancelTest) && (iErr == eError.NONE))
+                    while ((m_bMeasureResistance) && (!Program.m_bCancelTest) && (iErr == eError.ERR_NONE))
                     {
                         bool bDoReading = false;
 
@@ -4812,7 +4812,7 @@ namespace PelroTo
                             bDoReading = true;
                         }
 
-                        if ((iErr = iPoll_for_responses(100, bDoReading)) == eError.NONE)
+                        if ((iErr = iPoll_for_responses(100, bDoReading)) == eError.ERR_NONE)
                         {
                             if (!Program.m_bXfrmrCharged)
                             {
@@ -4829,7 +4829,7 @@ namespace PelroTo
                             vRaise_debug_event("iMeasure_FW: 250 status: " + Program.s_clsIO.Response);
                             if (Program.s_clsIO.m_b250InterLock == false)
                             {
-                                iErr = eError.RC_INTERLOCK;
+                                iErr = eError.ERR_HW_ABORT_INTERLOCK;
                                 vRaise_debug_event("iMeasure_FW: InterLock out: iErr: " + iErr.ToString());
                             }
                         }
@@ -4856,13 +4856,13 @@ namespace PelroTo
                         Application.DoEvents();
                     }
 
-                    if (iErr != eError.NONE)
+                    if (iErr != eError.ERR_NONE)
                     {
                         if ((m_eTestState == eStatusMsgs.SM_CHARGING) &&
                             ((int)iErr == (int)eMTODataSpyErr.MTO_LC_OVER_LEVEL) &&
                             (m_dMeasuredCurrent < Program.s_clsCfg.m_fMaxCurrent * 0.1))
                         {
-                            iErr = eError.RC_NO_CHARGE;
+                            iErr = eError.ERR_NO_CURRENT;
                         }
 
                         iReportedErr = iErr;
@@ -4909,7 +4909,7 @@ namespace PelroTo
                 // sense pulses before sending the resistance test completion command.
                 Program.s_DischargeSnsPollTimer.Reset();
                 Program.s_DischargeSnsPollTimer.Start(1000);
-                iErr = eError.NONE;
+                iErr = eError.ERR_NONE;
                 Program.s_clsIO.iSend_cmd("Opcode", 0u);
 
                 Program.clsRW.vDisable_BB4M(m_bDisableBB4M);
@@ -4929,18 +4929,18 @@ namespace PelroTo
                         vRaise_debug_event("iMeasure_FW: 250 status: " + Program.s_clsIO.Response);
                         if (Program.s_clsIO.m_b250InterLock == false)
                         {
-                            iErr = eError.RC_INTERLOCK;
+                            iErr = eError.ERR_HW_ABORT_INTERLOCK;
                         }
                     }
 
-                    if (iErr != eError.NONE)
+                    if (iErr != eError.ERR_NONE)
                     {
                         vRaise_debug_event("Error while discharging: " + iErr.ToString());
                         switch (iErr)
                         {
-                            case eError.RC_CANCEL_TEST:
-                            case eError.RC_ESD:
-                            case eError.RC_INTERLOCK:
+                            case eError.ERR_HW_RCVD_ABORT:
+                            case eError.ERR_HW_RCVD_ABORT_ESD:
+                            case eError.ERR_HW_ABORT_INTERLOCK:
                             {
                                 Program.m_bXfrmrCharged = false;
                                 Program.clsRW.iTurn_on_test_lamp(false);
@@ -4963,8 +4963,8 @@ namespace PelroTo
             {
                 switch (iReportedErr)
                 {
-                    case eError.RC_ESD:
-                    case eError.RC_INTERLOCK:
+                    case eError.ERR_HW_RCVD_ABORT_ESD:
+                    case eError.ERR_HW_ABORT_INTERLOCK:
                     {
                         break;
                     }
@@ -4977,26 +4977,26 @@ namespace PelroTo
                 }
             }
 
-            if ((!Program.s_clsErr.bEthernet_err(iErr)) && (Program.s_eMTOModel != eMTOModel.MTO_250))
+            if ((!Program.s_clsErr.bEthernet_err(iErr)) && (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250))
             {
-                iErr = Program.clsRW.iSchedule_remote_test_lamp((uint)brTestLampCmd.OFF, 700, 0, 0);
+                iErr = Program.clsRW.iSchedule_remote_test_lamp((ushort)brTestLampCmd.OFF, 700, 0, 0);
             }
 
-            if ((iReportedErr == eError.NONE) && (iErr != eError.NONE))
+            if ((iReportedErr == eError.ERR_NONE) && (iErr != eError.ERR_NONE))
             {
                 iReportedErr = iErr;
             }
 
-            if (iReportedErr != eError.NONE)
+            if (iReportedErr != eError.ERR_NONE)
             {
                 Program.m_bCancelTest = true;
             }
 
             if (!m_bSkipMeasTerm)
             {
-                if ((iErr = Program.s_clsIO.iSend_cmd("RunScriptFromPC", 0u)) != eError.NONE)
+                if ((iErr = Program.s_clsIO.iSend_cmd("RunScriptFromPC", 0u)) != eError.ERR_NONE)
                 {
-                    if (iReportedErr == eError.NONE)
+                    if (iReportedErr == eError.ERR_NONE)
                     {
                         iReportedErr = iErr;
                     }
@@ -5013,11 +5013,11 @@ namespace PelroTo
 
         public eError iPoll_for_responses(int iPollDelay, bool bReadData)
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
             string str = "";
             String[] Items;
 
-            if (Program.s_clsIO.iPoll_for_all_responses(iPollDelay) == eError.NONE)
+            if (Program.s_clsIO.iPoll_for_all_responses(iPollDelay) == eError.ERR_NONE)
             {
                 if (bReadData)
                 {
@@ -5030,9 +5030,9 @@ namespace PelroTo
                         vRaise_debug_event("---- " + item);
                         if (item.IndexOf("esd") >= 0)
                         {
-                            iErr = eError.RC_ESD;
+                            iErr = eError.ERR_HW_RCVD_ABORT_ESD;
                             vRaise_debug_event("iPoll_for_responses: ESD error: " + iErr.ToString());
-                            if (Program.s_eMTOModel == eMTOModel.MTO_MWA)
+                            if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
                             {
                                 iErr = Program.clsRW.eGet_MWA_Interlock_status();
                                 vRaise_debug_event("iPoll_for_responses: interlock status error: " + iErr.ToString());
@@ -5059,7 +5059,7 @@ namespace PelroTo
                         {
                             // Sometimes the * Discharge Done * response doesn't get sent during the
                             // discharge loop, so on expiration of the S_DischargeSnsPollTimer, poll the sense status.
-                            if ((Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.UIS__M_R_STATUS) & 0x40) == 0x40)
+                            if ((Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.SV_INP) & 0x40) == 0x40)
                             {
                                 vDischarge_Done();
                                 break;
@@ -5084,7 +5084,7 @@ namespace PelroTo
                                 {
                                     if (m_eTestState == eStatusMsgs.SM_DISCHARGE)
                                     {
-                                        iErr = eError.NONE;
+                                        iErr = eError.ERR_NONE;
                                     }
                                 }
                             }
@@ -5364,23 +5364,6 @@ namespace PelroTo
         #region Events
 
         #region MTODebug
-        /// <summary>
-        /// Event parameters for notifying listeners about a message.
-        /// </summary>
-        public class MTOMRDbgEventArgs : EventArgs
-        {
-            private string hardwareMessage;
-
-            //constructor
-            public MTOMRDbgEventArgs(string hardwareMessage)
-            {
-                this.hardwareMessage = hardwareMessage;
-            }
-            public string HardwareMessage
-            {
-                get { return hardwareMessage; }
-            }
-        }
         //Create a delegate
         public delegate void MTOMRDbgHandler(object Hardware, MTOMRDbgEventArgs MTOMRDbg);
         //Create an event "connection point"AKA the event object
@@ -5401,38 +5384,6 @@ namespace PelroTo
         #endregion
 
         #region MTOData
-        /// <summary>
-        /// Event parameters for notifying listeners about a message.
-        /// </summary>
-        public class MTODataEventArgs : EventArgs
-        {
-            private eMTODataType mtoDataType;
-            private string strData;
-            private double dData;
-
-
-            //constructor
-            public MTODataEventArgs(eMTODataType mtoDataType, string strData, double dData)
-            {
-                this.mtoDataType = mtoDataType;
-                this.strData = strData;
-                this.dData = dData;
-            }
-            public eMTODataType MTODataType
-            {
-                get { return mtoDataType; }
-            }
-            public string StrData
-            {
-                get { return strData; }
-            }
-
-            public double DData
-            {
-                get { return dData; }
-            }
-        }
-
         //Create a delegate
         public delegate void MTODataHandler(object Hardware, MTODataEventArgs MTOData);
         //Create an event "connection point"AKA the event object
@@ -5455,39 +5406,6 @@ namespace PelroTo
         #endregion MTODataHWriteEvent
 
         #region MTOMRProp
-        /// <summary>
-        /// Event parameters for notifying listeners about a message.
-        /// </summary>
-        public class MTOMRPropEventArgs : EventArgs
-        {
-            private eControlProp eProp;
-            private bool bSet;
-            private int iValue;
-
-            //constructor
-            public MTOMRPropEventArgs(eControlProp eProp, bool bSet, int iValue)
-            {
-                this.eProp = eProp;
-                this.bSet = bSet;
-                this.iValue = iValue;
-            }
-            public eControlProp Prop
-            {
-                get { return eProp; }
-            }
-
-            public bool Set
-            {
-                get { return bSet; }
-            }
-
-            public int Value
-            {
-                get { return iValue; }
-            }
-
-        }
-
         //Create a delegate
         public delegate void MTOMRPropHandler(object Hardware, MTOMRPropEventArgs MTOMRProp);
         //Create an event "connection point"AKA the event object
@@ -5510,38 +5428,6 @@ namespace PelroTo
         #endregion MTOMRPropEvent
 
         #region MTOMRActiveLbl
-        /// <summary>
-        /// Event parameters for notifying listeners about a message.
-        /// </summary>
-        public class MTOMRActLblEventArgs : EventArgs
-        {
-            private eActiveLabel eActLbl;
-            private bool bActivate;
-            private bool bReset;
-
-            //constructor
-            public MTOMRActLblEventArgs(eActiveLabel eActLbl, bool bActivate, bool bReset)
-            {
-                this.eActLbl = eActLbl;
-                this.bActivate = bActivate;
-                this.bReset = bReset;
-            }
-            public eActiveLabel ActLbl
-            {
-                get { return eActLbl; }
-            }
-
-            public bool Activate
-            {
-                get { return bActivate; }
-            }
-
-            public bool Reset
-            {
-                get { return bReset; }
-            }
-        }
-
         //Create a delegate
         public delegate void MTOMRActLblHandler(object Hardware, MTOMRActLblEventArgs MTOMRActLbl);
         //Create an event "connection point"AKA the event object
@@ -5563,24 +5449,6 @@ namespace PelroTo
         #endregion MTOMRActiveLbl
 
         #region MTOMRStatus
-        /// <summary>
-        /// Event parameters for notifying listeners about a message.
-        /// </summary>
-        public class MTOMRStsEventArgs : EventArgs
-        {
-            private eStatusMsgs eStsMsg;
-
-            //constructor
-            public MTOMRStsEventArgs(eStatusMsgs eStsMsg)
-            {
-                this.eStsMsg = eStsMsg;
-            }
-            public eStatusMsgs StsMsg
-            {
-                get { return eStsMsg; }
-            }
-        }
-
         //Create a delegate
         public delegate void MTOMRStatusHandler(object Hardware, MTOMRStsEventArgs MTOMRStatus);
         //Create an event "connection point"AKA the event object
@@ -5601,24 +5469,6 @@ namespace PelroTo
         #endregion MTOMRStatus
 
         #region MTOMRGraph
-        /// <summary>
-        /// Event parameters for notifying listeners about a message.
-        /// </summary>
-        public class MTOMRGraphEventArgs : EventArgs
-        {
-            private double dData;
-
-            //constructor
-            public MTOMRGraphEventArgs(double dData)
-            {
-                this.dData = dData;
-            }
-            public double Data
-            {
-                get { return dData; }
-            }
-        }
-
         //Create a delegate
         public delegate void MTOMRGraphHandler(object Hardware, MTOMRGraphEventArgs MTOMRGrph);
         //Create an event "connection point"AKA the event object
@@ -5639,24 +5489,6 @@ namespace PelroTo
         #endregion MTOMRGraphDataEvent
 
         #region MTOMRBBRM
-        /// <summary>
-        /// Event parameters for notifying listeners about a message.
-        /// </summary>
-        public class MTOMRBB4MEventArgs : EventArgs
-        {
-            private eBB4M_Type eType;
-
-            //constructor
-            public MTOMRBB4MEventArgs(eBB4M_Type eType)
-            {
-                this.eType = eType;
-            }
-            public eBB4M_Type Type
-            {
-                get { return eType; }
-            }
-        }
-
         //Create a delegate
         public delegate void MTOMRBBRMHandler(object Hardware, MTOMRBB4MEventArgs MTOMRBB4M);
         //Create an event "connection point"AKA the event object
@@ -5677,24 +5509,6 @@ namespace PelroTo
         #endregion MTOMRBBRMHandler
 
         #region MTOMRRemPress
-        /// <summary>
-        /// Event parameters for notifying listeners about a message.
-        /// </summary>
-        public class MTOMRRemPressEventArgs : EventArgs
-        {
-            private bool bPressed;
-
-            //constructor
-            public MTOMRRemPressEventArgs(bool bPressed)
-            {
-                this.bPressed = bPressed;
-            }
-            public bool IsPressed
-            {
-                get { return bPressed; }
-            }
-        }
-
         //Create a delegate
         public delegate void MTOMRRemPressHandler(object Hardware, MTOMRRemPressEventArgs MTOMRRemPress);
         //Create an event "connection point"AKA the event object

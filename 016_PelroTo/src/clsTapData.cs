@@ -1,5 +1,4 @@
 using DorroNix;
-using DorroNix.SettleBox;
 
 namespace PelroTo;
 
