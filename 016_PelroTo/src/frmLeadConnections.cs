@@ -15,6 +15,7 @@ namespace PelroTo
 		private Label lblJumper;
 		private Button btnOK;
 		private Rectangle m_rectParent;
+		private bool m_bJumper;
 
 		public frmLeadConnections(Rectangle rectParent)
 		{
@@ -45,8 +46,12 @@ namespace PelroTo
 		/// </summary>
 		public bool Jumper
 		{
-			get { return lblJumper.Visible; }
-			set { lblJumper.Visible = value; }
+			get { return m_bJumper; }
+			set
+			{
+				m_bJumper = value;
+				lblJumper.Visible = value;
+			}
 		}
 
 		private void InitializeComponent()
