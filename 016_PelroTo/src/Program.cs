@@ -115,6 +115,10 @@ namespace PelroTo
 
 			vCreate_objects(s_clsCF.m_strLanguage);
 			clsLog.vLog("Command/data folder: " + s_strCmdDataFilePath);
+			if (s_clsCF.MTOModel == eMTOModel.MODEL_MWA)
+			{
+				s_clsMWA = new clsMWA(s_bInstrument);
+			}
 
 			if (!bCmdRead)
 			{
@@ -167,8 +171,6 @@ namespace PelroTo
 		/// </summary>
 		public static void vCreate_objects(string strLanguage)
 		{
-			clsLibMain.s_nfiUS = s_nfiUS;
-
 			s_clsLog = new clsLog();
 
 			s_clsCfg = new clsConfig();
