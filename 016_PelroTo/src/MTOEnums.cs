@@ -273,35 +273,37 @@ namespace PelroTo
     }
 
     /// <summary>
-    /// Kind of control a heat-run setting is shown on.
+    /// Kind of control a heat-run setting is shown on, as the value SetProp takes for it:
+    /// a button, or a checkbox picture box that is enabled.
     /// </summary>
     public enum eControlType
     {
-        CONTROL_BUTTON,
-        CONTROL_PICTUREBOX
+        CONTROL_BUTTON = 0,
+        CONTROL_PICTUREBOX = 4
     }
 
     /// <summary>
-    /// Phase (test part) of a heat run.
+    /// Phase bits of a heat run's winding columns.
     /// </summary>
+    [Flags]
     public enum eTestPhase
     {
-        PHASE_NONE,
-        PHASE_1,
-        PHASE_2,
-        PHASE_3
+        PHASE_NONE = 0,
+        PHASE_1 = 1,
+        PHASE_2 = 2,
+        PHASE_3 = 4
     }
 
     /// <summary>
-    /// Buttons of the heat-run form.
+    /// Buttons of the heat-run form in the order the arrow keys move through them.
     /// </summary>
     public enum HeatRunControlDefinitions
     {
         CTRL_REFERENCE_TIME,
         CTRL_TEST,
+        CTRL_CANCEL,
         CTRL_RECORD_READING,
         CTRL_RECORD_READING_STOP,
-        CTRL_CANCEL,
         CTRL_DISABLE_BB4M,
         CTRL_LAST
     }
