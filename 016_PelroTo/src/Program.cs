@@ -30,9 +30,12 @@ namespace PelroTo
 
 		#region Enums
 
+		/// <summary>
+		/// Result number of a heat run closed before it started: no action, as the dry-out writes it.
+		/// </summary>
 		public enum eHeatRunResults
 		{
-			HR_UNKNOWN = -1
+			HR_UNKNOWN = (int)clsDataFile.eActionStatus.NO_ACTION
 		}
 
 		#endregion
