@@ -162,6 +162,9 @@ namespace PelroTo
 
 			switch (clsCF.m_strAction)
 			{
+				case clsCmdFile.c_strActionHeatRun:
+					frm = new frmHeatRun(clsCF);
+					break;
 				default:
 					break;
 			}

@@ -27,10 +27,26 @@ namespace PelroTo
             INCOMPLETE = 2,     // Action data is incomplete
             COMLETE = 3         // Action is complete
         }
+
+        // Heat run: the winding columns (1-based test parts) and their number
+        public enum ePhase
+        {
+            PHASE_1 = 1,
+            PHASE_2,
+            PHASE_3
+        }
+
+        public enum eConsts
+        {
+            NUM_PHASES = 3,
+            PHASE_ARRAY_SIZE = NUM_PHASES
+        }
         #endregion
 
         #region CONSTS...
         public const double c_dInvalidMeasurement = -100000.0;
+        public const int c_iStartNotMade = (int)eActionStatus.INCOMPLETE;           // m_iErrNum of a heat run stopped before its end
+        public const int c_iNoValidPntsCollected = (int)eActionStatus.NO_ACTION;    // m_iErrNum of a heat run with no reading
         private const string c_strDataReadyFile = "DataReady.txt";   // File to signal IG that data file is written
         private const string c_strDataFile = "Data.xml";
         private const string c_strDataFileRoot = "Data";

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using GraphCtrl;
 using DorroNix;
-using CtrlChkBox16;
 using MMessageBox;
 
 namespace PelroTo
@@ -56,7 +55,7 @@ namespace PelroTo
         //~~~~~~~~~~~~~~~~~~~~~~~~~~~~
         private void InitializeThreadProc()
         {
-            eError eErr = eError.OK;
+            eError eErr = eError.ERR_NONE;
 
             m_bInitializeThreadDone = false;
 
@@ -73,14 +72,14 @@ namespace PelroTo
 
             if(m_strRecommendedCurrentError != "")
             {
-                Program.eShowMsgBox(m_strRecommendedCurrentError , eMBMsgType.Critical_Icon,
+                Program.eShowMsgBox(m_strRecommendedCurrentError , eMBMsgType.ERROR,
                                                 eMBButtons.OK);
                 vSelect_current();
             }
 
             Thread.Sleep(500);
             eErr = iConnect();
-            if (eErr == eError.OK)
+            if (eErr == eError.ERR_NONE)
             {
                 m_bConnected = true;
 
@@ -91,7 +90,7 @@ namespace PelroTo
             {
                 vDisplay_error(eErr, false);
             }
-            if (eErr == eError.OK)
+            if (eErr == eError.ERR_NONE)
             {
                 vDisplay_status(eStatusMsgs.SM_CLEAR);
                 if (!Program.bIs_MTO250())
@@ -140,7 +139,7 @@ namespace PelroTo
 
       if ((m_etsTestState == eTestState.TS_FINISH) &&
           Program.s_clsCfg.m_bAutoPgmClose &&
-          (m_eMeasErr == eError.OK))
+          (m_eMeasErr == eError.ERR_NONE))
       {
         BeginInvoke(new InvokeDelegate(Close));
       }
@@ -178,10 +177,10 @@ namespace PelroTo
                     SetProp(false, 0, eControlProp.FP_ENABLE, btnStartRefTime);
                     bNonCurentControlFocusSave = false;
 
-                    Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING), eMBMsgType.Exclamation_Icon,
+                    Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING), eMBMsgType.WARNING,
                                         eMBButtons.OK);
 
-                    eErr = eError.TEST_INTERLOCK;
+                    eErr = eError.ERR_HW_ABORT_INTERLOCK;
                   }
                 }
               } // If I have 250 Status
@@ -286,10 +285,10 @@ namespace PelroTo
                         SetProp(true, 0, eControlProp.FP_FOCUS, btnCancelTest);
                         bNonCurentControlFocusSave = false;
 
-                        Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING), eMBMsgType.Exclamation_Icon,
+                        Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING), eMBMsgType.WARNING,
                                             eMBButtons.OK);
 
-                        eErr = eError.TEST_INTERLOCK;
+                        eErr = eError.ERR_HW_ABORT_INTERLOCK;
                       }
                     }
                     else
@@ -354,7 +353,7 @@ namespace PelroTo
                  {
                    break;
                  }
-                 if (eErr != eError.OK)
+                 if (eErr != eError.ERR_NONE)
                  {
                    strDots = "";
                    if (uStsErrCnt > 3)
@@ -408,7 +407,7 @@ namespace PelroTo
                      m_bBlinkButton = true;
                    }
 
-                   if ((Program.s_clsCfg.m_eHRAutomatic  == clsConfig.eHRModes.RESISTANCE) &&
+                   if ((Program.s_clsCfg.m_eHRAutomatic  == clsConfig.eHRModes.SEMI_AUTO_3PH) &&
                        (m_iTestPart > 1))
                    {
                      SetProp(true, 0, eControlProp.FP_ENABLE, btnTest);
@@ -463,7 +462,7 @@ namespace PelroTo
                     }
                 if (!m_bConnected)
                 {
-                    if (iConnect() == eError.OK)
+                    if (iConnect() == eError.ERR_NONE)
                     {
                         m_bConnected = true;
                     }
@@ -483,7 +482,7 @@ namespace PelroTo
                         m_bHaveRemTestLamp = false;
                     }
                     // Resistance Routine
-                    if (m_etsTestState == eTestState.TS_NONE)
+                    if (m_etsTestState == eTestState.TS_START)
                     {
                         m_bResistanceThreadDone = true;
                         vTest();
@@ -497,7 +496,7 @@ namespace PelroTo
                 }
             }
 
-            if (!Program.m_bXfrmrCharged && m_eAutomatic == clsConfig.eHRModes.RESISTANCE)
+            if (!Program.m_bXfrmrCharged && m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_3PH)
             {
                 SetPropText(Program.s_clsLang.strGet_text(eLanguageID.EXIT), btnCancelTest);
             }
@@ -515,7 +514,7 @@ namespace PelroTo
 
         private eError iConnect()
         {
-            eError eErr = eError.OK;
+            eError eErr = eError.ERR_NONE;
 
             vAdd_test_status("Socket Read/write timeout: " + clsLibMain.s_iSocketTimeout.ToString());
 
@@ -523,14 +522,14 @@ namespace PelroTo
 
             eErr = Program.s_clsChkEnet.eSetup_enet(m_clsCF.MTOModel, Program.s_eMTOModelInst, Program.s_clsCfg, Program.s_clsIO);
 
-            if (eErr == eError.OK)
+            if (eErr == eError.ERR_NONE)
             {
                 eErr = Program.s_clsIO.iRead_FPGA_Version(out Program.s_uMTOVersion);
             }
 
             if (clsLibMain.s_clsSim.m_iSimulate == 0)
             {
-                if (eErr == eError.OK)
+                if (eErr == eError.ERR_NONE)
                 {
                     Program.vRecord_fw_version(Program.s_uMTOVersion);
 
@@ -570,14 +569,14 @@ namespace PelroTo
         private eError iConnect_individual_cmds()
         {
             ushort uMTOVersion;
-            eError eErr = eError.OK;
+            eError eErr = eError.ERR_NONE;
 
             eMTOTypeFW eFWType;
             string strDots, strTemp;
             int i, j, j2, i2;
             bool bPingSkipped = false;
 
-            if (eErr == eError.OK)
+            if (eErr == eError.ERR_NONE)
             {
                 strTemp = lblStatus.Text;
             if (!m_bReConnect)
@@ -589,7 +588,7 @@ namespace PelroTo
 
                         if (bPingSkipped)
                         {
-                            eErr = eError.TEST_SLOW_COMM;
+                            eErr = eError.ERR_ENET_MSGS_TOO_SLOW;
                         }
                         else if (!Program.s_clsCfg.m_bSkipPerformanceChk)
                         {
@@ -597,10 +596,10 @@ namespace PelroTo
                         }
                         else
                         {
-                            eErr = eError.OK;
+                            eErr = eError.ERR_NONE;
                         }
 
-                        if (eErr == eError.OK || eErr != eError.TEST_SLOW_COMM) break;
+                        if (eErr == eError.ERR_NONE || eErr != eError.ERR_ENET_MSGS_TOO_SLOW) break;
 
                         if (j == 4)
                         {
@@ -614,7 +613,7 @@ namespace PelroTo
                                 bPingSkipped = true;
                             }
 
-                            eErr = eError.OK;
+                            eErr = eError.ERR_NONE;
                             SetProp(true, 0, eControlProp.FP_ENABLE, this);
                             SetProp(true, 0, eControlProp.FP_TOP_MOST, this);
                             break;
@@ -637,7 +636,7 @@ namespace PelroTo
                         strDots = "  ";
                         bPingSkipped = false;
 
-                        if (Program.s_eMTOModel == eMTOModel.MTO1005)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
                         {
                             uSecsToWait = 20;
                         }
@@ -675,7 +674,7 @@ namespace PelroTo
                     for (j2 = 0; true; j2++)
                     {
                         eErr = Program.clsRW.iGet_ESD();
-                        if (eErr == eError.OK)
+                        if (eErr == eError.ERR_NONE)
                         {
                             break;
                         }
@@ -699,29 +698,29 @@ namespace PelroTo
                             Thread.Sleep(1000);
                         }
                     }
-                    if (eErr == eError.OK)
+                    if (eErr == eError.ERR_NONE)
                     {
                         eErr = Program.s_clsIO.iWho_am_i(out eFWType);
 
-                        if (eFWType != eMTOTypeFW.NONE)
+                        if (eFWType != eMTOTypeFW.MTO_NONE)
                         {
-                            if ((eFWType == eMTOTypeFW.MTO250_CONTROLLER) || (eFWType == eMTOTypeFW.MTO250_CLOSE_TEST))
+                            if ((eFWType == eMTOTypeFW.MTO_250) || (eFWType == eMTOTypeFW.MTO_250_PC))
                             {
-                                Program.s_eMTOType = eMTOType.MTO250;
-                                Program.s_eMTOModel = eMTOModel.MTO250;
-                                Program.s_clsIO.MTOModel = eMTOModel.MTO250;
+                                Program.s_eMTOType = eMTOType.MTO_250;
+                                Program.s_eMTOModel = eMTOModel.MODEL_MTO_250;
+                                Program.s_clsIO.MTOModel = eMTOModel.MODEL_MTO_250;
                                 eErr = Program.s_clsIO.eCheck_for_busy();
                             }
                         }
 
-                        if (eErr == eError.OK)
+                        if (eErr == eError.ERR_NONE)
                         {
                             eErr = Program.s_clsIO.iRead_FPGA_Version(out uMTOVersion);
-                            if (eErr == eError.OK)
+                            if (eErr == eError.ERR_NONE)
                             {
                                 eErr = Program.s_clsIO.iSend_IAM(false, out uMTOVersion);
 
-                                if ((eErr == eError.OK) && (!Program.m_bCancelTest))
+                                if ((eErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                                 {
                                     Program.s_uMTOVersion = uMTOVersion;
                                     Program.vRecord_fw_version(Program.s_uMTOVersion);
@@ -757,16 +756,16 @@ namespace PelroTo
                                     eErr = Program.s_clsIO.iSend((ushort)788,
                                                                     32u,
                                                                     true);
-                                    if ((eErr == eError.OK) && (!Program.m_bCancelTest))
+                                    if ((eErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                                     {
                                         vAdd_test_status("ADC, normal operating mode");
 
-                                        eErr = Program.s_clsIO.iSetADC(RegisterSelect.CONFIG3, (ushort)7, false);
-                                        if ((eErr == eError.OK) && (!Program.m_bCancelTest))
+                                        eErr = Program.s_clsIO.iSetADC(RegisterSelect.MODE, (ushort)7, false);
+                                        if ((eErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                                         {
                                             vAdd_test_status("Set Current control to LOW.");
                                             eErr = Program.clsRW.iSet_current_level(1);
-                                            if ((eErr == eError.OK) && (!Program.m_bCancelTest))
+                                            if ((eErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                                             {
                                                 if (uMTOVersion >= 0x271)
                                                 {
@@ -774,11 +773,11 @@ namespace PelroTo
                                                                                                     Program.s_clsCfg.m_uBreakB4MakeBit);
                                                 }
 
-                                                if ((eErr == eError.OK) && (!Program.m_bCancelTest))
+                                                if ((eErr == eError.ERR_NONE) && (!Program.m_bCancelTest))
                                                 {
                                                     vAdd_test_status("Get the calibration constants and serial number.");
                                                     eErr = Program.clsEEPrm.iRead(uMTOVersion);
-                                                    if (eErr == eError.OK || eErr == eError.VOLTAGE_SENSE_CAL)
+                                                    if (eErr == eError.ERR_NONE || eErr == eError.ERR_HW_VOLT_CAL)
                                                     {
                                                         m_clsDF.m_strSerialNumber = Program.clsEEPrm.m_strSerialNum;
                                                         vAdd_test_status("Serial Number: " + Program.clsEEPrm.m_strSerialNum);
@@ -789,12 +788,12 @@ namespace PelroTo
                                     }
                                     if (Program.m_bCancelTest)
                                     {
-                                        eErr = eError.XFRMR_CANCELLED;
+                                        eErr = eError.ERR_HW_RCVD_ABORT;
                                     }
                                 }
                             }
                         }
-                        if (eErr != eError.OK)
+                        if (eErr != eError.ERR_NONE)
                         {
                             vRecord_error(eErr);
                             m_etsTestState = eTestState.TS_FINISH;
@@ -802,13 +801,13 @@ namespace PelroTo
                             vAdd_test_status(eErr.ToString());
                         }
                     }
-                    else if (eErr == eError.XFRMR_CANCELLED)
+                    else if (eErr == eError.ERR_HW_RCVD_ABORT)
                     {
-                        eErr = eError.CANCEL_TEST;
+                        eErr = eError.ERR_HW_RCVD_ABORT;
                     }
                 }
             }
-            if (eErr == eError.OK)
+            if (eErr == eError.ERR_NONE)
             {
                 vDisplay_status(eStatusMsgs.SM_CLEAR);
                 Program.s_clsCfg.bWrite();
@@ -821,10 +820,10 @@ namespace PelroTo
             {
                 vAdd_test_status(Program.s_clsErr.strGet_error(eErr));
                 vRecord_error(eErr);
-                if (eErr == eError.ETHERNET_BUSY)
+                if (eErr == eError.ERR_INSTRUMENT_BUSY)
                 {
                     Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.UNDER_CONTROL_OF_ANOTHER_DEVICE) + "\n" +
-                                        Program.s_clsLang.strGet_text(eLanguageID.IF_NOT_CYCLE_POWER), eMBMsgType.Critical_Icon,
+                                        Program.s_clsLang.strGet_text(eLanguageID.IF_NOT_CYCLE_POWER), eMBMsgType.ERROR,
                                         eMBButtons.OK);
                 }
             }
@@ -840,7 +839,7 @@ namespace PelroTo
         
         private eError iConnect_scripts()
         {
-            eError eErr = eError.OK;
+            eError eErr = eError.ERR_NONE;
             int j, j2, k;
             string strDots,strTemp;
             eMTOTypeFW eFWType;
@@ -857,7 +856,7 @@ namespace PelroTo
             for (j2 = 0; true; j2++)
             {
                 eErr = Program.clsRW.iGet_ESD();
-                if (eErr == eError.OK)
+                if (eErr == eError.ERR_NONE)
                 {
                     break;
                 }
@@ -881,7 +880,7 @@ namespace PelroTo
                     Thread.Sleep(1000);
                 }
             }
-            if (eErr == eError.OK)
+            if (eErr == eError.ERR_NONE)
             {
 
                 vAdd_test_status("Send Who Am I.");
@@ -890,30 +889,30 @@ namespace PelroTo
 
                 vAdd_test_status("I am = " + eFWType.ToString());
 
-                if (eFWType != eMTOTypeFW.NONE)
+                if (eFWType != eMTOTypeFW.MTO_NONE)
                 {
-                    if ((eFWType == eMTOTypeFW.MTO250_CONTROLLER) || (eFWType == eMTOTypeFW.MTO250_CLOSE_TEST))
+                    if ((eFWType == eMTOTypeFW.MTO_250) || (eFWType == eMTOTypeFW.MTO_250_PC))
                     {
-                        if (Program.s_eMTOType != eMTOType.MTO250)
+                        if (Program.s_eMTOType != eMTOType.MTO_250)
                             bReadConfig = true;
-                        Program.s_eMTOType = eMTOType.MTO250;
-                        Program.s_eMTOModel = eMTOModel.MTO250;
-                        Program.s_clsIO.MTOModel = eMTOModel.MTO250;
+                        Program.s_eMTOType = eMTOType.MTO_250;
+                        Program.s_eMTOModel = eMTOModel.MODEL_MTO_250;
+                        Program.s_clsIO.MTOModel = eMTOModel.MODEL_MTO_250;
                         vAdd_test_status("Check for busy.");
                         eErr = Program.s_clsIO.eCheck_for_busy();
                     }
-                    else if ((eFWType == eMTOTypeFW.MTO1005_CONTROLLER) || (eFWType == eMTOTypeFW.MTO1005_CLOSE_TEST))
+                    else if ((eFWType == eMTOTypeFW.MTO_3XX) || (eFWType == eMTOTypeFW.MTO_210P))
                     {
-                        if (Program.s_eMTOType != eMTOType.MTO1005)
+                        if (Program.s_eMTOType != eMTOType.MTO_3XX)
                             bReadConfig = true;
                     }
                 }
-                if (eErr == eError.OK)
+                if (eErr == eError.ERR_NONE)
                 {
                     eErr = Program.s_clsIO.iSend_IAM(false, out uMTOVersion);
                 }
 
-                if (eErr == eError.OK)
+                if (eErr == eError.ERR_NONE)
                 {
                     if (Program.bIs_MTO250())
                     {
@@ -939,12 +938,12 @@ namespace PelroTo
                                                             uCurrentControl,
                                                             Program.s_clsCfg.m_uiBkB4MkTransSens,
                                                             Program.s_clsCfg.m_uBreakB4MakeBit);
-                    if ((eErr == eError.OK) && (!Program.m_bCancelTest)
+                    if ((eErr == eError.ERR_NONE) && (!Program.m_bCancelTest)
                         && (!m_bReConnect))
                     {
                         vAdd_test_status("Get the calibration constants and serial number.");
                         eErr = Program.clsEEPrm.iRead(uMTOVersion);
-                        if (eErr == eError.OK || eErr == eError.VOLTAGE_SENSE_CAL)
+                        if (eErr == eError.ERR_NONE || eErr == eError.ERR_HW_VOLT_CAL)
                         {
                             m_clsDF.m_strSerialNumber = Program.clsEEPrm.m_strSerialNum;
                             vAdd_test_status("Serial Number: " + Program.clsEEPrm.m_strSerialNum);
@@ -963,28 +962,28 @@ namespace PelroTo
 
                     if (Program.m_bCancelTest)
                     {
-                        eErr = eError.XFRMR_CANCELLED;
+                        eErr = eError.ERR_HW_RCVD_ABORT;
                     }
                 }
             }
-            else if (eErr == eError.XFRMR_CANCELLED)
+            else if (eErr == eError.ERR_HW_RCVD_ABORT)
             {
-                eErr = eError.CANCEL_TEST;
+                eErr = eError.ERR_HW_RCVD_ABORT;
             }
-            if (eErr != eError.OK)
+            if (eErr != eError.ERR_NONE)
             {
                 vRecord_error(eErr);
                 m_etsTestState = eTestState.TS_FINISH;
                 vDisplay_error(eErr, false);
                 vAdd_test_status(eErr.ToString());
-                if (eErr == eError.ETHERNET_BUSY)
+                if (eErr == eError.ERR_INSTRUMENT_BUSY)
                 {
                     Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.UNDER_CONTROL_OF_ANOTHER_DEVICE) + "\n" +
-                                        Program.s_clsLang.strGet_text(eLanguageID.IF_NOT_CYCLE_POWER), eMBMsgType.Critical_Icon,
+                                        Program.s_clsLang.strGet_text(eLanguageID.IF_NOT_CYCLE_POWER), eMBMsgType.ERROR,
                                          eMBButtons.OK);
                 }
             }
-            if (eErr == eError.OK)
+            if (eErr == eError.ERR_NONE)
             {
                 m_bConnected = true;
                 if (bReadConfig)

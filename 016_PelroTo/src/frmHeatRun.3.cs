@@ -2,8 +2,6 @@ namespace PelroTo
 {
   using System.Drawing;
   using System.Windows.Forms;
-  using GraphController;
-  using clsMMath = DorroNix.clsMyMath;
   using DorroNix;
 
   /// <summary>
@@ -151,7 +149,7 @@ namespace PelroTo
     {
       this.m_uiDuration = (uint)(Program.s_clsCfg.HeatRunDuration * c_iHeatRunDurationMax);
       this.m_iNumHeatRunCycles = (int)((Program.s_clsCfg.HeatRunDuration * c_iHeatRunDurationMax) / (double)Program.s_clsCfg.HeatRunInterval);
-      if (this.m_eAutomatic != clsConfig.eHRModes.MANUAL)
+      if (this.m_eAutomatic != clsConfig.eHRModes.SEMI_AUTO_1PH)
       {
         this.m_iNumSingleReadings = 2;
       }
@@ -210,7 +208,7 @@ namespace PelroTo
       // Next tap winding needs to be selected
       if (this.m_iNumWindings <= 1)
       {
-        this.m_eAutomatic = clsConfig.eHRModes.MANUAL;
+        this.m_eAutomatic = clsConfig.eHRModes.SEMI_AUTO_1PH;
       }
 
       if (this.m_eAutomatic != clsConfig.eHRModes.AUTOMATIC)
@@ -235,7 +233,7 @@ namespace PelroTo
         else
         {
           this.m_iTestPart = 1;
-          if (this.m_eAutomatic == clsConfig.eHRModes.MANUAL)
+          if (this.m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH)
             this.vSet_heatrun_testpart(1);
           else
             vSet_heatrun_testpart(-1);     // Let the user control the selection. 
@@ -495,7 +493,7 @@ namespace PelroTo
         case eMTODataType.MRD_EXT_RH_SETTLE:
         case eMTODataType.MRD_RH_SETTLE_WINDING_2:
         case eMTODataType.MRD_EXT_RH_SETTLE_WINDING_2:
-          if (Program.s_eMTOModel == eMTOModel.M1004 && this.m_b2XWindings ==true)
+          if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 && this.m_b2XWindings ==true)
           {
             ctrl.txtbx = txtRxStability;
           }
@@ -506,7 +504,7 @@ namespace PelroTo
           break;
         case eMTODataType.MRD_EXT_RH_SETTLED:
         case eMTODataType.MRD_EXT_RH_SETTLED_WINDING_2:
-          if (Program.s_eMTOModel == eMTOModel.M1004 && this.m_b2XWindings == true)
+          if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 && this.m_b2XWindings == true)
           {
             ctrl.txtbx = txtRxStability;
             SetProp(true, 0, eControlProp.FP_BACKCOLOR_SETTLED, (Control)txtRxStability);
@@ -519,7 +517,7 @@ namespace PelroTo
           break;
         case eMTODataType.MRD_EXT_RH_NOT_SETTLED:
         case eMTODataType.MRD_EXT_RH_NOT_SETTLED_WINDING_2:
-          if (Program.s_eMTOModel == eMTOModel.M1004 && this.m_b2XWindings == true)
+          if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 && this.m_b2XWindings == true)
           {
             ctrl.txtbx = txtRxStability;
             SetProp(false, 0, eControlProp.FP_BACKCOLOR, (Control)txtRxStability);
@@ -534,7 +532,7 @@ namespace PelroTo
         case eMTODataType.MRD_EXT_RX_SETTLE:
         case eMTODataType.MRD_RX_SETTLE_WINDING_2:
         case eMTODataType.MRD_EXT_RX_SETTLE_WINDING_2:
-          if (Program.s_eMTOModel == eMTOModel.M1004 && this.m_b2HWindings == true)
+          if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 && this.m_b2HWindings == true)
           {
             ctrl.txtbx = txtRhStability;
           }
@@ -545,7 +543,7 @@ namespace PelroTo
           break;
         case eMTODataType.MRD_EXT_RX_SETTLED:
         case eMTODataType.MRD_EXT_RX_SETTLED_WINDING_2:
-          if (Program.s_eMTOModel == eMTOModel.M1004 && this.m_b2HWindings == true)
+          if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 && this.m_b2HWindings == true)
           {
             ctrl.txtbx = txtRhStability;
             SetProp(true, 0, eControlProp.FP_BACKCOLOR_SETTLED, (Control)txtRhStability);
@@ -558,7 +556,7 @@ namespace PelroTo
           break;
         case eMTODataType.MRD_EXT_RX_NOT_SETTLED:
         case eMTODataType.MRD_EXT_RX_NOT_SETTLED_WINDING_2:
-          if (Program.s_eMTOModel == eMTOModel.M1004 && this.m_b2HWindings == true)
+          if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 && this.m_b2HWindings == true)
           {
             ctrl.txtbx = txtRhStability;
             SetProp(false, 0, eControlProp.FP_BACKCOLOR, (Control)txtRhStability);
@@ -923,7 +921,7 @@ namespace PelroTo
       }
       if (kKey == Keys.Right)
       {
-        if (this.m_eSettingChg == eSettingChange.NONE)
+        if (this.m_eSettingChg == eSettingChange.None)
         {
           int iControl = 0;
           int iControlNow = this.m_iControlNow + 1;
@@ -951,7 +949,7 @@ namespace PelroTo
       }
       else if (kKey == Keys.Left)
       {
-        if (this.m_eSettingChg == eSettingChange.NONE)
+        if (this.m_eSettingChg == eSettingChange.None)
         {
           int iControl = 0;
           int iControlNow = this.m_iControlNow - 1;

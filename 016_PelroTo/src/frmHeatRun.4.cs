@@ -2,9 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using DorroNix;
-using Common;
 using MMessageBox;
-using GraphControl;
 using GraphCtrl;
 using System.Threading;
 
@@ -25,7 +23,7 @@ namespace PelroTo
     //-------------------------------------------------------------------------
     private void vProcess_test_click()
       {
-      eMBResults eRetry = eMBResults.Retry;
+      eMBResults eRetry = eMBResults.NO;
 
       m_bBlinkButton = false;
       btnTest.BackColor = m_OrgBtnBackColor;
@@ -41,41 +39,41 @@ namespace PelroTo
             vRun_thread();
             return;
             }
-        else if ((Program.m_bCancelTest == true) || (m_eMeasErr != eError.SUCCESS))
-          eRetry = eMBResults.Cancel;
+        else if ((Program.m_bCancelTest == true) || (m_eMeasErr != eError.ERR_NONE))
+          eRetry = eMBResults.YES;
         //Automatic filename
-        else if (m_eAutomatic != clsConfig.eHRModes.None)
+        else if (m_eAutomatic != clsConfig.eHRModes.NONE)
           {
 
           //24APR18 this allows resuming auto save after manually saving a file
           if (m_bStopTest == true)
             {
-            eRetry = eMBResults.Cancel;
+            eRetry = eMBResults.YES;
             }
           //13APR22 SCNBP-575, make sure we get all three phases
-          else if ((m_iNumPhasesTested == 3) || (m_eAutomatic == clsConfig.eHRModes.Manual))
-            eRetry = eMBResults.Cancel;
+          else if ((m_iNumPhasesTested == 3) || (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH))
+            eRetry = eMBResults.YES;
           //30SEP22 SCNBP-687, use array instead, as that is the only way to now to see if a phase has been tested.
           //as we can have a mixture of automatic file name (which increments the count) and manual (which doesn't)
           else if (m_bPhasesTested[m_iTestPart - 1] == true)
             {
-            Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.PHASE_ALREADY_TESTED), eMBMsgType.ExclamationYN, eMBButtons.Ok);
+            Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.PHASE_ALREADY_TESTED), eMBMsgType.WARNING, eMBButtons.OK);
             }
           else if (m_iNumPhasesTested == 1)
             {
-            eRetry = Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.QUES_CONN_TO_TEST), eMBMsgType.Question, eMBButtons.TwoD);
+            eRetry = Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.QUES_CONN_TO_TEST), eMBMsgType.CONFIRM, eMBButtons.YES_NO);
             }
           else if (m_iNumPhasesTested == 2)
             {
-            eRetry = eMBResults.Cancel;
+            eRetry = eMBResults.YES;
             }
         }
         else
           {
-          eRetry = eMBResults.Cancel;
+          eRetry = eMBResults.YES;
           }
 
-        if (eRetry == eMBResults.Cancel)
+        if (eRetry == eMBResults.YES)
           {
           //12DEC18 SCNBP-158
           vTest();
@@ -382,9 +380,9 @@ namespace PelroTo
             Program.m_bCancelTest = false;
             eRetCode = Program.clsFnc.iDischarge();
             // If we were unable to discharge, then display that.
-            if (eRetCode == eError.SUCCESS)
+            if (eRetCode == eError.ERR_NONE)
               {
-              vDisplay_form_data(eError.ABORTED.ToString(), eMTODataType.MRD_STATUS);
+              vDisplay_form_data(eError.ERR_HW_RCVD_ABORT.ToString(), eMTODataType.MRD_STATUS);
 
               if (timerBlink.Enabled == true)
                 {
@@ -401,7 +399,7 @@ namespace PelroTo
             {
             // Assume FW performed auto-discharge
 
-            vDisplay_form_data(eError.ABORTED.ToString(), eMTODataType.MRD_STATUS);
+            vDisplay_form_data(eError.ERR_HW_RCVD_ABORT.ToString(), eMTODataType.MRD_STATUS);
 
             if (timerBlink.Enabled == true)
               {
@@ -448,7 +446,7 @@ namespace PelroTo
       if (m_clsDF.bWrite() == false)
         {
         // Show error, continue testing.
-        Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.ExclamationYN, eMBButtons.Ok);
+        Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.WARNING, eMBButtons.OK);
         }
       }
 
@@ -641,7 +639,7 @@ namespace PelroTo
           {
           if (m_clsMeasRes.m_bMeasureResistance == true)
             {
-            if ((Program.s_eMTOModel == eMTOType.MTO_1004) && (m_b2XWindings == true))
+            if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && (m_b2XWindings == true))
               {
               vCalc_display_resistance(eMTODataType.MRD_RX, e.m_dData);
               }
@@ -674,7 +672,7 @@ namespace PelroTo
             {
             strValue = strFmt_stability(true, e.m_dData, e.m_strData);
 
-            if ((Program.s_eMTOModel == eMTOType.MTO_1004) && (m_b2XWindings == true))
+            if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && (m_b2XWindings == true))
               {
               txt = txtRxStability;
 
@@ -737,11 +735,11 @@ namespace PelroTo
           {
           if (m_clsMeasRes.m_bMeasureResistance == true)
             {
-            if ((Program.s_eMTOModel == eMTOType.MTO_1004) && (m_b2HWindings == true))
+            if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && (m_b2HWindings == true))
               {
               vCalc_display_resistance(eMTODataType.MRD_RH_WINDING_2, e.m_dData);
               }
-            else if ((Program.s_eMTOModel == eMTOType.MTO_1004) && (m_b2XWindings == true))
+            else if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && (m_b2XWindings == true))
               {
               vCalc_display_resistance(eMTODataType.MRD_RX_WINDING_2, e.m_dData);
               }
@@ -775,7 +773,7 @@ namespace PelroTo
             {
             strValue = strFmt_stability(false, e.m_dData, e.m_strData);
 
-            if ((Program.s_eMTOModel == eMTOType.MTO_1004) && (m_b2HWindings == true))
+            if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && (m_b2HWindings == true))
               {
               txt = txtRhStability;
 
@@ -883,7 +881,7 @@ namespace PelroTo
           }
         case eActiveLabel.AL_VH:
           {
-          if ((Program.s_eMTOModel == eMTOType.MTO_1004) && (m_b2XWindings == true))
+          if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && (m_b2XWindings == true))
             {
             if ((m_iTestPart == 1) && (m_clsCF.m_strHWinding != ""))
               {
@@ -938,7 +936,7 @@ namespace PelroTo
           }
         case eActiveLabel.AL_VX:
           {
-          if ((Program.s_eMTOModel == eMTOType.MTO_1004) && (m_b2HWindings == true))
+          if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && (m_b2HWindings == true))
             {
             if ((m_iTestPartWinding2 == 1) && (m_clsCF.m_strXWinding != ""))
               {
@@ -958,7 +956,7 @@ namespace PelroTo
             else
               iActive = 0;
             }
-          else if ((Program.s_eMTOModel == eMTOType.MTO_1004) && (m_b2XWindings == true))
+          else if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && (m_b2XWindings == true))
             {
             if ((m_iTestPartWinding2 == 1) && (m_clsCF.m_strXWinding != ""))
               {

@@ -5,8 +5,6 @@ using System.Threading;
 using System.Xml.XPath;
 using System.Xml.Schema;
 using DorroNix;
-using CChkBox;
-using MMsgBox;
 using GraphCtrl;
 
 namespace PelroTo
@@ -52,7 +50,7 @@ namespace PelroTo
                     vCalc_stability_pass_fail();
 
                     if (!m_clsDF.bWrite())
-			            Program.eShowMsgBox(m_clsDF.m_strErr, MMessageBox.eMBMsgType.MB_ERROR, MMessageBox.eMBButtons.MB_OK);
+			            Program.eShowMsgBox(m_clsDF.m_strErr, MMessageBox.eMBMsgType.ERROR, MMessageBox.eMBButtons.OK);
 
                     if (m_uiElapsedTime < (Program.s_clsCfg.HeatRunDuration * c_iHeatRunDurationMax)) 
                     {
@@ -66,7 +64,7 @@ namespace PelroTo
                         if (m_b2WindingsAtOnce)
                             m_iHRCycle++;
 
-                        if ((m_iHRCycle > m_iNumSingleReadings) || (m_eAutomatic == clsConfig.eHRModes.Single))
+                        if ((m_iHRCycle > m_iNumSingleReadings) || (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH))
                             vUpdate_display(strET);
 
                         m_iNextIntervalTime = (int)m_uiElapsedTime + Program.s_clsCfg.HeatRunInterval;
@@ -92,7 +90,7 @@ namespace PelroTo
                 {
                     vCalc_stability_pass_fail();
                     if (!m_clsDF.bWrite())
-			            Program.eShowMsgBox(m_clsDF.m_strErr, MMessageBox.eMBMsgType.MB_ERROR, MMessageBox.eMBButtons.MB_OK);
+			            Program.eShowMsgBox(m_clsDF.m_strErr, MMessageBox.eMBMsgType.ERROR, MMessageBox.eMBButtons.OK);
 
                     vGraph_data();
 
@@ -198,7 +196,7 @@ namespace PelroTo
                 }
                 if (bGooddata) 
                 {
-                    if (m_emuRH == emuResistance.RES_NONE)
+                    if (m_emuRH == clsMMath.eMeasurementUnits.NONE)
                         clsMMath.strFmt_resistance(dMeas, ref m_emuRH);
 
                     vDisplay_form_data(clsMMath.strFmt_value(dMeas, m_emuRH), eMTODataType.MRD_RH);
@@ -255,7 +253,7 @@ namespace PelroTo
                 }
                 if (bGooddata) 
                 {
-                    if (m_emuRX == emuResistance.RES_NONE)
+                    if (m_emuRX == clsMMath.eMeasurementUnits.NONE)
                         clsMMath.strFmt_resistance(dMeas, ref m_emuRX);
 
                     vDisplay_form_data(clsMMath.strFmt_value(dMeas, m_emuRX), eMTODataType.MRD_RX);
@@ -317,7 +315,7 @@ namespace PelroTo
 
             if (unChkBoxCount == 3) 
                 Program.clsTD.m_xfmrCfgData.m_bHSide = false;
-            else if ((unChkBoxCount == 2) || ( m_eAutomatic == clsConfig.eHRModes.Single))
+            else if ((unChkBoxCount == 2) || ( m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH))
                 m_bSinglePhase = true;
 
             unChkBoxCount = 0;
@@ -330,7 +328,7 @@ namespace PelroTo
 
             if (unChkBoxCount == 3) 
                 Program.clsTD.m_xfmrCfgData.m_bXSide = false;
-            else if ((unChkBoxCount == 2) || (m_eAutomatic == clsConfig.eHRModes.Single))
+            else if ((unChkBoxCount == 2) || (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH))
                 m_bSinglePhase = true;
         }
 
@@ -357,15 +355,15 @@ namespace PelroTo
             switch (ets)
          {
             case eTestState.TS_START:
-                if (((!Program.bIs_MTO250()) && (m_eAutomatic != clsConfig.eHRModes.Both))) 
+                if (((!Program.bIs_MTO250()) && (m_eAutomatic != clsConfig.eHRModes.SEMI_AUTO_3PH))) 
                     strBtnText = Program.s_clsLang.strGet_text(eLanguageID.SAVE_RESULTS_EXIT);
                 break;
             case eTestState.TS_NEXT_TEST:
-                if (((!Program.bIs_MTO250()) && (m_eAutomatic != clsConfig.eHRModes.Both))) 
+                if (((!Program.bIs_MTO250()) && (m_eAutomatic != clsConfig.eHRModes.SEMI_AUTO_3PH))) 
                     strBtnText = Program.s_clsLang.strGet_text(eLanguageID.SAVE_RESULTS_EXIT);
                 break;
             case eTestState.TS_FINISH:
-                if ((m_eAutomatic == clsConfig.eHRModes.Both) || Program.m_bCancelTest || m_bStopTest || Program.bIs_MTO250()) 
+                if ((m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_3PH) || Program.m_bCancelTest || m_bStopTest || Program.bIs_MTO250()) 
                     strBtnText = Program.s_clsLang.strGet_text(eLanguageID.SAVE_RESULTS_EXIT);
 
                 vEnable_focus_btn(btnTest);
@@ -394,7 +392,7 @@ namespace PelroTo
         
         private void vTest()
         {
-            eError eErr = eError.NO_ERRORS;
+            eError eErr = eError.ERR_NONE;
 
             vStop_resistance_measurement(true);
             while(!m_bResistanceThreadDone)
@@ -409,7 +407,7 @@ namespace PelroTo
             {
                 if ((m_bLastMeasurementComplete == true) ||
                     (Program.m_bCancelTest == true) ||
-                    (m_eMeasErr != eError.NO_ERRORS))
+                    (m_eMeasErr != eError.ERR_NONE))
                 {
                     m_bStopTimer = true;						
 
@@ -438,7 +436,7 @@ namespace PelroTo
                     {
                         vAdd_test_status("Reset registers");
                         Program.clsFnc.m_bDischargeSenseTimeOut = true;
-                        if ((eErr = Program.clsFnc.iReset_registers()) != eError.NO_ERRORS) 
+                        if ((eErr = Program.clsFnc.iReset_registers()) != eError.ERR_NONE) 
                         {
                             vAdd_test_status("Error resetting registers: " + eErr.ToString());
                         }
@@ -450,7 +448,7 @@ namespace PelroTo
                             m_clsMeasRes.m_fStartIRef              = 2.5f;
                             m_clsMeasRes.m_uIControl               = m_uIControl;
 
-                            if ((eErr = Program.clsRW.iSet_current_level(m_uIControl)) != eError.NO_ERRORS) 
+                            if ((eErr = Program.clsRW.iSet_current_level(m_uIControl)) != eError.ERR_NONE) 
                             {
                                 vRecord_error(eErr);
                                 vDisplay_error(eErr, true);
@@ -459,12 +457,12 @@ namespace PelroTo
                     }
                     Program.clsFnc.m_bDischargeSenseTimeOut = false;
 
-                    if (eErr == eError.NO_ERRORS)
+                    if (eErr == eError.ERR_NONE)
                     {
                         m_clsMeasRes.m_bSkipMeasSetup = false;
                         m_clsMeasRes.m_bSkipMeasTerm = false;
                         vSet_test_button(m_etsTestState);
-                        if (m_eAutomatic == clsConfig.eHRModes.Single)
+                        if (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH)
                         {
                             //this cause the form to close and save results
                             m_etsTestState = eTestState.TS_FINISH;
@@ -692,7 +690,7 @@ namespace PelroTo
 
         private void vGet_Relays()
         {
-            if (Program.s_eMTOType == eMTOType.SE_MTO400)
+            if (Program.s_eMTOType == eMTOType.MTO_3XX)
             {
                 vGet_relays_I();
                 vGet_volt_relays();

@@ -14,7 +14,7 @@ namespace PelroTo
             eError eErr;
 
             m_bTestingPhase = true;
-            vRecord_error(eError.ERR_NOERR);
+            vRecord_error(eError.ERR_NONE);
             SetProp(false, 0, eControlProp.FP_ENABLE, btnTest);
             if (m_etsTestState == eTestState.TS_FINISH)
             {
@@ -37,10 +37,10 @@ namespace PelroTo
             clsLibMain.s_clsSim.m_iTestPart = m_iTestPart;
             clsLibMain.s_clsSim.m_iTestPartWinding2 = m_iTestPartWinding2;
 
-            if ((m_eAutomatic == clsConfig.eHRModes.AUTOMATIC) && ((Program.s_eMTOModel == clsConfig.eMtoModel.MTO200) || (Program.s_eMTOModel == clsConfig.eMtoModel.MTO1000) || (Program.s_eMTOModel == clsConfig.eMtoModel.IDRC)))
+            if ((m_eAutomatic == clsConfig.eHRModes.AUTOMATIC) && ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_210) || (Program.s_eMTOModel == eMTOModel.MODEL_MTO_300) || (Program.s_eMTOModel == eMTOModel.MODEL_MTO_330)))
             {
                 eErr = iDo_automatic_test();
-                if (eErr == eError.ERR_NOERR)
+                if (eErr == eError.ERR_NONE)
                 {
                     if (m_clsDF.m_iErrNum == clsDataFile.c_iStartNotMade)
                     {
@@ -58,7 +58,7 @@ namespace PelroTo
                         m_clsDF.m_strActionStatus = "";
                     }
                 }
-                else if (eErr != eError.ERR_NOERR)
+                else if (eErr != eError.ERR_NONE)
                 {
                     m_clsDF.m_easStatus = clsDataFile.eActionStatus.INCOMPLETE;
                     m_clsDF.m_strActionStatus = Program.s_clsLang.strGet_text(eLanguageID.HEAT_RUN_INCOMPLETE);
@@ -69,7 +69,7 @@ namespace PelroTo
                 m_bRecordReading = false;
                 Program.clsRW.vDisable_BB4M(m_bDisableBB4M);
                 eErr = iMeasure_resistance();
-                if (!Program.m_bCancelTest && eErr == eError.ERR_NOERR && !m_bStopTest)
+                if (!Program.m_bCancelTest && eErr == eError.ERR_NONE && !m_bStopTest)
                 {
                     m_iNumPhasesTested++;
                     m_bPhasesTested[m_iTestPart - 1] = true;
@@ -87,9 +87,9 @@ namespace PelroTo
                         Program.clsTD.m_uVPosRlyIndexHWinding2 = clsMTOTestDevice.c_uNoRlyIndex;
                         Program.clsTD.m_uVNegRlyIndexHWinding2 = clsMTOTestDevice.c_uNoRlyIndex;
                     }
-                    if ((m_iNumPhasesTested < 3) && (m_eAutomatic != clsConfig.eHRModes.AUTOMATIC_ONE_TEST))
+                    if ((m_iNumPhasesTested < 3) && (m_eAutomatic != clsConfig.eHRModes.SEMI_AUTO_1PH))
                     {
-                        if ((m_iNumPhasesTested == 1) && (m_eAutomatic == clsConfig.eHRModes.SEMIAUTO))
+                        if ((m_iNumPhasesTested == 1) && (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_3PH))
                         {
                             vDisplay_next_test_msg(eLanguageID.SEL_NEXT_PHASE_FOR_TEST);
                         }
@@ -113,7 +113,7 @@ namespace PelroTo
                             vSet_heatrun_testpart(m_iTestPart);
                             vSetup_graph_key();
                         
-                            if (Program.bIs_MTO250() && (m_eAutomatic == clsConfig.eHRModes.SEMIAUTO))
+                            if (Program.bIs_MTO250() && (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_3PH))
                             {
                                 vDisplay_jumper_msgbox(m_iTestPart);
                             }
@@ -153,7 +153,7 @@ namespace PelroTo
                     }
                 }
             }
-            if (eErr != eError.ERR_NOERR)
+            if (eErr != eError.ERR_NONE)
             {
                 vCalc_stability_pass_fail();
                 tmrTestTime.Enabled = false;
@@ -164,7 +164,7 @@ namespace PelroTo
                 m_etsTestState = eTestState.TS_FINISH;
                 SetProp(false, 0, eControlProp.FP_ENABLE, btnStartRefTime);
             }
-            if ((eErr == eError.ERR_NOERR) && !Program.m_bCancelTest)
+            if ((eErr == eError.ERR_NONE) && !Program.m_bCancelTest)
             {
                 if (!Program.m_bXfrmrCharged)
                 {
@@ -213,7 +213,7 @@ namespace PelroTo
             Program.clsRW.vDisable_BB4M(m_bDisableBB4M);
             eErr = iMeasure_resistance();
 
-            if ((eErr == eError.ERR_NOERR) && !m_bStopTest)
+            if ((eErr == eError.ERR_NONE) && !m_bStopTest)
             {
                 m_bPhasesTested[m_iTestPart - 1] = true;
 
@@ -258,7 +258,7 @@ namespace PelroTo
                     vGet_Relays();
                     Program.clsRW.vDisable_BB4M(m_bDisableBB4M);
                     eErr = iMeasure_resistance();
-                    if ((eErr == eError.ERR_NOERR) && !m_bStopTest)
+                    if ((eErr == eError.ERR_NONE) && !m_bStopTest)
                     {
                         m_bPhasesTested[m_iTestPart - 1] = true;
                         m_iTestPart = clsMTOTestDevice.MAIN_BUSHINGS;
@@ -305,7 +305,7 @@ namespace PelroTo
                         m_bResistanceSettled = true;
                     }
                 }
-                else if ((m_eAutomatic == clsConfig.eHRModes.SEMIAUTO) && (m_iNumPhasesTested < 2))
+                else if ((m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_3PH) && (m_iNumPhasesTested < 2))
                 {
                     if ((txtRhStability.BackColor == c_RSettledColor) || (Program.clsTD.m_xfmrCfgData.m_bHSide == false))
                     {
@@ -330,7 +330,7 @@ namespace PelroTo
                     if (m_clsMeasRes.m_bMeasureResistance)
                     {
 
-                        if (m_eAutomatic == clsConfig.eHRModes.AUTOMATIC_ONE_TEST)
+                        if (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH)
                         {
                             if (m_iHRCycle <= m_iNumSingleReadings)
                             {
@@ -378,7 +378,7 @@ namespace PelroTo
                                     SetProp(true, 0, eControlProp.FP_ENABLE, btnRecordReadingStop);
                                 }
                             }
-                            else if (m_eAutomatic == clsConfig.eHRModes.SEMIAUTO)
+                            else if (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_3PH)
                             {
                                 if (m_iNumPhasesTested <= 1)
                                 {
@@ -428,7 +428,7 @@ namespace PelroTo
             graphCtrl1.vReset_y_offsets();
             graphCtrl1.LeftCurPos = -1;
             graphCtrl1.RightCurPos = -1;
-            graphCtrl1.ModeSet = eModeSelect.HEAT_RUN;
+            graphCtrl1.ModeSet = GraphCtrl.GraphCtrl.GRMODENAV;
             graphCtrl1.ClearData();
             graphCtrl1.Init();
             if (Program.clsTD.m_xfmrCfgData.m_bHSide == true)
@@ -804,7 +804,7 @@ namespace PelroTo
                     strNextMsg = strNextMsg.Substring(0, iOffset) + strWinding + strNextMsg.Substring(iOffset + 2);
                 }
             }
-            Program.eShowMsgBox(strNextMsg, MMessageBox.eMBMsgType.EMB_INFORMATION, MMessageBox.eMBButtons.EMB_OK);
+            Program.eShowMsgBox(strNextMsg, MMessageBox.eMBMsgType.INFO, MMessageBox.eMBButtons.OK);
         }
         private void timerButtonBlink_Tick(object sender, EventArgs e)
         {
@@ -849,7 +849,7 @@ namespace PelroTo
 
             if(btn == btnStartRefTime)
             {
-                if (m_eSettingChg == clsConfig.eHRStable.AUTO)
+                if (m_eSettingChg == eSettingChange.None)
                 {
                     bEnableBtn = true;
                 }

@@ -142,7 +142,7 @@ namespace PelroTo
 
             // setting the starting tests and updating the various variables
 
-            if (m_eAutomatic == clsConfig.eHRModes.ANSI)
+            if (m_eAutomatic == clsConfig.eHRModes.AUTOMATIC)
             {
                 if (m_iHRCycle == 1)
                 {
@@ -162,7 +162,7 @@ namespace PelroTo
                     m_iNumPhasesTested = 2;
                 }
             }
-            else if (m_eAutomatic == clsConfig.eHRModes.IEC)
+            else if (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_3PH)
             {
                 // have to check these to make sure they have been run
                 // who knows where it got stopped
@@ -272,15 +272,15 @@ namespace PelroTo
             else
                 iErr = m_clsMeasRes.iMeasure();
 
-            if (iErr == eError.INDUCTIVE)
+            if (iErr == eError.ERR_HW_I_BRK_B4_MAKE)
             {
                 m_bGotBreakBeforeMake = true;
 
-                Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.LE_UNTESTED);
+                Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.OFF);
             }
-            else if (Program.m_bCancelTest && iErr != eError.ABORTED)
+            else if (Program.m_bCancelTest && iErr != eError.ERR_HW_RCVD_ABORT)
             {
-                iErr = eError.TEST_CANCELLED;
+                iErr = eError.ERR_HW_RCVD_ABORT;
             }
 
             return iErr;
@@ -317,7 +317,7 @@ namespace PelroTo
                 m_ProcessRun.StartInfo.WorkingDirectory = System.Environment.CurrentDirectory;
                 m_ProcessRun.StartInfo.FileName = ".\\MTOPerformanceSetup.exe";
                 m_ProcessRun.StartInfo.Arguments = Program.s_strCmdDataFilePath;
-                if ((int)Program.s_eMTOModel == (int)clsMTOFile.eMTOModel.MWA1005)
+                if ((int)Program.s_eMTOModel == (int)eMTOModel.MODEL_MWA)
                     m_ProcessRun.StartInfo.Arguments += " -MWA -On";
 
                 try
@@ -333,7 +333,7 @@ namespace PelroTo
 
                     String sMsg = Program.s_clsLang.strGet_text(eLanguageID.FAILED_START_PERFORMANCE_SETUP)
                         + "\n" + e.Message;
-                    Program.eShowMsgBox(sMsg, eMBMsgType.ERROR_MSG, eMBButtons.OK);
+                    Program.eShowMsgBox(sMsg, eMBMsgType.ERROR, eMBButtons.OK);
 
                     m_bPauseIdleLoop = false;
                 }
@@ -490,7 +490,7 @@ namespace PelroTo
             if (bInterLock == false)
                 return;
 
-            if (Program.s_eMTOType == eMTOType.DUAL || Program.s_eMTOType == eMTOType.MULTI)
+            if (Program.s_eMTOType == eMTOType.MTO_250)
             {
                 string strCurrent = "";
                 string strVoltage1 = "";

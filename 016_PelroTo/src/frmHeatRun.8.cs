@@ -189,17 +189,17 @@ namespace PelroTo
                 {
                     // Set info error first, so proper info processed. 
                     
-                    m_clsCF.m_eHRAutomatic = clsConfig.eHRModes.HR_MODES_AUTO;
+                    m_clsCF.m_eHRAutomatic = clsConfig.eHRModes.AUTOMATIC;
                     m_clsCF.m_bSettErrHRAutomatic = true;
                 }
                 Program.s_clsCfg.m_eHRAutomatic = m_clsCF.m_eHRAutomatic;
                 m_eAutomatic = m_clsCF.m_eHRAutomatic;
 
-                if (m_clsCF.m_eHRAutomatic == clsConfig.eHRModes.HR_MODES_AUTO)
+                if (m_clsCF.m_eHRAutomatic == clsConfig.eHRModes.AUTOMATIC)
                 {
                     btnRecordMode.Text = Program.s_clsLang.strGet_text(eLanguageID.HR_AUTOMATIC);
                 }
-                else if (m_clsCF.m_eHRAutomatic == clsConfig.eHRModes.HR_MODES_MAN1)
+                else if (m_clsCF.m_eHRAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH)
                 {
                     btnRecordMode.Text = Program.s_clsLang.strGet_text(eLanguageID.HR_MANUAL_1_PHASE);
                 }
@@ -315,7 +315,7 @@ namespace PelroTo
                 {
                     strMsg = strMsg + "\n" + Program.s_clsLang.strGet_text(eLanguageID.MODE);
                 }
-                Program.eShowMsgBox(strMsg, eMBMsgType.MB_TYPE_WARN, eMBButtons.MB_BTNS_OK);
+                Program.eShowMsgBox(strMsg, eMBMsgType.WARNING, eMBButtons.OK);
             }
         }
 
@@ -434,17 +434,17 @@ namespace PelroTo
 
                         if (ctrl.SelIndex == 0)
                         {
-                            m_clsCF.m_eHRAutomatic = clsConfig.eHRModes.HR_MODES_AUTO;
+                            m_clsCF.m_eHRAutomatic = clsConfig.eHRModes.AUTOMATIC;
                             btnRecordMode.Text = Program.s_clsLang.strGet_text(eLanguageID.HR_AUTOMATIC);
                         }
                         else if (ctrl.SelIndex == 1)
                         {
-                            m_clsCF.m_eHRAutomatic = clsConfig.eHRModes.HR_MODES_MAN1;
+                            m_clsCF.m_eHRAutomatic = clsConfig.eHRModes.SEMI_AUTO_1PH;
                             btnRecordMode.Text = Program.s_clsLang.strGet_text(eLanguageID.HR_MANUAL_1_PHASE);
                         }
                         else
                         {
-                            m_clsCF.m_eHRAutomatic = clsConfig.eHRModes.HR_MODES_MAN3;
+                            m_clsCF.m_eHRAutomatic = clsConfig.eHRModes.SEMI_AUTO_3PH;
                             btnRecordMode.Text = Program.s_clsLang.strGet_text(eLanguageID.HR_MANUAL_3_PHASE);
                         }
 
@@ -471,7 +471,7 @@ namespace PelroTo
             e.Control.Dispose();
 
 
-            if (m_eSettingChg == eSettingChange.HeatRunMode && m_eAutomatic != clsConfig.eHRModes.HR_MODES_AUTO && m_bConfirmWinding)
+            if (m_eSettingChg == eSettingChange.HeatRunMode && m_eAutomatic != clsConfig.eHRModes.AUTOMATIC && m_bConfirmWinding)
             {
                 vDisplay_next_test_msg(eLanguageID.SEL_PHASE_FOR_TEST);
             }

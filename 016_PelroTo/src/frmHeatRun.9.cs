@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Net.NetworkInformation;
 
-using MessageBox = RENTADEX.MMessageBox;
 
 using DorroNix;
 using GraphCtrl;
@@ -113,7 +112,7 @@ namespace PelroTo
 
                 m_strRecommendedCurrentError = "";
 
-                if (Program.s_eMTOModel == eMTOModelNo.MTO_1005)
+                if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
                 {
                     strType = Program.s_clsCfg.strGet_type_attrib(Program.s_eMTOType);
                     iIndex = 0;
@@ -453,13 +452,13 @@ namespace PelroTo
                 strItems[0] = Program.s_clsLang.strGet_text(eLanguageID.HR_AUTOMATIC);
                 strItems[1] = Program.s_clsLang.strGet_text(eLanguageID.HR_MANUAL_1_PHASE);
                 strItems[2] = Program.s_clsLang.strGet_text(eLanguageID.HR_MANUAL_3_PHASE);
-                if (Program.s_clsCfg.m_eHRAutomatic == clsConfig.eHRModes.eAutomatic)
+                if (Program.s_clsCfg.m_eHRAutomatic == clsConfig.eHRModes.AUTOMATIC)
                 {
                     iSel = 0;
                 }
                 else
                 {
-                    if (Program.s_clsCfg.m_eHRAutomatic == clsConfig.eHRModes.eManual1Ph)
+                    if (Program.s_clsCfg.m_eHRAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH)
                     {
                         iSel = 1;
                     }
@@ -507,7 +506,7 @@ namespace PelroTo
 
         private void vSet_auto_data_record()
         {
-            if (m_eAutomatic == clsConfig.eHRModes.eAutomatic)
+            if (m_eAutomatic == clsConfig.eHRModes.AUTOMATIC)
             {
                 m_bAutoDataRecord = true;
             }

@@ -82,7 +82,7 @@ namespace PelroTo
 	
 			if (!Program.s_clsCfg.bRead())
 			{
-				Program.eShowMsgBox(Program.s_clsCfg.m_strErr, eMBMsgType.MSG_ERROR, eMBButtons.MB_OK);
+				Program.eShowMsgBox(Program.s_clsCfg.m_strErr, eMBMsgType.ERROR, eMBButtons.OK);
 			}
 
 			Program.s_clsIO.m_iIPTransmitFirstTimeDelay = Program.s_clsCfg.m_iIPTransmitFirstTimeDelay;
@@ -151,7 +151,7 @@ namespace PelroTo
 			//
 			// Override transformer configuration and MTO hardware settings from the command file if running in simulator mode
 			//
-			if (Program.s_eMTOModel == eMTOModel.MTO_NONE)
+			if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_UNKNOWN)
 			{
 				Program.s_eMTOModel = m_clsCF.MTOModel;
 				Program.s_eMTOType = m_clsCF.MTOType;
@@ -200,7 +200,7 @@ namespace PelroTo
 
 			if (m_bSinglePhase)
 			{
-				m_eAutomatic = clsConfig.eHRModes.HR_MANUAL;
+				m_eAutomatic = clsConfig.eHRModes.SEMI_AUTO_1PH;
 			}
 
 			vDisplay_connections();
@@ -215,14 +215,14 @@ namespace PelroTo
 
 			if (!m_clsDF.bWrite())
 			{
-				Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.MSG_ERROR, eMBButtons.MB_OK);
+				Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.ERROR, eMBButtons.OK);
 			}
 
 			if (!m_clsCF.m_bHeatRunContinuation)
 			{
 				if (Program.clsXFD.bIs_auto_xfrmr(m_clsCF.m_strVectorGroup))
 				{
-					if (m_eAutomatic != clsConfig.eHRModes.HR_MANUAL)
+					if (m_eAutomatic != clsConfig.eHRModes.SEMI_AUTO_1PH)
 					{
 						m_b2HWindings = false;
 						m_b2XWindings = false;
@@ -330,7 +330,7 @@ namespace PelroTo
 			{
                 Program.clsRW.vDisable_BB4M(false);
 
-                if (Program.s_eMTOModel == eMTOModel.MTO_1004)
+                if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                 {
                     Program.s_clsIO.eSend_250_all_lamps(false);
                 }
@@ -364,11 +364,11 @@ namespace PelroTo
 
 				if (!m_clsDF.bWrite())
 				{
-					Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.MSG_ERROR, eMBButtons.MB_OK);
+					Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.ERROR, eMBButtons.OK);
 				}
 				if (!m_clsDF.bSetup_data_files())
 				{
-					Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.MSG_ERROR, eMBButtons.MB_OK);
+					Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.ERROR, eMBButtons.OK);
 				}
 			}
 
@@ -497,7 +497,7 @@ namespace PelroTo
         {
             if (!m_bBtnPressInProgress)
             {
-                if (m_eSettingChg == SettingChange.CHG_NONE)
+                if (m_eSettingChg == eSettingChange.None)
                 {
                     m_bBtnPressInProgress = true;
 
@@ -507,10 +507,10 @@ namespace PelroTo
                         m_clsDF.m_strActionStatus = Program.s_clsLang.strGet_text(eLanguageID.HEAT_RUN_INCOMPLETE);
                     }
 
-                    if (m_eMeasErr == DorroNix.eError.IO_IAM_DETECTED_OPEN_CIRCUIT || 
-                        m_eMeasErr == DorroNix.eError.IO_NO_MTO_DETECTED_FOR_IAM_TEST ||
-                        m_eMeasErr == DorroNix.eError.CLASS_CLSTCP_ETHERNET_ERROR_CONNECTION_TIMEOUT ||
-                        m_eMeasErr == DorroNix.eError.NO_REPLY)
+                    if (m_eMeasErr == DorroNix.eError.ERR_IAM || 
+                        m_eMeasErr == DorroNix.eError.ERR_UNKNOWN_MTO_MODEL ||
+                        m_eMeasErr == DorroNix.eError.ERR_TIMEOUT ||
+                        m_eMeasErr == DorroNix.eError.ERR_ETHERNET_NO_LINK)
                     {
                         ushort usT;
                         Program.s_clsIO.iSend_IAM(true, out usT);
@@ -549,25 +549,25 @@ namespace PelroTo
 
 		private void btnStartRefTime_Click(object sender, EventArgs e)
 		{
-			eMBResults tmpResult = eMBResults.MB_YES;
+			eMBResults tmpResult = eMBResults.YES;
 
 			if (!m_bBtnPressInProgress)
             {
-                if (m_eSettingChg == SettingChange.CHG_NONE)
+                if (m_eSettingChg == eSettingChange.None)
                 {
                     m_bBtnPressInProgress = true;
 
                     btnStartRefTime.BackColor = m_OrgBtnBackColor;
 
-                    if (m_eAutomatic != clsConfig.eHRModes.HR_AUTOMATIC && m_bConfirmWinding)
+                    if (m_eAutomatic != clsConfig.eHRModes.AUTOMATIC && m_bConfirmWinding)
                     {
                         tmpResult = Program.eShowMsgBox(
                             Program.s_clsLang.strGet_text(eLanguageID.QUES_CONN_TO_TEST),
-                            eMBMsgType.MSG_QUESTION,
-                            eMBButtons.MB_YES_NO);
+                            eMBMsgType.CONFIRM,
+                            eMBButtons.YES_NO);
                     }
 
-                    if (tmpResult == eMBResults.MB_YES)
+                    if (tmpResult == eMBResults.YES)
                     {
                         btnStartRefTime.BackColor = m_OrgBtnBackColor;
                         btnStartRefTime.ForeColor = Color.Black;
@@ -588,8 +588,8 @@ namespace PelroTo
                         if (!m_clsDF.bWrite())
                         {
                             Program.eShowMsgBox(m_clsDF.m_strErr,
-                                eMBMsgType.MSG_ERROR,
-                                eMBButtons.MB_OK);
+                                eMBMsgType.ERROR,
+                                eMBButtons.OK);
                         }
 
                         vEnable_focus_btn(btnTest);
@@ -639,7 +639,7 @@ namespace PelroTo
 
 		private void tmrTestTime_Tick(object sender, EventArgs e)
 		{
-			if (m_clsMeasRes.m_eErr == DorroNix.eError.NONE && 
+			if (m_clsMeasRes.m_eErr == DorroNix.eError.ERR_NONE && 
 					!Program.m_bCancelTest &&
 					!m_bStopTest)
 			{
@@ -735,7 +735,7 @@ namespace PelroTo
 
 		void vProcess_mouse_click(System.Windows.Forms.Label lbl, int iTestPart)
 		{
-			if (m_eAutomatic != clsConfig.eHRModes.HR_AUTOMATIC 
+			if (m_eAutomatic != clsConfig.eHRModes.AUTOMATIC 
                 && !m_bTestingPhase)
 			{
 				if (lbl.BackColor == m_clrLblActBackGround)
@@ -777,7 +777,7 @@ namespace PelroTo
 								case (ushort)(eTestPhase.PHASE_1 | eTestPhase.PHASE_3):
 								case (ushort)(eTestPhase.PHASE_2 | eTestPhase.PHASE_3):
 								{
-									Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.DESELECT_WINDING), eMBMsgType.MSG_ERROR, eMBButtons.MB_OK);
+									Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.DESELECT_WINDING), eMBMsgType.ERROR, eMBButtons.OK);
 									return;
 								}
 								default:
@@ -845,7 +845,7 @@ namespace PelroTo
 								m_iTestPart = iTestPart;
 							}
 
-							if (m_eAutomatic == clsConfig.eHRModes.HR_MANUAL)
+							if (m_eAutomatic == clsConfig.eHRModes.SEMI_AUTO_1PH)
 							{
 								vSet_heatrun_testpart(m_iTestPart);
 								vSetup_graph_key();
@@ -875,7 +875,7 @@ namespace PelroTo
 						}
 						else
 						{
-							Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.PHASE_ALREADY_TESTED), eMBMsgType.MSG_ERROR, eMBButtons.MB_OK);
+							Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.PHASE_ALREADY_TESTED), eMBMsgType.ERROR, eMBButtons.OK);
 						}
 					}
 				}

@@ -6,7 +6,6 @@ using Microsoft.Win32;
 using System.IO.Ports;
 using System.Xml.Serialization;
 using DorroNix;
-using CtrlChkBox16;
 
 namespace PelroTo {
 	public partial class frmHeatRun : System.Windows.Forms.Form {
