@@ -257,6 +257,21 @@ namespace DorroNix
         {
             eError eErr = eError.ERR_NONE;
 
+            // The instrument's reply time against the config's limit; the simulator answers by its number
+            if (clsLibMain.s_clsSim.m_iSimulate == 0)
+            {
+                m_strIPAddr = strIPAddr;
+                vTime_enet_msgs(m_clsCfg.m_uiMaxEnetRespTime);
+                if (m_uiAvgTimePerMsg > m_clsCfg.m_uiMaxEnetRespTime)
+                {
+                    eErr = eError.ERR_ENET_MSGS_TOO_SLOW;
+                }
+            }
+            else if (clsLibMain.s_clsSim.m_iSimulate == (int)clsSimulate.eSimulateNumbers.SIM_NUM_ENET_MSGS_TOO_SLOW)
+            {
+                eErr = eError.ERR_ENET_MSGS_TOO_SLOW;
+            }
+
             return eErr;
         }
 
