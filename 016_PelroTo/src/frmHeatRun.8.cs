@@ -106,6 +106,7 @@ namespace PelroTo
                     m_clsCF.m_bSettErrResTimLim = true;
                 }
                 Program.s_clsCfg.m_uiResTimLim = m_clsCF.m_uiResTimLim;
+                Program.s_clsCfg.m_uiResTimLimMSec = Program.s_clsCfg.m_uiResTimLim * 1000;
             }
 
             Program.s_clsCfg.m_bLastDigitPct = m_clsCF.m_bLastDigitPct;
