@@ -29,7 +29,8 @@ namespace Tests
             "<HWinding>H2-H3</HWinding><HWinding>H3-H1</HWinding><XWinding>X1-X0</XWinding><XWinding>X2-X0</XWinding>" +
             "<XWinding>X3-X0</XWinding></Data></MTOCommand>";
         // a two-minute heat run needs the config's shortest duration lowered
-        private const string c_strCfg = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><MTO3xx><HeatRunDurationMin>1</HeatRunDurationMin></MTO3xx>";
+        private const string c_strCfg = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><MTO3xx><HeatRunDuration>10</HeatRunDuration>" +
+            "<HeatRunInterval>15</HeatRunInterval><Automatic>AUTOMATIC</Automatic><HeatRunDurationMin>1</HeatRunDurationMin></MTO3xx>";
 
         protected readonly string m_strDir = Path.Combine(Path.GetTempPath(), "hr" + Guid.NewGuid().ToString("N"));
         protected frmHeatRun m_frm;
