@@ -223,5 +223,27 @@ namespace Tests
             Assert.Contains("V2+ gets attached to X1\nV2- gets attached to X0", strLeads);
             Assert.Contains("I+ gets attached to H1      Jumper H2 to X1\nI- gets attached to X0", strLeads);
         }
+
+        [Fact]
+        public void TheConnectChecksReplyTimeAgainstTheConfigsLimit()
+        {
+            // the check the form's connect runs, against the instrument's web server (stand-in)
+            MTOWebServer.clsMTOWebServer srv = new MTOWebServer.clsMTOWebServer();
+            int iPort = srv.iStart(0);
+            try
+            {
+                clsConfig cfg = new clsConfig();
+                cfg.m_iPort = iPort;
+                clsCheckEthernet ce = new clsCheckEthernet(cfg);
+                Assert.Equal(eError.ERR_NONE, ce.eCheck_enet_resp_time("127.0.0.1"));
+                srv.m_iDelayMs = 60;
+                Assert.Equal(eError.ERR_ENET_MSGS_TOO_SLOW, ce.eCheck_enet_resp_time("127.0.0.1"));
+                Assert.True(ce.AvgTimePerMsg > cfg.m_uiMaxEnetRespTime);
+            }
+            finally
+            {
+                srv.vStop();
+            }
+        }
     }
 }
