@@ -259,7 +259,7 @@ namespace PelneRix
             return (Base);
         }
 
-        public static double VerifyDoubleIsNotNaN(double d, double Default)
+        public static double VerifyDoubleIsNotNaN(double d, double Default = 0)
         {
             if(double.IsNaN(d))
             {

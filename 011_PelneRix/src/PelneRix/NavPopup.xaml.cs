@@ -15,7 +15,7 @@ namespace PelneRix
             homeClicked = homeClickedAction;
             if (OwnerIn == null)
             {
-                OwnerIn = App.Current.MainWindow;
+                OwnerIn = Application.Current.MainWindow;
             }
             Owner = OwnerIn;
             Left = Owner.Left + leftInOwnerOffSet;

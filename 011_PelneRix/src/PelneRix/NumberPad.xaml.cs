@@ -21,7 +21,7 @@ namespace PelneRix
             {
                 Owner = win;
             }
-            else if (App.Current != null)
+            else if (Application.Current != null)
             {
                 Owner = mg.GetActiveWindow();
             }

@@ -739,7 +739,7 @@ namespace PelneRix
         private int _TimeoutCounter;
 
         private readonly object LockDeviceMessage = new object();
-        private readonly IPEndPoint IPEndPoint_1 = new IPEndPoint(IPAddress.Broadcast, 8001);
+        private readonly IPEndPoint IPEndPoint_1 = new IPEndPoint(IPAddress.Parse(Properties.Settings.Default.DeviceSearchAddress), 8001);
         private readonly List<UdpClient> UDP_ClientList = new List<UdpClient>();
         private readonly List<string> _FilterList;
         public MsUdpScanner(List<string> filterList, int port = 8001)

@@ -75,7 +75,7 @@ namespace PelneRix
                             {
                                 // The TagValue is created here from the control because none was
                                 // found in its variable list.
-                                ret = TagValueConverter.GetTagValue(Tag, (Control)parent, create: true);
+                                ret = TagValueConverter.GetTagValue(Tag, (Control)parent, bAdd: true);
                             }
                             if (ret != null)
                             {

@@ -11,6 +11,8 @@ using Clipboard = System.Windows.Clipboard;
 
 namespace PelneRix
 {
+    using PrilelixXmlGenerator = PelneRix.PrilelixVarClasses.PrilelixXmlFolder.PrilelixXmlGenerator;
+
     public class TagMapCollection : ObservableCollection<TagMapRecord>
     {
         public string FormGUID = "";

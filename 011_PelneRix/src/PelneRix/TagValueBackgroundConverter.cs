@@ -26,7 +26,7 @@ namespace PelneRix
                     return "WHITE";
                 }
                 string ctag = control.Tag.ToString();
-                List<string> altags = TagValueConverter.ParseTag(ctag);
+                string altags = TagValueConverter.ParseTag(ctag);
                 // The third argument asks for a TagValue to be created when none exists, so the
                 // flag checks below normally run.
                 TagValue stored = TagValueConverter.GetTagValue(altags, control, true);

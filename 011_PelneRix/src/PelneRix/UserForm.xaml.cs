@@ -16,13 +16,11 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Xml;
-using PelneRix.Common.Communications.Interfaces;
 using PrilelixXmlGenerator.Common;
 using PrilelixXmlGenerator.Xml.Header;
 using PrilelixXmlGenerator.Xml.Vars;
 using static PrilelixXmlGenerator.Common.CmnFunctions;
 using PelneRix.PrilelixVarClasses.PrilelixXmlFolder;
-using PelneRix.Common.Communications;
 namespace PelneRix
 {
     public partial class UserForm : System.Windows.Controls.UserControl

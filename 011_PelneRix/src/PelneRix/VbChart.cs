@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Syncfusion.Windows.Shared;
 using System.Runtime.InteropServices;
 
 namespace PelneRix

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Syncfusion.Windows.Shared;
 using System.Runtime.InteropServices;
 
 namespace PelneRix

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Syncfusion.Windows.Shared;
 using System.Runtime.InteropServices;
 
 namespace PelneRix

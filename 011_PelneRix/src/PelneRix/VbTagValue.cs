@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Syncfusion.Windows.Shared;
 using System.Runtime.InteropServices;
 
 namespace PelneRix

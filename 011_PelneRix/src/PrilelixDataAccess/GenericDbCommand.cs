@@ -10,7 +10,7 @@ namespace PrilelixDataAccess
 
         public static DbCommand GetNewCommand()
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbCommand();
             else
                 return new SqlCommand();
@@ -19,7 +19,7 @@ namespace PrilelixDataAccess
 
         public static DbCommand GetNewCommand(string cmdText)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbCommand(cmdText);
             else
                 return new SqlCommand(cmdText);
@@ -28,7 +28,7 @@ namespace PrilelixDataAccess
 
         public static DbCommand GetNewCommand(string cmdText, DbConnection connection)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbCommand(cmdText, (OleDbConnection)connection);
             else
                 return new SqlCommand(cmdText, (SqlConnection)connection);
@@ -36,7 +36,7 @@ namespace PrilelixDataAccess
 
         public static DbCommand GetNewCommand(string commandString, DbConnection connection, DbTransaction transaction)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbCommand(commandString, (OleDbConnection)connection, (OleDbTransaction)transaction);
             else
                 return new SqlCommand(commandString, (SqlConnection)connection, (SqlTransaction)transaction);
@@ -47,7 +47,7 @@ namespace PrilelixDataAccess
 
         public static DbCommand[] GetNewCommandCollection(int size)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbCommand[size];
             else
                 return new SqlCommand[size];

@@ -10,7 +10,7 @@ namespace PrilelixDataAccess
         public static DbConnection GetNewConnection()
         {
 
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbConnection();
             else
                 return new SqlConnection();
@@ -19,7 +19,7 @@ namespace PrilelixDataAccess
         public static DbConnection GetNewConnection(string ConnectionString)
         {
 
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbConnection(ConnectionString);
             else
                 return new SqlConnection(ConnectionString);
@@ -27,7 +27,7 @@ namespace PrilelixDataAccess
 
         public static string GetDefaultConnectionString()
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return "Provider=Microsoft.Jet.OLEDB.4.0;Persist Security Info=False;Jet OLEDB:Database Password=DB_PASSWORD_PLACEHOLDER;";
             else
                 return "Persist Security Info=True;User ID=raldavo;Password=DB_PASSWORD_PLACEHOLDER";

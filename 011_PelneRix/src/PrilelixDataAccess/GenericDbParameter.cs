@@ -12,7 +12,7 @@ namespace PrilelixDataAccess
 
         public static DbParameter GetNewParameter()
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbParameter();
             else
                 return new SqlParameter();
@@ -20,7 +20,7 @@ namespace PrilelixDataAccess
 
         public static DbParameter GetNewParameter(string name, object Value)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbParameter(name, Value);
             else
                 return new SqlParameter(name, Value);
@@ -28,7 +28,7 @@ namespace PrilelixDataAccess
 
         public static DbParameter GetNewParameter(string name, System.Data.DbType dbType)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbParameter(name, GetOleDbType(dbType));
             else
                 return new SqlParameter(name, GetSqlDbType(dbType));
@@ -36,7 +36,7 @@ namespace PrilelixDataAccess
 
         public static DbParameter GetNewParameter(string name, System.Data.DbType dbType, int size)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbParameter(name, GetOleDbType(dbType), size);
             else
                 return new SqlParameter(name, GetSqlDbType(dbType), size);
@@ -44,7 +44,7 @@ namespace PrilelixDataAccess
 
         public static DbParameter GetNewParameter(string name, System.Data.DbType dbType, int size, string srcColumn)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbParameter(name, GetOleDbType(dbType), size, srcColumn);
             else
                 return new SqlParameter(name, GetSqlDbType(dbType), size, srcColumn);
@@ -52,7 +52,7 @@ namespace PrilelixDataAccess
 
         public static DbParameter GetNewParameter(string parameterName, System.Data.DbType dbType, int size, ParameterDirection direction, bool isNullable, byte precision, byte scale, string srcColumn, DataRowVersion srcVersion, object value)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbParameter(parameterName, GetOleDbType(dbType), size, direction, isNullable, precision, scale, srcColumn, srcVersion, value);
             else
                 return new SqlParameter(parameterName, GetSqlDbType(dbType), size, direction, isNullable, precision, scale, srcColumn, srcVersion, value);
@@ -60,7 +60,7 @@ namespace PrilelixDataAccess
 
         public static DbParameter GetNewParameter(string parameterName, System.Data.DbType dbType, int size, ParameterDirection direction, byte precision, byte scale, string sourceColumn, DataRowVersion sourceVersion, bool sourceColumnNullMapping, object value, string xmlSchemaCollectionDatabase, string xmlSchemaCollectionOwningSchema, string xmlSchemaCollectionName)
         {
-            if (DbProperties.Class == DbType.Access)
+            if (DbProperties.Class == DbClass.OleDb)
                 return new OleDbParameter(parameterName, GetOleDbType(dbType), size, direction, precision, scale, sourceColumn, sourceVersion, sourceColumnNullMapping, value);
             else
                 return new SqlParameter(parameterName, GetSqlDbType(dbType), size, direction, precision, scale, sourceColumn, sourceVersion, sourceColumnNullMapping, value, xmlSchemaCollectionDatabase, xmlSchemaCollectionOwningSchema, xmlSchemaCollectionName);

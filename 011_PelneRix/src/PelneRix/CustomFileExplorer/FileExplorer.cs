@@ -95,7 +95,7 @@ namespace PelneRix.CustomFileExplorer
             {
                 var local = new DriveInfo(folderInformation[0].DirectoryInformation.Root.FullName);
                 var freeMbLocal = local.AvailableFreeSpace / 1000000;
-                this.MainDriveLabel.Content = string.Format("{0} ({1:N1}MB available)", Resources.CustomFileExplorer_DeviceStorage_Label, freeMbLocal);
+                this.MainDriveLabel.Content = string.Format("{0} ({1:N1}MB available)", Properties.Resources.CustomFileExplorer_DeviceStorage_Label, freeMbLocal);
             }
         }
 
@@ -255,7 +255,7 @@ namespace PelneRix.CustomFileExplorer
 
                     //Set Headers
                     var headers = new List<string>(localTextFile.Header.Split(localTextFile.SepIs));
-                    headers.Insert(0, Resources.SpreedSheetHeadersLineNumber);
+                    headers.Insert(0, Properties.Resources.SpreedSheetHeadersLineNumber);
 
                     for (var i = 0; i < headers.Count; i++)
                     {
@@ -544,7 +544,7 @@ namespace PelneRix.CustomFileExplorer
             }
             else
             {
-                this.ExternalLable.Text = Resources.CustomFileExplorer_PleaseInsert;
+                this.ExternalLable.Text = Properties.Resources.CustomFileExplorer_PleaseInsert;
                 this.ExternalListView.ItemsSource = null;
             }
         }
@@ -648,7 +648,7 @@ namespace PelneRix.CustomFileExplorer
             if (File.Exists(this.DeviceSelectedFileFullPath))
             {
                 var fi = new FileInfo(this.DeviceSelectedFileFullPath);
-                var deleteMessage = new YesAnNoDialogue(this.ParentWindow, Resources.CustomFileExplorer_ThisWillDelete + " " + fi.Name, Resources.CustomFileExplorer_Delete, Resources.CustomFileExplorer_Cancel, false, false);
+                var deleteMessage = new YesAnNoDialogue(this.ParentWindow, Properties.Resources.CustomFileExplorer_ThisWillDelete + " " + fi.Name, Properties.Resources.CustomFileExplorer_Delete, Properties.Resources.CustomFileExplorer_Cancel, false, false);
                 deleteMessage.ShowDialog();
                 if (deleteMessage.IsYes)
                 {
@@ -704,13 +704,13 @@ namespace PelneRix.CustomFileExplorer
                     var destination = Path.Combine(this.ExternalSelectedFolderPath.FullName, fileName.Name);
                     if (File.Exists(destination))
                     {
-                        var overWrite = new YesAnNoDialogue(this.ParentWindow, Resources.CustomFileExplorer_ThereIsAlready, Resources.CustomFileExplorer_Replace, Resources.CustomFileExplorer_Cancel, false, false);
+                        var overWrite = new YesAnNoDialogue(this.ParentWindow, Properties.Resources.CustomFileExplorer_ThereIsAlready, Properties.Resources.CustomFileExplorer_Replace, Properties.Resources.CustomFileExplorer_Cancel, false, false);
                         overWrite.ShowDialog();
                         goForIt = overWrite.IsYes;
                     }
                     if (goForIt)
                     {
-                        this.displayMessageDlg = new YesAnNoDialogue(this.ParentWindow, Resources.CustomFileExplorer_PleaseNoRemove, "Ok", "", true, false);
+                        this.displayMessageDlg = new YesAnNoDialogue(this.ParentWindow, Properties.Resources.CustomFileExplorer_PleaseNoRemove, "Ok", "", true, false);
 
                         this.displayMessageDlg.Show();
                         Task.Run(() =>
@@ -747,13 +747,13 @@ namespace PelneRix.CustomFileExplorer
                     var destination = Path.Combine(this.CurrentTab.FullName, fileName.Name);
                     if (File.Exists(destination))
                     {
-                        var overWrite = new YesAnNoDialogue(this.ParentWindow, Resources.CustomFileExplorer_ThereIsAlready, Resources.CustomFileExplorer_Replace, Resources.CustomFileExplorer_Cancel, false, false);
+                        var overWrite = new YesAnNoDialogue(this.ParentWindow, Properties.Resources.CustomFileExplorer_ThereIsAlready, Properties.Resources.CustomFileExplorer_Replace, Properties.Resources.CustomFileExplorer_Cancel, false, false);
                         overWrite.ShowDialog();
                         goForIt = overWrite.IsYes;
                     }
                     if (goForIt)
                     {
-                        this.displayMessageDlg = new YesAnNoDialogue(this.ParentWindow, Resources.CustomFileExplorer_PleaseNoRemove, "Ok", "", true, false);
+                        this.displayMessageDlg = new YesAnNoDialogue(this.ParentWindow, Properties.Resources.CustomFileExplorer_PleaseNoRemove, "Ok", "", true, false);
                         this.displayMessageDlg.Show();
 
                         Task.Run(() =>
@@ -834,7 +834,7 @@ namespace PelneRix.CustomFileExplorer
             if (File.Exists(this.ExternalSelectedFilePath))
             {
                 var fi = new FileInfo(this.ExternalSelectedFilePath);
-                var deleteMessage = new YesAnNoDialogue(this.ParentWindow, Resources.CustomFileExplorer_ThisWillDelete + " " + fi.Name, Resources.CustomFileExplorer_Delete, Resources.CustomFileExplorer_Cancel, false, false);
+                var deleteMessage = new YesAnNoDialogue(this.ParentWindow, Properties.Resources.CustomFileExplorer_ThisWillDelete + " " + fi.Name, Properties.Resources.CustomFileExplorer_Delete, Properties.Resources.CustomFileExplorer_Cancel, false, false);
                 deleteMessage.ShowDialog();
                 if (deleteMessage.IsYes)
                 {

@@ -14,7 +14,7 @@ namespace PelneRix.CustomFileExplorer
     {
       InitializeComponent();
 
-      Owner = owner ?? App.Current.MainWindow;
+      Owner = owner ?? Application.Current.MainWindow;
       TextBlockYesNoQuestion.Text = questionText;
       ButtonYes.Content = yesText;
       ButtonNo.Content = noText;

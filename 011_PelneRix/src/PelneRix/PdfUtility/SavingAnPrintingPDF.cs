@@ -112,7 +112,7 @@ namespace PelneRix.PdfUtility
                 {
                     PaginateBySizeAnPageBreakAnKeepTogether(elementToUse, allNodes);
 
-                    if (SelectedMode == OutputMode.PDF)
+                    if (SelectedMode == OutputMode.SaveToPDF)
                     {
                         string tempPath = GetFileFullName(".pdf", "PDF Documents (.pdf)|*.pdf");
                         PdfDocument?.Save(tempPath);
@@ -127,7 +127,7 @@ namespace PelneRix.PdfUtility
                 {
                     switch (SelectedMode)
                     {
-                        case OutputMode.PDF:
+                        case OutputMode.SaveToPDF:
                             ExportVisualAsPdf(elementToUse);
                             break;
                         case OutputMode.Print:
@@ -639,7 +639,7 @@ namespace PelneRix.PdfUtility
 
         private void AddToQueue(FixedPage element,bool addToTop = false)
         {
-            if (SelectedMode == OutputMode.PDF)
+            if (SelectedMode == OutputMode.SaveToPDF)
             {
                 AddToPdfQueue(element, addToTop);
             }

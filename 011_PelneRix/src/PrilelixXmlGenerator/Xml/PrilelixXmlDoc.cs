@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 
-using PelneRix.PrilelixVarClasses.PrilelixXmlFolder.PrilelixXmlGenerator;
+using static PelneRix.PrilelixVarClasses.PrilelixXmlFolder.PrilelixXmlGenerator;
 using PrilelixXmlGenerator.Common;
 using PrilelixXmlGenerator.Xml.Header;
 using PrilelixXmlGenerator.Xml.Vars;

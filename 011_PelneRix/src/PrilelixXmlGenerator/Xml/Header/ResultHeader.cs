@@ -1,4 +1,4 @@
-using PelneRix.PrilelixVarClasses.PrilelixXmlFolder.PrilelixXmlGenerator;
+using static PelneRix.PrilelixVarClasses.PrilelixXmlFolder.PrilelixXmlGenerator;
 using PrilelixXmlGenerator.Xml.Vars;
 using PrilelixXmlGenerator.Xml.Vars.Array;
 using System;

@@ -1,4 +1,4 @@
-using PelneRix.PrilelixVarClasses.PrilelixXmlFolder.PrilelixXmlGenerator;
+using static PelneRix.PrilelixVarClasses.PrilelixXmlFolder.PrilelixXmlGenerator;
 using PrilelixXmlGenerator.Common;
 using System;
 
