@@ -28,7 +28,8 @@ namespace PelneRix
 
         public static int IntTryParse(this string s)
         {
-            return mg.IntTryParse(s);
+            int.TryParse(s, out int value);
+            return value;
         }
 
         public static bool IsNullOrWhiteSpace(this string s)

@@ -867,7 +867,7 @@ namespace PelneRix
             List<IPEndPoint> ipList = new List<IPEndPoint>();
             try
             {
-                IPAddress[] ipAddressList = Dns.GetHostEntry(Dns.GetHostName()).AddressList;
+                IPAddress[] ipAddressList = IPAddress.IsLoopback(IPEndPoint_1.Address) ? new[] { IPEndPoint_1.Address } : Dns.GetHostEntry(Dns.GetHostName()).AddressList;
                 foreach (IPAddress hostIp in ipAddressList)
                 {
                     if (hostIp.AddressFamily == AddressFamily.InterNetwork)

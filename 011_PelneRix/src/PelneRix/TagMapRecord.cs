@@ -139,13 +139,14 @@ namespace PelneRix
         }
 
         m_NumDecimals = null;
-        if (items.Length >= 8)
+        if (items.Length >= 9)
         {
-          m_NumDecimals = items[ndx++].IntTryParse();
+          ndx++; // ToString writes an empty field before the number of decimals
+          m_NumDecimalsStr = items[ndx++];
         }
 
         m_MapToStringList = new List<string>();
-        if (items.Length >= 9)
+        if (items.Length >= 10)
         {
           string _Map = items[ndx++];
           if (!string.IsNullOrWhiteSpace(_Map))

@@ -1,8 +1,8 @@
 /*
  * Settings of the engine, read from the host program's configuration
  * (section PelneRix.Properties.Settings). DeviceSearchAddress is where MsUdpScanner sends its
- * search for units (port 8001); on the instrument's network the host sets it to the broadcast
- * address 255.255.255.255.
+ * search for units (port 8001); a loopback address also makes it listen on loopback. On the
+ * instrument's network the host sets it to the broadcast address 255.255.255.255.
  */
 namespace PelneRix.Properties
 {
