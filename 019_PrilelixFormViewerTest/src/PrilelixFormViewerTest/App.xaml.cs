@@ -10,13 +10,13 @@ namespace PrilelixFormViewerTest
 	public partial class App : Application
 	{
 		public string ParentProcessId { get; set; }
-		Hardcodet.Wpf.TaskbarNotification.TaskbarIcon notifyIcon;
+		H.NotifyIcon.TaskbarIcon notifyIcon;
 
 		protected override void OnStartup(StartupEventArgs e)
 		{
 			base.OnStartup(e);
 			Syncfusion.Licensing.SyncfusionLicenseProvider.RegisterLicense("YOUR-SYNCFUSION-LICENSE-KEY");
-			notifyIcon = (Hardcodet.Wpf.TaskbarNotification.TaskbarIcon)FindResource("NotifyIcon");
+			notifyIcon = (H.NotifyIcon.TaskbarIcon)FindResource("NotifyIcon");
 			if (e.Args.Count() > 0)
 			{
 				ParentProcessId = e.Args[0];
