@@ -13,7 +13,7 @@ namespace Tests
     /// </summary>
     internal static class WpfTypeNames
     {
-        static AssemblyBuilder s_Assembly;
+        static AssemblyBuilder s_Assembly, s_Core;
 
         public static void Install()
         {
@@ -32,7 +32,31 @@ namespace Tests
             window.CreateType();
             module.DefineType("System.Windows.Application", TypeAttributes.Public).CreateType();
             module.DefineType("System.Windows.Controls.ProgressBar", TypeAttributes.Public).CreateType();
-            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationFramework,", StringComparison.Ordinal) ? s_Assembly : null;
+            // 011's form control, message windows and the field types of its value model
+            foreach (string name in new[] { "System.Windows.FrameworkElement", "System.Windows.Controls.Control", "System.Windows.Controls.UserControl",
+                "System.Windows.Controls.Grid", "System.Windows.Controls.Image", "System.Windows.Controls.TextBlock", "System.Windows.Controls.Button" })
+                module.DefineType(name, TypeAttributes.Public).CreateType();
+            var result = module.DefineEnum("System.Windows.MessageBoxResult", TypeAttributes.Public, typeof(int)).CreateType();
+            var box = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public);
+            var show = box.DefineMethod("Show", MethodAttributes.Public | MethodAttributes.Static, result, new[] { typeof(string) });
+            show.GetILGenerator().Emit(OpCodes.Ldc_I4_0);
+            show.GetILGenerator().Emit(OpCodes.Ret);
+            box.CreateType();
+
+            // 011's wait cursor (PresentationCore): Mouse.OverrideCursor = Cursors.Wait does nothing
+            s_Core = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore, Version=4.0.0.0"), AssemblyBuilderAccess.Run);
+            var core = s_Core.DefineDynamicModule("PresentationCore");
+            var cursor = core.DefineType("System.Windows.Input.Cursor", TypeAttributes.Public).CreateType();
+            var cursors = core.DefineType("System.Windows.Input.Cursors", TypeAttributes.Public);
+            var wait = cursors.DefineMethod("get_Wait", MethodAttributes.Public | MethodAttributes.Static, cursor, Type.EmptyTypes);
+            wait.GetILGenerator().Emit(OpCodes.Ldnull);
+            wait.GetILGenerator().Emit(OpCodes.Ret);
+            cursors.CreateType();
+            var mouse = core.DefineType("System.Windows.Input.Mouse", TypeAttributes.Public);
+            mouse.DefineMethod("set_OverrideCursor", MethodAttributes.Public | MethodAttributes.Static, typeof(void), new[] { cursor }).GetILGenerator().Emit(OpCodes.Ret);
+            mouse.CreateType();
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => e.Name.StartsWith("PresentationFramework,", StringComparison.Ordinal) ? s_Assembly
+                : e.Name.StartsWith("PresentationCore,", StringComparison.Ordinal) ? s_Core : null;
         }
     }
 }

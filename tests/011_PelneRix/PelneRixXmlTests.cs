@@ -64,6 +64,30 @@ namespace Tests
         }
 
         [Fact]
+        public void OnlyPdbxmlOfTheInstrumentsDevicesIsCompatible()
+        {
+            WpfTypeNames.Install();
+            // UserForm is a WPF control: its static check is called by name
+            var check = typeof(mg).Assembly.GetType("PelneRix.UserForm").GetMethod("CheckFileCompat");
+            string dir = Path.Combine(Path.GetTempPath(), "pelnerix_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var files = new Dictionary<string, bool>();
+            foreach (var device in new[] { ("ours.pdbxml", "A2YWAAAK3U7E34Y6OFTG"), ("old.pdbxml", "{1546BFB5-2F85-4A8F-836B-9FCB955A440E}"), ("other.pdbxml", "ZZZZAAAK3U7E34Y6OFTG"), ("none.pdbxml", "") })
+            {
+                var doc = new Generator();
+                doc.SetAssetAttributesForDoc(device.Item2, "", "");
+                doc.AddDataTagVar("volts", "1", "");
+                doc.WritePrilelixXml(Path.Combine(dir, device.Item1));
+            }
+            File.WriteAllText(Path.Combine(dir, "data.csv"), "volts,1\n");
+            foreach (string file in new[] { "ours.pdbxml", "old.pdbxml", "other.pdbxml", "none.pdbxml", "data.csv" })
+                files[file] = (bool)check.Invoke(null, new object[] { Path.Combine(dir, file) });
+
+            Assert.Equal(new[] { true, true, false, false, false }, files.Values);
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void NewGuidIsTwentyBase32Characters()
         {
             var guids = Enumerable.Range(0, 50).Select(i => PrilelixGuid.NewGuid()).ToList();

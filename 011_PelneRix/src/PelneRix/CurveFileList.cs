@@ -86,6 +86,7 @@ namespace PelneRix
             {
                 //Remove any null entries.  Likely seeing this because format changed and therefore nothing there that can be read from JSON file.
                 m_Files.RemoveAll(f => f == null);
+                m_Files.ForEach(f => f.m_bFound = false); // the catalog stores m_bFound; the scan below sets it again
             }
             LoadVBFilesFromRootDirectory(rootDirectory);
             RemoveNotFoundFiles();
