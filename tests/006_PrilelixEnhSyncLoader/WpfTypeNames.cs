@@ -8,6 +8,8 @@ namespace Tests
     /// Stands in for WPF's PresentationFramework, which Mono lacks, so that 006's ClientLoader
     /// (an IClientStartup&lt;Window&gt;) and App (an Application) can be loaded: the type names
     /// they name, and empty Window members that the loader's methods call on its progress window.
+    /// 011's tests need the names of its form control, message windows and value model fields, and
+    /// a wait cursor (PresentationCore) that does nothing.
     /// Nothing of WPF runs; the tests take the silent paths, which show no window. It is built in
     /// memory, since a PresentationFramework.dll in stubs/ would be referenced by every build.
     /// </summary>
