@@ -56,6 +56,9 @@ namespace Tests
         // Program.Main on the command folder, until the form idles connected to the simulator
         protected void vStart(string strMode, uint uiResTimLim = 2, string strModel = "3XX", int iSimulator = 1)
         {
+            // alone, as on the instrument PC: message boxes take the first open form as the form to
+            // drop from top-most, so forms other tests of this process left open go
+            foreach (Form frm in Application.OpenForms.Cast<Form>().ToArray()) frm.Dispose();
             File.WriteAllText(strFile("Command.xml"), string.Format(c_strCmd, strModel, iSimulator, uiResTimLim, strMode));
             File.WriteAllText(strFile("MTOConfig.xml"), c_strCfg);
             m_tmrAnswer = new System.Threading.Timer(vAnswer_dialogs, null, 200, 200);
