@@ -247,6 +247,10 @@ namespace DorroNix
     ERR_INSTRUMENT_BUSY,
     ERR_MISSING_DATA_FOR_TEST,
     ERR_SERIAL_PORT,
+    // test cable faults that the dry-out form clears with a new IAM before a test
+    TST_CBL_FLY_CNXN,
+    TST_CBL_VLTG_FBCK_WIRE,
+    TST_CBL_SURGE_FBCK_WIRE,
 
     // ********* The range 600-699 comes from the Test Box program
     ERR_TEST_I_RELAY_CURRENT = 600,

@@ -162,6 +162,9 @@ namespace PelroTo
 
 			switch (clsCF.m_strAction)
 			{
+				case clsCmdFile.c_strActionDryOut:
+					frm = new frmDryOut(clsCF);
+					break;
 				default:
 					break;
 			}

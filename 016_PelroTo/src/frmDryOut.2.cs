@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 
-using CtrlChkBox16;
 using MMessageBox;
 using GraphCtrl;
 using DorroNix;
@@ -169,7 +168,7 @@ namespace PelroTo
             clsLibMain.s_clsSim.m_iSimulate = m_clsCF.m_iSimulateMode;
             clsLibMain.s_clsSim.m_strAction = m_clsCF.m_strAction;
 
-            if (Program.s_eMTOModel == eMTOModel.MTO_INVALID)
+            if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_UNKNOWN)
             {
                 Program.s_eMTOModel = m_clsCF.MTOModel;
                 Program.s_eMTOType = m_clsCF.MTOType;
@@ -286,7 +285,7 @@ namespace PelroTo
 
             if ((Program.s_clsIO.bConnected() == true) && (Program.s_clsIO.ControllingMTO == true))
             {
-                if (Program.s_eMTOModel == eMTOModel.MTO_250)
+                if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                 {
                     //turn the test lamps off
                     Program.s_clsIO.eSend_250_all_lamps(false);
@@ -414,7 +413,7 @@ namespace PelroTo
 
         private void btnTest_Click(object sender, EventArgs e)
         {
-            if ((m_bBtnPressInProgress == false) && (m_eSettingChg == eSettingChange.SC_NONE))
+            if ((m_bBtnPressInProgress == false) && (m_eSettingChg == eSettingChange.None))
             {
                 m_bBtnPressInProgress = true;
 
@@ -427,7 +426,7 @@ namespace PelroTo
                 if ((m_eMeasErr == eError.TST_CBL_FLY_CNXN) ||
                     (m_eMeasErr == eError.TST_CBL_VLTG_FBCK_WIRE) ||
                     (m_eMeasErr == eError.TST_CBL_SURGE_FBCK_WIRE) ||
-                    (m_eMeasErr == eError.TST_INTERLOCK_MISSING))
+                    (m_eMeasErr == eError.ERR_HW_ABORT_INTERLOCK))
                 {
                     ushort uErrCnt;
                     Program.s_clsIO.iSend_IAM(true, out uErrCnt);
@@ -494,7 +493,7 @@ namespace PelroTo
             eError err;
 
             err = iConnect();
-            if (err == eError.SUCCESS)
+            if (err == eError.ERR_NONE)
             {
                 m_bConnected = true;
                 Thread.Sleep(500);
@@ -512,7 +511,7 @@ namespace PelroTo
                 vDisplay_error(err, false);
             }
 
-            if (err == eError.SUCCESS)
+            if (err == eError.ERR_NONE)
             {
                 //clear status message
                 vDisplay_status(eStatusMsgs.SM_CLEAR);
@@ -525,7 +524,7 @@ namespace PelroTo
                     vSelect_current();
                 }
 
-                if (!Program.bIs_MTO250() && m_eSettingChg == eSettingChange.SC_NONE)
+                if (!Program.bIs_MTO250() && m_eSettingChg == eSettingChange.None)
                 {
                     vEnable_buttons(true, btnTest);
                 }
@@ -542,14 +541,14 @@ namespace PelroTo
         {
             ushort uErrCntSts = 0, uErrCntVolt = 0, uErrCnt = 0;
             string strIdleDots = "";
-            eError iErr = eError.SUCCESS;
+            eError iErr = eError.ERR_NONE;
             DateTime dt1, dt2;
             uint delta;
             bool bErr = true;
             bool bInterlock = true;
             bool bFirstTimeIntlk = true;
 
-            if ((m_etsTestState == eTestState.TS_FINISH) && Program.s_clsCfg.m_bAutoPgmClose && (m_eMeasErr == eError.SUCCESS))
+            if ((m_etsTestState == eTestState.TS_FINISH) && Program.s_clsCfg.m_bAutoPgmClose && (m_eMeasErr == eError.ERR_NONE))
             {
                 this.BeginInvoke(new InvokeDelegate(this.Close));
             }
@@ -568,7 +567,7 @@ namespace PelroTo
                     {
                         if (btnWinding.Text == "")
                         {
-                            Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.SELECT_WINDING), eMBMsgType.HAND_POINT, eMBButtons.OK);
+                            Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.SELECT_WINDING), eMBMsgType.WARNING, eMBButtons.OK);
                             vSelect_winding();
                         }
 
@@ -584,8 +583,8 @@ namespace PelroTo
                                 if (bFirstTimeIntlk == true)
                                 {
                                     bFirstTimeIntlk = false;
-                                    Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING), eMBMsgType.HAND_POINT, eMBButtons.OK);
-                                    iErr = eError.TST_INTERLOCK_MISSING;
+                                    Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING), eMBMsgType.WARNING, eMBButtons.OK);
+                                    iErr = eError.ERR_HW_ABORT_INTERLOCK;
                                 }
                             }
                         }
@@ -663,8 +662,8 @@ namespace PelroTo
                                                 SetProp(false, 0, eControlProp.FP_ENABLE, btnTest);
                                                 SetProp(true, 0, eControlProp.FP_FOCUS, btnCancelTest);
                                                 bFirstTimeIntlk = false;
-                                                Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING), eMBMsgType.HAND_POINT, eMBButtons.OK);
-                                                iErr = eError.TST_INTERLOCK_MISSING;
+                                                Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING), eMBMsgType.WARNING, eMBButtons.OK);
+                                                iErr = eError.ERR_HW_ABORT_INTERLOCK;
                                             }
                                         }
                                         else
@@ -679,7 +678,7 @@ namespace PelroTo
                                                     if (btnTest.Enabled == false)
                                                     {
                                                         m_bBtnTestEnabled = true;
-                                                        if (m_eSettingChg == eSettingChange.SC_NONE) //Don't enable before the required changes are made
+                                                        if (m_eSettingChg == eSettingChange.None) //Don't enable before the required changes are made
                                                         {
                                                             if ((m_etsTestState == eTestState.TS_LAST) && (m_bBtnTestEnabled == true))
                                                             {
@@ -690,7 +689,7 @@ namespace PelroTo
                                                 }
                                             }
                                             else if ((btnTest.Enabled == false) &&
-                                                     (m_eSettingChg == eSettingChange.SC_NONE) && // Don't enable before the required changes are made.
+                                                     (m_eSettingChg == eSettingChange.None) && // Don't enable before the required changes are made.
                                                      (m_etsTestState == eTestState.TS_LAST) &&
                                                      (m_btnActiveButton == null) &&
                                                      (m_bBtnTestEnabled == true))
@@ -734,7 +733,7 @@ namespace PelroTo
                                     Application.DoEvents();
                                     if (Program.m_bCancelTest == true) break;
 
-                                    if (iErr != eError.SUCCESS)
+                                    if (iErr != eError.ERR_NONE)
                                     {
                                         strIdleDots = "";
                                         if (uErrCntSts > 3) strIdleDots = "Error from getting status. ";
@@ -809,7 +808,7 @@ namespace PelroTo
                 // if not connected, then connect
                 if (m_bConnected == false)
                 {
-                    if (iConnect() == eError.SUCCESS)
+                    if (iConnect() == eError.ERR_NONE)
                     {
                         m_bConnected = true;
                     }
@@ -821,7 +820,7 @@ namespace PelroTo
 
                 if (m_bConnected == true)
                 {
-                    if (m_etsTestState == eTestState.TS_LAST)
+                    if (m_etsTestState == eTestState.TS_START)
                     {
                         m_bResistanceThreadDone = true; // cannot get past here until test is done
                         vTest();
@@ -845,7 +844,7 @@ namespace PelroTo
 
         private eError iConnect()
         {
-            eError errCon = eError.SUCCESS;
+            eError errCon = eError.ERR_NONE;
 
             vAdd_test_status("Socket Read/write timeout: " + clsLibMain.s_iSocketTimeout.ToString());
 
@@ -863,14 +862,14 @@ namespace PelroTo
                 errCon = Program.s_clsChkEnet.eSetup_enet(m_clsCF.MTOModel, Program.s_eMTOModelInst, Program.s_clsCfg, Program.s_clsIO);
             }
 
-            if (errCon == eError.SUCCESS)
+            if (errCon == eError.ERR_NONE)
             {
                 errCon = Program.s_clsIO.iRead_FPGA_Version(out Program.s_uMTOVersion);
             }
 
             if (clsLibMain.s_clsSim.m_iSimulate == 0)   // zero must be zero, not SIMULATION
             {
-                if (errCon == eError.SUCCESS)
+                if (errCon == eError.ERR_NONE)
                 {
                     Program.vRecord_fw_version(Program.s_uMTOVersion);
                     if (Program.s_uMTOVersion >= 1281 && !Program.s_clsCfg.m_bForceIndividualCmds)

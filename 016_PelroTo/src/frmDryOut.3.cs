@@ -16,7 +16,7 @@ namespace PelroTo
 	{
         private eError iConnect_individual_cmds()
         {
-            eError eRet = eError.NONE;
+            eError eRet = eError.ERR_NONE;
             ushort uUSBVersion;
             eMTOTypeFW eMTOType;
             string strDsp;
@@ -26,7 +26,7 @@ namespace PelroTo
             bool bMultipleConnection = false;
             bool bGoToSetup = false;
 
-            if (eRet == eError.NONE)
+            if (eRet == eError.ERR_NONE)
             {
                 strDsp = lblStatus.Text;
                 for (int j = 0; j < 5; j++)
@@ -38,7 +38,7 @@ namespace PelroTo
                     }
                     if (bMultipleConnection)
                     {
-                        eRet = eError.ENET_TOO_SLOW;
+                        eRet = eError.ERR_ENET_MSGS_TOO_SLOW;
                     }
                     else if (!Program.s_clsCfg.m_bSkipPerformanceChk)
                     {
@@ -46,9 +46,9 @@ namespace PelroTo
                     }
                     else
                     {
-                        eRet = eError.NONE;
+                        eRet = eError.ERR_NONE;
                     }
-                    if (eRet == eError.NONE || eRet != eError.ENET_TOO_SLOW)
+                    if (eRet == eError.ERR_NONE || eRet != eError.ERR_ENET_MSGS_TOO_SLOW)
                     {
                         break;
                     }
@@ -62,7 +62,7 @@ namespace PelroTo
                             vRun_performance_setup_program();
                             bGoToSetup = true;
                         }
-                        eRet = eError.NONE;
+                        eRet = eError.ERR_NONE;
                         SetProp(true, 0, eControlProp.FP_ENABLE, this);
                         SetProp(true, 0, eControlProp.FP_TOP_MOST, this);
                     }
@@ -81,7 +81,7 @@ namespace PelroTo
                 {
                     strTmp = "  ";
                     bGoToSetup = false;
-                    if (Program.s_eMTOModel == eMTOModel.MTO_1005)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
                     {
                         iDots = 20;
                     }
@@ -118,7 +118,7 @@ namespace PelroTo
                     while (true)
                     {
                         eRet = Program.clsRW.iGet_ESD();
-                        if (eRet == eError.NONE)
+                        if (eRet == eError.ERR_NONE)
                         {
                             break;
                         }
@@ -141,26 +141,26 @@ namespace PelroTo
                         }
                         Thread.Sleep(1000);
                     }
-                    if (eRet == eError.NONE)
+                    if (eRet == eError.ERR_NONE)
                     {
                         eRet = Program.s_clsIO.iWho_am_i(out eMTOType);
-                        if (eMTOType != eMTOTypeFW.NO_RESPONSE)
+                        if (eMTOType != eMTOTypeFW.MTO_NONE)
                         {
-                            if (eMTOType == eMTOTypeFW.M0_ONLY || eMTOType == eMTOTypeFW.UNBOXED)
+                            if (eMTOType == eMTOTypeFW.MTO_250 || eMTOType == eMTOTypeFW.MTO_250_PC)
                             {
-                                Program.s_eMTOType = DorroNix.eMTOType.MTO_800;
-                                Program.s_eMTOModel = eMTOModel.MTO_1004;
-                                Program.s_clsIO.MTOModel = eMTOModel.MTO_1004;
+                                Program.s_eMTOType = DorroNix.eMTOType.MTO_250;
+                                Program.s_eMTOModel = eMTOModel.MODEL_MTO_250;
+                                Program.s_clsIO.MTOModel = eMTOModel.MODEL_MTO_250;
                                 eRet = Program.s_clsIO.eCheck_for_busy();
                             }
                         }
-                        if (eRet == eError.NONE)
+                        if (eRet == eError.ERR_NONE)
                         {
                             eRet = Program.s_clsIO.iRead_FPGA_Version(out uUSBVersion);
-                            if (eRet == eError.NONE)
+                            if (eRet == eError.ERR_NONE)
                             {
                                 eRet = Program.s_clsIO.iSend_IAM(false, out uUSBVersion);
-                                if (eRet == eError.NONE && !Program.m_bCancelTest)
+                                if (eRet == eError.ERR_NONE && !Program.m_bCancelTest)
                                 {
                                     Program.s_uMTOVersion = uUSBVersion;
                                     Program.vRecord_fw_version(Program.s_uMTOVersion);
@@ -180,17 +180,17 @@ namespace PelroTo
                                     vAdd_test_status("Default value, IMS1");
                                     eRet = Program.s_clsIO.iSend(788,
                                                 32, true);
-                                    if (eRet == eError.NONE && !Program.m_bCancelTest)
+                                    if (eRet == eError.ERR_NONE && !Program.m_bCancelTest)
                                     {
                                         vAdd_test_status("ADC, normal operating mode");
-                                        eRet = Program.s_clsIO.iSetADC(RegisterSelect.RS_NOP,
+                                        eRet = Program.s_clsIO.iSetADC(RegisterSelect.MODE,
                                                         7, false);
-                                        if (eRet == eError.NONE && !Program.m_bCancelTest)
+                                        if (eRet == eError.ERR_NONE && !Program.m_bCancelTest)
                                         {
                                             vAdd_test_status("Set Current control to LOW.");
 
                                             eRet = Program.clsRW.iSet_current_level(1);
-                                            if (eRet == eError.NONE &&!Program.m_bCancelTest)
+                                            if (eRet == eError.ERR_NONE &&!Program.m_bCancelTest)
                                             {
                                                 if (uUSBVersion >= 625)
                                                 {
@@ -198,13 +198,13 @@ namespace PelroTo
                                                                     Program.s_clsCfg.m_uiBkB4MkTransSens,
                                                                     Program.s_clsCfg.m_uBreakB4MakeBit);
                                                 }
-                                                if (eRet == eError.NONE && !Program.m_bCancelTest)
+                                                if (eRet == eError.ERR_NONE && !Program.m_bCancelTest)
                                                 {
                                                     vAdd_test_status("Get the calibration constants and serial number.");
                                                     eError eTempErr =
                                                                 Program.clsEEPrm.iRead(uUSBVersion);
                                                     eRet = eTempErr;
-                                                    if (eTempErr == eError.NONE || eRet == eError.EEP_INVALID_SERIAL)
+                                                    if (eTempErr == eError.ERR_NONE || eRet == eError.ERR_EEPROM_UNINITIALIZED)
                                                     {
                                                         m_clsDF.m_strSerialNumber = Program.clsEEPrm.m_strSerialNum;
                                                         vAdd_test_status("Serial Number: " + Program.clsEEPrm.m_strSerialNum);
@@ -215,12 +215,12 @@ namespace PelroTo
                                     }
                                     if (Program.m_bCancelTest)
                                     {
-                                        eRet = eError.CANCELED_BY_USER;
+                                        eRet = eError.ERR_HW_RCVD_ABORT;
                                     }
                                 }
                             }
                         }
-                        if (eRet != eError.NONE)
+                        if (eRet != eError.ERR_NONE)
                         {
                             vRecord_error(eRet);
                             m_etsTestState = eTestState.TS_FINISH;
@@ -228,13 +228,13 @@ namespace PelroTo
                             vAdd_test_status(eRet.ToString());
                         }
                     }
-                    else if (eRet == eError.CANCELED_BY_USER)
+                    else if (eRet == eError.ERR_HW_RCVD_ABORT)
                     {
-                        eRet = eError.TEST_CANCELED;
+                        eRet = eError.ERR_HW_RCVD_ABORT;
                     }
                 }
             }
-            if (eRet == eError.NONE)
+            if (eRet == eError.ERR_NONE)
             {
                 vDisplay_status(eStatusMsgs.SM_CLEAR);
                 Program.s_clsCfg.bWrite();
@@ -247,12 +247,12 @@ namespace PelroTo
             {
                 vAdd_test_status(Program.s_clsErr.strGet_error(eRet));
                 vRecord_error(eRet);
-                if (eRet == eError.MTO_UNDER_REMOTE_CONTROL)
+                if (eRet == eError.ERR_INSTRUMENT_BUSY)
                 {
                     Program.eShowMsgBox(
                                 Program.s_clsLang.strGet_text(eLanguageID.UNDER_CONTROL_OF_ANOTHER_DEVICE) + "\n" +
                                 Program.s_clsLang.strGet_text(eLanguageID.IF_NOT_CYCLE_POWER),
-                                eMBMsgType.Error, eMBButtons.Ok);
+                                eMBMsgType.ERROR, eMBButtons.OK);
                 }
             }
             vAdd_test_status("iConnect: returning: " + eRet);
@@ -261,7 +261,7 @@ namespace PelroTo
 
 		private eError iConnect_scripts()
 		{
-			eError			eRet = eError.NONE;
+			eError			eRet = eError.ERR_NONE;
 			int				iDots;
 			int				j;
 			string			strDsp;
@@ -279,7 +279,7 @@ namespace PelroTo
 			while (true)
 			{
 				eRet = Program.clsRW.iGet_ESD();
-				if(eRet == eError.NONE)
+				if(eRet == eError.ERR_NONE)
 				{
 					break;
 				}
@@ -301,41 +301,41 @@ namespace PelroTo
 				}
 				Thread.Sleep(1000);
 			}
-			if(eRet == eError.NONE)
+			if(eRet == eError.ERR_NONE)
 			{
 				vAdd_test_status("Send Who Am I.");
 				eRet = Program.s_clsIO.iWho_am_i(out eMTOType);
 				vAdd_test_status("I am = " + eMTOType);
-				if (eMTOType != eMTOTypeFW.NO_RESPONSE)
+				if (eMTOType != eMTOTypeFW.MTO_NONE)
 				{
-					if (eMTOType == eMTOTypeFW.M0_ONLY || eMTOType == eMTOTypeFW.UNBOXED)
+					if (eMTOType == eMTOTypeFW.MTO_250 || eMTOType == eMTOTypeFW.MTO_250_PC)
 					{
-						if (Program.s_eMTOType != DorroNix.eMTOType.MTO_800)
+						if (Program.s_eMTOType != DorroNix.eMTOType.MTO_250)
 						{
 							bMTOModelChanged = true;
 						}
-						Program.s_eMTOType = DorroNix.eMTOType.MTO_800;
-						Program.s_eMTOModel = eMTOModel.MTO_1004;
-						Program.s_clsIO.MTOModel = eMTOModel.MTO_1004;
+						Program.s_eMTOType = DorroNix.eMTOType.MTO_250;
+						Program.s_eMTOModel = eMTOModel.MODEL_MTO_250;
+						Program.s_clsIO.MTOModel = eMTOModel.MODEL_MTO_250;
 						vAdd_test_status("Check for busy.");
 						eRet = Program.s_clsIO.eCheck_for_busy();
 					}
 					else
 					{
-						if (eMTOType == eMTOTypeFW.MTO1_ONLY || eMTOType == eMTOTypeFW.BOXED)
+						if (eMTOType == eMTOTypeFW.MTO_3XX || eMTOType == eMTOTypeFW.MTO_210P)
 						{
-							if (Program.s_eMTOType != DorroNix.eMTOType.MTO_700)
+							if (Program.s_eMTOType != DorroNix.eMTOType.MTO_3XX)
 							{
 								bMTOModelChanged = true;
 							}
 						}
 					}
 				}
-				if (eRet == eError.NONE)
+				if (eRet == eError.ERR_NONE)
 				{
 					eRet = Program.s_clsIO.iSend_IAM(false, out uUSBVersion);
 				}
-				if (eRet == eError.NONE)
+				if (eRet == eError.ERR_NONE)
 				{
 					if (Program.bIs_MTO250())
 					{
@@ -354,12 +354,12 @@ namespace PelroTo
 					eRet = Program.s_clsIO.iInit_hardware(32,
 									uICtrl, Program.s_clsCfg.m_uiBkB4MkTransSens,
 									Program.s_clsCfg.m_uBreakB4MakeBit);
-					if (eRet == eError.NONE && !Program.m_bCancelTest)
+					if (eRet == eError.ERR_NONE && !Program.m_bCancelTest)
 					{
 						vAdd_test_status("Get the calibration constants and serial number.");
 						eError eTempErr = Program.clsEEPrm.iRead(uUSBVersion);
 						eRet = eTempErr;
-						if (eTempErr == eError.NONE || eRet == eError.EEP_INVALID_SERIAL)
+						if (eTempErr == eError.ERR_NONE || eRet == eError.ERR_EEPROM_UNINITIALIZED)
 						{
 							m_clsDF.m_strSerialNumber = Program.clsEEPrm.m_strSerialNum;
 							vAdd_test_status("Serial Number: " + Program.clsEEPrm.m_strSerialNum);
@@ -376,29 +376,29 @@ namespace PelroTo
 					}
 					if (Program.m_bCancelTest)
 					{
-						eRet = eError.CANCELED_BY_USER;
+						eRet = eError.ERR_HW_RCVD_ABORT;
 					}
 				}
 			}
-			else if(eRet == eError.CANCELED_BY_USER)
+			else if(eRet == eError.ERR_HW_RCVD_ABORT)
 			{
-				eRet = eError.TEST_CANCELED;
+				eRet = eError.ERR_HW_RCVD_ABORT;
 			}
-			if(eRet !=  eError.NONE)
+			if(eRet !=  eError.ERR_NONE)
 			{
 				vRecord_error(eRet);
 				m_etsTestState = eTestState.TS_FINISH;
 				vDisplay_error(eRet, false);
 				vAdd_test_status(eRet.ToString());
-				if (eRet == eError.MTO_UNDER_REMOTE_CONTROL)
+				if (eRet == eError.ERR_INSTRUMENT_BUSY)
 				{
 					Program.eShowMsgBox(
 								Program.s_clsLang.strGet_text(eLanguageID.UNDER_CONTROL_OF_ANOTHER_DEVICE) + "\n" +
 								Program.s_clsLang.strGet_text(eLanguageID.IF_NOT_CYCLE_POWER),
-								eMBMsgType.Error, eMBButtons.Ok);
+								eMBMsgType.ERROR, eMBButtons.OK);
 				}
 			}
-			if(eRet == eError.NONE)
+			if(eRet == eError.ERR_NONE)
 			{
 				m_bConnected = true;
 				if (bMTOModelChanged)
@@ -578,7 +578,7 @@ namespace PelroTo
 				}
 				if (bUseMsgBox)
 				{
-					Program.eShowMsgBox(strError, eMBMsgType.Error, eMBButtons.Ok);
+					Program.eShowMsgBox(strError, eMBMsgType.ERROR, eMBButtons.OK);
 				}
 				else
 				{

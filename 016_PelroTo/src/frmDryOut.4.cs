@@ -13,7 +13,7 @@ namespace PelroTo
 		{
 			if (kKey == Keys.Right)
 			{
-				if (m_eSettingChg != eSettingChange.NONE) return;
+				if (m_eSettingChg != eSettingChange.None) return;
 				for (int i = 0, iIndex = m_iControlNow + 1; i < 2; ++i, ++iIndex)
 				{
 					if (iIndex >= 2) iIndex = 0;
@@ -28,7 +28,7 @@ namespace PelroTo
 			}
 			else if (kKey == Keys.Left)
 			{
-				if (m_eSettingChg != eSettingChange.NONE) return;
+				if (m_eSettingChg != eSettingChange.None) return;
 				for (int i = 0, iIndex = m_iControlNow - 1; i < 2; ++i, --iIndex)
 				{
 					if (iIndex < 0) iIndex = 1;
@@ -75,10 +75,10 @@ namespace PelroTo
 							m_dtTRef.Year.ToString() + " " +
 							m_dtTRef.Hour.ToString("D2") + ":" + m_dtTRef.Minute.ToString("D2") + ":" + m_dtTRef.Second.ToString("D2");
 						if (m_clsDF.bWrite() == false)
-							Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.mbError, eMBButtons.mbOK);
+							Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.ERROR, eMBButtons.OK);
 						SetProp(false, 0, eControlProp.FP_ENABLE, btnTest);
 						vSet_test_button(eTestState.TS_START);
-						DorroNix.clsLog.vLog("Starting intervals");
+						clsLog.vLog("Starting intervals");
 					}
 					else
 						vTest();
@@ -129,7 +129,7 @@ namespace PelroTo
 					if (!Program.s_bUseFW)
 					{
 						Program.m_bCancelTest = false;
-						if ((eErr = Program.clsFnc.iDischarge()) == eError.NONE)
+						if ((eErr = Program.clsFnc.iDischarge()) == eError.ERR_NONE)
 						{
 							vDisplay_form_data(((eError)468).ToString(), eMTODataType.MRD_STATUS);
 
@@ -171,7 +171,7 @@ namespace PelroTo
 			}
 
 			if (!m_clsDF.bWrite() || !m_clsDF.bWrite_dryout_spreadsheet_file())
-				Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.mbError, eMBButtons.mbOK);
+				Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.ERROR, eMBButtons.OK);
 		}
 
 		public void vShow_fnc_status(object obj, MTOFncStsEventArgs e)
@@ -346,7 +346,7 @@ namespace PelroTo
 						SetPropText(dtNow.ToShortDateString() + " " + dtNow.ToLongTimeString(), this.txtDateTime);
 
 						if (m_clsDF.bWrite() == false || m_clsDF.bWrite_dryout_spreadsheet_file() == false)
-							Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.mbError, eMBButtons.mbOK);
+							Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.ERROR, eMBButtons.OK);
 
 						if (m_bGraphing == false)
 						{
@@ -548,12 +548,12 @@ namespace PelroTo
 
 		private void vTest()
 		{
-			eError eErr = eError.NONE;
+			eError eErr = eError.ERR_NONE;
 
 			vStop_resistance_measurement(true);
 			vWait_for_idle_thread();
 
-			if (m_bLastMeasurementComplete || Program.m_bCancelTest || m_eMeasErr != eError.NONE)
+			if (m_bLastMeasurementComplete || Program.m_bCancelTest || m_eMeasErr != eError.ERR_NONE)
 			{
 				tmrTestTime.Enabled = false;
 				Thread.Sleep(1100);
@@ -573,7 +573,7 @@ namespace PelroTo
 					{
 						vAdd_test_status("Reset registers");
 						Program.clsFnc.m_bDischargeSenseTimeOut = true;
-						if ((eErr = Program.clsFnc.iReset_registers()) != eError.NONE)
+						if ((eErr = Program.clsFnc.iReset_registers()) != eError.ERR_NONE)
 						{
 							vAdd_test_status("Error resetting registers: " + eErr);
 						}
@@ -585,7 +585,7 @@ namespace PelroTo
 							m_clsMeasRes.m_fStartIRef = (float)2.5;
 							m_clsMeasRes.m_uIControl = m_uIControl;
 
-							if ((eErr = Program.clsRW.iSet_current_level(m_uIControl)) != eError.NONE)
+							if ((eErr = Program.clsRW.iSet_current_level(m_uIControl)) != eError.ERR_NONE)
 							{
 								vRecord_error(eErr);
 								vDisplay_error(eErr, true);
@@ -593,7 +593,7 @@ namespace PelroTo
 						}
 					}
 					Program.clsFnc.m_bDischargeSenseTimeOut = false;
-					if (eErr != eError.NONE)
+					if (eErr != eError.ERR_NONE)
 					// Do not do anything if error
 					{
 						break;
@@ -690,7 +690,7 @@ namespace PelroTo
 
 		private void vGet_Relays()
 		{
-			if (Program.s_eMTOType == eMTOType.XFMR_5_RADIO_BUTTONS)
+			if (Program.s_eMTOType == eMTOType.MTO_3XX)
 			{
 				vGet_relays_I();
 				vGet_volt_relays();
@@ -728,7 +728,7 @@ namespace PelroTo
 
 		private void vMeasure()
 		{
-			eError eErr = eError.NONE;
+			eError eErr = eError.ERR_NONE;
 
 			vRecord_error(eErr);
 
@@ -760,14 +760,14 @@ namespace PelroTo
 
 			m_clsMeasRes.m_bSkipSettleCheck = true;
 			eErr = iMeasure_resistance();
-			if (!Program.m_bCancelTest && eErr == eError.NONE && this.m_bStopTest == false)
+			if (!Program.m_bCancelTest && eErr == eError.ERR_NONE && this.m_bStopTest == false)
 			{
 				m_clsDF.m_easStatus = clsDataFile.eActionStatus.COMLETE;
 				m_clsDF.m_strActionStatus = "";
 			}
 
 
-			if (eErr != eError.NONE)
+			if (eErr != eError.ERR_NONE)
 			{
 				tmrTestTime.Enabled = false;
 				vRecord_error(eErr);
@@ -776,7 +776,7 @@ namespace PelroTo
 				m_etsTestState = eTestState.TS_FINISH;
 			}
 
-			if (eErr == eError.NONE && !Program.m_bCancelTest)
+			if (eErr == eError.ERR_NONE && !Program.m_bCancelTest)
 			{
 				if (!Program.m_bXfrmrCharged)
 					vDisplay_form_data(" ", eMTODataType.MRD_STATUS);

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using DorroNix;
-using CtrlChkBox16;
 using GraphCtrl;
 using MMessageBox;
 using System.Drawing;
@@ -519,17 +518,17 @@ namespace PelroTo
             else
                 iErr = m_clsMeasRes.iMeasure();
 
-            if (iErr == eError.MTO_LIB_ERR_BREAK_BEFORE_MAKE)
+            if (iErr == eError.ERR_HW_I_BRK_B4_MAKE)
             {
                 m_bGotBreakBeforeMake = true;
-                Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.LAMP_RS_BLINK_REPLACE);
+                Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.BLINK_CONSTANT);
             }
             else
             {
                 if (Program.m_bCancelTest)
                 {
-                    if (iErr != eError.MTO_LIB_ERR_NONE)
-                        iErr = eError.MTO_LIB_ERR_CANCELED_BY_USER;
+                    if (iErr != eError.ERR_NONE)
+                        iErr = eError.ERR_HW_RCVD_ABORT;
                 }
             }
 
@@ -567,7 +566,7 @@ namespace PelroTo
                 m_ProcessRun.StartInfo.WorkingDirectory = System.Environment.CurrentDirectory;
                 m_ProcessRun.StartInfo.FileName = ".\\MTOPerformanceSetup.exe";
                 m_ProcessRun.StartInfo.Arguments = Program.s_strCmdDataFilePath;
-                if (Program.s_eMTOModel == eMTOModel.MTO_1000)
+                if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_NONE)
                     m_ProcessRun.StartInfo.Arguments = m_ProcessRun.StartInfo.Arguments + " -MWA -On";
 
                 try
@@ -582,7 +581,7 @@ namespace PelroTo
                 {
                     TopMost = true;
                     string strMsg = Program.s_clsLang.strGet_text(eLanguageID.FAILED_START_PERFORMANCE_SETUP) + "\n" + e.Message;
-                    Program.eShowMsgBox(strMsg, MMessageBox.eMBMsgType.MB_ERROR, MMessageBox.eMBButtons.kMBOk);
+                    Program.eShowMsgBox(strMsg, MMessageBox.eMBMsgType.ERROR, MMessageBox.eMBButtons.OK);
 
                     m_bPauseIdleLoop = false;
                 }
@@ -601,7 +600,7 @@ namespace PelroTo
 
             if (bIs250_attached)
             {
-                if (Program.s_eMTOType == eMTOType.ONLY25 || Program.s_eMTOType == eMTOType.BOTH25_200)
+                if (Program.s_eMTOType == eMTOType.MTO_250 || Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     if (lblR.Text != "")
                     {

@@ -105,6 +105,7 @@ namespace PelroTo
                     m_clsCF.m_strMaterial = "Copper";
                     m_clsCF.m_bSettErrMaterial = true;
                 }
+                Program.s_clsCfg.m_strMaterial = m_clsCF.m_strMaterial;
                 Program.s_clsCfg.m_strAmbResistanceUnits = m_clsCF.m_strAmbResistanceUnits;
 
                 if (m_clsCF.m_strDryOutWinding == "")
@@ -137,8 +138,8 @@ namespace PelroTo
                     m_clsCF.m_bSettErrDryOutWinding = true;
                 }
 
-                vSet_dryout_winding_xfmr_side();
                 Program.s_clsCfg.m_strDryOutWinding = m_clsCF.m_strDryOutWinding;
+                vSet_dryout_winding_xfmr_side();
 
                 if ((m_clsCF.m_strAmbTemp == "") ||
                     (m_clsCF.m_strAmbResistance == "") ||
@@ -304,7 +305,7 @@ namespace PelroTo
                     {
                         strMessage += "\n" + Program.s_clsLang.strGet_text(eLanguageID.RESISTANCE_AT_AMBIENT);
                     }
-                    Program.eShowMsgBox(strMessage, MMessageBox.eMBMsgType.ALERT, MMessageBox.eMBButtons.OK);
+                    Program.eShowMsgBox(strMessage, MMessageBox.eMBMsgType.WARNING, MMessageBox.eMBButtons.OK);
                 }
             }
 		}

@@ -183,7 +183,7 @@ namespace PelroTo
 
         private void tmrTestTime_Tick(object sender, System.EventArgs e)
         {
-            if ((m_clsMeasRes.m_eErr == eError.NO_ERROR) && (!Program.m_bCancelTest) && (!m_bStopTest))
+            if ((m_clsMeasRes.m_eErr == eError.ERR_NONE) && (!Program.m_bCancelTest) && (!m_bStopTest))
             {
                 if (m_bDrawGraph == true && m_bGraphing == false)
                 {
@@ -959,7 +959,7 @@ namespace PelroTo
 
         private void vUpdate_resistance_units_settings()
         {
-            if (m_emuR != clsMMath.eMeasurementUnits.NO_UNITS)
+            if (m_emuR != clsMMath.eMeasurementUnits.NONE)
             {
                 if (m_emuR == clsMMath.eMeasurementUnits.OHMS)
                 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using DorroNix;
-using GraphControl;
+using GraphCtrl;
 using System.Drawing.Imaging;
 
 

@@ -1,16 +1,10 @@
-using CustomMessageBox;
 using GraphCtrl;
-using MTO;
 using System;
 using System.Drawing;
 using System.Media;
 using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
-using static PelroTo.clsGeneral;
-using static PelroTo.HeatRun.frmHotTest;
-using static PelroTo.TempRise.frmWindingDryOut;
-using static PelroTo.TempRise.frmWindingDryOutTestSetup;
 
 namespace PelroTo
 {
