@@ -760,7 +760,7 @@ namespace PelroTo
 
 			m_clsMeasRes.m_bSkipSettleCheck = true;
 			eErr = iMeasure_resistance();
-			if (!Program.m_bCancelTest && eErr == eError.ERR_NONE && this.m_bStopTest == false)
+			if (!Program.m_bCancelTest && eErr == eError.ERR_NONE)
 			{
 				m_clsDF.m_easStatus = clsDataFile.eActionStatus.COMLETE;
 				m_clsDF.m_strActionStatus = "";

@@ -234,6 +234,8 @@ namespace Tests
 
             xd.Load(Path.Combine(m_strDir, "Data.xml"));
             Assert.Equal("DryOut", xd.SelectSingleNode("/MTOData/MTOCommand/Action").InnerText);
+            // the whole duration measured: no error
+            Assert.Equal("0", xd.SelectSingleNode("/MTOData/Error/Number").InnerText);
             Assert.Equal(3, xd.SelectNodes("/MTOData/Data/Current/Ih[Connection='H1-H2']/Value[text()!='']").Count);
             Assert.Equal("1", File.ReadAllLines(Path.Combine(m_strDir, "DataReady.txt"))[0]);
         }
