@@ -162,6 +162,9 @@ namespace PelroTo
 
 			switch (clsCF.m_strAction)
 			{
+				case clsCmdFile.c_strActionResMeas:
+					frm = new frmExtTest(clsCF);
+					break;
 				default:
 					break;
 			}
@@ -199,16 +202,16 @@ namespace PelroTo
 		#region Methods
 
 		/// <summary>
-		/// Shows 012's message box over the test form and returns the button pressed.
+		/// Shows 012's message box over the test form and returns the button pressed; eStartBtn has the focus.
 		/// </summary>
-		public static eMBResults eShowMsgBox(string strMsg, eMBMsgType eType, eMBButtons eButtons)
+		public static eMBResults eShowMsgBox(string strMsg, eMBMsgType eType, eMBButtons eButtons, eMBResults eStartBtn = eMBResults.OK)
 		{
 			eMBResults eResult;
 			Form frmOwner = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
 
 			vRaise_form_top_most(false, frmOwner);
 
-			MMsgBox msgBox = new MMsgBox(strMsg, eType, eButtons, s_rectScreenBounds);
+			MMsgBox msgBox = new MMsgBox(strMsg, eType, eButtons, eStartBtn, s_rectScreenBounds);
 			msgBox.TopMost = true;
 			msgBox.ShowDialog();
 			eResult = msgBox.Result;

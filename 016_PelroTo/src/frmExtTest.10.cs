@@ -179,7 +179,7 @@ namespace PelroTo
                     /* for Wye/Wye YES on primary or secondary transformer, user can only select 1 winding column
                         for Wye/Wye YES on tertiary transformer, user can only select 2 winding column
                         for Wye/Wye YES on both primary and secondary User can select all 3 winding columns, but not 2 at a time */
-                    if (Program.clsXFD.m_bYNPrimary == false || (Program.s_eMTOModel == eMTOModel.IDAX310 && Program.clsXFD.m_bYNPrimary == true && Program.clsTD.m_xfmrCfgData.m_bXSide == true))
+                    if (Program.clsXFD.m_bYNPrimary == false || (Program.s_eMTOModel == eMTOModel.MODEL_MTO_NONE && Program.clsXFD.m_bYNPrimary == true && Program.clsTD.m_xfmrCfgData.m_bXSide == true))
                     {
                         if (lbl.BackColor != m_clrLblActBackGround)
                         {
@@ -312,7 +312,7 @@ namespace PelroTo
                                 {
                                     bDisplayMsgBox = true;
                                     Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.DESELECT_WINDING),
-                                        MMessageBox.eMBMsgType.INFORMATION, MMessageBox.eMBButtons.OK);
+                                        MMessageBox.eMBMsgType.INFO, MMessageBox.eMBButtons.OK);
                                 }
                             }
                             else
@@ -488,7 +488,7 @@ namespace PelroTo
                         for Wye/Wye YES on tertiary transformer, user can only select 2 winding column
                         for Wye/Wye YES on both primary and secondary User can select all 3 winding columns, but not 2 at a time */
                     if ((m_clsCF.m_bTertiary == true && Program.clsXFD.m_bYNTertiary == false) ||
-                        (m_clsCF.m_bTertiary == false && Program.clsXFD.m_bYNSecondary == false) || (Program.s_eMTOModel == eMTOModel.IDAX310 && ((m_clsCF.m_bTertiary == true && Program.clsXFD.m_bYNTertiary == true) || (m_clsCF.m_bTertiary == false && Program.clsXFD.m_bYNSecondary == true)) && Program.clsTD.m_xfmrCfgData.m_bHSide))
+                        (m_clsCF.m_bTertiary == false && Program.clsXFD.m_bYNSecondary == false) || (Program.s_eMTOModel == eMTOModel.MODEL_MTO_NONE && ((m_clsCF.m_bTertiary == true && Program.clsXFD.m_bYNTertiary == true) || (m_clsCF.m_bTertiary == false && Program.clsXFD.m_bYNSecondary == true)) && Program.clsTD.m_xfmrCfgData.m_bHSide))
                     {
                         if (lbl.BackColor != m_clrLblActBackGround)
                         {
@@ -621,7 +621,7 @@ namespace PelroTo
                                 {
                                     bDisplayMsgBox = true;
                                     Program.eShowMsgBox("You must de-select a winding.",
-                                        MMessageBox.eMBMsgType.INFORMATION, MMessageBox.eMBButtons.OK);
+                                        MMessageBox.eMBMsgType.INFO, MMessageBox.eMBButtons.OK);
                                 }
                             }
                             else

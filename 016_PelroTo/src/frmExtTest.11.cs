@@ -5,7 +5,6 @@ using System.Drawing.Printing;
 using System.IO.Ports;
 using System.Windows.Forms;
 using DorroNix;
-using MTOExceptions;
 namespace PelroTo
 {
     public partial class frmExtTest : System.Windows.Forms.Form
@@ -428,7 +427,7 @@ namespace PelroTo
 
             if ((bTempSwitcherNotPresent && m_clsCF.m_strAction == "ResMeas"))
             {
-                if (Program.s_eMTOType == eMTOType.MTO_LD_10A || Program.s_eMTOType == eMTOType.MTO_HD_10A)
+                if (Program.s_eMTOType == eMTOType.MTO_3XX || Program.s_eMTOType == eMTOType.MTO_3XX)
                 {
                     //MTO-120 added for both GSU and XFD
                     strH = "";

@@ -133,7 +133,7 @@ namespace PelroTo
 				bRet=false;
 			}
             
-			if(Program.s_eMTOModel==eModel.Japan)
+			if(Program.s_eMTOModel==eMTOModel.MODEL_MTO_250)
 			{
 				if(m_bStartTestWithRemote==true)
 				{

@@ -11,7 +11,7 @@ namespace PelroTo
 		{
             m_txtRhWinding2 = null;
 
-			if(ettd == eTapTestDir.ETTD_NEXT)
+			if(ettd == eTapTestDir.TTD_FORWARD)
 			{
 				if(m_iRow == 1)
 				{
@@ -363,7 +363,7 @@ namespace PelroTo
 					}
 				}
 
-			}	// if(ettd == eTapTestDir.ETTD_NEXT)
+			}	// if(ettd == eTapTestDir.TTD_FORWARD)
 
 
             if(m_iTestPartH == 1)
@@ -482,7 +482,7 @@ namespace PelroTo
 			}
 			else
 			{
-				if(m_emuRH == clsMMath.eMeasurementUnits.MU_NO_UNIT)
+				if(m_emuRH == clsMMath.eMeasurementUnits.NONE)
 				{
 					clsMMath.strFmt_resistance(m_clsDF.m_clsaTapData[iTapIndex].m_dTRH,
 						ref m_emuRH);
@@ -499,7 +499,7 @@ namespace PelroTo
 			}
 			else
 			{
-				if(m_emuRH == clsMMath.eMeasurementUnits.MU_NO_UNIT)
+				if(m_emuRH == clsMMath.eMeasurementUnits.NONE)
 				{
 					clsMMath.strFmt_resistance(m_clsDF.m_clsaTapData[iTapIndex].m_dTRH1,
 						ref m_emuRH);
@@ -514,7 +514,7 @@ namespace PelroTo
 			}
 			else
 			{
-				if(m_emuRH == clsMMath.eMeasurementUnits.MU_NO_UNIT)
+				if(m_emuRH == clsMMath.eMeasurementUnits.NONE)
 				{
 					clsMMath.strFmt_resistance(m_clsDF.m_clsaTapData[iTapIndex].m_dTRH2,
 						ref m_emuRH);

@@ -15,7 +15,7 @@ namespace PelroTo
             // don't shift the x values if we are at the last row, instead, shift in the data
 
             // shift up
-            if (ettd == frmExtTest.eTapTestDir.TEST_DIR_FORWARD)
+            if (ettd == frmExtTest.eTapTestDir.TTD_FORWARD)
             {
                 if (m_iRow == 1)
                 {
@@ -549,7 +549,7 @@ namespace PelroTo
 
             // This line specifies the argument - datafile path - passed to the new process
             m_ProcessRun.StartInfo.Arguments = "\"" + Program.s_strCmdDataFilePath + "\"";
-            if (Program.s_eMTOModel == eMTOModelType.MTO_330)
+            if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_330)
             {
                 // This is for any model of the MTO330.
                 m_ProcessRun.StartInfo.Arguments += " -MWA -On";

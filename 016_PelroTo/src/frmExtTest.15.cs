@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
-using CtrlChkBox16;
 using GraphCtrl;
 using MMessageBox;
 using DorroNix;
@@ -87,7 +86,7 @@ namespace PelroTo
                     }
                 }
 
-                if (m_eTapTestDir == eTapTestDirection.Down)
+                if (m_eTapTestDir == eTapTestDir.TTD_FORWARD)
                 {
                     m_clsGraph.vSet_data(iPhase - 1, fPhaseRes, 0, m_iTapIndex + 1);
                     if (iPhase2 != 0)
@@ -671,13 +670,13 @@ namespace PelroTo
                     strMsg = strMsg + "\n" + Program.s_clsLang.strGet_text(eLanguageID.AUTO_DATA_REC);
                 }
 
-                Program.eShowMsgBox(strMsg, MMessageBox.eMBMsgType.eMB_WARN, MMessageBox.eMBButtons.eMB_OK);
+                Program.eShowMsgBox(strMsg, MMessageBox.eMBMsgType.WARNING, MMessageBox.eMBButtons.OK);
             }
         }
 
         private void vUpdate_MTO()
         {
-            eError iErr = eError.NONE;
+            eError iErr = eError.ERR_NONE;
 
             if (m_clsMeasRes != null)
             {
@@ -685,14 +684,14 @@ namespace PelroTo
             }
 
             iErr = Program.clsRW.iSet_current_level(m_uIControl);
-            if (iErr != eError.NONE)
+            if (iErr != eError.ERR_NONE)
             {
                 vDisplay_error(iErr, true);
             }
 
             iErr = Program.clsFnc.iWrite_MTO_breakb4make(Program.s_clsCfg.m_uiBkB4MkTransSens,
                 Program.s_clsCfg.m_uBreakB4MakeBit);
-            if (iErr != eError.NONE)
+            if (iErr != eError.ERR_NONE)
             {
                 vDisplay_error(iErr, true);
             }
@@ -726,7 +725,7 @@ namespace PelroTo
                     }
 
                     Program.s_clsCfg.bWrite();
-                    m_clsCF.bWriteCmd();
+                    m_clsCF.bWriteCmd(null);
                     m_clsCF.bWriteCmdReady();
                 }
             }
@@ -773,9 +772,9 @@ namespace PelroTo
 
                         iErr = Program.clsFnc.iWrite_MTO_breakb4make(Program.s_clsCfg.m_uiBkB4MkTransSens, Program.s_clsCfg.m_uBreakB4MakeBit);
 
-                        if (iErr != eError.NONE)
+                        if (iErr != eError.ERR_NONE)
                         {
-                            Program.eShowMsgBox(Program.s_clsErr.strGet_error(iErr), MMessageBox.eMBMsgType.eMB_WARN, MMessageBox.eMBButtons.eMB_OK);
+                            Program.eShowMsgBox(Program.s_clsErr.strGet_error(iErr), MMessageBox.eMBMsgType.WARNING, MMessageBox.eMBButtons.OK);
                         }
 
                         break;
@@ -802,7 +801,7 @@ namespace PelroTo
                 }
 
                 Program.s_clsCfg.bWrite();
-                m_clsCF.bWriteCmd();
+                m_clsCF.bWriteCmd(null);
                 m_clsCF.bWriteCmdReady();
             }
 
@@ -955,6 +954,50 @@ namespace PelroTo
         private void btnCurrent_Click(object sender, EventArgs e)
         {
             vSelect_current();
+        }
+
+        private void btnMakeBreak_Click(object sender, EventArgs e)
+        {
+            string[] straItems = null;
+            int iInitSelItem = 0;
+
+            if (bSetting_chg_ok())
+            {
+                SetProp(false, 0, eControlProp.FP_ENABLE, btnTest);
+                m_eSettingChg = eSettingChange.BreakMakeSensitivity;
+                m_btnActiveButton = btnMakeBreak;
+                if (!(Program.s_clsCfg.bGet_break_before_make_sensitivities(out straItems)))
+                {
+                    clsLog.vLog("Break before make sensitivities not in config file.");
+                    straItems = new string[] { Program.s_clsCfg.m_uiBkB4MkTransSens.ToString() };
+                }
+
+                for (iInitSelItem = 0; iInitSelItem < straItems.Length; iInitSelItem++)
+                {
+                    if (clsMConvert.uiConvert_to_uint(straItems[iInitSelItem]) == Program.s_clsCfg.m_uiBkB4MkTransSens)
+                    {
+                        break;
+                    }
+                }
+
+                if (iInitSelItem >= straItems.Length)
+                {
+                    iInitSelItem = 0;
+                }
+
+                m_ctrlSelItem = new ctrlSelectItem();
+                m_ctrlSelItem.ControlRemoved += Control_Removed;
+                m_ctrlSelItem.ParentHeight = btnMakeBreak.Height;
+                m_ctrlSelItem.InitialLocation = new Point(grpbxTestSetupSettings.Left + btnMakeBreak.Left,
+                    grpbxTestSetupSettings.Top + btnMakeBreak.Bottom);
+                m_ctrlSelItem.ParentRight = grpbxTestSetupSettings.Left + btnMakeBreak.Right;
+                m_ctrlSelItem.vSet_items(straItems, iInitSelItem);
+                vAdd_control(m_ctrlSelItem);
+            }
+            else if (m_eSettingChg == eSettingChange.BreakMakeSensitivity)
+            {
+                vRemove_control(m_ctrlSelItem, m_ctrlSelItem.ClosedByEnterKey);
+            }
         }
     }
 }

@@ -7,14 +7,11 @@ using System.Security.Principal;
 
 using Microsoft.Win32;
 
-using ACControls;
-using FASetupAssistant;
 using GraphCtrl;
 using DorroNix;
 using MMessageBox;
 using PelroTo.Properties;
 using System.Resources;
-using MTOTestUC;
 
 namespace PelroTo
 {
@@ -153,7 +150,7 @@ namespace PelroTo
 
         private void lblPhaseBKey_MouseClick(object sender, MouseEventArgs e)
         {
-            if ((e.Button == MouseButtons.Right) && (m_clsCF.m_iSimulateMode > eSimState.SS_OFF))
+            if ((e.Button == MouseButtons.Right) && (m_clsCF.m_iSimulateMode > (int)eSimulate.NoSimulation))
             {
                 clsLibMain.s_clsSim.m_uShortBB4M = 1;
             }
@@ -162,7 +159,7 @@ namespace PelroTo
 
         private void lblPhaseCKey_MouseClick(object sender, MouseEventArgs e)
         {
-            if ((e.Button == MouseButtons.Right) && (m_clsCF.m_iSimulateMode > eSimState.SS_OFF))
+            if ((e.Button == MouseButtons.Right) && (m_clsCF.m_iSimulateMode > (int)eSimulate.NoSimulation))
             {
                 clsLibMain.s_clsSim.m_uLongBB4M = 1;
             }
@@ -391,7 +388,7 @@ namespace PelroTo
                 vDisplay_stability();
 
                 Program.s_clsCfg.bWrite();
-                m_clsCF.bWriteCmd();
+                m_clsCF.bWriteCmd(null);
                 m_clsCF.bWriteCmdReady();
 
                 m_eSettingChg = eSettingChange.None;
@@ -513,7 +510,7 @@ namespace PelroTo
                 vDisplay_stability();
 
                 Program.s_clsCfg.bWrite();
-                m_clsCF.bWriteCmd();
+                m_clsCF.bWriteCmd(null);
                 m_clsCF.bWriteCmdReady();
 
                 m_eSettingChg = eSettingChange.None;
@@ -542,7 +539,7 @@ namespace PelroTo
                 m_clsCF.m_bAutoDataRec = m_bAutoDataRecord;
 
                 Program.s_clsCfg.bWrite();
-                m_clsCF.bWriteCmd();
+                m_clsCF.bWriteCmd(null);
                 m_clsCF.bWriteCmdReady();
 
                 m_eSettingChg = eSettingChange.None;
@@ -570,7 +567,7 @@ namespace PelroTo
                         pbxAutoPgmClose);
 
                 Program.s_clsCfg.bWrite();
-                m_clsCF.bWriteCmd();
+                m_clsCF.bWriteCmd(null);
                 m_clsCF.bWriteCmdReady();
 
                 m_eSettingChg = eSettingChange.None;

@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using CtrlChkBox16;
 using GraphCtrl;
 using MMessageBox;
 using DorroNix;
@@ -268,11 +267,11 @@ namespace PelroTo
             if ( (Program.clsXFD.bIs_auto_xfrmr(m_clsCF.m_strVectorGroup) == true) && (m_clsCF.m_bTertiary == false) && 
                 (strHWindingTemp != "" ) && (strXWindingTemp != "") )
             {
-                Program.clsTD.m_uIPosRelay = Program.clsXFD.uiGet_IRelays( strHWindingTemp, "", c_TRUE, c_TRUE );
+                Program.clsTD.m_uIPosRelay = Program.clsXFD.uiGet_IRelays( strHWindingTemp, "", c_TRUE );
             }
             else
             {
-                Program.clsTD.m_uIPosRelay = Program.clsXFD.uiGet_IRelays( strHWindingTemp, strXWindingTemp, c_TRUE, c_TRUE );
+                Program.clsTD.m_uIPosRelay = Program.clsXFD.uiGet_IRelays( strHWindingTemp, strXWindingTemp, c_TRUE );
             }
 
             clsLog.vLog("Current relays: 0x" + Program.clsTD.m_uIPosRelay.ToString("X"));
@@ -345,7 +344,7 @@ namespace PelroTo
         {
             string strHWinding = "", strXWinding = "";
 
-            if( Program.s_eMTOType == eMTOType.MT_CMC )
+            if( Program.s_eMTOType == eMTOType.MTO_NONE )
             {
                 vGet_relays_I();
                 vGet_volt_relays();
@@ -722,7 +721,7 @@ namespace PelroTo
             vCalc_stability_pass_fail(  );
             if( m_clsDF.bWrite() != c_TRUE )
             {
-                Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.MG_ERROR, eMBButtons.MB_CLOSE);
+                Program.eShowMsgBox(m_clsDF.m_strErr, eMBMsgType.ERROR, eMBButtons.OK);
             }                        
         }
 
@@ -774,8 +773,8 @@ namespace PelroTo
                 strMsg = Program.s_clsLang.strGet_text( eLanguageID.RESULTS_NOT_SAVED ) + "\n" +
                     Program.s_clsLang.strGet_text( eLanguageID.WANT_TO_SAVE_RESULTS );
                 eResults = Program.eShowMsgBox( strMsg,
-                    eMBMsgType.MG_QUESTION, eMBButtons.MB_RESNO, eMBResults.MR_RESYES );
-                if( eResults == eMBResults.MR_RESYES )
+                    eMBMsgType.CONFIRM, eMBButtons.YES_NO, eMBResults.YES );
+                if( eResults == eMBResults.YES )
                 {
                     // If it needs to be saved, save it and mark it as a Pass
                     vSave_results( );

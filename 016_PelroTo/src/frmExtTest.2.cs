@@ -39,7 +39,7 @@ namespace PelroTo
 
             // fix the max current with the current ranges prop.
 
-            if (EMTOModel.MOTUS == Program.s_eMTOModel && DorroNix.clsMConvert.fConvert_to_single_US(Program.s_clsCfg.m_strCurrentLevel) < 1.0f)
+            if (DorroNix.eMTOModel.MODEL_MWA == Program.s_eMTOModel && DorroNix.clsMConvert.fConvert_to_single_US(Program.s_clsCfg.m_strCurrentLevel) < 1.0f)
             {
                 Program.s_clsCfg.m_strCurrentLevel = "1.0";
                 Program.s_clsCfg.m_strMaxCurrent = "1.0";
@@ -128,7 +128,7 @@ namespace PelroTo
             m_clsMeasRes.OnMTOMRRemPress += new clsMeasResistance.MTOMRRemPressHandler(vRemPress);
             Program.clsRW.OnMTORWSetFrmFld += new clsMTOReadWrite.MTORWSetFrmFldHandler(vSet_form_field);
 
-            if (EMTOModel.MOTUS_4T == Program.s_eMTOModel)
+            if (DorroNix.eMTOModel.MODEL_MWA == Program.s_eMTOModel)
             {
                 Program.s_clsMWA.OnMWASts += new DorroNix.clsMWA.MWAStsHandler(vShow_MWA_sts);
             }
@@ -161,7 +161,7 @@ namespace PelroTo
                 Program.clsXFD.m_strAusLowSideNum = "";
             }
 
-            if (EMTOModel.UNKNOWN == Program.s_eMTOModel)
+            if (DorroNix.eMTOModel.MODEL_MTO_UNKNOWN == Program.s_eMTOModel)
             {
                 Program.s_eMTOModel = m_clsCF.MTOModel;
                 Program.s_eMTOType = m_clsCF.MTOType;
@@ -608,7 +608,7 @@ namespace PelroTo
 
             // Set up windings data.
             // Set up the H side windings (numbers that indicate the connections of the test boards).
-            if (EMTOModel.MOTUS == Program.s_eMTOModel)
+            if (DorroNix.eMTOModel.MODEL_MWA == Program.s_eMTOModel)
             {
                 if ((m_clsCF.m_strHWinding != "") || (m_clsCF.m_strHWinding1 != "") || (m_clsCF.m_strHWinding2 != ""))
                 {

@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using MMessageBox;
 using DorroNix;
-using ATChart;
-using CtrlChkBox;
 using System.Threading;
 using System.Media;
 
@@ -23,7 +21,7 @@ namespace PelroTo
             ushort uErrCntVolt;
             ushort uTic;
             string s;
-            eError iErr = eError.MTE_NONE;
+            eError iErr = eError.ERR_NONE;
             DateTime dtStart;
             DateTime dtEnd;
             uint uMSec;
@@ -66,18 +64,18 @@ namespace PelroTo
                                     bFirstPass = false;
                                     clsLog.vLog("Interlock missing outside idle loop.");
                                     Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING),
-                                        eMBMsgType.MB_ICONEXCLAMATION, eMBButtons.MB_OK);
+                                        eMBMsgType.WARNING, eMBButtons.OK);
                                     m_bSkipLeadConnectionForm = true;
                                 }
                             }
                         }
                         if (Program.s_clsIO.m_uFWVersion > 0x400)
                         {
-                            iErr = Program.s_clsIO.iCheck_break_b4_make();
+                            iErr = Program.s_clsIO.iCheck_break_b4_make(false);
                         }
-                        if (Program.s_eMTOModel == eMTOModels.MTO283_FX)
+                        if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                         {
-                            if (Program.s_clsIO.m_b250HaveRemote && m_b250TopPanelReady && (m_eMeasErr == eError.MTE_NONE))
+                            if (Program.s_clsIO.m_b250HaveRemote && m_b250TopPanelReady && (m_eMeasErr == eError.ERR_NONE))
                             {
                                 Program.clsRW.iSchedule_remote_test_lamp(0, 0, 0, 0); // schedule Remote Lamp NOTREADY frequency
                             }
@@ -97,7 +95,7 @@ namespace PelroTo
                 }
                 if (m_bAutoDataRecord && (m_etsTestState != eTestState.TS_LAST) && (m_etsTestState != eTestState.TS_FINISH))
                 {
-                    if (Program.s_eMTOModel != eMTOModels.MTO283_FX)
+                    if (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
                     {
                         if (!m_bMonitorHardBB4M)
                         {
@@ -117,7 +115,7 @@ namespace PelroTo
                 }
                 else
                 {
-                    if ((m_etsTestState == eTestState.TS_FINISH) && Program.s_clsCfg.m_bAutoPgmClose && (m_eMeasErr == eError.MTE_NONE))
+                    if ((m_etsTestState == eTestState.TS_FINISH) && Program.s_clsCfg.m_bAutoPgmClose && (m_eMeasErr == eError.ERR_NONE))
                     {
                         bGoIdle = false;
                         while (!m_bAllResistanceProcessingDone)
@@ -127,7 +125,7 @@ namespace PelroTo
                         }
                         this.BeginInvoke(new InvokeDelegate(this.Close));
                     }
-                    else if ((m_eMeasErr == eError.MTE_MISSING_BL_JMP) || (m_eMeasErr == eError.MTE_BAD_TEST_RECONNECT))
+                    else if ((m_eMeasErr == eError.ERR_NO_CURRENT) || (m_eMeasErr == eError.ERR_VOLT_TOO_LOW))
                     {
                         m_bTestStarted = false;
                         SetProp(true, 0, eControlProp.FP_ENABLE, btnTest);
@@ -155,7 +153,7 @@ namespace PelroTo
                         if (m_bConnected)
                         {
                             m_bIdle = true;
-                            iErr = eError.MTE_NONE;
+                            iErr = eError.ERR_NONE;
                             this.m_bAllowWindingColumnSelection = true;
                             dtStart = System.DateTime.Now;
                             while (m_bIdle == true)
@@ -217,7 +215,7 @@ namespace PelroTo
                                                     bFirstPass = false;
                                                     clsLog.vLog("Interlock missing inside idle loop.");
                                                     Program.eShowMsgBox(Program.s_clsLang.strGet_text(eLanguageID.INTERLOCK_MISSING),
-                                                        eMBMsgType.MB_ICONEXCLAMATION, eMBButtons.MB_OK);
+                                                        eMBMsgType.WARNING, eMBButtons.OK);
                                                 }
                                             }
                                             else
@@ -264,7 +262,7 @@ namespace PelroTo
                                             }
                                         }
                                     }
-                                    else if (!m_bNextPrev && !Program.s_clsIO.StsRegESD && iErr == eError.MTE_NONE) //283 has xfrm power indication
+                                    else if (!m_bNextPrev && !Program.s_clsIO.StsRegESD && iErr == eError.ERR_NONE) //283 has xfrm power indication
                                     {
                                         if (!btnTest.Enabled || (!Program.m_bXfrmrCharged && (m_etsTestState != eTestState.TS_FINISH)))
                                         {
@@ -365,7 +363,7 @@ namespace PelroTo
                                     {
                                         iLoopDelay = 500;
                                     }
-                                    if (iErr != eError.MTE_NONE)
+                                    if (iErr != eError.ERR_NONE)
                                     {
                                         s = "";
                                         if (uErrCntSts > 3)
@@ -489,7 +487,7 @@ namespace PelroTo
                         do
                         {
                             Thread.Sleep(50);
-                            Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.XFRMR_POWER);
+                            Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.SV_INP);
                         }
                         while (Program.s_clsIO.RemoteSwitchPressed);
                         m_bGotRemTestLampPress = false;

@@ -3,11 +3,7 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 
-using Bitmap;
-using BMPButton;
-using CheckBox;
 using MMessageBox;
-using CommonUtils;
 using GraphCtrl;
 
 using DorroNix;
@@ -35,13 +31,13 @@ namespace PelroTo
 			m_bMonitor = true;
 			m_bMonitorHardBB4M = false;
 
-			vEnable_buttons(true); //disable all buttons except cancel
+			vEnable_buttons(true, null); //disable all buttons except cancel
 
 			if(m_bConnected && !Program.m_bCancelTest)
 			{
-				if(Program.s_eMTOModel == eMTOModel.MTO250 &&
+				if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 &&
 					Program.s_clsIO.m_b250HaveRemote &&
-					m_eMeasErr == eError.NONE)
+					m_eMeasErr == eError.ERR_NONE)
 				{
 					//Show remote lamps: Green LED's on, yellow and red off.
 					Program.clsRW.iSchedule_remote_test_lamp(2, 0, 0, 0);
@@ -61,9 +57,9 @@ namespace PelroTo
 				SetProp(true, 0, eControlProp.FP_ENABLE, btnRepeat);
 
 				//set current channel;
-				Err = Program.clsRW.iSet_channel((ushort)eInputChannel.IC_I);
+				Err = Program.clsRW.iSet_channel((ushort)ADCChannel.ISense);
 				
-				if(Err == eError.NONE)
+				if(Err == eError.ERR_NONE)
 				{
 					clsLog.vLog("Monitor loop starting.");
 					while(m_bMonitor && !Program.m_bCancelTest)
@@ -118,7 +114,7 @@ namespace PelroTo
 								//The 10 msec delay to allow registers to settle
 								//was already built into iGet_break_before_make() - hard bb4m.
 								Err = Program.s_clsIO.iGet_break_before_make(false, false, out uValue);
-								if(Err == eError.NONE)
+								if(Err == eError.ERR_NONE)
 								{
 									clsLog.vLog("Monitor: Checking for soft BB4M: Response:");
 									clsLog.vLog((Program.s_clsIO.Response));
@@ -130,7 +126,7 @@ namespace PelroTo
 										SetProp(false, 0, eControlProp.FP_ENABLE, this.btnRepeat);
 										bSoftBB4M = true;
 										clsLog.vLog("Got soft break before make: " + uValue.ToString());
-										Err = eError.BREAK_B4_MAKE;
+										Err = eError.ERR_HW_I_BRK_B4_MAKE;
 									}
 								}
 							}
@@ -153,19 +149,19 @@ namespace PelroTo
 								clsLog.vLog("Monitor: Checking for hard BB4M: Response:");
 								clsLog.vLog((Program.s_clsIO.Response));
 
-								if(uValue != 0 || RetErr == eError.BREAK_B4_MAKE)
+								if(uValue != 0 || RetErr == eError.ERR_HW_I_BRK_B4_MAKE)
 								{
 									clsLog.vLog("Got Hard break before make: " + uValue.ToString());
 
 									bHardBB4M = true;
-									Err = eError.BREAK_B4_MAKE;
+									Err = eError.ERR_HW_I_BRK_B4_MAKE;
 									m_bMonitorHardBB4M = true;
 									vShow_bb4m_err(eBB4M_Type.HARD);
 									Program.s_clsIO.iGet_break_before_make(true, true, out uValue);
 
 									break;
 								}
-								else if(Err != eError.NONE || !bSoftBB4M)
+								else if(Err != eError.ERR_NONE || !bSoftBB4M)
 								{
 									break;
 								}
@@ -198,12 +194,11 @@ namespace PelroTo
 	
 						switch(Err)
 						{
-							case eError.BREAK_B4_MAKE: 
+							case eError.ERR_HW_I_BRK_B4_MAKE: 
 								//This error is handled below
 								break;
 						
-							case eError.SW_EMERG_STOP:
-							case eError.EMERGENCY_STOP:
+							case eError.ERR_HW_RCVD_ABORT_ESD:
 								break;
 
 							default:
@@ -213,7 +208,7 @@ namespace PelroTo
 									{
 										clsLog.vLog("MonitorThreadProc: read current");
 										if((RetErr = Program.clsRW.iRead_current(out dI))
-											== eError.NONE)
+											== eError.ERR_NONE)
 										{
 											IMeas.dRunningAvg(dI);
 											dI = clsMMath.dScale_mAmp_to_Amp(Program.s_clsIO.m_uIControl, IMeas.dAvg);
@@ -229,9 +224,9 @@ namespace PelroTo
 						//250's remote test switch.
 						if(!Program.m_bCancelTest)
 						{
-							if(Err == eError.BREAK_B4_MAKE && !m_bDisableBB4M)
+							if(Err == eError.ERR_HW_I_BRK_B4_MAKE && !m_bDisableBB4M)
 							{
-								if(Program.s_eMTOModel != eMTOModel.MTO250)
+								if(Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
 								{
 									Program.clsRW.iSchedule_remote_test_lamp(2, 0, 0, 0);
 								}
@@ -243,7 +238,7 @@ namespace PelroTo
 									if(bSoftBB4M)
 									{
 										Program.clsRW.eSet_LTC_lamp
-											(clsHWIO.eRemoteLampStates.REM_TSTLAMP_RED_FLASH);
+											(clsHWIO.eRemoteLampStates.ERROR_FLASH);
 									}
 								}
 
@@ -289,13 +284,13 @@ namespace PelroTo
 
 								if(bHardBB4M)
 								{
-									vRecord_error(eError.BREAK_B4_MAKE);
+									vRecord_error(eError.ERR_HW_I_BRK_B4_MAKE);
 
 									//only process hard BB4M if the transformer is charged.
 									if(Program.m_bXfrmrCharged)
 									{
 										clsLog.vLog("Hard BB4M: disable test button.");
-										vEnable_buttons(false);
+										vEnable_buttons(false, null);
 										Application.DoEvents();
 									
 										Program.clsFnc.iDischarge();
@@ -310,7 +305,7 @@ namespace PelroTo
 
 										if(!Program.m_bCancelTest)
 										{
-											if(Program.s_eMTOModel == eMTOModel.MTO250)
+											if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
 											{
 												Program.s_clsIO.eSend_250_all_lamps(false);
 											}
@@ -321,7 +316,7 @@ namespace PelroTo
 
 											clsLog.vLog("Reset registers.");
 											Program.clsFnc.iReset_registers();
-											Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.REM_TSTLAMP_GREEN);
+											Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.ON_STEADY);
 										
 											//take care of the test lamp problem after a BB4M error.
 											Program.clsRW.iSchedule_remote_test_lamp(5, 0, 0, 0);
@@ -329,7 +324,7 @@ namespace PelroTo
 										}
 									}
 
-									if(Program.s_eMTOModel != eMTOModel.MTO250)
+									if(Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
 									{
 										Program.s_clsIO.iCheck_break_b4_make(false);
 									}
@@ -354,17 +349,17 @@ namespace PelroTo
 							{
 								switch(Err)
 								{
-									case eError.NONE:
+									case eError.ERR_NONE:
 										break;
 
 									default:
-										if(Err == eError.EMERGENCY_STOP || Err == eError.SW_EMERG_STOP ||
+										if(Err == eError.ERR_HW_RCVD_ABORT_ESD || Err == eError.ERR_HW_RCVD_ABORT_ESD ||
 											Program.m_bESD)
 										{
 											if(Program.m_bESD)
 											{
-												Err = eError.SW_EMERG_STOP;
-												if(Program.s_eMTOModel == eMTOModel.MTO500)
+												Err = eError.ERR_HW_RCVD_ABORT_ESD;
+												if(Program.s_eMTOModel == eMTOModel.MODEL_MWA)
 												{
 													Err = Program.clsRW.eGet_MWA_Interlock_status();
 												}
@@ -413,7 +408,7 @@ namespace PelroTo
 								break;
 							}
 								
-							if(Program.s_eMTOModel == eMTOModel.MTO250 && Program.s_clsIO.m_b250HaveRemote)
+							if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 && Program.s_clsIO.m_b250HaveRemote)
 							{
 
 								System.Threading.Thread.Sleep(Program.s_clsCfg.m_iRemoteSwitchLoopDelay);
@@ -433,16 +428,16 @@ namespace PelroTo
 				bool bCancel;
 
 				bCancel = Program.m_bCancelTest;
-				RetErr = eError.NONE;
+				RetErr = eError.ERR_NONE;
 
 				clsLog.vLog("MonitorThreadProc: send opcode 0");
 				vDisplay_status(eStatusMsgs.SM_DISCHARGE);
 				Program.m_bCancelTest = false;
 				RetErr = Program.s_clsIO.iSend_cmd("Opcode", 0);
 
-				while(!Program.m_bCancelTest && RetErr == eError.NONE)
+				while(!Program.m_bCancelTest && RetErr == eError.ERR_NONE)
 				{
-					if((RetErr = m_clsMeasRes.iPoll_for_responses(c_TimerInterval, true)) == eError.NONE)
+					if((RetErr = m_clsMeasRes.iPoll_for_responses(c_TimerInterval, true)) == eError.ERR_NONE)
 					{
 						if(!Program.m_bXfrmrCharged)
 						{
@@ -459,9 +454,9 @@ namespace PelroTo
 
 			vSave_bbrm_instances();
 
-			if(Program.s_eMTOModel == eMTOModel.MTO250)
+			if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
 			{
-				if(m_eMeasErr == eError.NONE)
+				if(m_eMeasErr == eError.ERR_NONE)
 				{
 					Program.clsRW.iSchedule_remote_test_lamp(1, 0, 0, 0);
 				}
@@ -486,11 +481,11 @@ namespace PelroTo
 						{
 							//wait for remote lamp to reset.
 							System.Threading.Thread.Sleep(50);
-							Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.VALUE_STATUS9);
+							Program.s_clsIO.uiGet_status(clsHWIO.StatusValue.SV_INP);
 						}while(Program.s_clsIO.RemoteSwitchPressed);
 
 						Program.clsRW.iSchedule_remote_test_lamp(0, 0, 0, 0);
-						Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.REM_TSTLAMP_OFF);
+						Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.OFF);
 
 						m_bRemTestLampPressed = false;
 						m_bGotRemTestLampPress = false;
@@ -533,7 +528,7 @@ namespace PelroTo
 				m_bSkipLeadConnectionForm = true;
 
 				SetPropText(Program.s_clsLang.strGet_text(eLanguageID.EXIT), btnCancelTest);
-				if(Program.s_eMTOModel == eMTOModel.MTO250)
+				if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
 				{
 					clsLog.vLog("MonitorThreadProc: Run idle thread.");
 					vRun_idle_thread();
@@ -588,11 +583,11 @@ namespace PelroTo
 
 			eError Err;
 
-			if((Err = iConnect()) == eError.NONE)
+			if((Err = iConnect()) == eError.ERR_NONE)
 			{
 				Thread.Sleep(500);
 				vProcess_cmd_settings(m_bCmdFileSettingsErr);
-				if(Program.s_eMTOType == eMTOType.MTO250)
+				if(Program.s_eMTOType == eMTOType.MTO_250)
 				{
 					Program.clsRW.iSchedule_remote_test_lamp(0, 0, 0, 0);
 				}
@@ -602,27 +597,27 @@ namespace PelroTo
 				vDisplay_error(Err, false);
 			}
 			
-			if(Err == eError.NONE)
+			if(Err == eError.ERR_NONE)
 			{
 				vDisplay_status(eStatusMsgs.SM_CLEAR);
 
 				if(m_strRecommendedCurrentError != "")
 				{
 					Program.eShowMsgBox(m_strRecommendedCurrentError,
-						MMessageBox.eMBMsgType.MSG_WARNING, MMessageBox.eMBButtons.OK);
+						MMessageBox.eMBMsgType.WARNING, MMessageBox.eMBButtons.OK);
 
 					vSelect_current();
 				}
 
 				if(Program.bIs_MTO250() == false &&
-					m_eSettingChg == eSettingChange.NONE)
+					m_eSettingChg == eSettingChange.None)
 				{
 					vEnable_buttons(true, btnTest);
 				}
 
 				//Enable continue and Repeat buttons
-				if(m_eSettingChg == eSettingChange.NONE && 
-					m_eMeasErr == eError.NONE &&
+				if(m_eSettingChg == eSettingChange.None && 
+					m_eMeasErr == eError.ERR_NONE &&
 					btnContinue.Visible)
 				{
 					SetProp(true, 0, eControlProp.FP_ENABLE, btnContinue);
@@ -682,7 +677,7 @@ namespace PelroTo
 
 			if(m_bConnected == false)
 			{
-				if(iConnect() != eError.NONE)
+				if(iConnect() != eError.ERR_NONE)
 				{
 					vDisplay_form_data(Program.s_clsLang.strGet_text(eLanguageID.FINISH),
 					eMTODataType.MRD_TEST_BUTTON);
@@ -691,7 +686,7 @@ namespace PelroTo
 
 			if(m_bConnected)
 			{
-				m_eMeasErr = eError.NONE;
+				m_eMeasErr = eError.ERR_NONE;
 
 				if(m_etsTestState == eTestState.TS_START)
 				{
@@ -765,7 +760,7 @@ namespace PelroTo
 				{
 					Program.clsRW.vDisable_BB4M(false);
 
-					if(Program.s_eMTOModel == eMTOModel.MTO250)
+					if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
 					{
 						Program.s_clsIO.eSend_250_all_lamps(false);
 					}
@@ -800,7 +795,7 @@ namespace PelroTo
 						if(!m_clsDF.bWrite())
 						{
 							Program.eShowMsgBox(m_clsDF.m_strErr,
-								MMessageBox.eMBMsgType.MSG_WARNING, MMessageBox.eMBButtons.OK);
+								MMessageBox.eMBMsgType.WARNING, MMessageBox.eMBButtons.OK);
 						}
 						else
 						{
@@ -813,7 +808,7 @@ namespace PelroTo
 						if(!m_clsDF.bSetup_data_files())
 						{
 							Program.eShowMsgBox(m_clsDF.m_strErr,
-								MMessageBox.eMBMsgType.MSG_WARNING, MMessageBox.eMBButtons.OK);
+								MMessageBox.eMBMsgType.WARNING, MMessageBox.eMBButtons.OK);
 						}
 					}
 					else
@@ -860,7 +855,7 @@ namespace PelroTo
 			//Prevent a second click performed before BeginInvoke gets executed.
 			//But OK if the test is canceled.
 
-			if(m_eSettingChg == eSettingChange.NONE)
+			if(m_eSettingChg == eSettingChange.None)
 			{
 				if(Program.m_bXfrmrCharged && Program.s_clsIO.m_b250HaveRemote)
 				{
@@ -879,7 +874,7 @@ namespace PelroTo
 					{
 						//avoid having both monitor and test action's messages at the 
 						//same time.
-						vEnable_buttons(false);
+						vEnable_buttons(false, null);
 						m_bTestButtonPressed = true;
 					}
 					else
@@ -890,7 +885,7 @@ namespace PelroTo
 							m_bTestStarted = true;
 						}
 
-						vEnable_buttons(false);
+						vEnable_buttons(false, null);
 						if(Program.s_bUseStop && Program.m_bCancelTest)
 						{
 							Program.m_bCancelTest = false;
@@ -916,21 +911,21 @@ namespace PelroTo
 						//steps to do before starting the test with 250 step test.
 
 
-						if(Program.s_eMTOModel == eMTOModel.MTO250)
+						if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
 						{
 							if(m_etsTestState == eTestState.TS_LAST || m_etsTestState == eTestState.TS_NEXT_TEST ||
 								m_etsTestState == eTestState.TS_NEXT_TAP_TEST)
 							{
 								if(Program.s_clsIO.m_b250HaveRemote)
 								{
-									vEnable_buttons(false);
+									vEnable_buttons(false, null);
 									m_bStartTestWithRemote = true;
 								}
 								else if(m_bResistanceThreadDone)
 								{
 									//clean up respoinses to test program.
 									clsLog.vLog("btnTest_Click: turn off 250 lamps");
-									Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.REM_TSTLAMP_OFF);
+									Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.OFF);
                                     if(Program.m_bXfrmrCharged)
                                     {
                                         clsLog.vLog("btnTest_Click: turn on test lamp.");
@@ -948,7 +943,7 @@ namespace PelroTo
 								", m_etsTestState: " + m_etsTestState.ToString());
 
 							vProcess_test_click();
-						}else if(Program.s_eMTOModel == eMTOModel.MTO250)
+						}else if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
 						{
 							if((m_etsTestState == eTestState.TS_NEXT_TEST && Program.m_bXfrmrCharged) ||
 								(m_etsTestState == eTestState.TS_CHANGE_TAP || 
@@ -995,7 +990,7 @@ namespace PelroTo
 				{
 					if(m_etsTestState != eTestState.TS_CHANGE_TAP)
 					{
-						vEnable_buttons(false);
+						vEnable_buttons(false, null);
 					}
 
 					if(m_bNextPrev)

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using DorroNix;
 using GraphCtrl;
-using CtrlChkBox16;
 using MMessageBox;
 using System.Threading;
 
@@ -393,7 +392,7 @@ namespace PelroTo
 					vReset_active_text_fields(false);
 					break;
 				case eActiveLabel.AL_VH:
-					if ((Program.s_eMTOModel == eMTOModel.MTO1004) &&
+					if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) &&
 						m_b2XWindings)
 					{
 						//X side
@@ -457,7 +456,7 @@ namespace PelroTo
 					}
 					break;
 				case eActiveLabel.AL_VX:
-					if ((Program.s_eMTOModel == eMTOModel.MTO1004) &&
+					if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) &&
 						m_b2HWindings)
 					{
 						//H side
@@ -483,7 +482,7 @@ namespace PelroTo
 							iBitMap1 = 0;
 						}
 					}
-					else if ((Program.s_eMTOModel == eMTOModel.MTO1004) &&
+					else if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) &&
 						m_b2XWindings)
 					{
 						//X side
@@ -709,7 +708,7 @@ namespace PelroTo
 
 		private eError iConnect()
 		{
-			eError			eRtn = eError.NONE;
+			eError			eRtn = eError.ERR_NONE;
 
 			vAdd_test_status("Socket Read/write timeout: " + clsLibMain.s_iSocketTimeout.ToString());
 
@@ -725,7 +724,7 @@ namespace PelroTo
 				Program.s_clsCfg,
 				Program.s_clsIO);
 
-			if (eRtn == eError.NONE)
+			if (eRtn == eError.ERR_NONE)
 			{
 				//get MTO version
 				string strMsg = lblStatus.Text;
@@ -733,7 +732,7 @@ namespace PelroTo
 					out Program.s_uMTOVersion);
 			}
 
-			if (eRtn == eError.NONE)
+			if (eRtn == eError.ERR_NONE)
 			{
 				Program.vRecord_fw_version(Program.s_uMTOVersion);
 				if ((Program.s_uMTOVersion >= 0x501) && !Program.s_clsCfg.m_bForceIndividualCmds)
@@ -763,7 +762,7 @@ namespace PelroTo
 		private eError iConnect_individual_cmds() 
 		{
 			ushort			uClkPeriod, uBkB4MkReg;
-			eError			eRtn = eError.NONE;
+			eError			eRtn = eError.ERR_NONE;
 			eMTOTypeFW		eFWType;
 			bool			bChangedCurrentControl = false;
 			string			strMsg, strData;
@@ -772,7 +771,7 @@ namespace PelroTo
 			bool			bEnetSlow = false;
 
 			//check channel
-			if (eRtn == eError.NONE)
+			if (eRtn == eError.ERR_NONE)
 			{
 				strMsg = lblStatus.Text;
 				if (!m_bReConnect) //already done on connect
@@ -787,7 +786,7 @@ namespace PelroTo
 
 						if (bExitFast)
 						{
-							eRtn = eError.LOGO_TEST_MACHINE_SLOW;
+							eRtn = eError.ERR_ENET_MSGS_TOO_SLOW;
 						}
 						else if (!Program.s_clsCfg.m_bSkipPerformanceChk)
 						{
@@ -796,10 +795,10 @@ namespace PelroTo
 						}
 						else
 						{
-							eRtn = eError.NONE;
+							eRtn = eError.ERR_NONE;
 						}
 
-						if (eRtn != eError.LOGO_TEST_MACHINE_SLOW)
+						if (eRtn != eError.ERR_ENET_MSGS_TOO_SLOW)
 						{
 							break;
 						}
@@ -821,7 +820,7 @@ namespace PelroTo
 
 							//clear error
 							bExitFast = false;
-							eRtn = eError.NONE;
+							eRtn = eError.ERR_NONE;
 
 							//reenable form
 							SetProp(true, 0, eControlProp.FP_ENABLE, this);
@@ -848,7 +847,7 @@ namespace PelroTo
 
 						int iLoop;
 
-						if (Program.s_eMTOModel == eMTOModel.MTO1005)
+						if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
 						{
 							iLoop = 20; //20 seconds
 						}
@@ -894,7 +893,7 @@ namespace PelroTo
 					while (true)
 					{
 						eRtn = Program.clsRW.iGet_ESD();
-						if (eRtn == eError.NONE)
+						if (eRtn == eError.ERR_NONE)
 						{
 							break;
 						}
@@ -921,7 +920,7 @@ namespace PelroTo
 						Thread.Sleep(1000);
 					}
 
-					if (eRtn == eError.NONE)
+					if (eRtn == eError.ERR_NONE)
 					{
 						vAdd_test_status("Send Who Am I.");
 						eRtn = Program.s_clsIO.iWho_am_i(out eFWType);
@@ -930,55 +929,55 @@ namespace PelroTo
 						//check for drift and set MTO type
 						if (eFWType != (eMTOTypeFW) (-1))
 						{
-							if ((eFWType == eMTOTypeFW.PRO3T) || (eFWType == eMTOTypeFW.PRO3T_450)) //MTO1004
+							if ((eFWType == eMTOTypeFW.MTO_250) || (eFWType == eMTOTypeFW.MTO_250_PC)) //MTO1004
 							{
-								if (Program.s_eMTOType != eMTOType.PRO3T)
+								if (Program.s_eMTOType != eMTOType.MTO_250)
 								{
 									bChangedCurrentControl = true;
 								}
-								Program.s_eMTOType = eMTOType.PRO3T;
-								Program.s_eMTOModel = eMTOModel.MTO1004;
-								Program.s_clsIO.MTOModel = eMTOModel.MTO1004;
+								Program.s_eMTOType = eMTOType.MTO_250;
+								Program.s_eMTOModel = eMTOModel.MODEL_MTO_250;
+								Program.s_clsIO.MTOModel = eMTOModel.MODEL_MTO_250;
 
 								//wait for busy bit to clear
 								vAdd_test_status("Check for busy.");
 								eRtn = Program.s_clsIO.eCheck_for_busy();
 							}
-							else if ((eFWType == eMTOTypeFW.MTO_LITE) || (eFWType == eMTOTypeFW.MTO_LITE_PLUS)) //MTO1001, MTO1002
+							else if ((eFWType == eMTOTypeFW.MTO_210P) || (eFWType == eMTOTypeFW.MTO_210_PC)) //MTO1001, MTO1002
 							{
-								if (Program.s_eMTOType != eMTOType.MTO_LITE)
+								if (Program.s_eMTOType != eMTOType.MTO_210P)
 								{
 									bChangedCurrentControl = true;
 								}
 							}
 						}
 
-						if (eRtn == eError.NONE)
+						if (eRtn == eError.ERR_NONE)
 						{
 							//check break before make
 							if ((eRtn = Program.s_clsIO.iGet_break_before_make(
 								true,
 								true,
-								out uBkB4MkReg)) == eError.NONE)
+								out uBkB4MkReg)) == eError.ERR_NONE)
 							{
 								eRtn = Program.s_clsIO.iGet_break_before_make(
 									false,
 									true,
 									out uBkB4MkReg);
 							}
-							if (eRtn == eError.NONE)
+							if (eRtn == eError.ERR_NONE)
 							{
 								eRtn = Program.s_clsIO.iCheck_break_b4_make(false);
 							}
 
-							if (eRtn == eError.NONE)
+							if (eRtn == eError.ERR_NONE)
 							{
 								if ((eRtn = Program.s_clsIO.iRead_FPGA_Version(
-									out uClkPeriod)) == eError.NONE)
+									out uClkPeriod)) == eError.ERR_NONE)
 								{
 									if ((eRtn = Program.s_clsIO.iSend_IAM(
 										m_bResetMTO,
-										out uClkPeriod)) == eError.NONE)
+										out uClkPeriod)) == eError.ERR_NONE)
 									{
 										if (Program.m_bCancelTest == false)
 										{
@@ -1005,24 +1004,24 @@ namespace PelroTo
 											Program.s_clsIO.iCheck_break_b4_make(false);
 											vAdd_test_status("Default value, IMS1");
 											if ((eRtn = Program.s_clsIO.iSend(
-												(ushort) RegisterAddress.MODE_REG,
-												(uint) ModeReg.DEFAULT,
-												true)) == eError.NONE)
+												(ushort) ftFWRegisters.SetMux,
+												(uint) clsHWIO.c_uVMUXIMS1,
+												true)) == eError.ERR_NONE)
 											{
 												if (Program.m_bCancelTest == false)
 												{
 													vAdd_test_status("ADC, normal operating mode");
 													if ((eRtn = Program.s_clsIO.iSetADC(
-														RegisterSelect.SINGLE_OUTPUT,
+														RegisterSelect.MODE,
 														0x07,
-														false)) == eError.NONE)
+														false)) == eError.ERR_NONE)
 													{
 														if (Program.m_bCancelTest == false)
 														{
 															//default test value current control low
 															vAdd_test_status("Set Current control to LOW.");
 															if ((eRtn = Program.clsRW.iSet_current_level(
-																1)) == eError.NONE)
+																1)) == eError.ERR_NONE)
 															{
 																if (Program.m_bCancelTest == false)
 																{
@@ -1035,11 +1034,11 @@ namespace PelroTo
 																	}
 
 																	//get cal constants
-																	if( eRtn == eError.NONE && Program.m_bCancelTest == false && !m_bReConnect)
+																	if( eRtn == eError.ERR_NONE && Program.m_bCancelTest == false && !m_bReConnect)
 																	{
 																		vAdd_test_status("Get the calibration constants and serial number.");
 																		eRtn = Program.clsEEPrm.iRead(uClkPeriod);
-																		if (eRtn == eError.NONE || eRtn == eError.MISSING_SERIAL_NUMBER)
+																		if (eRtn == eError.ERR_NONE || eRtn == eError.ERR_EEPROM_UNINITIALIZED)
 																		{
 																			m_clsDF.m_strSerialNumber = Program.clsEEPrm.m_strSerialNum;
 																			vAdd_test_status("Serial Number: " + Program.clsEEPrm.m_strSerialNum);
@@ -1064,7 +1063,7 @@ namespace PelroTo
 											if (Program.m_bCancelTest)
 											{
 												//stop thread
-												eRtn = eError.CANCEL_BY_USER;
+												eRtn = eError.ERR_HW_RCVD_ABORT;
 											}
 										}
 									}
@@ -1072,34 +1071,34 @@ namespace PelroTo
 							}
 						}
 					}
-					else if (eRtn == eError.CANCEL_BY_USER)
+					else if (eRtn == eError.ERR_HW_RCVD_ABORT)
 					{
-						eRtn = eError.UNABLE_TO_COMMUNICATE;
+						eRtn = eError.ERR_ETHERNET_NO_LINK;
 					}
 
 					m_bResetMTO = false;
 
-					if (eRtn != eError.NONE)
+					if (eRtn != eError.ERR_NONE)
 					{
 						vRecord_error(eRtn);
 						m_etsTestState = eTestState.TS_FINISH;
 						vDisplay_error(eRtn, false);
 						vAdd_test_status(eRtn.ToString());
 
-						if (eRtn == eError.ANOTHER_DEVICE_CONNECTED)
+						if (eRtn == eError.ERR_INSTRUMENT_BUSY)
 						{
 							Program.eShowMsgBox(
 								Program.s_clsLang.strGet_text(eLanguageID.UNDER_CONTROL_OF_ANOTHER_DEVICE) +
 								"\n" +
 								Program.s_clsLang.strGet_text(eLanguageID.IF_NOT_CYCLE_POWER),
-								eMBMsgType.MSG_INFORMATION, 
-								eMBButtons.MBBUTTON_OK);
+								eMBMsgType.INFO, 
+								eMBButtons.OK);
 						}
 					}
 				}
 			}
 
-			if (eRtn == eError.NONE) 
+			if (eRtn == eError.ERR_NONE) 
 			{
 				m_bConnected = true;
 				if (bChangedCurrentControl)
@@ -1126,7 +1125,7 @@ namespace PelroTo
 
 		private eError iConnect_scripts() 
 		{
-			eError			eRtn = eError.NONE;
+			eError			eRtn = eError.ERR_NONE;
 			int				iIndex = 0;
 			int				i10pt = 0;
 			string			strMsg, strData;
@@ -1139,7 +1138,7 @@ namespace PelroTo
 			while (true)
 			{
 				eRtn = Program.clsRW.iGet_ESD();
-				if (eRtn == eError.NONE)
+				if (eRtn == eError.ERR_NONE)
 				{
 					break;
 				}
@@ -1166,7 +1165,7 @@ namespace PelroTo
 				Thread.Sleep(1000);
 			}
 
-			if (eRtn == eError.NONE)
+			if (eRtn == eError.ERR_NONE)
 			{
 				vAdd_test_status("Send Who Am I.");
 				eRtn = Program.s_clsIO.iWho_am_i(out eFWType);
@@ -1175,23 +1174,23 @@ namespace PelroTo
 				//check for drift and set MTO type
 				if (eFWType != (eMTOTypeFW) (-1))
 				{
-					if ((eFWType == eMTOTypeFW.PRO3T) || (eFWType == eMTOTypeFW.PRO3T_450)) //MTO1004
+					if ((eFWType == eMTOTypeFW.MTO_250) || (eFWType == eMTOTypeFW.MTO_250_PC)) //MTO1004
 					{
-						if (Program.s_eMTOType != eMTOType.PRO3T)
+						if (Program.s_eMTOType != eMTOType.MTO_250)
 						{
 							bChangedCurrentControl = true;
 						}
-						Program.s_eMTOType = eMTOType.PRO3T;
-						Program.s_eMTOModel = eMTOModel.MTO1004;
-						Program.s_clsIO.MTOModel = eMTOModel.MTO1004;
+						Program.s_eMTOType = eMTOType.MTO_250;
+						Program.s_eMTOModel = eMTOModel.MODEL_MTO_250;
+						Program.s_clsIO.MTOModel = eMTOModel.MODEL_MTO_250;
 
 						//wait for busy bit to clear
 						vAdd_test_status("Check for busy.");
 						eRtn = Program.s_clsIO.eCheck_for_busy();
 					}
-					else if ((eFWType == eMTOTypeFW.MTO_LITE) || (eFWType == eMTOTypeFW.MTO_LITE_PLUS)) //MTO1001, MTO1002
+					else if ((eFWType == eMTOTypeFW.MTO_210P) || (eFWType == eMTOTypeFW.MTO_210_PC)) //MTO1001, MTO1002
 					{
-						if (Program.s_eMTOType != eMTOType.MTO_LITE)
+						if (Program.s_eMTOType != eMTOType.MTO_210P)
 						{
 							bChangedCurrentControl = true;
 						}
@@ -1199,7 +1198,7 @@ namespace PelroTo
 				}
 
 				eRtn = Program.s_clsIO.iSend_IAM(m_bResetMTO, out uMTOVersion);
-				if (eRtn == eError.NONE)
+				if (eRtn == eError.ERR_NONE)
 				{
 					if (Program.bIs_MTO250())
 					{
@@ -1218,17 +1217,17 @@ namespace PelroTo
 					uCurrentCtrlLow = Program.clsRW.uGet_current_control(1);
 
 					eRtn = Program.s_clsIO.iInit_hardware(
-						(ushort) ModeReg.DEFAULT, 
+						(ushort) clsHWIO.c_uVMUXIMS1, 
 						uCurrentCtrlLow,
 						Program.s_clsCfg.m_uiBkB4MkTransSens, 
 						Program.s_clsCfg.m_uBreakB4MakeBit);
 
 					//get cal constants
-					if( eRtn == eError.NONE && Program.m_bCancelTest == false && !m_bReConnect)
+					if( eRtn == eError.ERR_NONE && Program.m_bCancelTest == false && !m_bReConnect)
 					{
 						vAdd_test_status("Get the calibration constants and serial number.");
 						eRtn = Program.clsEEPrm.iRead(uMTOVersion);
-						if (eRtn == eError.NONE || eRtn == eError.MISSING_SERIAL_NUMBER)
+						if (eRtn == eError.ERR_NONE || eRtn == eError.ERR_EEPROM_UNINITIALIZED)
 						{
 							m_clsDF.m_strSerialNumber = Program.clsEEPrm.m_strSerialNum;
 							vAdd_test_status("Serial Number: " + Program.clsEEPrm.m_strSerialNum);
@@ -1246,36 +1245,36 @@ namespace PelroTo
 
 					if (Program.m_bCancelTest)
 					{
-						eRtn = eError.CANCEL_BY_USER;
+						eRtn = eError.ERR_HW_RCVD_ABORT;
 					}
 				}
 			}
-			else if (eRtn == eError.CANCEL_BY_USER)
+			else if (eRtn == eError.ERR_HW_RCVD_ABORT)
 			{
-				eRtn = eError.UNABLE_TO_COMMUNICATE;
+				eRtn = eError.ERR_ETHERNET_NO_LINK;
 			}
 
 			m_bResetMTO = false;
 
-			if (eRtn != eError.NONE)
+			if (eRtn != eError.ERR_NONE)
 			{
 				vRecord_error(eRtn);
 				m_etsTestState = eTestState.TS_FINISH;
 				vDisplay_error(eRtn, false);
 				vAdd_test_status(eRtn.ToString());
 
-				if (eRtn == eError.ANOTHER_DEVICE_CONNECTED)
+				if (eRtn == eError.ERR_INSTRUMENT_BUSY)
 				{
 					Program.eShowMsgBox(
 						Program.s_clsLang.strGet_text(eLanguageID.UNDER_CONTROL_OF_ANOTHER_DEVICE) +
 						"\n" +
 						Program.s_clsLang.strGet_text(eLanguageID.IF_NOT_CYCLE_POWER),
-						eMBMsgType.MSG_INFORMATION, 
-						eMBButtons.MBBUTTON_OK);
+						eMBMsgType.INFO, 
+						eMBButtons.OK);
 				}
 			}
 
-			if (eRtn == eError.NONE) 
+			if (eRtn == eError.ERR_NONE) 
 			{
 				m_bConnected = true;
 				if (bChangedCurrentControl)

@@ -1,12 +1,8 @@
-using XPConfigLib;
 using System;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 
-using MTORegDataLib;
-using MTODeviceAccessLib;
-using MTOCalculationsLib;
 using DorroNix;
 
 namespace PelroTo
@@ -62,7 +58,7 @@ namespace PelroTo
 					SetProp( false, 0, eControlProp.FP_ENABLE, btnTest);
 				m_dtAltMeasResisAutoDataRecord = DateTime.MinValue;
           
-				if( m_etsTestState == eTestState.TS_CHANGE_TAP && Program.s_eMTOModel != XPConfigLib.eMTOModel.MTOMODEL_1204)
+				if( m_etsTestState == eTestState.TS_CHANGE_TAP && Program.s_eMTOModel != eMTOModel.MODEL_MTO_NONE)
 				{
 					Program.clsRW.iSchedule_remote_test_lamp( 3/*RLMP_MODE_BLINK_SLOW*/, 300/*in ms*/, 3/*STARTUP_BEHAVIOR_BLINK*/, 3/*STARTUP_BEHAVIOR_BLINK*/);
 				}
@@ -98,12 +94,12 @@ namespace PelroTo
 					if( Program.bIs_MTO250())
 					{
 						if( !Program.s_clsIO.m_b250InterLock)
-							m_eMeasErr = eError.ERR_IL_WRITE_TO_LCD_ABORT;
+							m_eMeasErr = eError.ERR_HW_ABORT_INTERLOCK;
 						else
-							m_eMeasErr = eError.ERR_TEST_BB4M_ABORT;
+							m_eMeasErr = eError.ERR_HW_RCVD_ABORT;
 					} 
 					else
-						m_eMeasErr = eError.ERR_TEST_BB4M_ABORT;
+						m_eMeasErr = eError.ERR_HW_RCVD_ABORT;
 					
 					if( !Program.s_bUseStop)
 					{
@@ -383,7 +379,7 @@ namespace PelroTo
 
 							if( !Program.m_bXfrmrCharged)
 								m_clsMeasRes.m_bSkipMeasSetup = false;
-							if( m_clsMeasRes.m_bSkipMeasSetup && Program.s_eMTOModel == eMTOModel.MTOMODEL_1204)
+							if( m_clsMeasRes.m_bSkipMeasSetup && Program.s_eMTOModel == eMTOModel.MODEL_MTO_NONE)
 							{
 								Program.clsRW.iSchedule_remote_test_lamp( 3/*RLMP_MODE_BLINK_SLOW*/, 0/*in ms*/, 0/*Setup*/, 0/*Setup*/);
 							}
@@ -584,10 +580,10 @@ namespace PelroTo
 				vReset_blinking_field();
 				vDisplay_error( m_eMeasErr, false);
 
-				if( m_eMeasErr == eError.ERR_TEST_BB4M_ABORT	||
-					m_eMeasErr == eError.ERR_TEST_DELAY_EXP 	||
-					m_eMeasErr == eError.ERR_IL_WRITE_TO_LCD_ABORT  ||
-					m_eMeasErr == eError.ERR_STOP)
+				if( m_eMeasErr == eError.ERR_HW_RCVD_ABORT	||
+					m_eMeasErr == eError.ERR_TIMEOUT 	||
+					m_eMeasErr == eError.ERR_HW_ABORT_INTERLOCK  ||
+					m_eMeasErr == eError.ERR_HW_RCVD_ABORT_ESD)
 				{
 					SetProp(	false, 0, eControlProp.FP_ENABLE,  btnRepeat);
 					SetProp(	false, 0, eControlProp.FP_ENABLE,	btnContinue);

@@ -255,7 +255,7 @@ namespace PelroTo
                     }
                     break;
                 case eMTODataType.MRD_RH:
-                    if (Program.s_eMTOModel == eMTOModel.M4100)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         if (m_b2XWindings == true)
                         {
@@ -286,7 +286,7 @@ namespace PelroTo
                 case eMTODataType.MRD_EXT_RH_SETTLED:
                 case eMTODataType.MRD_EXT_RH_NOT_SETTLED:
                     strData = strFmt_stability(true, e.m_dData, e.m_strData);
-                    if(Program.s_eMTOModel == eMTOModel.M4100 && m_b2XWindings == true)
+                    if(Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 && m_b2XWindings == true)
                     {
                         TextBoxObj = m_txtRxStability;
                         if (m_iTestPartX == 1)
@@ -343,7 +343,7 @@ namespace PelroTo
                     }
                     break;
                 case eMTODataType.MRD_VH:
-                    if (Program.s_eMTOModel == eMTOModel.M4100)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         if (m_b2XWindings == true)
                         {
@@ -407,7 +407,7 @@ namespace PelroTo
                     }
                     break;
                 case eMTODataType.MRD_RX:
-                    if (Program.s_eMTOModel == eMTOModel.M4100)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         if (m_b2HWindings == true)
                         {
@@ -444,7 +444,7 @@ namespace PelroTo
                 case eMTODataType.MRD_EXT_RX_SETTLED:
                 case eMTODataType.MRD_EXT_RX_NOT_SETTLED:
                     strData = strFmt_stability(false, e.m_dData, e.m_strData);
-                    if (Program.s_eMTOModel == eMTOModel.M4100)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         if (m_b2HWindings == true)
                         {
@@ -539,7 +539,7 @@ namespace PelroTo
                     }
                     break;
                 case eMTODataType.MRD_VX:
-                    if (Program.s_eMTOModel == eMTOModel.M4100)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         if (m_b2HWindings == true)
                         {

@@ -400,9 +400,9 @@ namespace PelroTo
 
          if (bUseMsgBox == true)
          { // if
-            Program.eShowMsgBox(strError, eMBMsgType.EMT_ERROR, eMBButtons.EMB_BTN_OK);
+            Program.eShowMsgBox(strError, eMBMsgType.ERROR, eMBButtons.OK);
 
-            if (eErr == eError.ERR_COMMUNICATION)
+            if (eErr == eError.ERR_ETHERNET_NO_LINK)
             { // 
                clsLog.vLog("ERROR: " + eErr.ToString() + ", Response: " + Program.s_clsIO.Error);
             } //
@@ -450,7 +450,7 @@ namespace PelroTo
          bool bUpdateTaps = true;
          eTapTestDir eShift;
          string strMsg;
-         MMessageBox.eMBResults eUserRet = eMBResults.EMB_YES;
+         MMessageBox.eMBResults eUserRet = eMBResults.YES;
 
          if (m_bBtnPressInProgress == false)
          { // if
@@ -479,12 +479,12 @@ namespace PelroTo
                   { // if
                      strMsg = Program.s_clsLang.strGet_text(eLanguageID.ABOUT_TO_CHANGE_PHASES) + "\n" + Program.s_clsLang.strGet_text(eLanguageID.STAY_ON_CURRENT_PHASE);
 
-                     eUserRet = Program.eShowMsgBox(strMsg, eMBMsgType.EMT_QUESTION, eMBButtons.EMB_YESNO);
+                     eUserRet = Program.eShowMsgBox(strMsg, eMBMsgType.CONFIRM, eMBButtons.YES_NO);
                   } // if
                   else
-                     eUserRet = MMessageBox.eMBResults.EMB_YES;
+                     eUserRet = MMessageBox.eMBResults.YES;
 
-                  if (eUserRet == eMBResults.EMB_YES)
+                  if (eUserRet == eMBResults.YES)
                   { // if
                      m_clsTestSetup.vAdd();
                      iGet_next_test_part_prev_next(ref m_iTestPartH, ref m_iTestPartX);
@@ -549,12 +549,12 @@ namespace PelroTo
                   { // if
                      strMsg = Program.s_clsLang.strGet_text(eLanguageID.ABOUT_TO_CHANGE_PHASES) + "\n" + Program.s_clsLang.strGet_text(eLanguageID.STAY_ON_CURRENT_PHASE);
 
-                     eUserRet = Program.eShowMsgBox(strMsg, eMBMsgType.EMT_QUESTION, eMBButtons.EMB_YESNO);
+                     eUserRet = Program.eShowMsgBox(strMsg, eMBMsgType.CONFIRM, eMBButtons.YES_NO);
                   } // if
                   else
-                     eUserRet = MMessageBox.eMBResults.EMB_YES;
+                     eUserRet = MMessageBox.eMBResults.YES;
 
-                  if (eUserRet == eMBResults.EMB_YES)
+                  if (eUserRet == eMBResults.YES)
                   { // if
                      m_clsTestSetup.vAdd();
                      iGet_next_test_part_prev_next(ref m_iTestPartH, ref m_iTestPartX);
@@ -636,7 +636,7 @@ namespace PelroTo
       { // btnContinue_Click
          bool bUpdateTaps = true;
          string strMsg;
-         MMessageBox.eMBResults eUserRet = eMBResults.EMB_YES;
+         MMessageBox.eMBResults eUserRet = eMBResults.YES;
 
          if (m_bBtnPressInProgress == false)
          { // if
@@ -662,12 +662,12 @@ namespace PelroTo
                   { // if
                      strMsg = Program.s_clsLang.strGet_text(eLanguageID.ABOUT_TO_CHANGE_PHASES) + "\n" + Program.s_clsLang.strGet_text(eLanguageID.STAY_ON_CURRENT_PHASE);
 
-                     eUserRet = Program.eShowMsgBox(strMsg, eMBMsgType.EMT_QUESTION, eMBButtons.EMB_YESNO);
+                     eUserRet = Program.eShowMsgBox(strMsg, eMBMsgType.CONFIRM, eMBButtons.YES_NO);
                   } // if
                   else
-                     eUserRet = eMBResults.EMB_YES;
+                     eUserRet = eMBResults.YES;
 
-                  if (eUserRet == eMBResults.EMB_YES)
+                  if (eUserRet == eMBResults.YES)
                   { // if
                      m_clsTestSetup.vAdd();
 
@@ -737,12 +737,12 @@ namespace PelroTo
                   { // if
                      strMsg = Program.s_clsLang.strGet_text(eLanguageID.ABOUT_TO_CHANGE_PHASES) + "\n" + Program.s_clsLang.strGet_text(eLanguageID.STAY_ON_CURRENT_PHASE);
 
-                     eUserRet = Program.eShowMsgBox(strMsg, eMBMsgType.EMT_QUESTION, eMBButtons.EMB_YESNO);
+                     eUserRet = Program.eShowMsgBox(strMsg, eMBMsgType.CONFIRM, eMBButtons.YES_NO);
                   } // if
                   else
-                     eUserRet = eMBResults.EMB_YES;
+                     eUserRet = eMBResults.YES;
 
-                  if (eUserRet == eMBResults.EMB_YES)
+                  if (eUserRet == eMBResults.YES)
                   { // if
                      m_clsTestSetup.vAdd();
 
@@ -803,7 +803,7 @@ namespace PelroTo
                } // else
             } // else
 
-            if (eUserRet == eMBResults.EMB_YES)
+            if (eUserRet == eMBResults.YES)
             { // if
                vReset_active_text_fields(false);
 

@@ -204,22 +204,22 @@ namespace PelroTo
             Program.m_bCancelTest = true;
             vStop_resistance_measurement(true);
 
-            if (Program.s_eMTOModel == eMTOModels.UTA_100S)
+            if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
             {
                 // Update Remote Test Lamp on Continuous Remote
                 if (Program.m_bXfrmrCharged)
                 {
-                    Program.clsRW.iSchedule_remote_test_lamp((int)clsHWIO.eRemoteLampStates.STATIC_RED, 0, 0, 0);
+                    Program.clsRW.iSchedule_remote_test_lamp((int)clsHWIO.eRemoteLampStates.ON_STEADY, 0, 0, 0);
                 }
                 else
                 {
-                    Program.clsRW.iSchedule_remote_test_lamp((int)clsHWIO.eRemoteLampStates.LAMPS_OFF, 0, 0, 0);
+                    Program.clsRW.iSchedule_remote_test_lamp((int)clsHWIO.eRemoteLampStates.OFF, 0, 0, 0);
                 }
             }
 
             if (Program.bIs_MTO250() == true)
             {
-                Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.LAMPS_OFF);
+                Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.OFF);
             }
 
             
@@ -281,11 +281,11 @@ namespace PelroTo
                         clsLog.vLog("vCancel_test(): Discharge");
                         Program.m_bCancelTest = false;
                         eErr = Program.clsFnc.iDischarge();
-                        if (eErr == eError.OK)
+                        if (eErr == eError.ERR_NONE)
                         {
                             clsLog.vLog("Turn off test lamp");
                             eErr = Program.clsRW.iTurn_on_test_lamp(false);
-                            if (eErr == eError.OK)
+                            if (eErr == eError.ERR_NONE)
                             {
                                 eErr = Program.clsRW.iSet_VRly(0);
                             }
@@ -297,33 +297,33 @@ namespace PelroTo
                     }
 
                     // Display some error.
-                    if (eErr == eError.OK)
+                    if (eErr == eError.ERR_NONE)
                     {
                         if (Program.bIs_MTO250())
                         {
                             if (Program.s_clsIO.m_b250InterLock == false)
                             {
-                                vDisplay_error(eError.NOT_SAFE, false);
+                                vDisplay_error(eError.ERR_HW_ABORT_INTERLOCK, false);
                             }
                             else
                             {
-                                vDisplay_error(eError.MTO2XX_CHARGE_CYCLE_NOT_COMPLETE, false);
+                                vDisplay_error(eError.ERR_HW_RCVD_ABORT, false);
                             }
-                            if (Program.s_eMTOModel == eMTOModels.UTA_100S)
+                            if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                             {
                                 // Turn off lamps on remote.
-                                Program.clsRW.iSchedule_remote_test_lamp((int)clsHWIO.eRemoteLampStates.LAMPS_OFF, 0, 0, 0);
+                                Program.clsRW.iSchedule_remote_test_lamp((int)clsHWIO.eRemoteLampStates.OFF, 0, 0, 0);
                             }
 
                             // Turn off test lamp on remote.
-                            Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.LAMPS_OFF);
+                            Program.clsRW.eSet_LTC_lamp(clsHWIO.eRemoteLampStates.OFF);
                         }
                         else
                         {
-                            vDisplay_error(eError.PLEASE_DISCHARGE, false);
+                            vDisplay_error(eError.ERR_HW_DISCHARGE, false);
                         }
 
-                        Program.clsRW.iSchedule_remote_test_lamp((int)clsHWIO.eRemoteLampStates.LAMPS_OFF, 0, 0, 0);
+                        Program.clsRW.iSchedule_remote_test_lamp((int)clsHWIO.eRemoteLampStates.OFF, 0, 0, 0);
 
                         if (timerBlink.Enabled)
                         {
@@ -371,22 +371,22 @@ namespace PelroTo
                         Program.m_bCancelTest = false;
                         eErr = Program.clsFnc.iDischarge();
 
-                        if (eErr == eError.OK)
+                        if (eErr == eError.ERR_NONE)
                         {
                             if (Program.bIs_MTO250())
                             {
                                 if (Program.s_clsIO.m_b250InterLock == false)
                                 {
-                                    vDisplay_error(eError.NOT_SAFE, false);
+                                    vDisplay_error(eError.ERR_HW_ABORT_INTERLOCK, false);
                                 }
                                 else
                                 {
-                                    vDisplay_error(eError.MTO2XX_CHARGE_CYCLE_NOT_COMPLETE, false);
+                                    vDisplay_error(eError.ERR_HW_RCVD_ABORT, false);
                                 }
                             }
                             else
                             {
-                                vDisplay_error(eError.PLEASE_DISCHARGE, false);
+                                vDisplay_error(eError.ERR_HW_DISCHARGE, false);
                             }
 
                             if (timerBlink.Enabled)
@@ -460,22 +460,22 @@ namespace PelroTo
                             eErr = Program.clsFnc.iDischarge();
 
                             // Discharge done.  Show message.
-                            if (eErr == eError.OK)
+                            if (eErr == eError.ERR_NONE)
                             {
                                 if (Program.bIs_MTO250())
                                 {
                                     if (Program.s_clsIO.m_b250InterLock == false)
                                     {
-                                        vDisplay_error(eError.NOT_SAFE, false);
+                                        vDisplay_error(eError.ERR_HW_ABORT_INTERLOCK, false);
                                     }
                                     else
                                     {
-                                        vDisplay_error(eError.MTO2XX_CHARGE_CYCLE_NOT_COMPLETE, false);
+                                        vDisplay_error(eError.ERR_HW_RCVD_ABORT, false);
                                     }
                                 }
                                 else
                                 {
-                                    vDisplay_error(eError.PLEASE_DISCHARGE, false);
+                                    vDisplay_error(eError.ERR_HW_DISCHARGE, false);
                                 }
 
                                 if (timerBlink.Enabled)
@@ -630,7 +630,7 @@ namespace PelroTo
             if ((m_clsCF.m_bTapSideH && !bAre_all_H_phases_tested()) ||
                 (!m_clsCF.m_bTapSideH && !bAre_all_X_phases_tested()))
             {
-                if (m_eTapTestDir == eTapTestDirection.FORWARD)
+                if (m_eTapTestDir == eTapTestDir.TTD_FORWARD)
                 {
                     m_iNextTapIndex = m_iTapIndex + 1;
                     if (m_iTapIndex + 1 < m_clsDF.m_iNumTaps)
@@ -851,7 +851,7 @@ namespace PelroTo
                 }
             }
 
-            if (kKey == Keys.Right && m_eSettingChg == eSettingChange.SC_NONE)
+            if (kKey == Keys.Right && m_eSettingChg == eSettingChange.None)
             {
                 int iRow;
                 int iControl;
@@ -881,7 +881,7 @@ namespace PelroTo
                     iControl++;
                 }
             }
-            else if (kKey == Keys.Left && m_eSettingChg == eSettingChange.SC_NONE)
+            else if (kKey == Keys.Left && m_eSettingChg == eSettingChange.None)
             {
                 int iRow;
                 int iControl;

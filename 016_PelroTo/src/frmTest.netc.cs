@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using DorroNix;
-using CtrlChkBox16;
 using Microsoft.Win32;
 using MMessageBox;    
  
@@ -43,7 +42,7 @@ namespace PelroTo
                 m_clsDF.m_uiBreakB4MakeSensitivity3 = Program.s_clsCfg.m_uiBkB4MkTransSens;
             }
 
-            if (Program.s_eMTOModel != MTO_MODEL_TYPE.MTO_MODEL_4000)
+            if (Program.s_eMTOModel != eMTOModel.MODEL_MTO_250)
             {
                 Program.clsRW.iSchedule_remote_test_lamp(2, 700, 0, 0);
             }
@@ -106,7 +105,7 @@ namespace PelroTo
             {
                 vRecord_error(eErr);
                
-                if (eErr == eError.ERR_HW_IO_HARD_BREAK_B4_MAKE_FAIL)
+                if (eErr == eError.ERR_HW_I_BRK_B4_MAKE)
                 {
                     clsLog.vLog("Hard BB4M: disable test button.");
                     SetProp(false, 0, eControlProp.FP_ENABLE, btnTest);
@@ -147,7 +146,7 @@ namespace PelroTo
                     strSaveBase = Program.s_clsLang.strGet_text(eLanguageID.SAVING_RESULTS) + " ";
                     strSave = strSaveBase;
                     
-                    SetText(strSave, DorroNix.eMTODataType.MRD_STATUS, fldUpd); // display Save Results on process
+                    SetText(strSave, eMTODataType.MRD_STATUS, fldUpd); // display Save Results on process
 
                     SetColorProp(m_OrgStatusBackColor, eControlProp.FP_BACKCOLOR, lblStatus);
                     SetColorProp(System.Drawing.Color.Black, eControlProp.FP_FORECOLOR, lblStatus);          
@@ -157,7 +156,7 @@ namespace PelroTo
                         System.Threading.Thread.Sleep(500); // msec
                         strSave += ".";
                         
-                        SetText(strSave, DorroNix.eMTODataType.MRD_STATUS, fldUpd); // display Save Results on process
+                        SetText(strSave, eMTODataType.MRD_STATUS, fldUpd); // display Save Results on process
                         
                         Application.DoEvents(); 
                     }
@@ -167,7 +166,7 @@ namespace PelroTo
                     fldUpd1.btn = btnTest;
                     fldUpd1.txtbx = null;
                     fldUpd1.txtbx1 = null;
-                    SetText(Program.s_clsLang.strGet_text(eLanguageID.TEST), DorroNix.eMTODataType.MRD_TEST_BUTTON, fldUpd1);
+                    SetText(Program.s_clsLang.strGet_text(eLanguageID.TEST), eMTODataType.MRD_TEST_BUTTON, fldUpd1);
                     
                     m_bSkipLeadConnectionForm = true;
                     SetPropText(Program.s_clsLang.strGet_text(eLanguageID.EXIT), btnCancelTest);
@@ -179,15 +178,15 @@ namespace PelroTo
                     m_eTestStateErr = m_etsTestState;
                     vDisplay_error(eErr, false);
                     vMark_measurements_bad();
-                    if (Program.s_eMTOModel == MTO_MODEL_TYPE.MTO_MODEL_4000)
+                    if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                     {
                         // test error, kill the test light
                         Program.clsRW.iSchedule_remote_test_lamp(5, 0, 0, 0);
                     }
 
-                    if (Program.bIs_MTO250() && (eErr == eError.ERR_HW_IO_HARD_BREAK_B4_MAKE_FAIL))
+                    if (Program.bIs_MTO250() && (eErr == eError.ERR_HW_I_BRK_B4_MAKE))
                     {
-                        Program.clsRW.eSet_LTC_lamp(DorroNix.clsHWIO.eRemoteLampStates.RLS_ERROR);
+                        Program.clsRW.eSet_LTC_lamp(DorroNix.clsHWIO.eRemoteLampStates.ERROR_FLASH);
                     }
                     m_bTestingPhase = false;
                     if (!Program.s_bUseStop)
@@ -196,8 +195,8 @@ namespace PelroTo
                     }
                     SetProp(true, 0, eControlProp.FP_ENABLE, btnTest);  // no next phase to test, but they still can retest it in case the error was random
 
-                    if (m_bTestAborted || (eErr == eError.ERR_TST_NO_D5_VOLTAGE) || (eErr == eError.ERR_SIM_NO_SECONDARY_VOLTAGE) ||
-                        (eErr == eError.ERR_HW_IO_HARD_BREAK_B4_MAKE_FAIL) || (eErr == eError.ERR_HW_IO_CURRENT_LOW))
+                    if (m_bTestAborted || (eErr == eError.ERR_VOLT_TOO_LOW) || (eErr == eError.ERR_VOLT_TOO_LOW) ||
+                        (eErr == eError.ERR_HW_I_BRK_B4_MAKE) || (eErr == eError.ERR_HW_I_NOT_HIGH_ENOUGH))
                     {
                         if (!Program.s_bUseStop)
                         {
@@ -226,7 +225,7 @@ namespace PelroTo
                             else
                                 SetProp(false, 0, eControlProp.FP_ENABLE, btnRepeat);
                         }
-                        if (Program.s_bUseFW && ((eErr == eError.ERR_SIM_NO_SECONDARY_VOLTAGE) || (eErr == eError.ERR_HW_IO_CURRENT_LOW)))
+                        if (Program.s_bUseFW && ((eErr == eError.ERR_VOLT_TOO_LOW) || (eErr == eError.ERR_HW_I_NOT_HIGH_ENOUGH)))
                         {
                             SetPropText(Program.s_clsLang.strGet_text(eLanguageID.EXIT), btnCancelTest);
                         }                        
@@ -291,7 +290,7 @@ namespace PelroTo
 
             if (!Program.s_bUseStop)
             {
-                if ((m_clsCF.m_iNumTaps == 1) || ((m_clsCF.m_iNumTaps > 1) && (eErr != eError.ERR_HW_IO_HARD_BREAK_B4_MAKE_FAIL)))
+                if ((m_clsCF.m_iNumTaps == 1) || ((m_clsCF.m_iNumTaps > 1) && (eErr != eError.ERR_HW_I_BRK_B4_MAKE)))
                 {
                     if (Program.m_bCancelTest)
                     {
@@ -299,7 +298,7 @@ namespace PelroTo
                     }
                     vSet_test_button(m_etsTestState);
                 }
-                else if ((m_clsCF.m_iNumTaps > 1) && (eErr == eError.ERR_HW_IO_HARD_BREAK_B4_MAKE_FAIL))
+                else if ((m_clsCF.m_iNumTaps > 1) && (eErr == eError.ERR_HW_I_BRK_B4_MAKE))
                 {
                     // on Rbreak error, go to the next tap
                     m_etsTestState = eTestState.TS_NEXT_TAP_TEST;
@@ -443,7 +442,7 @@ namespace PelroTo
             }
         }
 
-        public void vDisplay_form_data(String strData, DorroNix.eMTODataType eDataType)
+        public void vDisplay_form_data(String strData, eMTODataType eDataType)
         {
             FieldToUpdate fldUpd;
             fldUpd.btn = null;
@@ -517,7 +516,7 @@ namespace PelroTo
             else if ((eDataType == eMTODataType.MRD_RH_SETTLE) || (eDataType == eMTODataType.MRD_EXT_RH_SETTLE) ||
                      (eDataType == eMTODataType.MRD_RH_SETTLE_WINDING_2) || (eDataType == eMTODataType.MRD_EXT_RH_SETTLE_WINDING_2))
             {
-                if ((Program.s_eMTOModel == MTO_MODEL_TYPE.MTO_MODEL_4000) && m_b2XWindings == true)
+                if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2XWindings == true)
                 {
                     fldUpd.txtbx = m_txtRxStability;
                 }
@@ -529,7 +528,7 @@ namespace PelroTo
             else if ((eDataType == eMTODataType.MRD_EXT_RH_SETTLED) ||
                     (eDataType == eMTODataType.MRD_EXT_RH_SETTLED_WINDING_2))
             {
-                if ((Program.s_eMTOModel == MTO_MODEL_TYPE.MTO_MODEL_4000) && m_b2XWindings == true)
+                if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2XWindings == true)
                 { 
                     fldUpd.txtbx = m_txtRxStability;
                     SetProp(true, 0, eControlProp.FP_BACKCOLOR_SETTLED, m_txtRxStability);
@@ -593,7 +592,7 @@ namespace PelroTo
             else if ((eDataType == eMTODataType.MRD_EXT_RH_NOT_SETTLED) ||
                      (eDataType == eMTODataType.MRD_EXT_RH_NOT_SETTLED_WINDING_2))
             {
-                if ((Program.s_eMTOModel == MTO_MODEL_TYPE.MTO_MODEL_4000) && m_b2XWindings == true)
+                if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2XWindings == true)
                 {                    
                     fldUpd.txtbx = m_txtRxStability;
                     SetProp(false, 0, eControlProp.FP_BACKCOLOR, m_txtRxStability);
@@ -606,7 +605,7 @@ namespace PelroTo
             }
             else if (eDataType == eMTODataType.MRD_RX)
             {
-                if ((Program.s_eMTOModel == MTO_MODEL_TYPE.MTO_MODEL_4000) && m_b2HWindings == true)
+                if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2HWindings == true)
                 {
                     if (m_iTestPartWinding2H == 1)
                     {
@@ -667,7 +666,7 @@ namespace PelroTo
             else if ((eDataType == eMTODataType.MRD_RX_SETTLE) || (eDataType == eMTODataType.MRD_EXT_RX_SETTLE) ||
                      (eDataType == eMTODataType.MRD_RX_SETTLE_WINDING_2) || (eDataType == eMTODataType.MRD_EXT_RX_SETTLE_WINDING_2))
             {
-                if ((Program.s_eMTOModel == MTO_MODEL_TYPE.MTO_MODEL_4000) && m_b2HWindings == true)
+                if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2HWindings == true)
                 {
                     fldUpd.txtbx = m_txtRhStability;
                 }
@@ -679,7 +678,7 @@ namespace PelroTo
             else if ((eDataType == eMTODataType.MRD_EXT_RX_SETTLED) ||
                      (eDataType == eMTODataType.MRD_EXT_RX_SETTLED_WINDING_2))
             {
-                if ((Program.s_eMTOModel == MTO_MODEL_TYPE.MTO_MODEL_4000) && m_b2HWindings == true)
+                if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2HWindings == true)
                 {
                     fldUpd.txtbx = m_txtRhStability;
                     SetProp(true, 0, eControlProp.FP_BACKCOLOR_SETTLED, m_txtRhStability);
@@ -744,7 +743,7 @@ namespace PelroTo
             else if ((eDataType == eMTODataType.MRD_EXT_RX_NOT_SETTLED) ||
                      (eDataType == eMTODataType.MRD_EXT_RX_NOT_SETTLED_WINDING_2))
             {
-                if ((Program.s_eMTOModel == MTO_MODEL_TYPE.MTO_MODEL_4000) && m_b2HWindings == true)
+                if ((Program.s_eMTOModel == eMTOModel.MODEL_MTO_250) && m_b2HWindings == true)
                 {
                     fldUpd.txtbx = m_txtRhStability;
                     SetProp(false, 0, eControlProp.FP_BACKCOLOR, m_txtRhStability);
