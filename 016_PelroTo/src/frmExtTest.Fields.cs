@@ -147,8 +147,6 @@ namespace PelroTo
 		private System.Windows.Forms.Label lblAutoDataRecordTitle;
 		private System.Windows.Forms.Button btnDisableBB4M;
 		private System.Windows.Forms.Timer tmrDisableBB4M;
-		private System.Drawing.SizeF AutoScaleDimensions;
-		private System.Drawing.Size ClientSize;
 		#endregion
 
 		#region Objects
