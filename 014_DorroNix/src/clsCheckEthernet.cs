@@ -257,6 +257,16 @@ namespace DorroNix
         {
             eError eErr = eError.ERR_NONE;
 
+            if (clsLibMain.s_clsSim.m_iSimulate == 0)
+            {
+                m_strIPAddr = strIPAddr;
+                vTime_enet_msgs(m_clsCfg.m_uiMaxEnetRespTime);
+                if (m_uiAvgTimePerMsg > m_clsCfg.m_uiMaxEnetRespTime)
+                {
+                    eErr = eError.ERR_ENET_MSGS_TOO_SLOW;
+                }
+            }
+
             return eErr;
         }
 

@@ -427,7 +427,7 @@ namespace PelroTo
 
             if ((bTempSwitcherNotPresent && m_clsCF.m_strAction == "ResMeas"))
             {
-                if (Program.s_eMTOType == eMTOType.MTO_3XX || Program.s_eMTOType == eMTOType.MTO_3XX)
+                if (Program.s_eMTOType == eMTOType.MTO_3XX || Program.s_eMTOType == eMTOType.MTO_250)
                 {
                     //MTO-120 added for both GSU and XFD
                     strH = "";

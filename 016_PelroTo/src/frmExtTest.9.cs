@@ -320,7 +320,7 @@ namespace PelroTo
                         }
                         else
                         {
-                            vDisplay_error(eError.ERR_HW_DISCHARGE, false);
+                            vDisplay_error(eError.ERR_HW_RCVD_ABORT, false);
                         }
 
                         Program.clsRW.iSchedule_remote_test_lamp((int)clsHWIO.eRemoteLampStates.OFF, 0, 0, 0);
@@ -386,7 +386,7 @@ namespace PelroTo
                             }
                             else
                             {
-                                vDisplay_error(eError.ERR_HW_DISCHARGE, false);
+                                vDisplay_error(eError.ERR_HW_RCVD_ABORT, false);
                             }
 
                             if (timerBlink.Enabled)
@@ -475,7 +475,7 @@ namespace PelroTo
                                 }
                                 else
                                 {
-                                    vDisplay_error(eError.ERR_HW_DISCHARGE, false);
+                                    vDisplay_error(eError.ERR_HW_RCVD_ABORT, false);
                                 }
 
                                 if (timerBlink.Enabled)
