@@ -549,7 +549,7 @@ namespace PelroTo
 
             // This line specifies the argument - datafile path - passed to the new process
             m_ProcessRun.StartInfo.Arguments = "\"" + Program.s_strCmdDataFilePath + "\"";
-            if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_330)
+            if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
             {
                 // This is for any model of the MTO330.
                 m_ProcessRun.StartInfo.Arguments += " -MWA -On";
