@@ -141,6 +141,10 @@ namespace PelroTo
 				{
 					Application.Run(frm);
 				}
+				else if (s_clsCF.m_strAction == clsCmdFile.c_strActionDeMag)
+				{
+					iRet = (eDemagnetize(s_clsCF) == eError.ERR_NONE) ? 0 : 1;
+				}
 				else
 				{
 					clsLog.vLog("No screen for action: " + s_clsCF.m_strAction);
@@ -170,6 +174,59 @@ namespace PelroTo
 			}
 
 			return frm;
+		}
+
+		/// <summary>
+		/// The DeMag action, which has no screen: demagnetizes the command file's winding of the Demag side
+		/// (its center leg, the second winding, or all three for 3 ф) with the current steps of MTODemag.xml
+		/// from the maximum current down, then writes Data.xml and DataReady.txt.
+		/// </summary>
+		static eError eDemagnetize(clsCmdFile clsCF)
+		{
+			eError eErr;
+			string[] straLevels, straCtrl;
+			clsMeasResistance clsMR = new clsMeasResistance();
+			clsDataFile clsDF = new clsDataFile(1, 0, s_strCmdDataFilePath);
+
+			s_clsLog.vSet_demag_log_file();
+			s_clsCfg.bRead();
+			s_clsCfg.bRead_demag();
+			string strDemag = clsCF.m_bSettHaveDemag ? clsCF.m_strDemag : s_clsCfg.m_strDemag;
+			bool bHighSide = strDemag.StartsWith("High");
+			string[] straWindings = bHighSide ? new string[] { clsCF.m_strHWinding1, clsCF.m_strHWinding, clsCF.m_strHWinding2 }
+				: new string[] { clsCF.m_strXWinding1, clsCF.m_strXWinding, clsCF.m_strXWinding2 };
+
+			s_eMTOModel = clsCF.MTOModel;
+			s_eMTOType = clsCF.MTOType;
+			clsXFD.vParse_vector_group(clsCF.m_strVectorGroup);
+			clsRW.m_clsMeasRes = clsMR;
+			if ((eErr = s_clsChkEnet.eSetup_enet(clsCF.MTOModel, s_eMTOModelInst, s_clsCfg, s_clsIO)) == eError.ERR_NONE &&
+				(eErr = s_clsIO.iRead_FPGA_Version(out s_uMTOVersion)) == eError.ERR_NONE)
+			{
+				s_bUseFW = (s_uMTOVersion >= 0x501) && !s_clsCfg.m_bForceIndividualCmds;
+				if (s_clsCfg.bGet_demag_current_levels(s_eMTOType, clsCF.m_fMaxCurrent.ToString(s_nfiUS), out straLevels, out straCtrl))
+				{
+					for (int iW = 0; iW < (strDemag.EndsWith("3 ф") ? 3 : 1) && eErr == eError.ERR_NONE; iW++)
+					{
+						for (int i = 0; i < straLevels.Length && eErr == eError.ERR_NONE && straWindings[iW] != ""; i++)
+						{
+							clsLog.vLog_demag("Demag " + straWindings[iW] + ": " + straLevels[i] + " A, " + straCtrl[i]);
+							eErr = clsMR.iDeMagnetizeNew2(straWindings[iW], straLevels[i], straCtrl[i], 0, 0, clsCF.m_strXfrmrStd, bHighSide);
+						}
+					}
+				}
+			}
+
+			clsDF.m_clsCF = clsCF;
+			clsDF.m_iErrNum = -(int)eErr;
+			clsDF.m_strErrDesc = s_clsErr.strGet_error(eErr);
+			clsDF.m_easStatus = (eErr == eError.ERR_NONE) ? clsDataFile.eActionStatus.COMLETE : clsDataFile.eActionStatus.INCOMPLETE;
+			clsDF.bWrite();
+			clsDF.bSetup_data_files();
+			s_clsLog.m_eErr = eErr;
+			s_clsLog.bDump_log_file(clsCF, clsDF, true);
+
+			return eErr;
 		}
 
 		/// <summary>
