@@ -784,6 +784,7 @@ namespace PelroTo
                         {
                             m_uSelStabilityLastDig = clsMConvert.uConvert_to_ushort(cSelItem.SelItem);
                             m_strResStabLevelLastDig = cSelItem.SelItem;
+                            Program.s_clsCfg.m_strResStabLevelLastDig = m_strResStabLevelLastDig;
                             Program.s_clsCfg.m_uStabLevelLastDig = m_uSelStabilityLastDig;
                             m_clsCF.m_dStabLevel = m_uSelStabilityLastDig;
                         }
@@ -791,6 +792,7 @@ namespace PelroTo
                         {
                             m_dSelStabilityPct = clsMConvert.dConvert_to_double(cSelItem.SelItem);
                             m_strResStabLevelPct = cSelItem.SelItem;
+                            Program.s_clsCfg.m_strResStabLevelPct = m_strResStabLevelPct;
                             Program.s_clsCfg.m_dStabLevelPct = m_dSelStabilityPct;
                             m_clsCF.m_dStabLevel = m_dSelStabilityPct;
                         }
