@@ -73,11 +73,27 @@ namespace Tests
 
         protected static Form frmOpen(Type t)
         {
-            foreach (Form frm in Application.OpenForms)
+            foreach (Form frm in afrmOpen())
             {
-                if (frm.GetType() == t && frm.Visible) return frm;
+                if (frm.GetType() == t && frm.Visible && frm.IsHandleCreated && !frm.IsDisposed) return frm;
             }
             return null;
+        }
+
+        // the open forms, read while other threads may open and close them
+        private static Form[] afrmOpen()
+        {
+            while (true)
+            {
+                try
+                {
+                    FormCollection fc = Application.OpenForms;
+                    Form[] afrm = new Form[fc.Count];
+                    for (int i = 0; i < afrm.Length; i++) afrm[i] = fc[i];
+                    return afrm;
+                }
+                catch (Exception e) when (e is InvalidOperationException || e is ArgumentException) { }
+            }
         }
 
         protected T Get<T>(string strField, object obj = null)
@@ -97,7 +113,7 @@ namespace Tests
         protected void vClick(string strCtrl)
         {
             Control ctrl = Get<Control>(strCtrl);
-            vWait(() => Get<bool>("m_bBtnPressInProgress") == false && ctrl.Enabled, 30, strCtrl + " enabled");
+            vWait(() => !Get<bool>("m_bBtnPressInProgress") && !Get<bool>("m_bBtnCancelInProgress") && ctrl.Enabled, 60, strCtrl + " enabled");
             m_frm.BeginInvoke((MethodInvoker)(() => ((Button)ctrl).PerformClick()));
         }
 
@@ -197,18 +213,27 @@ namespace Tests
         {
             if (m_thUI != null && m_thUI.IsAlive)
             {
-                // cancel a running test, then close, refusing to save
+                // cancel a running test, then close, refusing to save and closing any dialog still up
                 Program.m_bCancelTest = true;
-                try { vWait(() => !Program.m_bXfrmrCharged, 30, "discharge"); } catch (TimeoutException) { }
-                m_frm.BeginInvoke((MethodInvoker)(() => m_frm.Close()));
-                DateTime dtEnd = DateTime.Now.AddSeconds(60);
-                while (!m_thUI.Join(200) && DateTime.Now < dtEnd)
+                try
                 {
-                    Form frmBox = frmOpen(typeof(MMsgBox));
-                    if (frmBox != null)
+                    vWait(() => !Program.m_bXfrmrCharged, 30, "discharge");
+                    // a button's handler that is still running must end before the form closes
+                    vWait(() => !Get<bool>("m_bBtnPressInProgress") && !Get<bool>("m_bBtnCancelInProgress"), 60, "button handlers");
+                }
+                catch (Exception e) when (e is TimeoutException || e is InvalidOperationException) { }
+                DateTime dtEnd = DateTime.Now.AddSeconds(180);
+                DateTime dtClose = DateTime.MinValue;
+                while (!m_thUI.Join(500) && DateTime.Now < dtEnd)
+                {
+                    foreach (Form frm in afrmOpen())
                     {
-                        try { frmBox.BeginInvoke((MethodInvoker)(() => frmBox.Close())); } catch (InvalidOperationException) { }
+                        if (frm != null && frm.IsHandleCreated && !frm.IsDisposed && (frm != m_frm || DateTime.Now > dtClose))
+                        {
+                            try { frm.BeginInvoke((MethodInvoker)(() => frm.Close())); } catch (InvalidOperationException) { }
+                        }
                     }
+                    if (DateTime.Now > dtClose) dtClose = DateTime.Now.AddSeconds(30);
                 }
             }
             typeof(Program).GetField("OnFormTopMost", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
