@@ -566,7 +566,7 @@ namespace PelroTo
                 m_ProcessRun.StartInfo.WorkingDirectory = System.Environment.CurrentDirectory;
                 m_ProcessRun.StartInfo.FileName = ".\\MTOPerformanceSetup.exe";
                 m_ProcessRun.StartInfo.Arguments = Program.s_strCmdDataFilePath;
-                if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_NONE)
+                if (Program.s_eMTOModel == eMTOModel.MODEL_MWA)
                     m_ProcessRun.StartInfo.Arguments = m_ProcessRun.StartInfo.Arguments + " -MWA -On";
 
                 try
