@@ -145,16 +145,15 @@ namespace Tests
             {
                 string strButton = frm is MMsgBox ? "btn1" : frm is frmLeadConnections ? "btnOK" : frm is frmEnetSlow ? "btnSetup" : null;
                 if (strButton == null || !frm.IsHandleCreated) continue;
+                string strText = frm is MMsgBox ? (string)oField(frm, "m_strMsg") :
+                                 frm is frmLeadConnections ? ((frmLeadConnections)frm).V1 + ((frmLeadConnections)frm).V2 + ((frmLeadConnections)frm).I :
+                                 frm.Text;
+                // a message box is answered once its Load has put the message in
+                if (frm is MMsgBox && ((Label)oField(frm, "lblMessage")).Text != strText) continue;
                 lock (m_hsAnswered) if (!m_hsAnswered.Add(frm)) continue;
+                lock (m_lDialogs) m_lDialogs.Add(frm.GetType().Name + ": " + strText);
                 Button btn = (Button)oField(frm, strButton);
-                frm.BeginInvoke(new Action(() =>
-                {
-                    string strText = frm is MMsgBox ? ((Label)oField(frm, "lblMessage")).Text :
-                                     frm is frmLeadConnections ? ((frmLeadConnections)frm).V1 + ((frmLeadConnections)frm).V2 + ((frmLeadConnections)frm).I :
-                                     frm.Text;
-                    lock (m_lDialogs) m_lDialogs.Add(frm.GetType().Name + ": " + strText);
-                    btn.PerformClick();
-                }));
+                frm.BeginInvoke(new Action(btn.PerformClick));
             }
         }
 

@@ -35,12 +35,13 @@ namespace Tests
             // H1-H2 and H3-H1 are read once when settled, then the heat run of H2-H3 starts; the
             // clock moves on once the heated winding has been read in the current interval
             Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") == 3, 120));
-            for (int i = 0; i < 12 && tGet<eTestState>("m_etsTestState") != eTestState.TS_FINISH; i++)
+            Func<bool> fnEnd = () => tGet<eTestState>("m_etsTestState") == eTestState.TS_FINISH;
+            for (int i = 0; i < 12 && !fnEnd(); i++)
             {
                 int iCycle = tGet<int>("m_iHRCycle");
-                Assert.True(bWait_for(() => tGet<clsDataFile>("m_clsDF").m_clsaTapData[iCycle].m_dTRH1 != clsDataFile.c_dInvalidMeasurement, 30));
+                Assert.True(bWait_for(() => tGet<clsDataFile>("m_clsDF").m_clsaTapData[iCycle].m_dTRH1 != clsDataFile.c_dInvalidMeasurement || fnEnd(), 30));
                 vAdvance_clock(10);
-                Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") > iCycle || tGet<eTestState>("m_etsTestState") == eTestState.TS_FINISH, 30));
+                Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") > iCycle || fnEnd(), 30));
             }
             Assert.Equal(eTestState.TS_FINISH, tGet<eTestState>("m_etsTestState"));
             vSave_and_exit();
@@ -59,7 +60,9 @@ namespace Tests
             Assert.True(liTime.Last() >= 120);
             for (int i = 1; i < ldR.Count; i++)
             {
-                Assert.True(liTime[i] - liTime[i - 1] >= 10);
+                // the last one is taken when the duration is reached
+                Assert.True(liTime[i] - liTime[i - 1] >= 10 || i == ldR.Count - 1);
+                Assert.True(liTime[i] > liTime[i - 1]);
                 Assert.True(i < 2 || ldR[i] < ldR[i - 1]);
             }
         }
@@ -159,7 +162,7 @@ namespace Tests
             for (int i = 0; i < 15 && !tGet<bool>("m_bStopTest"); i++)
             {
                 int iCycle = tGet<int>("m_iHRCycle");
-                Assert.True(bWait_for(() => tGet<clsDataFile>("m_clsDF").m_clsaTapData[iCycle].m_dTRH != clsDataFile.c_dInvalidMeasurement, 30));
+                Assert.True(bWait_for(() => tGet<clsDataFile>("m_clsDF").m_clsaTapData[iCycle].m_dTRH != clsDataFile.c_dInvalidMeasurement || tGet<bool>("m_bStopTest"), 30));
                 vAdvance_clock(10);
                 Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") > iCycle || tGet<bool>("m_bStopTest"), 30));
             }
@@ -181,7 +184,7 @@ namespace Tests
                 Assert.Equal((float)aTD[i].m_dTRH * 1000, faH[i], 3);
                 Assert.Equal((float)aTD[i].m_dTRX * 1000, faX[i], 3);
                 Assert.True(graph.GraphMax >= faH[i]);
-                Assert.True(i == 0 || graph.m_iPntTimeSeconds[i] >= graph.m_iPntTimeSeconds[i - 1] + 10);
+                Assert.True(i == 0 || graph.m_iPntTimeSeconds[i] >= graph.m_iPntTimeSeconds[i - 1] + 10 || i == faH.Length - 1);
             }
             Assert.Equal("H1-H2", tGet<System.Windows.Forms.Label>("lblHKey").Text);
             vSave_and_exit();
