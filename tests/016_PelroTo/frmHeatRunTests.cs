@@ -60,10 +60,10 @@ namespace Tests
             Assert.True(liTime.Last() >= 120);
             for (int i = 1; i < ldR.Count; i++)
             {
-                // the last one is taken when the duration is reached
+                // the last one is written when the duration is reached, with the reading taken by then
                 Assert.True(liTime[i] - liTime[i - 1] >= 10 || i == ldR.Count - 1);
                 Assert.True(liTime[i] > liTime[i - 1]);
-                Assert.True(i < 2 || ldR[i] < ldR[i - 1]);
+                Assert.True(i < 2 || i == ldR.Count - 1 || ldR[i] < ldR[i - 1]);
             }
         }
 
