@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -52,9 +51,8 @@ namespace Tests
             try { Directory.Delete(m_strDir, true); } catch (IOException) { }
         }
 
-        // Command.xml of sample/DryOut with some settings changed, the dry-out file type set in the folder's
-        // MTOConfig.xml as a user sets it, then Program.Main on the folder; returns once the form is connected
-        private void vStart(string strDataFileType = "XML", params string[] astrSettings)
+        // Command.xml of sample/DryOut with some settings changed, then what Program.Main does
+        private void vSetup_program(string strDataFileType, string[] astrSettings)
         {
             XmlDocument xd = new XmlDocument();
             xd.Load(Path.Combine(s_strRoot, "016_PelroTo", "sample", "DryOut", "Command.xml"));
@@ -63,17 +61,32 @@ namespace Tests
                 xd.SelectSingleNode("/MTOCommand/Settings/" + astrSettings[i]).InnerText = astrSettings[i + 1];
             }
             xd.Save(Path.Combine(m_strDir, "Command.xml"));
-            clsConfig cfg = new clsConfig();
-            cfg.CmdDataFilePath = m_strDir;
-            cfg.bRead();
-            cfg.m_strDryOutDataFileType = strDataFileType;
-            cfg.bWrite();
 
-            MethodInfo miMain = typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-            m_thread = new Thread(() => miMain.Invoke(null, new object[] { new[] { m_strDir } }));
+            Program.s_strCmdDataFilePath = m_strDir;
+            Program.s_clsCF = new clsCmdFile(m_strDir);
+            Assert.True(Program.s_clsCF.bRead(), Program.s_clsCF.m_strErr);
+            Program.vCreate_objects(Program.s_clsCF.m_strLanguage);
+            // MTOConfig.xml of the command folder, as a user sets the dry-out file type in it
+            Program.s_clsCfg.bRead();
+            Program.s_clsCfg.m_strDryOutDataFileType = strDataFileType;
+            Program.s_clsCfg.bWrite();
+            clsLibMain.s_clsSim.m_iSimulate = Program.s_clsCF.m_iSimulateMode;
+            clsLibMain.s_clsSim.m_strAction = Program.s_clsCF.m_strAction;
+        }
+
+        private void vStart(string strDataFileType = "XML", params string[] astrSettings)
+        {
+            vSetup_program(strDataFileType, astrSettings);
+            ManualResetEvent evCreated = new ManualResetEvent(false);
+            m_thread = new Thread(() =>
+            {
+                m_frm = new frmDryOut(Program.s_clsCF);
+                evCreated.Set();
+                Application.Run(m_frm);
+            });
             m_thread.SetApartmentState(ApartmentState.STA);
             m_thread.Start();
-            vWait(() => (m_frm = Application.OpenForms.OfType<frmDryOut>().FirstOrDefault()) != null, 30);
+            evCreated.WaitOne();
             // connected to the instrument: the Start button is enabled
             vWait(() => Field<bool>("m_bConnected") && Ui(() => Ctrl<Button>("btnTest").Enabled), 60);
         }
@@ -331,7 +344,8 @@ namespace Tests
         [Fact]
         public void TemperatureFollowsTheMaterialAndStopsAtTheMaximum()
         {
-            vStart();
+            vSetup_program("XML", new string[0]);
+            m_frm = new frmDryOut(Program.s_clsCF);
             vSet_field("m_dAmpTemp", 20.0);
             vSet_field("m_dAmpTempResistance", 0.0031);
             Program.s_clsCfg.m_strMaterial = "Copper";
@@ -346,6 +360,7 @@ namespace Tests
             // without an ambient temperature there is none
             vSet_field("m_dAmpTemp", -100000.0);
             Assert.Equal(-100000.0, dCalc(0.0035));
+            m_frm.Dispose();
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -37,14 +38,19 @@ namespace Tests
         private Thread m_thMain;
         private System.Threading.Timer m_tmrAnswer;
         private readonly HashSet<Form> m_hsAnswered = new HashSet<Form>();
-        private readonly string m_strCwd = Directory.GetCurrentDirectory();
 
         public frmHeatRunSim()
         {
             Directory.CreateDirectory(m_strDir);
             clsLibMain.s_clsSim = new clsSimulate();
-            // the program reads MTOImage, MTOLanguage and MTOPerformanceSetup.exe from its own folder
-            Directory.SetCurrentDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "016_PelroTo", "bin", "Debug", "net48"));
+            // started from its folder; PictureBox.Load opens MTOImage\<name>.bmp as that literal
+            // name under Mono, so cp puts copies there as PelroTo.csproj does beside the program
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            foreach (string strBmp in Directory.GetFiles("MTOImage", "*.bmp"))
+            {
+                string strLiteral = "MTOImage\\" + Path.GetFileName(strBmp);
+                if (!File.Exists(strLiteral)) Process.Start("cp", "\"" + strBmp + "\" \"" + strLiteral + "\"").WaitForExit();
+            }
         }
 
         // Program.Main on the command folder, until the form idles connected to the simulator
@@ -171,7 +177,6 @@ namespace Tests
             Program.m_bXfrmrCharged = false;
             Program.s_bUseFW = false;
             clsLibMain.s_clsSim = new clsSimulate();
-            Directory.SetCurrentDirectory(m_strCwd);
             try { Directory.Delete(m_strDir, true); } catch (IOException) { }
         }
     }
