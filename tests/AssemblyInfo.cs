@@ -1,4 +1,5 @@
 using Xunit;
 
-// Forms, the simulator and static program state are shared: run the tests one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// Forms, the simulator and static program state are shared: those tests run one at a time, in the
+// assembly's one collection. The libraries' tests share none of it and run beside them in "Libraries".
+[assembly: CollectionBehavior(CollectionBehavior.CollectionPerAssembly)]

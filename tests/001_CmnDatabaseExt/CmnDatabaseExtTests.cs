@@ -12,6 +12,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Libraries")]
     public class CmnDatabaseExtTests
     {
         public enum ByteEnum : byte { A, B }

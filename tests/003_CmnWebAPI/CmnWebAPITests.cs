@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Libraries")]
     public class CmnWebAPITests
     {
         [Fact]

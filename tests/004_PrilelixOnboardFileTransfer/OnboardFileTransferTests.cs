@@ -16,6 +16,7 @@ namespace Tests
     /// GetFileList do; the contract, client, data contracts and FileTransfer are the program's.
     /// Mono's streamed net.tcp carries one call per client, so each call takes a new TransferClient.
     /// </summary>
+    [Collection("Libraries")]
     public class OnboardFileTransferTests : IDisposable
     {
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Single)]

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Libraries")]
     public class CmnGeneralTests
     {
         public enum Colour : short { Red = 1, Blue = 2 }

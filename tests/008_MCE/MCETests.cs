@@ -5,6 +5,7 @@ using Xunit;
 namespace Tests
 {
     // 008 MCE: the models under the WPF window (FileController holds a WPF type and can't load under Mono).
+    [Collection("Libraries")]
     public class MCETests
     {
         private const int MAX = _BASE.MAX_ZONES_PER_FAULT_TYPE;

@@ -5,6 +5,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The TRAX parser as a report host uses it, on the sample that examples/ ships.</summary>
+    [Collection("Libraries")]
     public class TRAXParserTests
     {
         private static string Sample()

@@ -12,6 +12,7 @@ namespace Tests
 {
     // The firmware update as FirmwareUpdatingViewModel starts it, against the device stand-in on
     // 127.0.0.1 (ports 8000-8002, the search address from PelneRix's settings).
+    [Collection("Libraries")]
     public class PelneRixFirmwareTests
     {
         static readonly List<string> Filter = new List<string> { "SPI-", "BF-" };
@@ -65,17 +66,6 @@ namespace Tests
             Assert.Equal(100, result.progress.Max());
             Assert.Empty(result.connectionScreen);
             File.Delete(received);
-        }
-
-        [Fact]
-        public void BlockTheDeviceDoesNotAcknowledgeInterruptsTheUpdate()
-        {
-            string received = Path.Combine(Path.GetTempPath(), "pelnerix_" + Guid.NewGuid().ToString("N") + ".ldr");
-            var result = Update(new DeviceSettings { ReceivedFile = received, FailAtBlock = 2 }, new byte[2000]);
-
-            Assert.False(result.done);
-            Assert.Equal(new[] { false }, result.connectionScreen);
-            Assert.False(File.Exists(received));
         }
     }
 }

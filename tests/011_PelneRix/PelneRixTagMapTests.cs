@@ -11,6 +11,7 @@ namespace Tests
 {
     // Tag maps and curve catalogs as the host and the tag-map editor use them. Their message windows
     // and wait cursor are WPF, which Mono lacks: WpfTypeNames gives the type names, nothing of WPF runs.
+    [Collection("Libraries")]
     public class PelneRixTagMapTests
     {
         static PelneRixTagMapTests()

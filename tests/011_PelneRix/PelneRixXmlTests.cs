@@ -13,6 +13,7 @@ namespace Tests
 {
     // The .pdbxml (raldavo.testdata) writer and reader: pure .NET, run as UserValueModel and
     // TagMapCollection join them.
+    [Collection("Libraries")]
     public class PelneRixXmlTests
     {
         [Fact]

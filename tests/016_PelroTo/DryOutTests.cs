@@ -47,6 +47,8 @@ namespace Tests
             typeof(Program).GetField("OnFormTopMost", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             clsLibMain.s_clsSim = new clsSimulate();
             Program.m_bCancelTest = false;
+            // the dry-out form's constructor sets it for its process: the other forms' tests start without it
+            Program.s_bUseStop = false;
             Directory.SetCurrentDirectory(m_strCwd);
             try { Directory.Delete(m_strDir, true); } catch (IOException) { }
         }
@@ -210,6 +212,23 @@ namespace Tests
             vStart_intervals();
             vMinutes_pass(30);
             vWait(() => Field<int>("m_iDOCycle") == 2, 30);
+            vWait(() => !Field<bool>("m_bGraphing"), 10);
+
+            // the graph shows the temperature of each interval in °C; the Ω box shows the same intervals as
+            // resistance, in mΩ
+            GraphCtrl.GraphCtrl graph = Ctrl<GraphCtrl.GraphCtrl>("graphCtrl1");
+            float[] faData;
+            graph.vGet_data(out faData, 0);
+            Assert.Equal(2, faData.Length);
+            Assert.Equal(Field<float[]>("m_faDataTemperature")[1], faData[1]);
+            Assert.Equal(dTemperature(Field<float[]>("m_faDataResistance")[1] * 1000, 234.5), faData[1], 1);
+            Assert.Equal("°C", graph.m_strYAxisUnits);
+            vClick("pbxOhms");
+            vWait(() => Field<eSettingChange>("m_eSettingChg") == eSettingChange.None && graph.m_strYAxisUnits == "mΩ", 10);
+            graph.vGet_data(out faData, 0);
+            Assert.Equal(Field<float[]>("m_faDataResistance")[1] * 1000, faData[1], 3);
+            Assert.True(graph.GraphMax >= faData[1]);
+
             // readings of the third interval, then its end ends the duration (1 hour): the
             // measurement stops by itself
             Thread.Sleep(3000);
@@ -281,51 +300,11 @@ namespace Tests
             Assert.Equal(5, cfg.m_iDryOutInterval);
         }
 
+        // the config's CSV file type: the intervals go to a tab-separated file instead of the XML one
         [Fact]
-        public void GraphShowsTheTemperatureOrTheResistanceOfEachInterval()
-        {
-            vStart();
-            vStart_intervals();
-            vMinutes_pass(1);
-            vWait(() => Field<int>("m_iDOCycle") == 2, 30);
-            vWait(() => !Field<bool>("m_bGraphing"), 10);
-
-            GraphCtrl.GraphCtrl graph = Ctrl<GraphCtrl.GraphCtrl>("graphCtrl1");
-            float[] faTemperature = Field<float[]>("m_faDataTemperature");
-            float[] faData;
-            graph.vGet_data(out faData, 0);
-            Assert.Equal(2, faData.Length);
-            Assert.Equal(faTemperature[1], faData[1]);
-            Assert.Equal(dTemperature(Field<float[]>("m_faDataResistance")[1] * 1000, 234.5), faData[1], 1);
-            Assert.Equal("°C", graph.m_strYAxisUnits);
-
-            // Ω box: the same intervals as resistance, in mΩ
-            vClick("pbxOhms");
-            vWait(() => Field<eSettingChange>("m_eSettingChg") == eSettingChange.None && graph.m_strYAxisUnits == "mΩ", 10);
-            graph.vGet_data(out faData, 0);
-            Assert.Equal(Field<float[]>("m_faDataResistance")[1] * 1000, faData[1], 3);
-            Assert.True(graph.GraphMax >= faData[1]);
-        }
-
-        [Fact]
-        public void DryOutDataGoesToACsvFileWhenTheConfigSaysSo()
+        public void StopEndsTheDryOutIncompleteWithTheIntervalsMeasuredInTheCsvFile()
         {
             vStart("CSV", "Material", "Aluminum");
-            vStart_intervals();
-
-            string[] astrLines = File.ReadAllLines(strFile("DataDryOut*.CSV"));
-            Assert.Equal("20.0\t3.10\tmΩ\tAluminum\tTemp\tH1-H2\t1\t1", astrLines[1]);
-            Assert.Equal("Interval\tResistance\tTemperature", astrLines[3]);
-            string[] astrRow = astrLines[5].Split('\t');
-            Assert.Equal("1", astrRow[0]);
-            Assert.Equal(dTemperature(double.Parse(astrRow[1], Program.s_nfiUS), 225.0), double.Parse(astrRow[2], Program.s_nfiUS), 1);
-            Assert.Empty(Directory.GetFiles(m_strDir, "DataDryOut*.XML"));
-        }
-
-        [Fact]
-        public void StopEndsTheDryOutIncompleteWithTheIntervalsMeasured()
-        {
-            vStart();
             vStart_intervals();
             vClick("btnCancelTest");
             vWait(() => !Program.m_bXfrmrCharged && Ui(() => Ctrl<Button>("btnCancelTest").Text) == "Exit", 60);
@@ -336,9 +315,13 @@ namespace Tests
             xd.Load(Path.Combine(m_strDir, "Data.xml"));
             Assert.Equal("2", xd.SelectSingleNode("/MTOData/Error/Number").InnerText);
             Assert.Equal("Dry out incomplete", xd.SelectSingleNode("/MTOData/Error/Description").InnerText);
-            // interval 1 and the one under way when stopped
-            xd.Load(strFile("DataDryOut*.XML"));
-            Assert.Equal(2, xd.SelectNodes("/DryOutData/Row/Data/Resistance[text()!='']").Count);
+            string[] astrLines = File.ReadAllLines(strFile("DataDryOut*.CSV"));
+            Assert.Equal("20.0\t3.10\tmΩ\tAluminum\tTemp\tH1-H2\t1\t1", astrLines[1]);
+            Assert.Equal("Interval\tResistance\tTemperature", astrLines[3]);
+            string[] astrRow = astrLines[5].Split('\t');
+            Assert.Equal("1", astrRow[0]);
+            Assert.Equal(dTemperature(double.Parse(astrRow[1], Program.s_nfiUS), 225.0), double.Parse(astrRow[2], Program.s_nfiUS), 1);
+            Assert.Empty(Directory.GetFiles(m_strDir, "DataDryOut*.XML"));
         }
 
         [Fact]

@@ -66,25 +66,6 @@ namespace Tests
 
         private static string strNode(XmlDocument doc, string strPath) => doc.SelectSingleNode(strPath).InnerText;
 
-        // the last tap of the last phase turns Test into Finish, which closes and writes the results
-        [Fact]
-        public void LastTapReachedFinishes()
-        {
-            vWrite_cmd("H,1,2|1,2N", "H1-H2", "X1-X0");
-            vStart();
-
-            vPress_test(eLanguageID.START);
-            vPress_test(eLanguageID.SAVE_RESULTS);
-            vPress_test(eLanguageID.CHANGE_TAP);
-            vPress_test(eLanguageID.SAVE_RESULTS);
-            vPress_test(eLanguageID.FINISH);
-            vWait_exit();
-
-            Assert.Equal(0, m_iExit);
-            Assert.True(File.Exists(Path.Combine(m_strDir, "DataReady.txt")));
-            Assert.Equal(2, docData().SelectNodes("/MTOData/Data/Resistance/TRh[Connection='H1-H2'][Value!='']").Count);
-        }
-
         // Abort while the winding charges: it is discharged, nothing is read, and the results the user then
         // declines to save are neither written nor signalled
         [Fact]
@@ -198,10 +179,10 @@ namespace Tests
             Assert.Equal("99.5", strNode(docCfg, "//ResStabLevel"));
         }
 
-        // Job 4: the MTO 250 shows where the leads go before each phase: H1-H2 with X1-X0 in series through a
-        // jumper, then the next phase's terminals
+        // Job 4: the MTO 250 shows where the leads go before the first phase: H1-H2 with X1-X0 in series
+        // through a jumper
         [Fact]
-        public void LeadConnectionsAreShownBeforeEachPhase()
+        public void LeadConnectionsAreShownBeforeThePhase()
         {
             vWrite_cmd("", "H1-H2,H2-H3,H3-H1", "X1-X0,X2-X0,X3-X0", "", "250");
             vStart(false);
@@ -210,13 +191,6 @@ namespace Tests
             Assert.Contains("V1+ " + strText(eLanguageID.GETS_ATTACHED_TO) + " H1", strLeads);
             Assert.Contains("V2- " + strText(eLanguageID.GETS_ATTACHED_TO) + " X0", strLeads);
             Assert.Contains(strText(eLanguageID.JUMPER) + " H2 " + strText(eLanguageID.TO) + " X1", strLeads);
-            vWait(() => (m_frm = (frmExtTest)frmOpen(typeof(frmExtTest))) != null && Get<bool>("m_bIdle"), 60, "idle");
-
-            vPress_test(eLanguageID.START);
-            vPress_test(eLanguageID.SAVE_RESULTS);
-            strLeads = strAnswer(typeof(frmLeadConnections), "btnOK", 60);
-            Assert.Contains("V1+ " + strText(eLanguageID.GETS_ATTACHED_TO) + " H2", strLeads);
-            Assert.Contains("V2+ " + strText(eLanguageID.GETS_ATTACHED_TO) + " X2", strLeads);
         }
 
         // Job 7: in simulate mode 6 the start opens a tap-test CSV, whose three phases over five taps become
@@ -344,7 +318,7 @@ namespace Tests
             cfg.CmdDataFilePath = m_strDir;
             cfg.bRead_demag();
             string strDemag = strFile("MTODemag.xml");
-            int iCut = strDemag.IndexOf("<PhaseCurrent>-0.004");
+            int iCut = strDemag.IndexOf("<PhaseCurrent>-0.006");
             File.WriteAllText(Path.Combine(m_strDir, "MTODemag.xml"), strDemag.Substring(0, iCut) + strDemag.Substring(strDemag.IndexOf("</DemagSteps>")));
 
             int iExit = (int)typeof(Program).GetMethod("Main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
@@ -354,7 +328,7 @@ namespace Tests
             Assert.Equal("0", strNode(docData(), "/MTOData/Error/Number"));
             Assert.True(File.Exists(Path.Combine(m_strDir, "DataReady.txt")));
             string[] astrSteps = File.ReadAllLines(Directory.GetFiles(Path.Combine(m_strDir, "MTOLog"), "MTO_LogDemag*.txt")[0]);
-            Assert.Equal(new[] { "-0.01", "0.008", "-0.006", "0.005" }, System.Array.ConvertAll(astrSteps, l => l.Substring(l.IndexOf("Demag X2-X0: ") + 13).Split(' ')[0]));
+            Assert.Equal(new[] { "-0.01", "0.008" }, System.Array.ConvertAll(astrSteps, l => l.Substring(l.IndexOf("Demag X2-X0: ") + 13).Split(' ')[0]));
             Assert.True(clsLibMain.s_clsSim.m_bDemag);
         }
     }

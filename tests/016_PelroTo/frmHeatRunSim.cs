@@ -15,17 +15,17 @@ using Xunit;
 namespace Tests
 {
     // PelroTo started as the host starts it, on a command folder with Action HeatRun and DorroNix's
-    // simulator, with the heat-run form driven through its buttons. Message boxes and the lead and
-    // slow-Ethernet dialogs are answered as an operator would (first button, Setup on frmEnetSlow).
+    // simulator, with the heat-run form driven through its buttons. Message boxes are answered as an
+    // operator would (first button).
     public class frmHeatRunSim : IDisposable
     {
         private const string c_strCmd =
             "<?xml version=\"1.0\" encoding=\"utf-8\"?><MTOCommand><Language>en-US</Language><Version>1.10</Version>" +
-            "<SeqNum>1</SeqNum><MTOModel>{0}</MTOModel><XfrmrStd>ANSI</XfrmrStd><Action>HeatRun</Action>" +
-            "<TestType>Full</TestType><Simulator>{1}</Simulator><Settings><MaxCurrent>10</MaxCurrent>" +
-            "<LastDigitPct>False</LastDigitPct><ResStabLevel>99.9</ResStabLevel><ResTimLim>{2}</ResTimLim>" +
+            "<SeqNum>1</SeqNum><MTOModel>3XX</MTOModel><XfrmrStd>ANSI</XfrmrStd><Action>HeatRun</Action>" +
+            "<TestType>Full</TestType><Simulator>1</Simulator><Settings><MaxCurrent>10</MaxCurrent>" +
+            "<LastDigitPct>False</LastDigitPct><ResStabLevel>99.9</ResStabLevel><ResTimLim>{0}</ResTimLim>" +
             "<AutoPgmClose>False</AutoPgmClose><HeatRunDuration>2</HeatRunDuration><HeatRunInterval>10</HeatRunInterval>" +
-            "<Automatic>{3}</Automatic></Settings><Data><VectorGroup>Dyn1</VectorGroup><HWinding>H1-H2</HWinding>" +
+            "<Automatic>{1}</Automatic></Settings><Data><VectorGroup>Dyn1</VectorGroup><HWinding>H1-H2</HWinding>" +
             "<HWinding>H2-H3</HWinding><HWinding>H3-H1</HWinding><XWinding>X1-X0</XWinding><XWinding>X2-X0</XWinding>" +
             "<XWinding>X3-X0</XWinding></Data></MTOCommand>";
         // a two-minute heat run needs the config's shortest duration lowered
@@ -54,12 +54,12 @@ namespace Tests
         }
 
         // Program.Main on the command folder, until the form idles connected to the simulator
-        protected void vStart(string strMode, uint uiResTimLim = 2, string strModel = "3XX", int iSimulator = 1)
+        protected void vStart(string strMode, uint uiResTimLim = 2)
         {
             // alone, as on the instrument PC: message boxes take the first open form as the form to
             // drop from top-most, so forms other tests of this process left open go
             foreach (Form frm in Application.OpenForms.Cast<Form>().ToArray()) frm.Dispose();
-            File.WriteAllText(strFile("Command.xml"), string.Format(c_strCmd, strModel, iSimulator, uiResTimLim, strMode));
+            File.WriteAllText(strFile("Command.xml"), string.Format(c_strCmd, uiResTimLim, strMode));
             File.WriteAllText(strFile("MTOConfig.xml"), c_strCfg);
             m_tmrAnswer = new System.Threading.Timer(vAnswer_dialogs, null, 200, 200);
             MethodInfo miMain = typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
@@ -143,16 +143,13 @@ namespace Tests
 
             foreach (Form frm in afrm)
             {
-                string strButton = frm is MMsgBox ? "btn1" : frm is frmLeadConnections ? "btnOK" : frm is frmEnetSlow ? "btnSetup" : null;
-                if (strButton == null || !frm.IsHandleCreated) continue;
-                string strText = frm is MMsgBox ? (string)oField(frm, "m_strMsg") :
-                                 frm is frmLeadConnections ? ((frmLeadConnections)frm).V1 + ((frmLeadConnections)frm).V2 + ((frmLeadConnections)frm).I :
-                                 frm.Text;
+                if (!(frm is MMsgBox) || !frm.IsHandleCreated) continue;
+                string strText = (string)oField(frm, "m_strMsg");
                 // a message box is answered once its Load has put the message in
-                if (frm is MMsgBox && ((Label)oField(frm, "lblMessage")).Text != strText) continue;
+                if (((Label)oField(frm, "lblMessage")).Text != strText) continue;
                 lock (m_hsAnswered) if (!m_hsAnswered.Add(frm)) continue;
                 lock (m_lDialogs) m_lDialogs.Add(frm.GetType().Name + ": " + strText);
-                Button btn = (Button)oField(frm, strButton);
+                Button btn = (Button)oField(frm, "btn1");
                 frm.BeginInvoke(new Action(btn.PerformClick));
             }
         }

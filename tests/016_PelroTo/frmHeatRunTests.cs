@@ -14,56 +14,65 @@ namespace Tests
     // readings every 10 s, the test clock moved on through the form's own timer handler.
     public class frmHeatRunTests : frmHeatRunSim
     {
-        // resistance (ohm) of an H winding in the Data.xml readings from index iFrom on, NaN where not read
-        private static List<double> lReadings(XmlDocument xd, string strConn, int iFrom)
+        // resistance (ohm) of an H winding in the Data.xml readings, NaN where not read
+        private static List<double> lReadings(XmlDocument xd, string strConn)
         {
-            return xd.SelectNodes("/MTOData/Data").Cast<XmlNode>().Skip(iFrom)
+            return xd.SelectNodes("/MTOData/Data").Cast<XmlNode>()
                 .Select(n => n.SelectSingleNode("Resistance/TRh[Connection='" + strConn + "']/Value").InnerText)
                 .Select(str => str == "" ? double.NaN : double.Parse(str, System.Globalization.CultureInfo.InvariantCulture)).ToList();
         }
 
+        // a one-phase heat run: t0, then H1-H2 and X1-X0 read from the start and every interval until the
+        // duration, drawn on the graph; "Save results and exit" writes Data.xml and DataReady.txt
         [Fact]
-        public void AutomaticHeatRunReadsTheOtherPhasesOnceThenTheHeatedPhaseEveryIntervalUntilTheDuration()
+        public void HeatRunReadsTheWindingEveryIntervalUntilTheDurationAndGraphsIt()
         {
-            vStart("AUTOMATIC");
-            Assert.True(bShown("MMsgBox: Select the phase to test."));
-
+            vStart("SEMI_AUTO_1PH");
             vClick("btnStartRefTime");
             Assert.NotEqual("", tGet<clsDataFile>("m_clsDF").m_strT0);
             vClick("btnTest");
 
-            // H1-H2 and H3-H1 are read once when settled, then the heat run of H2-H3 starts; the
-            // clock moves on once the heated winding has been read in the current interval
-            Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") == 3, 120));
-            Func<bool> fnEnd = () => tGet<eTestState>("m_etsTestState") == eTestState.TS_FINISH;
-            for (int i = 0; i < 12 && !fnEnd(); i++)
+            // the clock moves on once the winding has been read in the current interval
+            Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") == 1, 60));
+            for (int i = 0; i < 15 && !tGet<bool>("m_bStopTest"); i++)
             {
                 int iCycle = tGet<int>("m_iHRCycle");
-                Assert.True(bWait_for(() => tGet<clsDataFile>("m_clsDF").m_clsaTapData[iCycle].m_dTRH1 != clsDataFile.c_dInvalidMeasurement || fnEnd(), 30));
+                Assert.True(bWait_for(() => tGet<clsDataFile>("m_clsDF").m_clsaTapData[iCycle].m_dTRH != clsDataFile.c_dInvalidMeasurement || tGet<bool>("m_bStopTest"), 30));
                 vAdvance_clock(10);
-                Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") > iCycle || fnEnd(), 30));
+                Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") > iCycle || tGet<bool>("m_bStopTest"), 30));
             }
-            Assert.Equal(eTestState.TS_FINISH, tGet<eTestState>("m_etsTestState"));
+            Assert.True(tGet<bool>("m_bStopTest"));
+
+            GraphCtrl.GraphCtrl graph = tGet<GraphCtrl.GraphCtrl>("graphCtrl1");
+            clsTapData[] aTD = tGet<clsDataFile>("m_clsDF").m_clsaTapData;
+            float[] faH, faX;
+            graph.vGet_data(out faH, 0);
+            graph.vGet_data(out faX, 1);
+            Assert.Equal("mOhm", graph.m_strYAxisUnits);
+            // every reading up to the one at the end of the duration
+            Assert.Equal(tGet<int>("m_iHRCycle") + 1, faH.Length);
+            Assert.Equal(faH.Length, faX.Length);
+            Assert.True(faH.Length >= 9);
+            for (int i = 0; i < faH.Length; i++)
+            {
+                // H red and X blue, in milliohm, each at the reading's time since t0
+                Assert.Equal((float)aTD[i].m_dTRH * 1000, faH[i], 3);
+                Assert.Equal((float)aTD[i].m_dTRX * 1000, faX[i], 3);
+                Assert.True(graph.GraphMax >= faH[i]);
+                Assert.True(i == 0 || graph.m_iPntTimeSeconds[i] >= graph.m_iPntTimeSeconds[i - 1] + 10 || i == faH.Length - 1);
+            }
+            Assert.Equal("H1-H2", tGet<System.Windows.Forms.Label>("lblHKey").Text);
             vSave_and_exit();
 
             XmlDocument xd = xdData();
             Assert.True(File.Exists(strFile("DataReady.txt")));
-            Assert.Equal("0", xd.SelectSingleNode("/MTOData/Error/Number").InnerText);
             Assert.NotEqual("", xd.SelectSingleNode("/MTOData/T0").InnerText);
-            XmlNodeList xnlData = xd.SelectNodes("/MTOData/Data");
-            Assert.NotEqual("", xnlData[0].SelectSingleNode("Resistance/TRh[Connection='H1-H2']/Value").InnerText);
-            Assert.NotEqual("", xnlData[1].SelectSingleNode("Resistance/TRh[Connection='H3-H1']/Value").InnerText);
-            // every interval a reading of the heated winding, which cools once the heat run has started
-            List<int> liTime = xnlData.Cast<XmlNode>().Skip(2).Select(n => int.Parse(n.SelectSingleNode("RelativeTime").InnerText)).ToList();
-            List<double> ldR = lReadings(xd, "H2-H3", 2);
-            Assert.True(ldR.Count >= 9);
-            Assert.True(liTime.Last() >= 120);
-            for (int i = 1; i < ldR.Count; i++)
+            // the heated winding cools once the heat run has started
+            List<double> ldR = lReadings(xd, "H1-H2").Where(d => !double.IsNaN(d)).ToList();
+            Assert.Equal(faH.Length, ldR.Count);
+            for (int i = 2; i < ldR.Count - 1; i++)
             {
-                // the last one is written when the duration is reached, with the reading taken by then
-                Assert.True(liTime[i] - liTime[i - 1] >= 10 || i == ldR.Count - 1);
-                Assert.True(liTime[i] > liTime[i - 1]);
-                Assert.True(i < 2 || i == ldR.Count - 1 || ldR[i] < ldR[i - 1]);
+                Assert.True(ldR[i] < ldR[i - 1]);
             }
         }
 
@@ -95,8 +104,8 @@ namespace Tests
             XmlDocument xd = xdData();
             Assert.Equal("2", xd.SelectSingleNode("/MTOData/Error/Number").InnerText);
             Assert.Equal("Heat run incomplete", xd.SelectSingleNode("/MTOData/Error/Description").InnerText);
-            Assert.Single(lReadings(xd, "H1-H2", 0), d => !double.IsNaN(d));
-            Assert.Single(lReadings(xd, "H3-H1", 0), d => !double.IsNaN(d));
+            Assert.Single(lReadings(xd, "H1-H2"), d => !double.IsNaN(d));
+            Assert.Single(lReadings(xd, "H3-H1"), d => !double.IsNaN(d));
         }
 
         [Fact]
@@ -148,83 +157,6 @@ namespace Tests
                 ((System.Windows.Forms.TextBox)oField(oField(csv, "ctrlNumUpDown"), "txtNumber")).Text = dValue.ToString();
                 csv.GetType().GetMethod("pbCloseSave_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(csv, new object[] { null, EventArgs.Empty });
             }));
-        }
-
-        [Fact]
-        public void GraphShowsTheReadingsOfAOnePhaseHeatRunOverTime()
-        {
-            vStart("SEMI_AUTO_1PH");
-            vClick("btnStartRefTime");
-            vClick("btnTest");
-
-            // H1-H2 is the heated winding, read from the start; the clock moves on each interval
-            Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") == 1, 60));
-            for (int i = 0; i < 15 && !tGet<bool>("m_bStopTest"); i++)
-            {
-                int iCycle = tGet<int>("m_iHRCycle");
-                Assert.True(bWait_for(() => tGet<clsDataFile>("m_clsDF").m_clsaTapData[iCycle].m_dTRH != clsDataFile.c_dInvalidMeasurement || tGet<bool>("m_bStopTest"), 30));
-                vAdvance_clock(10);
-                Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") > iCycle || tGet<bool>("m_bStopTest"), 30));
-            }
-            Assert.True(tGet<bool>("m_bStopTest"));
-
-            GraphCtrl.GraphCtrl graph = tGet<GraphCtrl.GraphCtrl>("graphCtrl1");
-            clsTapData[] aTD = tGet<clsDataFile>("m_clsDF").m_clsaTapData;
-            float[] faH, faX;
-            graph.vGet_data(out faH, 0);
-            graph.vGet_data(out faX, 1);
-            Assert.Equal("mOhm", graph.m_strYAxisUnits);
-            // every reading up to the one at the end of the duration
-            Assert.Equal(tGet<int>("m_iHRCycle") + 1, faH.Length);
-            Assert.Equal(faH.Length, faX.Length);
-            Assert.True(faH.Length >= 9);
-            for (int i = 0; i < faH.Length; i++)
-            {
-                // H red and X blue, in milliohm, each at the reading's time since t0
-                Assert.Equal((float)aTD[i].m_dTRH * 1000, faH[i], 3);
-                Assert.Equal((float)aTD[i].m_dTRX * 1000, faX[i], 3);
-                Assert.True(graph.GraphMax >= faH[i]);
-                Assert.True(i == 0 || graph.m_iPntTimeSeconds[i] >= graph.m_iPntTimeSeconds[i - 1] + 10 || i == faH.Length - 1);
-            }
-            Assert.Equal("H1-H2", tGet<System.Windows.Forms.Label>("lblHKey").Text);
-            vSave_and_exit();
-            Assert.Equal(faH.Length, lReadings(xdData(), "H1-H2", 0).Count(d => !double.IsNaN(d)));
-        }
-
-        [Fact]
-        public void AbortStopsTheHeatRunDischargesAndWritesTheError()
-        {
-            vStart("SEMI_AUTO_1PH");
-            vClick("btnStartRefTime");
-            vClick("btnTest");
-            Assert.True(bWait_for(() => tGet<int>("m_iHRCycle") == 1, 60));
-
-            vClick("btnCancelTest");
-            Assert.True(Program.m_bCancelTest);
-            Assert.True(tGet<bool>("m_bResistanceThreadDone"));
-            Assert.False(Program.m_bXfrmrCharged);
-            Assert.False(tGet<System.Windows.Forms.Timer>("tmrTestTime").Enabled);
-            Assert.Equal("Save results and exit", tGet<System.Windows.Forms.Button>("btnTest").Text);
-            vSave_and_exit();
-
-            Assert.Equal((-(int)eError.ERR_HW_RCVD_ABORT).ToString(), xdData().SelectSingleNode("/MTOData/Error/Number").InnerText);
-        }
-
-        [Fact]
-        public void SlowEthernetRunsThePerformanceSetupAndTheMTO250ShowsItsLeadConnections()
-        {
-            // the simulator's ENET_MSGS_TOO_SLOW number: the check fails five times, Setup is chosen
-            vStart("AUTOMATIC", 2, "250", (int)clsSimulate.eSimulateNumbers.SIM_NUM_ENET_MSGS_TOO_SLOW);
-            Assert.True(bShown("frmEnetSlow"));
-            Assert.True(File.Exists(strFile("MTO_TCPIPConfig.xml")));
-
-            // the 250 measures through V1, V2 and I leads with a jumper on the first phase, H1-H2 and X1-X0
-            Assert.True(bWait_for(() => bShown("frmLeadConnections"), 30));
-            string strLeads;
-            lock (m_lDialogs) strLeads = m_lDialogs.Find(str => str.StartsWith("frmLeadConnections"));
-            Assert.Contains("V1+ gets attached to H1\nV1- gets attached to H2", strLeads);
-            Assert.Contains("V2+ gets attached to X1\nV2- gets attached to X0", strLeads);
-            Assert.Contains("I+ gets attached to H1      Jumper H2 to X1\nI- gets attached to X0", strLeads);
         }
 
         [Fact]

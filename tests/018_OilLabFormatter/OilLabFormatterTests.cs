@@ -7,6 +7,7 @@ namespace Tests
 {
     // MainWindow and OilFormat need WPF, which Mono lacks; MappingData loads, and through it the
     // assembly whose embedded files the window reads (found by name, as GetEmbeddedFile does).
+    [Collection("Libraries")]
     public class OilLabFormatterTests
     {
         private static readonly string[] Templates = { "PDC_Template.csv", "Weidmann_Template.csv", "TJH2B_Template.csv" };

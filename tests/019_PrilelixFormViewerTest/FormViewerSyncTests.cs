@@ -7,6 +7,7 @@ using Xunit;
 namespace Tests
 {
     // How the viewer's pipe loop serialises its calls on the FormDocker (FormDocker itself needs WPF).
+    [Collection("Libraries")]
     public class FormViewerSyncTests
     {
         [Fact]

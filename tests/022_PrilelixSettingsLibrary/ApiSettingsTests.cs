@@ -4,6 +4,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>ApiSettings read from the settings file that the library ships, taken in by this host's config.</summary>
+    [Collection("Libraries")]
     public class ApiSettingsTests
     {
         [Fact]

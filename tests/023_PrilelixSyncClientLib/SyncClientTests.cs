@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Libraries")]
     public class SyncClientTests
     {
         static readonly IntPtr NoOwner = IntPtr.Zero;

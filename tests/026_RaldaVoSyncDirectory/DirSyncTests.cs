@@ -6,6 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>One local folder synced into another in chunks, as a sync host drives Server and Client.</summary>
+    [Collection("Libraries")]
     public class DirSyncTests : IDisposable
     {
         /// <summary>The host hands the server its one local folder (its Access table needs Windows' OleDb).</summary>

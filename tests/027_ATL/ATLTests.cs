@@ -10,6 +10,7 @@ namespace Tests
     /// <summary>
     /// 027's classes are internal, called from a native host: they are reached by reflection here.
     /// </summary>
+    [Collection("Libraries")]
     public class ATLTests
     {
         static readonly Assembly Atl = Assembly.Load("ATL");

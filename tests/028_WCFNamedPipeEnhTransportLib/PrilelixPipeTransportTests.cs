@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Libraries")]
     public class PrilelixPipeTransportTests
     {
         [ServiceContract]
