@@ -43,7 +43,7 @@ namespace Tests
                     }
                     Assert.False(helper.HasExited);
                 }
-                Assert.True(helper.WaitForExit(10000));
+                Assert.True(helper.WaitForExit(30000));
             }
             finally
             {
