@@ -13,7 +13,6 @@ namespace Tests
     {
         private readonly clsMeasResistance m_clsMeasRes = new clsMeasResistance();
         private readonly List<MTODataEventArgs> m_lData = new List<MTODataEventArgs>();
-        private eError m_eErr = eError.ERR_NONE;
         private Thread m_thread;
 
         public MeasResistanceTests()
@@ -33,7 +32,7 @@ namespace Tests
 
         private void vStart()
         {
-            m_thread = new Thread(() => { m_eErr = m_clsMeasRes.iMeasure_FW(); });
+            m_thread = new Thread(() => m_clsMeasRes.iMeasure_FW());
             m_thread.Start();
         }
 
