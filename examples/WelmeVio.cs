@@ -15,6 +15,11 @@ namespace Examples
             Console.WriteLine("Tested " + parser.GetCondtitionData(0) + " by " + parser.GetCondtitionData(5) + ", asset " + parser.GetAssetData(1));
             for (int w = 0; w < parser.GetNumWindings(); w++)
                 Console.WriteLine("Winding " + w + ": " + parser.GetWindingData(w, 0) + ", taps " + parser.GetWindingData(w, 1));
+            if (!parser.FileHasMeasurements())
+            {
+                Console.WriteLine("No measurements in the file.");
+                return 0;
+            }
             for (int t = 0; t < parser.GetNumTests(6, 0); t++)
                 Console.WriteLine("TTR tap " + parser.GetTTRData(0, t, 0) + " (" + parser.GetTTRData(0, t, 1) + " V): ratio " + parser.GetTTRData(0, t, 6) + ", error " + parser.GetTTRData(0, t, 4) + " %");
             for (int t = 0; t < parser.GetNumTests(5, 0); t++)

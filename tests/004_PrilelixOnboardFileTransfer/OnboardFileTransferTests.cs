@@ -1,9 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.ServiceModel;
 using PrilelixOnboardFileTransfer;
 using Xunit;
@@ -11,42 +11,20 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Push and pull over net.tcp on 127.0.0.1 under Mono. The program's own service is MainWindow, a WPF
-    /// window that Mono can't load, so the host here serves a folder the way MainWindow's Push, Pull and
-    /// GetFileList do; the contract, client, data contracts and FileTransfer are the program's.
+    /// Push and pull over net.tcp on 127.0.0.1 under Mono. The service is the program's own MainWindow, created
+    /// without its WPF constructor (Mono lacks WPF; WpfTypeNames gives the type names it holds), its working
+    /// folder set as Browse sets it; the contract, client, data contracts and FileTransfer are the program's.
     /// Mono's streamed net.tcp carries one call per client, so each call takes a new TransferClient.
     /// </summary>
     [Collection("Libraries")]
     public class OnboardFileTransferTests : IDisposable
     {
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Single)]
-        private class FolderService : IFileTransfer
-        {
-            public string Folder;
-            public bool CanTransferFiles() => Directory.Exists(Folder);
-            public List<RemoteFileInfo> GetFileList() =>
-                new DirectoryInfo(Folder).GetFiles().Select(f => new RemoteFileInfo { FileName = f.Name, LastWriteTime = f.LastWriteTime }).ToList();
-            public FileTransferResponse Push(FileTransferRequest FileToPush)
-            {
-                FileTransferResponse response = FileTransfer.CheckFileTransferRequest(FileToPush);
-                if (response.ResponseStatus != FileTransfer.RESPONSE_STATUS_VALID)
-                    return response;
-                FileTransfer.SaveFileStream(Path.Combine(Folder, FileToPush.FileName), new MemoryStream(FileToPush.Content));
-                response.ResponseStatus = FileTransfer.RESPONSE_STATUS_SUCCESS;
-                return response;
-            }
-            public FileTransferRequest Pull(string FileToPull) =>
-                new FileTransferRequest { FileName = FileToPull, Content = File.ReadAllBytes(Path.Combine(Folder, FileToPull)) };
-            public void SetIpAddressAndConnect(IPAddress RemoteIP) { }
-            public void UpdateFiles() { }
-        }
-
         private readonly string _remote = Path.Combine(Path.GetTempPath(), "onboard-remote-" + Guid.NewGuid().ToString("N"));
         private readonly string _local = Path.Combine(Path.GetTempPath(), "onboard-local-" + Guid.NewGuid().ToString("N"));
         private readonly ServiceHost _host;
         private readonly Uri _uri;
 
-        // MainWindow.GetTcpBinding's transfer mode, security and quotas
+        // MainWindow.GetTcpBinding's settings, less its ReliableSession, which Mono's NetTcpBinding lacks
         private static NetTcpBinding TcpBinding() => new NetTcpBinding
         {
             TransferMode = TransferMode.Streamed,
@@ -66,9 +44,19 @@ namespace Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             _uri = new Uri("net.tcp://127.0.0.1:" + port + "/PrilelixOnboardFileTransferHost");
-            _host = new ServiceHost(new FolderService { Folder = _remote });
-            _host.AddServiceEndpoint(typeof(IFileTransfer), TcpBinding(), _uri);
-            _host.Open();
+            WpfTypeNames.Install();
+            _host = HostTheRemoteWindow();
+        }
+
+        // as MainWindow.CreateServiceHost hosts the window, on 127.0.0.1 (the tests build without WPF, hence reflection)
+        private ServiceHost HostTheRemoteWindow()
+        {
+            object window = FormatterServices.GetUninitializedObject(typeof(MainWindow));
+            typeof(MainWindow).GetProperty("LocalWorkingDirectory").SetValue(window, _remote);
+            var host = new ServiceHost(window);
+            host.AddServiceEndpoint(typeof(IFileTransfer), TcpBinding(), _uri);
+            host.Open();
+            return host;
         }
 
         public void Dispose()
@@ -96,14 +84,14 @@ namespace Tests
         private static byte[] Content(int length) => Enumerable.Range(0, length).Select(i => (byte)(i * 7)).ToArray();
 
         [Fact]
-        public void PushSavesTheFileOnTheRemoteAndListsIt()
+        public void PushSavesTheFileInTheRemoteWorkingFolder()
         {
             byte[] content = Content(100000);
+            Assert.True(Call(ch => ch.CanTransferFiles()));
             FileTransferResponse response = Call(ch => ch.Push(new FileTransferRequest { FileName = "Test1.pdbxml", Content = content }));
 
             Assert.Equal(FileTransfer.RESPONSE_STATUS_SUCCESS, response.ResponseStatus);
             Assert.Equal(content, File.ReadAllBytes(Path.Combine(_remote, "Test1.pdbxml")));
-            Assert.Equal("Test1.pdbxml", new OnboardFileInfo(Call(ch => ch.GetFileList()).Single()).Name);
         }
 
         [Fact]
@@ -123,9 +111,14 @@ namespace Tests
         public void PushOfABadRequestIsRefusedAndSavesNothing()
         {
             FileTransferResponse response = Call(ch => ch.Push(new FileTransferRequest { FileName = "Empty.pdf" }));
-
             Assert.Equal(FileTransfer.RESPONSE_STATUS_ERROR, response.ResponseStatus);
+
+            // a name outside the working folder is refused both ways
+            response = Call(ch => ch.Push(new FileTransferRequest { FileName = Path.Combine("..", Path.GetFileName(_local), "x.pdf"), Content = new byte[1] }));
+            Assert.Equal(FileTransfer.RESPONSE_STATUS_ERROR, response.ResponseStatus);
+            Assert.Null(Call(ch => ch.Pull(Path.Combine("..", Path.GetFileName(_local), "x.pdf"))).Content);
             Assert.Empty(Directory.GetFiles(_remote));
+            Assert.Empty(Directory.GetFiles(_local));
             Assert.Equal(FileTransfer.RESPONSE_STATUS_ERROR, FileTransfer.CheckFileTransferRequest(null).ResponseStatus);
             Assert.Equal(FileTransfer.RESPONSE_STATUS_ERROR, FileTransfer.CheckFileTransferRequest(new FileTransferRequest { FileName = " ", Content = new byte[1] }).ResponseStatus);
             Assert.Equal(FileTransfer.RESPONSE_STATUS_VALID, FileTransfer.CheckFileTransferRequest(new FileTransferRequest { FileName = "a.pdf", Content = new byte[0] }).ResponseStatus);

@@ -9,7 +9,7 @@ namespace Tests
     /// (an IClientStartup&lt;Window&gt;) and App (an Application) can be loaded: the type names
     /// they name, and empty Window members that the loader's methods call on its progress window.
     /// 011's tests need the names of its form control, message windows and value model fields, and
-    /// a wait cursor (PresentationCore) that does nothing.
+    /// a wait cursor (PresentationCore) that does nothing. 004's MainWindow holds two DataGrids, 008's FileController a WrapPanel.
     /// Nothing of WPF runs; the tests take the silent paths, which show no window. It is built in
     /// memory, since a PresentationFramework.dll in stubs/ would be referenced by every build.
     /// </summary>
@@ -34,9 +34,10 @@ namespace Tests
             window.CreateType();
             module.DefineType("System.Windows.Application", TypeAttributes.Public).CreateType();
             module.DefineType("System.Windows.Controls.ProgressBar", TypeAttributes.Public).CreateType();
-            // 011's form control, message windows and the field types of its value model
+            // 011's form control, message windows and the field types of its value model; 004's grids, 008's panel
             foreach (string name in new[] { "System.Windows.FrameworkElement", "System.Windows.Controls.Control", "System.Windows.Controls.UserControl",
-                "System.Windows.Controls.Grid", "System.Windows.Controls.Image", "System.Windows.Controls.TextBlock", "System.Windows.Controls.Button" })
+                "System.Windows.Controls.Grid", "System.Windows.Controls.Image", "System.Windows.Controls.TextBlock", "System.Windows.Controls.Button",
+                "System.Windows.Controls.DataGrid", "System.Windows.Controls.WrapPanel" })
                 module.DefineType(name, TypeAttributes.Public).CreateType();
             var result = module.DefineEnum("System.Windows.MessageBoxResult", TypeAttributes.Public, typeof(int)).CreateType();
             var box = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public);

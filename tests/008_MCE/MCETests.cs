@@ -1,13 +1,21 @@
 using System.Collections.Generic;
+using System.Linq;
+using MCE.Controllers;
 using MCE.Models;
 using Xunit;
 
 namespace Tests
 {
-    // 008 MCE: the models under the WPF window (FileController holds a WPF type and can't load under Mono).
+    // 008 MCE: the models under the WPF window, and FileController's computation strings (it holds a WPF
+    // type: WpfTypeNames gives Mono its name).
     [Collection("Libraries")]
     public class MCETests
     {
+        static MCETests()
+        {
+            WpfTypeNames.Install();
+        }
+
         private const int MAX = _BASE.MAX_ZONES_PER_FAULT_TYPE;
 
         [Fact]
@@ -59,6 +67,21 @@ namespace Tests
             Assert.Equal(arc, linep);
             Assert.Equal(new[] { line, mho, linep }, zone.ShapeIDsInOrderedList);
             Assert.Equal(eShapeTypes.LINEP, zone.GetShapeType(linep));
+        }
+
+        [Fact]
+        public void ParamStringSendsTheSegmentsInTheirDrawnOrder()
+        {
+            var controller = new TestObjectController();
+            Zone zone = controller.MainTestObject.GetZone(controller.MainTestObject.AddZone(false, false));
+            zone.AddLine(1, 0, 90, false);
+            int middle = zone.AddArc(0, 0, 5, 0, 90, 0, false);
+            zone.AddLine(3, 0, 90, false);
+            zone.DeleteShape(middle);
+            zone.AddLine(4, 0, 90, false);
+
+            string param = new FileController(controller).GenerateParamStrings(controller).Values.Single()["paramString"];
+            Assert.Equal(new[] { "4/1/0/90/1", "4/3/0/90/1", "4/4/0/90/1" }, param.Split('|').Skip(5).Take(3));
         }
     }
 }

@@ -771,7 +771,7 @@ namespace MCE.Controllers
                     string auto_close_flag = TheZone.bIsAutoClose ? "1" : "0";
                     string invert_flag = TheZone.bIsInvertAll ? "1" : "0";
                     tempParamString += TheZone.Label + "|3/" + auto_close_flag + "/" + invert_flag + "|";
-                    foreach (Models.Shape TheShape in TheZone.Shapes.Values)
+                    foreach (Models.Shape TheShape in TheZone.ShapeIDsInOrderedList.Select(TheZone.GetShape))
                     {
                         double x = 0, y = 0, R = 0;
                         if (TheShape.eType == (int)Models.eShapeTypes.MHO)
