@@ -43,7 +43,8 @@ namespace Tests
                     }
                     Assert.False(helper.HasExited);
                 }
-                Assert.True(helper.WaitForExit(30000));
+                // Mono may hold a program's exit for up to a minute while an idle thread-pool worker stays parked.
+                Assert.True(helper.WaitForExit(90000));
             }
             finally
             {

@@ -215,7 +215,7 @@ namespace Tests
                         Assert.Contains(Path.Combine(id.ToString(), "PrilelixDatabaseUtility.exe"), File.ReadAllText("/proc/" + pid + "/cmdline"));
                         executor.ExecuteMethod<JObject, JObject>("SetKeepAliveTimeout", new JObject { ["seconds"] = 0 });
                     }
-                    Assert.True(helper.WaitForExit(10000));
+                    Assert.True(helper.WaitForExit(90000));
                 }
                 finally
                 {

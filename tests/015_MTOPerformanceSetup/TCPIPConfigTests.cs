@@ -98,7 +98,7 @@ namespace Tests
                 psi.EnvironmentVariables["MONO_CONFIG"] = clsIPSCDevice.strWrite_mono_config(strFile("mono.config"));
                 using (Process p = Process.Start(psi))
                 {
-                    Assert.True(p.WaitForExit(60000));
+                    Assert.True(p.WaitForExit(90000));
                     Assert.Equal((int)DorroNix.eProgramExitCodes.MWA_MTO_RESTARTED, p.ExitCode);
                 }
                 Assert.Equal("MTO", dev.m_strMuxState);
@@ -121,7 +121,7 @@ namespace Tests
             p.StartInfo.FileName = ".\\MTOPerformanceSetup.exe";
             p.StartInfo.Arguments = "\"" + m_strDir + "\"";
             p.Start();
-            Assert.True(p.WaitForExit(60000));
+            Assert.True(p.WaitForExit(90000));
             Assert.Equal((int)DorroNix.eProgramExitCodes.NONE, p.ExitCode);
             Assert.False(File.Exists(strFile("MTO_TCPIPConfig.txt")));
             Assert.Contains("Realtek USB GbE", File.ReadAllText(strFile("MTO_TCPIPConfig.xml")));
