@@ -340,7 +340,7 @@ END;
       if( bCreate )
       {
         var sharCmd = @"
-CREATE FUNCTION [dbo].[{DeclareName}](@value DATETIME)
+CREATE FUNCTION [dbo].[{DeclareName}](@value DATETIME2)
 RETURNS VARBINARY(MAX)
 WITH SCHEMABINDING AS
 BEGIN
