@@ -354,6 +354,7 @@ IF EXISTS (SELECT *
 					break;
 
 				case System.Data.SqlDbType.Variant:
+					strType = "SQL_VARIANT";
 					bIsNullable = true;
 					break;
 
