@@ -203,7 +203,7 @@ namespace CmnDatabaseExt {
       var param2 = DbExtensions.MakeSqlParameter("@schemaName", schemaName, System.Data.ParameterDirection.Input);
       var sql = @"
 SELECT COLUMN_NAME AS [Name], TABLE_SCHEMA AS [Schema], ORDINAL_POSITION AS [OrdinalPosition], DATA_TYPE AS [SqlType],
-       CAST(1 AS BIT) AS [IsNullable], COLLATION_NAME AS [CollationName]
+       CAST(CASE WHEN IS_NULLABLE = 'YES' THEN 1 ELSE 0 END AS BIT) AS [IsNullable], COLLATION_NAME AS [CollationName]
 FROM INFORMATION_SCHEMA.COLUMNS
 WHERE TABLE_NAME = @tableName AND TABLE_SCHEMA = @schemaName;
 ";
