@@ -163,14 +163,14 @@ namespace CmnDatabaseExt {
         // "myserver;initial catalog=db" becomes "data source=myserver;...".
         if (!keyValuePairs.ContainsKey("data source") && !keyValuePairs.ContainsKey("server")) nameOrConnectionString = "data source=" + nameOrConnectionString;
         if (!keyValuePairs.ContainsKey("integrated security")) {
-          // Any key containing "user" (such as "user id") counts as SQL credentials and suppresses
-          // integrated security.
-          if (!keyValuePairs.Any(s => s.Key.Contains("user"))) {
+          // Any key containing "user" (such as "user id"), or "uid", counts as SQL credentials and
+          // suppresses integrated security.
+          if (!keyValuePairs.Any(s => s.Key.Contains("user") || s.Key == "uid")) {
             nameOrConnectionString += ";integrated security=True";
           }
         }
         if (!keyValuePairs.ContainsKey("multipleactiveresultsets")) nameOrConnectionString += ";MultipleActiveResultSets=True";
-        if (!keyValuePairs.ContainsKey("connection timeout")) nameOrConnectionString += ";Connection Timeout=60";
+        if (!keyValuePairs.ContainsKey("connection timeout") && !keyValuePairs.ContainsKey("connect timeout") && !keyValuePairs.ContainsKey("timeout")) nameOrConnectionString += ";Connection Timeout=60";
       } else if (nameOrConnectionString.IndexOfAny(new char[] {'\\', '/', '.'}) >= 0) {
         nameOrConnectionString = $"data source={DefaultLocalDbServer};AttachDbFilename={System.IO.Path.GetFullPath(nameOrConnectionString)};integrated security=True;MultipleActiveResultSets=True;Connection Timeout=60;";
       }
