@@ -76,6 +76,11 @@ namespace CmnDatabaseExt {
     /// constructors.
     /// </summary>
     protected IDisposable[] m_Disposables;
+    /// <summary>
+    /// True while DbLogAppender.DbLogHandler is subscribed to the connection's InfoMessage event
+    /// by this instance.
+    /// </summary>
+    private bool m_bLogHandlerAdded;
     #endregion Member Variables
 
     #region Properties
@@ -154,6 +159,7 @@ namespace CmnDatabaseExt {
         // then passed to DbLogAppender.DbLogHandler.
         if( bUseLogHandler ) {
           ((SqlConnection)dbConn).InfoMessage += DbLogAppender.DbLogHandler;
+          m_bLogHandlerAdded = true;
         } // if...
 
         // This one command object serves every later call, so each call overwrites the text and
@@ -796,6 +802,11 @@ LOG ON
         } // try..catch
 
         m_Transaction = null;
+      } // if...
+
+      if( m_bLogHandlerAdded ) {
+        ((SqlConnection)DbConnection).InfoMessage -= DbLogAppender.DbLogHandler;
+        m_bLogHandlerAdded = false;
       } // if...
 
       if( m_Disposables != null ) {
