@@ -188,6 +188,10 @@ namespace PrilelixOnboardFileTransfer
         private void UpdateLocalFileList()
         {
             LocalFiles.Clear();
+            foreach (var remoteFile in RemoteFiles)
+            {
+                remoteFile.IsDuplicate = false;
+            }
 
             if (Directory.Exists(LocalWorkingDirectory))
             {
@@ -212,6 +216,10 @@ namespace PrilelixOnboardFileTransfer
         public void UpdateRemoteFileList()
         {
             RemoteFiles.Clear();
+            foreach (var localFile in LocalFiles)
+            {
+                localFile.IsDuplicate = false;
+            }
 
             if (_client != null && _client.State == CommunicationState.Opened)
             {
@@ -288,6 +296,7 @@ namespace PrilelixOnboardFileTransfer
             //start it and wait for exit
             prc.Start();
             prc.WaitForExit();
+            prc.Dispose();
 
             foreach (NetworkInterface netInterface in NetworkInterface.GetAllNetworkInterfaces())
             {
@@ -313,6 +322,7 @@ namespace PrilelixOnboardFileTransfer
                                 //start it and wait for exit
                                 prc2.Start();
                                 prc2.WaitForExit();
+                                prc2.Dispose();
 
                             }
                         }
@@ -419,6 +429,7 @@ namespace PrilelixOnboardFileTransfer
                 return;
             }
 
+            string failedLocalFile = null;
             foreach (OnboardFileInfo ofi in LocalFiles)
             {
                 if (ofi.IsSelected)
@@ -436,7 +447,8 @@ namespace PrilelixOnboardFileTransfer
                     }
                     catch
                     {
-
+                        failedLocalFile = ofi.Name;
+                        StatusText = string.Format(Properties.Resources.FileTransferStatus_FailedFmt, ofi.Name);
                     }
                 }
             }
@@ -451,7 +463,9 @@ namespace PrilelixOnboardFileTransfer
             {
             }
 
-            DispatchInvoke(() => System.Windows.MessageBox.Show(Properties.Resources.TransferComplete));
+            DispatchInvoke(() => System.Windows.MessageBox.Show(failedLocalFile == null ?
+                Properties.Resources.TransferComplete :
+                string.Format(Properties.Resources.FileTransferStatus_FailedFmt, failedLocalFile)));
         }
 
         private void TransferRemote_Button_Click(object sender, RoutedEventArgs e)
@@ -472,6 +486,7 @@ namespace PrilelixOnboardFileTransfer
                 return;
             }
 
+            string failedRemoteFile = null;
             foreach (OnboardFileInfo ofi in RemoteFiles)
             {
                 if (ofi.IsSelected)
@@ -491,6 +506,8 @@ namespace PrilelixOnboardFileTransfer
                     }
                     catch
                     {
+                        failedRemoteFile = ofi.Name;
+                        StatusText = string.Format(Properties.Resources.Transfer_ErrorRetrievingFileFmt, ofi.Name);
                     }
 
                 }
@@ -499,7 +516,9 @@ namespace PrilelixOnboardFileTransfer
 
             UpdateFiles();
 
-            DispatchInvoke(() => System.Windows.MessageBox.Show(Properties.Resources.TransferComplete));
+            DispatchInvoke(() => System.Windows.MessageBox.Show(failedRemoteFile == null ?
+                Properties.Resources.TransferComplete :
+                string.Format(Properties.Resources.Transfer_ErrorRetrievingFileFmt, failedRemoteFile)));
         }
 
         #endregion
@@ -695,8 +714,15 @@ namespace PrilelixOnboardFileTransfer
 
                     bool sentUdp = false;
                     bool receivedUdp = false;
+                    string responseStr = null;
+                    var localEndpoint = new IPEndPoint(IPAddress.Any, UDP_FIND_SERVER_RESPONSE_PORT);
+                    UdpClient udpReceiver = null;
                     try
                     {
+                        udpReceiver = new UdpClient(localEndpoint);
+                        udpReceiver.Client.SendTimeout = 2000;
+                        udpReceiver.Client.ReceiveTimeout = 2000;
+                        udpReceiver.EnableBroadcast = true;
                         using (UdpClient udpSender = new UdpClient(new IPEndPoint(localIP, 0)))
                         {
                             udpSender.Client.SendTimeout = 2000;
@@ -710,27 +736,24 @@ namespace PrilelixOnboardFileTransfer
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.Message);
+                        udpReceiver?.Close();
                     }
 
                     if (sentUdp)
                     {
-                        string responseStr = null;
-                        var localEndpoint = new IPEndPoint(IPAddress.Any, UDP_FIND_SERVER_RESPONSE_PORT);
                         try
                         {
-                            using (UdpClient udpReceiver = new UdpClient(localEndpoint))
-                            {
-                                udpReceiver.Client.SendTimeout = 2000;
-                                udpReceiver.Client.ReceiveTimeout = 2000;
-                                udpReceiver.EnableBroadcast = true;
-                                var data = udpReceiver.Receive(ref localEndpoint);
-                                responseStr = Encoding.ASCII.GetString(data);
-                                receivedUdp = true;
-                            }
+                            var data = udpReceiver.Receive(ref localEndpoint);
+                            responseStr = Encoding.ASCII.GetString(data);
+                            receivedUdp = true;
                         }
                         catch (Exception ex)
                         {
                             Console.WriteLine(ex.Message);
+                        }
+                        finally
+                        {
+                            udpReceiver.Close();
                         }
 
                         if (responseStr == UDP_FIND_SERVER_RESPONSE)
@@ -907,7 +930,14 @@ namespace PrilelixOnboardFileTransfer
 
             _client = new TransferClient(bindingAndURI.Binding, new EndpointAddress(bindingAndURI.AddressURI));
             StatusText = "Connecting to: " + RemoteIPAddressStr + "...";
-            _client?.Open();
+            try
+            {
+                _client?.Open();
+            }
+            catch (Exception)
+            {
+                _client = null;
+            }
 
             if (_client != null && _client.State == CommunicationState.Opened)
             {
