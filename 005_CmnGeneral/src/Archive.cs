@@ -285,7 +285,15 @@ namespace CmnGeneral
                     buffer = new byte[nByteCount];
 
                 // Read data from stream
-                if(RawRead(buffer, 0, nByteCount) != nByteCount)
+                int nTotalRead = 0;
+                while (nTotalRead < nByteCount)
+                {
+                    int nRead = RawRead(buffer, nTotalRead, nByteCount - nTotalRead);
+                    if (nRead <= 0)
+                        break;
+                    nTotalRead += nRead;
+                }
+                if(nTotalRead != nByteCount)
                     Exception.Throw(Exception.CAUSE.END_OF_FILE, "OPL2.Archive.Read");
                 
                 // Ensure little endian order
