@@ -115,7 +115,7 @@ namespace CmnGeneral
             }
             else
             {
-                _memberValueExpr = Expression.PropertyOrField(_obj, memberInfo.Name);
+                _memberValueExpr = _BuildMemberAccessExpr(memberInfo, _obj);
             }
 
             // Get serialization call
@@ -198,7 +198,7 @@ namespace CmnGeneral
                 // In IL, this basically is Block(temp = _obj.Member, serializeCallExpr, _obj.Member = temp) 
                 // Note that we are ASSUMING that serializeCallExpr's last instruction is a SET of all the anonymous
                 // variables used as method parameters
-                MemberExpression _objMemberExpr = Expression.PropertyOrField(_obj, memberInfo.Name);
+                MemberExpression _objMemberExpr = _BuildMemberAccessExpr(memberInfo, _obj);
                 serializeCallExpr =
                     Expression.Block(
                         // Do a GET
@@ -212,6 +212,14 @@ namespace CmnGeneral
             }
 
             return Expression.Block(variables, serializeCallExpr);
+        }
+
+        private static MemberExpression _BuildMemberAccessExpr(MemberInfo memberInfo, ParameterExpression _obj)
+        {
+            bool bStatic = memberInfo is FieldInfo
+                ? ((FieldInfo)memberInfo).IsStatic
+                : ((PropertyInfo)memberInfo).GetAccessors(true)[0].IsStatic;
+            return Expression.MakeMemberAccess(bStatic ? null : _obj, memberInfo);
         }
 
         private static Expression _BuildSerializeMemberExpr(Type memberType, Expression _memberValue, ParameterExpression _ar)
@@ -331,6 +339,9 @@ namespace CmnGeneral
             // Sort the member list
             Comparison<MemberInfo> comparison = delegate(MemberInfo x, MemberInfo y)
             {
+                if(object.ReferenceEquals(x, y))
+                    return 0;
+
                 int xVal = x.GetCustomAttributes<ArchiveFieldAttribute>().Min(a => a.SortOrder);
                 int yVal = y.GetCustomAttributes<ArchiveFieldAttribute>().Min(a => a.SortOrder);
 
