@@ -55,9 +55,9 @@ namespace CmnGeneral
 
 		public static byte[] QuickHash( this byte[] data, int offset = 0, int count = -1 )
 		{
-			// A negative count means the whole array length.
+			// A negative count means everything from offset to the end of the array.
 			if( count < 0 )
-				count = data.Length;
+				count = data.Length - offset;
 
 			using( SHA256 sha = SHA256.Create() )
 			{
