@@ -40,8 +40,15 @@ namespace CmnGeneral
 		public static void DeleteValue( string keyName, string valueName, bool bThrowOnMissingValue = true )
 		{
 			using( RegistryKey rootKey = RegistryKey.OpenBaseKey( ParseKeyName( keyName, out keyName ), RegistryView.Registry32 ) )
-			using( RegistryKey key = rootKey.CreateSubKey( keyName, true ) )
+			using( RegistryKey key = rootKey.OpenSubKey( keyName, true ) )
 			{
+				if( key == null )
+				{
+					if( bThrowOnMissingValue )
+						throw new ArgumentException("No value exists with that name.");
+					return;
+				}
+
 				key.DeleteValue( valueName, bThrowOnMissingValue );
 			}
 		}
