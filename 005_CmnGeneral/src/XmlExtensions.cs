@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 
@@ -46,7 +47,7 @@ namespace CmnGeneral
         public static T LoadFromXml<T>(string filePath, string rootName = null, params Type[] extraTypes)
         {
             if (rootName == null)
-                rootName = typeof(T).Name;
+                rootName = new XmlReflectionImporter().ImportTypeMapping(typeof(T)).ElementName;
             T result;
             XmlSerializer ser = GetXmlSerializer(typeof(T), rootName, extraTypes);
             using (var stm = File.OpenRead(filePath))
@@ -66,6 +67,7 @@ namespace CmnGeneral
             SerializerParams param;
             param.ObjectType = objectType;
             param.Name = rootName;
+            param.ExtraTypes = extraTypes;
             lock (m_SerializerCache)
             {
                 if (!m_SerializerCache.TryGetValue(param, out ser))
@@ -87,11 +89,13 @@ namespace CmnGeneral
         {
             public Type ObjectType;
             public string Name;
+            public Type[] ExtraTypes;
 
             public override bool Equals(object obj)
             {
                 SerializerParams rhs = (SerializerParams)obj;
-                return ObjectType.Equals(rhs.ObjectType) && ((Name == null && rhs.Name == null) || (Name != null && rhs.Name != null && Name.Equals(rhs.Name)));
+                return ObjectType.Equals(rhs.ObjectType) && ((Name == null && rhs.Name == null) || (Name != null && rhs.Name != null && Name.Equals(rhs.Name)))
+                    && (ExtraTypes ?? Type.EmptyTypes).SequenceEqual(rhs.ExtraTypes ?? Type.EmptyTypes);
             }
 
             public override int GetHashCode()
