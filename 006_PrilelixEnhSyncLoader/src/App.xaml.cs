@@ -31,8 +31,8 @@ namespace PrilelixEnhSyncLoader
     public partial class App : Application
     {
         /// <summary>
-        /// Set only by ConfigureLog4net, so every logging call in startup and exit depends on that
-        /// having run first.
+        /// Set only by ConfigureLog4net and null until that has run, so the startup catch and
+        /// Application_Exit log only once it is set.
         /// </summary>
         private static ILog log = null;
         public static string ExecuteFolder { get; private set; }
@@ -190,7 +190,7 @@ namespace PrilelixEnhSyncLoader
             }
             catch (Exception ex)
             {
-                log.InfoFormat("Error during startup: {0}", (object)ex);
+                log?.InfoFormat("Error during startup: {0}", (object)ex);
 
                 if (!isSilent)
                 {
@@ -205,7 +205,7 @@ namespace PrilelixEnhSyncLoader
 
         private void Application_Exit(object sender, ExitEventArgs e)
         {
-            log.InfoFormat("Exiting {0}", typeof(App).Assembly.FullName);
+            log?.InfoFormat("Exiting {0}", typeof(App).Assembly.FullName);
         }
 
         private static void ConfigureLog4net()
