@@ -72,7 +72,11 @@ namespace PrilelixEnhSyncLoader
             string json = JObject.FromObject(this).ToString();
 
             // Creates any missing folders so that the first save to a new location succeeds.
-            Directory.CreateDirectory(Path.GetDirectoryName(cacheFilePath));
+            string directory = Path.GetDirectoryName(cacheFilePath);
+            if (!string.IsNullOrEmpty(directory))
+            {
+                Directory.CreateDirectory(directory);
+            }
             File.WriteAllText(cacheFilePath, json);
         }
 
