@@ -27,8 +27,9 @@ namespace PrilelixEnhSyncLoader
         {
             long? contentLength;
 
-            using (HttpResponseMessage response = await client.GetAsync(requestUri, HttpCompletionOption.ResponseHeadersRead))
+            using (HttpResponseMessage response = await client.GetAsync(requestUri, HttpCompletionOption.ResponseHeadersRead, cancellationToken))
             {
+                response.EnsureSuccessStatusCode();
                 contentLength = response.Content.Headers.ContentLength;
 
                 using (Stream download = await response.Content.ReadAsStreamAsync())
