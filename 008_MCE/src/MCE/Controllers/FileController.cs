@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.IO;
 using Microsoft.Win32;
 using System.Windows;
@@ -43,7 +44,7 @@ namespace MCE.Controllers
             m_FileContentToBeSaved += "BEGIN TESTOBJECT" + nl;
             AddDeviceBlock();
             AddDistanceBlock();
-            if (m_MainTestObject.MainTestObject.DeviceParams.Count > 0 && m_MainTestObject.MainTestObject.OvercurrentParams.Count > 0)
+            if (m_MainTestObject.MainTestObject.OvercurrentParams.Count > 0)
             {
                 AddOvercurrentBlock();
             }
@@ -66,17 +67,17 @@ namespace MCE.Controllers
                 m_FileContentToBeSaved += tab + tab + line + nl;
             }
             m_FileContentToBeSaved += tab + tab + "VMAX-LL" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dVMAX_LL).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dVMAX_LL).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "VPRIM-LL" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dVPRIM_LL).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dVPRIM_LL).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "VNOM" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dVNOM).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dVNOM).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "IMAX" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dIMAX).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dIMAX).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "IPRIM" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dIPRIM).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dIPRIM).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "INOM" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dINOM).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dINOM).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + "END DEVICE" + nl;
         }
 
@@ -101,40 +102,40 @@ namespace MCE.Controllers
             {
                 case 0:
                     m_FileContentToBeSaved += tab + tab + "KL" + sp;
-                    m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dKL_Mag).ToString() + cm;
-                    m_FileContentToBeSaved += m_MainTestObject.MainTestObject.dKL_Angle.ToString() + nl;
+                    m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dKL_Mag).ToString(CultureInfo.InvariantCulture) + cm;
+                    m_FileContentToBeSaved += m_MainTestObject.MainTestObject.dKL_Angle.ToString(CultureInfo.InvariantCulture) + nl;
                     break;
                 case 1:
                     m_FileContentToBeSaved += tab + tab + "RERL_XEXL" + sp;
-                    m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dRERL).ToString() + cm;
-                    m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dXEXL).ToString() + nl;
+                    m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dRERL).ToString(CultureInfo.InvariantCulture) + cm;
+                    m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dXEXL).ToString(CultureInfo.InvariantCulture) + nl;
                     break;
                 case 2:
                     m_FileContentToBeSaved += tab + tab + "Z0Z1" + sp;
-                    m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dZ0Z1_Mag).ToString() + cm;
-                    m_FileContentToBeSaved += m_MainTestObject.MainTestObject.dZ0Z1_Angle.ToString() + nl;
+                    m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dZ0Z1_Mag).ToString(CultureInfo.InvariantCulture) + cm;
+                    m_FileContentToBeSaved += m_MainTestObject.MainTestObject.dZ0Z1_Angle.ToString(CultureInfo.InvariantCulture) + nl;
                     break;
             }
             string ARCRES = m_MainTestObject.MainTestObject.bARCRES ? "YES" : "NO";
             m_FileContentToBeSaved += tab + tab + "ARCRES" + sp + ARCRES + nl;
             m_FileContentToBeSaved += tab + tab + "TTOLREL" + sp;
-            m_FileContentToBeSaved += m_MainTestObject.MainTestObject.dTTOLREL.ToString() + nl;
+            m_FileContentToBeSaved += m_MainTestObject.MainTestObject.dTTOLREL.ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "ZTOLREL" + sp;
-            m_FileContentToBeSaved += m_MainTestObject.MainTestObject.dZTOLREL.ToString() + nl;
+            m_FileContentToBeSaved += m_MainTestObject.MainTestObject.dZTOLREL.ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "TTOLPLUS" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dTTOLPLUS).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dTTOLPLUS).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "TTOLMINUS" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dTTOLMINUS).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dTTOLMINUS).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "ZTOLABS" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dZTOLABS).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dZTOLABS).ToString(CultureInfo.InvariantCulture) + nl;
             string IMPPRIM = m_MainTestObject.MainTestObject.bIMPPRIM ? "YES" : "NO";
             m_FileContentToBeSaved += tab + tab + "IMPPRIM" + sp + IMPPRIM + nl;
             string IMPCORR = m_MainTestObject.MainTestObject.bIMPCORR ? "YES" : "NO";
             m_FileContentToBeSaved += tab + tab + "IMPCORR" + sp + IMPCORR + nl;
             m_FileContentToBeSaved += tab + tab + "LINELENGTH" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dLINELENGTH).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dLINELENGTH).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "LINEANGLE" + sp;
-            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dLINEANGLE).ToString() + nl;
+            m_FileContentToBeSaved += _HELPERS.SuffixStringToDouble(m_MainTestObject.MainTestObject.dLINEANGLE).ToString(CultureInfo.InvariantCulture) + nl;
             m_FileContentToBeSaved += tab + tab + "PTCONN" + sp;
             string PTCONN = (m_MainTestObject.MainTestObject.PTCONN == 0) ? "LINE" : "BUS";
             m_FileContentToBeSaved += tab + tab + PTCONN + nl;
@@ -168,7 +169,7 @@ namespace MCE.Controllers
                 m_FileContentToBeSaved += tab + tab + tab + "TYPE" + sp + Enum.GetName(typeof(Models.eDistanceTypes), TempZone.DistanceType) + nl;
                 m_FileContentToBeSaved += tab + tab + tab + "FAULTLOOP" + sp + Enum.GetName(typeof(Models.eFaultLoops), TempZone.FaultLoop) + nl;
                 m_FileContentToBeSaved += tab + tab + tab + "LABEL" + sp + "\"" + TempZone.Label + "\"" + nl;
-                m_FileContentToBeSaved += tab + tab + tab + "TRIPTIME" + sp + _HELPERS.SuffixStringToDouble(TempZone.dTripTime).ToString() + nl;
+                m_FileContentToBeSaved += tab + tab + tab + "TRIPTIME" + sp + _HELPERS.SuffixStringToDouble(TempZone.dTripTime).ToString(CultureInfo.InvariantCulture) + nl;
                 string Active = TempZone.IsActive ? "YES" : "NO";
                 m_FileContentToBeSaved += tab + tab + tab + "ACTIVE" + sp + Active + nl;
                 if (hasShapeMho)
@@ -195,37 +196,37 @@ namespace MCE.Controllers
                 if (CurrentShape.eType == (int)Models.eShapeTypes.LINE)
                 {
                     m_FileContentToBeSaved += tab + tab + tab + tab + "LINE" + sp +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dLineX).ToString() + cm +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dLineY).ToString() + cm +
-                        CurrentShape.dLineAngle.ToString() + cm;
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dLineX).ToString(CultureInfo.InvariantCulture) + cm +
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dLineY).ToString(CultureInfo.InvariantCulture) + cm +
+                        CurrentShape.dLineAngle.ToString(CultureInfo.InvariantCulture) + cm;
                 }
                 else if (CurrentShape.eType == (int)Models.eShapeTypes.ARC)
                 {
                     string DIRECTION = (CurrentShape.bArcDirection == 0) ? "CCW" : "CW";
                     m_FileContentToBeSaved += tab + tab + tab + tab + "ARC" + sp +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcX).ToString() + cm +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcY).ToString() + cm +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcRadius).ToString() + cm +
-                        CurrentShape.dArcStartAngle.ToString() + cm +
-                        CurrentShape.dArcEndAngle.ToString() + cm +
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcX).ToString(CultureInfo.InvariantCulture) + cm +
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcY).ToString(CultureInfo.InvariantCulture) + cm +
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcRadius).ToString(CultureInfo.InvariantCulture) + cm +
+                        CurrentShape.dArcStartAngle.ToString(CultureInfo.InvariantCulture) + cm +
+                        CurrentShape.dArcEndAngle.ToString(CultureInfo.InvariantCulture) + cm +
                         DIRECTION + cm;
                 }
                 if (CurrentShape.eType == (int)Models.eShapeTypes.LINEP)
                 {
                     m_FileContentToBeSaved += tab + tab + tab + tab + "LINEP" + sp +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dLinePZ).ToString() + cm +
-                        CurrentShape.dLinePPhi.ToString() + cm +
-                        CurrentShape.dLinePAngle.ToString() + cm;
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dLinePZ).ToString(CultureInfo.InvariantCulture) + cm +
+                        CurrentShape.dLinePPhi.ToString(CultureInfo.InvariantCulture) + cm +
+                        CurrentShape.dLinePAngle.ToString(CultureInfo.InvariantCulture) + cm;
                 }
                 else if (CurrentShape.eType == (int)Models.eShapeTypes.ARCP)
                 {
                     string DIRECTION = (CurrentShape.bArcPDirection == 0) ? "CCW" : "CW";
                     m_FileContentToBeSaved += tab + tab + tab + tab + "ARCP" + sp +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcPZ).ToString() + cm +
-                        CurrentShape.dArcPPhi.ToString() + cm +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcPRadius).ToString() + cm +
-                        CurrentShape.dArcPStartAngle.ToString() + cm +
-                        CurrentShape.dArcPEndAngle.ToString() + cm +
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcPZ).ToString(CultureInfo.InvariantCulture) + cm +
+                        CurrentShape.dArcPPhi.ToString(CultureInfo.InvariantCulture) + cm +
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dArcPRadius).ToString(CultureInfo.InvariantCulture) + cm +
+                        CurrentShape.dArcPStartAngle.ToString(CultureInfo.InvariantCulture) + cm +
+                        CurrentShape.dArcPEndAngle.ToString(CultureInfo.InvariantCulture) + cm +
                         DIRECTION + cm;
                 }
                 m_FileContentToBeSaved += INVERT + nl;
@@ -246,11 +247,11 @@ namespace MCE.Controllers
                 if (CurrentShape.eType == (int)Models.eShapeTypes.MHO)
                 {
                     m_FileContentToBeSaved += tab + tab + tab + tab + "ANGLE" + sp +
-                        CurrentShape.dMhoAngle.ToString() + nl;
+                        CurrentShape.dMhoAngle.ToString(CultureInfo.InvariantCulture) + nl;
                     m_FileContentToBeSaved += tab + tab + tab + tab + "REACH" + sp +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dMhoReach).ToString() + nl;
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dMhoReach).ToString(CultureInfo.InvariantCulture) + nl;
                     m_FileContentToBeSaved += tab + tab + tab + tab + "OFFSET" + sp +
-                        _HELPERS.SuffixStringToDouble(CurrentShape.dMhoOffset).ToString() + nl;
+                        _HELPERS.SuffixStringToDouble(CurrentShape.dMhoOffset).ToString(CultureInfo.InvariantCulture) + nl;
                     break;
                 }
             }
@@ -374,7 +375,7 @@ namespace MCE.Controllers
                 int pos = DevicePart.IndexOf("BEGIN");
                 if (pos >= 0)
                 {
-                    DistancePart = DevicePart.Substring(0, pos).Trim();
+                    DeviceParamsPart = DevicePart.Substring(0, pos).Trim();
                 }
                 else
                 {
@@ -485,7 +486,7 @@ namespace MCE.Controllers
                             case "KL":
                                 m_MainTestObject.MainTestObject.GroundingFactors = 0;
                                 m_MainTestObject.MainTestObject.dKL_Mag = splittedRow[1];
-                                m_MainTestObject.MainTestObject.dKL_Angle = Convert.ToDouble(splittedRow[2]);
+                                m_MainTestObject.MainTestObject.dKL_Angle = Convert.ToDouble(splittedRow[2], CultureInfo.InvariantCulture);
                                 break;
                             case "RERL_XEXL":
                                 m_MainTestObject.MainTestObject.GroundingFactors = 1;
@@ -495,16 +496,16 @@ namespace MCE.Controllers
                             case "Z0Z1":
                                 m_MainTestObject.MainTestObject.GroundingFactors = 2;
                                 m_MainTestObject.MainTestObject.dZ0Z1_Mag = splittedRow[1];
-                                m_MainTestObject.MainTestObject.dZ0Z1_Angle = Convert.ToDouble(splittedRow[2]);
+                                m_MainTestObject.MainTestObject.dZ0Z1_Angle = Convert.ToDouble(splittedRow[2], CultureInfo.InvariantCulture);
                                 break;
                             case "ARCRES":
                                 m_MainTestObject.MainTestObject.bARCRES = (splittedRow[1] == "YES") ? true : false;
                                 break;
                             case "TTOLREL":
-                                m_MainTestObject.MainTestObject.dTTOLREL = Convert.ToDouble(splittedRow[1]);
+                                m_MainTestObject.MainTestObject.dTTOLREL = Convert.ToDouble(splittedRow[1], CultureInfo.InvariantCulture);
                                 break;
                             case "ZTOLREL":
-                                m_MainTestObject.MainTestObject.dZTOLREL = Convert.ToDouble(splittedRow[1]);
+                                m_MainTestObject.MainTestObject.dZTOLREL = Convert.ToDouble(splittedRow[1], CultureInfo.InvariantCulture);
                                 break;
                             case "TTOLPLUS":
                                 m_MainTestObject.MainTestObject.dTTOLPLUS = splittedRow[1];
@@ -598,21 +599,21 @@ namespace MCE.Controllers
                             case "LINE":
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dLineX = splittedRow[1];
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dLineY = splittedRow[2];
-                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dLineAngle = Convert.ToDouble(splittedRow[3]);
+                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dLineAngle = Convert.ToDouble(splittedRow[3], CultureInfo.InvariantCulture);
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).bIsInverted = (splittedRow[4] == "LEFT") ? false : true;
                                 break;
                             case "LINEP":
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dLinePZ = splittedRow[1];
-                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dLinePPhi = Convert.ToDouble(splittedRow[2]);
-                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dLinePAngle = Convert.ToDouble(splittedRow[3]);
+                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dLinePPhi = Convert.ToDouble(splittedRow[2], CultureInfo.InvariantCulture);
+                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dLinePAngle = Convert.ToDouble(splittedRow[3], CultureInfo.InvariantCulture);
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).bIsInverted = (splittedRow[4] == "LEFT") ? false : true;
                                 break;
                             case "ARC":
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcX = splittedRow[1];
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcY = splittedRow[2];
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcRadius = splittedRow[3];
-                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcStartAngle = Convert.ToDouble(splittedRow[4]);
-                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcEndAngle = Convert.ToDouble(splittedRow[5]);
+                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcStartAngle = Convert.ToDouble(splittedRow[4], CultureInfo.InvariantCulture);
+                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcEndAngle = Convert.ToDouble(splittedRow[5], CultureInfo.InvariantCulture);
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).bArcDirection = (splittedRow[6] == "CCW") ? 0 : 1;
                                 if (splittedRow.Count > 7)
                                 {
@@ -621,10 +622,10 @@ namespace MCE.Controllers
                                 break;
                             case "ARCP":
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcPZ = splittedRow[1];
-                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcPPhi = Convert.ToDouble(splittedRow[2]);
+                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcPPhi = Convert.ToDouble(splittedRow[2], CultureInfo.InvariantCulture);
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcPRadius = splittedRow[3];
-                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcPStartAngle = Convert.ToDouble(splittedRow[4]);
-                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcPEndAngle = Convert.ToDouble(splittedRow[5]);
+                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcPStartAngle = Convert.ToDouble(splittedRow[4], CultureInfo.InvariantCulture);
+                                m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dArcPEndAngle = Convert.ToDouble(splittedRow[5], CultureInfo.InvariantCulture);
                                 m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).bArcPDirection = (splittedRow[6] == "CCW") ? 0 : 1;
                                 if (splittedRow.Count > 7)
                                 {
@@ -658,7 +659,7 @@ namespace MCE.Controllers
                         splittedRow = SplitStringBySpaceComma(row);
                         if (splittedRow[0] == "ANGLE")
                         {
-                            m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dMhoAngle = Convert.ToDouble(splittedRow[1]);
+                            m_MainTestObject.MainTestObject.GetZone(new_zone_id).GetShape(new_shape_id).dMhoAngle = Convert.ToDouble(splittedRow[1], CultureInfo.InvariantCulture);
                         }
                         else if (splittedRow[0] == "REACH")
                         {
