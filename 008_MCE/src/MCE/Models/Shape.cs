@@ -249,7 +249,7 @@ namespace MCE.Models
 
         public void SetLine(double x, double y, double angle, bool is_inverted)
         {
-            m_eType = eShapeTypes.LINE;
+            eType = (int)eShapeTypes.LINE;
             dLineX = _HELPERS.DoubleToSuffixString(x);
             dLineY = _HELPERS.DoubleToSuffixString(y);
             dLineAngle = angle;
@@ -257,7 +257,7 @@ namespace MCE.Models
         }
         public void SetArc(double x, double y, double radius, double start_angle, double end_angles, int direction, bool is_inverted)
         {
-            m_eType = eShapeTypes.ARC;
+            eType = (int)eShapeTypes.ARC;
             dArcX = _HELPERS.DoubleToSuffixString(x);
             dArcY = _HELPERS.DoubleToSuffixString(y);
             dArcRadius = _HELPERS.DoubleToSuffixString(radius);
@@ -268,7 +268,7 @@ namespace MCE.Models
         }
         public void SetLineP(double z, double phi, double angle, bool is_inverted)
         {
-            m_eType = eShapeTypes.LINEP;
+            eType = (int)eShapeTypes.LINEP;
             dLinePZ = _HELPERS.DoubleToSuffixString(z);
             dLinePPhi = phi;
             dLinePAngle = angle;
@@ -276,7 +276,7 @@ namespace MCE.Models
         }
         public void SetArcP(double z, double phi, double radius, double start_angle, double end_angles, int direction, bool is_inverted)
         {
-            m_eType = eShapeTypes.ARCP;
+            eType = (int)eShapeTypes.ARCP;
             dArcPZ = _HELPERS.DoubleToSuffixString(z);
             dArcPPhi = phi;
             dArcPRadius = _HELPERS.DoubleToSuffixString(radius);
@@ -287,7 +287,7 @@ namespace MCE.Models
         }
         public void SetMho(double reach, double offset, double angle)
         {
-            m_eType = eShapeTypes.MHO;
+            eType = (int)eShapeTypes.MHO;
             dMhoReach = _HELPERS.DoubleToSuffixString(reach);
             dMhoOffset = _HELPERS.DoubleToSuffixString(offset);
             bIsInverted = false;
