@@ -261,9 +261,8 @@ namespace MCE.Views
         private async void DrawThread()
         {
             NoPrilelixUnlock = false;
-            Task.Factory.StartNew(LockNoPrilelix);
-            await Task.Delay(DrawDelay);
-            DrawWithRTMSlib();
+            await Task.Delay(DrawDelay).ConfigureAwait(false);
+            LockNoPrilelix();
             NoPrilelixUnlock = true;
         }
 
@@ -320,14 +319,14 @@ namespace MCE.Views
         /// </summary>
         private void LockNoPrilelix()
         {
-            // Wait briefly for the shared lock to become free
+            // Wait for the shared lock to become free
             using (Mutex sharedMemoryMutex = new Mutex(false, "NoRaldaVo"))
             {
                 Console.WriteLine("Waiting for mutex");
                 bool hasHandle = false;
                 try
                 {
-                    hasHandle = sharedMemoryMutex.WaitOne(10);
+                    hasHandle = sharedMemoryMutex.WaitOne();
                 }
                 catch (AbandonedMutexException)
                 { // The mutex was abandoned in another process,
@@ -345,10 +344,7 @@ namespace MCE.Views
                 // Hold the lock until drawing is done
                 try
                 {
-                    while (!NoPrilelixUnlock)
-                    {
-                        Thread.Sleep(100);
-                    }
+                    DrawWithRTMSlib();
                 }
                 finally
                 {
@@ -559,7 +555,7 @@ namespace MCE.Views
             Shapes[zone_id].Remove(shape_id);
 
             MainTestObjectController.MainTestObject.GetZone(zone_id).DeleteShape(shape_id);
-            if (zone_grid_sv_wp.Children.Count == 0)
+            if (Shapes[zone_id].Count == 0)
             {
                 AddShape(zone_id, zone_grid_sv_wp, false);
             }
