@@ -113,7 +113,7 @@ namespace MCE.Controllers
                         AddZoneShape(zone_obj.ShapeCoordinates, is_selected, zone_id);
                     }
 
-                    if (MainTestObjectController.MainTestObject.FaultCat == (int)eFaultCat.FAULT12 && faults12Count == 0 && FaultLoopToCat[(eFaultLoops)zone_obj.FaultLoop] == eFaultCat.FAULT12)
+                    else if (MainTestObjectController.MainTestObject.FaultCat == (int)eFaultCat.FAULT12 && faults12Count == 0 && FaultLoopToCat[(eFaultLoops)zone_obj.FaultLoop] == eFaultCat.FAULT12)
                     {
                         AddZoneShape(zone_obj.ShapeCoordinates, is_selected, zone_id);
                     }
@@ -412,7 +412,7 @@ namespace MCE.Controllers
             m_CanvasCenterY = m_Height / 2;
             m_OffsetX = -(m_MaxX + m_MinX) / 2;
             m_OffsetY = +(m_MaxY + m_MinY) / 2;
-            m_Scale = Math.Max(m_Width, m_Height) / Math.Max((m_MaxX - m_MinX), (m_MaxY - m_MinY));
+            m_Scale = Math.Min(m_Width / (m_MaxX - m_MinX), m_Height / (m_MaxY - m_MinY));
 
             double maxValue = (new[] { Math.Abs(m_MaxX), Math.Abs(m_MinX), Math.Abs(m_MaxY), Math.Abs(m_MinY) }).Max();
             m_MaxLength = Math.Sqrt(maxValue * maxValue * 10);
