@@ -12,6 +12,7 @@ using System.Windows;
 using Path = System.IO.Path;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using System.Linq;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 using System.Windows.Controls;
@@ -53,21 +54,21 @@ namespace MCE.Controllers
             double dAbs = Math.Abs(dInput);
 
             if ( dAbs >= 1000000)
-                return (dInput / 1000000) + "M";
+                return (dInput / 1000000).ToString(CultureInfo.InvariantCulture) + "M";
 
             if (dAbs >= 1000)
-                return (dInput / 1000) + "k";
+                return (dInput / 1000).ToString(CultureInfo.InvariantCulture) + "k";
 
             if (dAbs == 0)
                 return dInput.ToString("0.0");
 
             if (dAbs < 0.001)
-                return (dInput * 1000000) + "u";
+                return (dInput * 1000000).ToString(CultureInfo.InvariantCulture) + "u";
 
             if (dAbs < 1)
-                return (dInput * 1000) + "m";
+                return (dInput * 1000).ToString(CultureInfo.InvariantCulture) + "m";
 
-            return dInput.ToString();
+            return dInput.ToString(CultureInfo.InvariantCulture);
         }
 
         public static double SuffixStringToDouble(string input)
@@ -78,7 +79,7 @@ namespace MCE.Controllers
             input = input.Length == 0 ? "0" : input;
             // All characters except digits, '.' and '-' are stripped; if parsing fails, dOut stays
             // 0. For "2.5k" this gives 2.5, and the suffix then scales it to 2500.
-            double.TryParse(Regex.Replace(input, "[^0-9.\\-]", ""), out dOut);
+            double.TryParse(Regex.Replace(input, "[^0-9.\\-]", ""), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dOut);
             HashSet<string> lSuffix = new HashSet<string>() { "M", "k", "m", "u" };
 
             if (lSuffix.Contains(input.Substring(input.Length - 1, 1)))
