@@ -132,7 +132,7 @@ namespace WelmeVio
                         rv += "Header__Trax_CommentHolder, ";
                     }
 
-                    if (ShowCurrentTransformerSection() && TraxData.currentTransformer.transformers != null)
+                    if (ShowCurrentTransformerSection() && TraxData.currentTransformer != null && TraxData.currentTransformer.transformers != null)
                     {
                         nextForm = "CT__Trax_CTInformation";
                         rv = rv + nextForm + ",";
@@ -150,7 +150,7 @@ namespace WelmeVio
                         rv = rv + nextForm + ",";
                     }
 
-                    if (ShowVoltageTransformerSection() && TraxData.voltageTransformer.transformers != null)
+                    if (ShowVoltageTransformerSection() && TraxData.voltageTransformer != null && TraxData.voltageTransformer.transformers != null)
                     {
                         nextForm = "VT__Trax_VTInformation";
                         rv = rv + nextForm + ",";
@@ -329,7 +329,7 @@ namespace WelmeVio
                         {
                             nextForm = "CircuitBreaker" + (i + 1).ToString() + "__Trax_Test_Header_Container";
                             rv = rv + nextForm + ",";
-                            for (int j = 0; j < TraxData.measurements.cb[i].recording.Count; j++)
+                            for (int j = 0; TraxData.measurements.cb[i].recording != null && j < TraxData.measurements.cb[i].recording.Count; j++)
                             {
                                 nextForm = "CircuitBreaker" + (i + 1).ToString() + "_" + (j + 1).ToString() + "__Trax_Test_CircuitBreaker_Container";
                                 rv = rv + nextForm + ",";
@@ -1624,7 +1624,7 @@ namespace WelmeVio
                                             float startVoltage = (float)TraxData.transformer.windings[TargetWinding].tapFirstU;
                                             float endVoltage = (float)TraxData.transformer.windings[TargetWinding].tapLastU;
 
-                                            float outValue = ((endVoltage - startVoltage) / (float)(numTaps - 1) * ((float)(myTap -1)) + startVoltage );
+                                            float outValue = numTaps > 1 ? ((endVoltage - startVoltage) / (float)(numTaps - 1) * ((float)(myTap -1)) + startVoltage ) : startVoltage;
                                             rv = outValue.ToString();
                                         }
                                     }
@@ -1639,7 +1639,7 @@ namespace WelmeVio
 
                                     if (tmp != "")
                                     {
-                                        float kv = float.Parse(tmp, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+                                        float kv = float.Parse(tmp, System.Globalization.CultureInfo.CurrentCulture.NumberFormat);
                                         float maxMVAValue = float.MaxValue;
 
                                         float? nominalOhmsValue = null;
@@ -2043,7 +2043,7 @@ namespace WelmeVio
                                 rv = TraxData.measurements.ttr[SectionNdx].results[TestNdx].tapId.index.ToString();
                             break;
                         case 1: // Tap Voltage
-                            if (TraxData.measurements.ttr[SectionNdx].results[TestNdx].tapId != null && TraxData.measurements.ttr[SectionNdx].results[0].tapId.winding != null)
+                            if (TraxData.measurements.ttr[SectionNdx].results[TestNdx].tapId != null && TraxData.measurements.ttr[SectionNdx].results[TestNdx].tapId.index != null && TraxData.measurements.ttr[SectionNdx].results[0].tapId != null && TraxData.measurements.ttr[SectionNdx].results[0].tapId.winding != null)
                             {
                                 TargetWinding = (int)TraxData.measurements.ttr[SectionNdx].results[0].tapId.winding;
                                 if (TraxData.transformer.windings != null)
@@ -2055,7 +2055,7 @@ namespace WelmeVio
                                     float startVoltage;
                                     float endVoltage;
                                     float outValue;
-                                    if (TraxData.transformer.windings[TargetWinding].taps != null)
+                                    if (TraxData.transformer.windings[TargetWinding].taps != null && (int)(float)TraxData.transformer.windings[TargetWinding].taps > 1)
                                     {
                                     
                                         // Have tap data available for winding, perform interpolation
@@ -2194,7 +2194,7 @@ namespace WelmeVio
                                             float startVoltage = (float)TraxData.transformer.windings[TargetWinding].tapFirstU;
                                             float endVoltage = (float)TraxData.transformer.windings[TargetWinding].tapLastU;
 
-                                            float outValue = ((endVoltage - startVoltage) / (float)(numTaps - 1) * ((float)(myTap - 1)) + startVoltage);
+                                            float outValue = numTaps > 1 ? ((endVoltage - startVoltage) / (float)(numTaps - 1) * ((float)(myTap - 1)) + startVoltage) : startVoltage;
                                             rv = outValue.ToString();
                                         }
                                     }
@@ -2250,7 +2250,7 @@ namespace WelmeVio
 
                                     if (tmp != "")
                                     {
-                                        float kv = float.Parse(tmp, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+                                        float kv = float.Parse(tmp, System.Globalization.CultureInfo.CurrentCulture.NumberFormat);
                                         int myTap = (int)TraxData.measurements.shortCircuitImp[SectionNdx].results[0].tapId.index;
                                         int fromWinding = 0; // Usually just Hv-Lv
                                         float maxMVAValue = float.MaxValue;
@@ -3116,7 +3116,7 @@ namespace WelmeVio
                                         float startVoltage = (float)TraxData.transformer.windings[TargetWinding].tapFirstU;
                                         float endVoltage = (float)TraxData.transformer.windings[TargetWinding].tapLastU;
 
-                                        float tapVoltage = ((endVoltage - startVoltage) / (float)(numTaps - 1) * ((float)(myTap - 1)) + startVoltage);
+                                        float tapVoltage = numTaps > 1 ? ((endVoltage - startVoltage) / (float)(numTaps - 1) * ((float)(myTap - 1)) + startVoltage) : startVoltage;
                                         rv = tapVoltage.ToString();
                                     }
                                 }
