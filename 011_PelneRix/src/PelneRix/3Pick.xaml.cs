@@ -187,8 +187,9 @@ namespace PelneRix
     private void ClearSearch_Click(object sender, RoutedEventArgs e)
     {
       m_SearchText = "";
+      SearchBox.Text = m_SearchText;
       m_DisplayRecords = m_Records;
-      Refresh();
+      UpdateSearchResults();
     }
 
     private void Exit_Click(object sender, RoutedEventArgs e)
