@@ -305,6 +305,10 @@ namespace PelneRix
                   {
                     result = ew.EnterText;
                   }
+                  else
+                  {
+                    return;
+                  }
                 }
                 if (tmr != null)
                 {
