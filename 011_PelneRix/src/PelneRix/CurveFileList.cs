@@ -134,7 +134,14 @@ namespace PelneRix
                         if (cRec.m_LastModTime != dtCurve)
                         {
                             cRec.m_LastModTime = dtCurve;
-                            UpdateFileInfo(cRec);
+                            try
+                            {
+                                UpdateFileInfo(cRec);
+                            }
+                            catch
+                            {
+                                MessageBox.Show(PelneRix.Properties.Resources.FailedToLaodCrvFile + "'" + file);
+                            }
                         }
                     }
                     cRec.m_bFound = true;
@@ -245,7 +252,7 @@ namespace PelneRix
         public static List<string> ReadSrcLines(string path)
         {
             List<string> src = null;
-            if (path.Contains(".crv"))
+            if (path.ToLower().Contains(".crv"))
             {
                 string crvString = Pulsar(System.IO.File.ReadAllText(path), "CURVE_KEY_PLACEHOLDER");
                 src = crvString.Split('\n').ToList();
