@@ -310,7 +310,7 @@ namespace PelneRix
             int Index = ScriptObject.Error.line;
             if(Index > Lines.Length)
             {
-                Index -= Lines.Length;
+                Index -= Lines.Length + 1;
                 Lines = PelneRix.Properties.BaseScript.BaseCurveScript.Split('\n');
                 BaseErrorString = "Base Script:";
 
