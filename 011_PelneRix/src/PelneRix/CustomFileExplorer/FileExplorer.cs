@@ -91,7 +91,7 @@ namespace PelneRix.CustomFileExplorer
                 usbMnagger.DeviceChanged += UpdateExDriveFromWorkerThread;
             }
 
-            if (folderInformation != null && folderInformation.Count > 1)
+            if (folderInformation != null && folderInformation.Count > 0)
             {
                 var local = new DriveInfo(folderInformation[0].DirectoryInformation.Root.FullName);
                 var freeMbLocal = local.AvailableFreeSpace / 1000000;
@@ -145,6 +145,7 @@ namespace PelneRix.CustomFileExplorer
             {
                 if (File.Exists(fullPath))
                 {
+                    this.PdfFile?.Close();
                     this.PdfFile = new FileStream(fullPath, FileMode.OpenOrCreate);
                     if (this.PdfFile != null)
                     {
@@ -278,14 +279,14 @@ namespace PelneRix.CustomFileExplorer
                     if (NewFile)
                     {
                         // Text Row definiton
-                        for (var i = 0; i < data.Length; i++)
+                        for (var i = 0; i < RowsToShow; i++)
                         {
                             this.grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(26, GridUnitType.Pixel) });
-                            var cells = data[i].Split(localTextFile.SepIs);
-                            for (var j = 0; j < cells.Length; j++)
+                            var cells = i < data.Length ? data[i].Split(localTextFile.SepIs) : new string[0];
+                            for (var j = 0; j < Math.Max(cells.Length, this.grid.ColumnDefinitions.Count); j++)
                             {
-                                var text = cells[j];
-                                if (!string.IsNullOrEmpty(text))
+                                var text = j < cells.Length ? cells[j] : string.Empty;
+                                if (text != null)
                                 {
                                     var label = new Label
                                     {
@@ -607,7 +608,7 @@ namespace PelneRix.CustomFileExplorer
                     this.SetSourceOfImage(this.LocalFile.FullName);
                 }
                 //CSV
-                else if (this.LocalFile.Extension.Equals(".csv"))
+                else if (this.LocalFile.Extension.ToLower().Equals(".csv"))
                 {
                     this.NewFile = true;
                     this.LocalTextFileInfo = new LocalTextFileInfo(this.LocalFile);
@@ -616,7 +617,7 @@ namespace PelneRix.CustomFileExplorer
                     this.ShowRowChangingButtons(false, (this.LocalTextFileInfo.NumberOfLines > RowsToShow));
                 }
                 //Pdf
-                else if (LocalFile.Extension.Equals(".pdf"))
+                else if (LocalFile.Extension.ToLower().Equals(".pdf"))
                 {
                     this.SetPdfViewer(this.LocalFile.FullName);
                 }
@@ -715,11 +716,22 @@ namespace PelneRix.CustomFileExplorer
                         this.displayMessageDlg.Show();
                         Task.Run(() =>
                         {
-                            File.Copy(this.DeviceSelectedFileFullPath, destination, true);
-                            Dispatcher.BeginInvoke(new Action(() =>
+                            try
                             {
-                                this.SetSourceOfExternalList(this.ExternalSelectedFolderPath);
-                            }), System.Windows.Threading.DispatcherPriority.Normal);
+                                File.Copy(this.DeviceSelectedFileFullPath, destination, true);
+                                Dispatcher.BeginInvoke(new Action(() =>
+                                {
+                                    this.SetSourceOfExternalList(this.ExternalSelectedFolderPath);
+                                }), System.Windows.Threading.DispatcherPriority.Normal);
+                            }
+                            catch (Exception copyEx)
+                            {
+                                Dispatcher.BeginInvoke(new Action(() =>
+                                {
+                                    this.displayMessageDlg?.Close();
+                                    MessageBox.Show(string.Format("Issue copying File{0}{1}", Environment.NewLine, copyEx));
+                                }), System.Windows.Threading.DispatcherPriority.Normal);
+                            }
                         });
                     }
                 }
@@ -758,11 +770,22 @@ namespace PelneRix.CustomFileExplorer
 
                         Task.Run(() =>
                         {
-                            File.Copy(this.ExternalSelectedFilePath, destination, true);
-                            Dispatcher.BeginInvoke(new Action(() =>
+                            try
                             {
-                                this.SetSourceOfList(this.CurrentTab);
-                            }), System.Windows.Threading.DispatcherPriority.Normal);
+                                File.Copy(this.ExternalSelectedFilePath, destination, true);
+                                Dispatcher.BeginInvoke(new Action(() =>
+                                {
+                                    this.SetSourceOfList(this.CurrentTab);
+                                }), System.Windows.Threading.DispatcherPriority.Normal);
+                            }
+                            catch (Exception copyEx)
+                            {
+                                Dispatcher.BeginInvoke(new Action(() =>
+                                {
+                                    this.displayMessageDlg?.Close();
+                                    MessageBox.Show(string.Format("Issue copying File{0}{1}", Environment.NewLine, copyEx));
+                                }), System.Windows.Threading.DispatcherPriority.Normal);
+                            }
                         });
                     }
                 }
@@ -923,7 +946,7 @@ namespace PelneRix.CustomFileExplorer
                     try
                     {
                         string newFileName = rn.TheTextBoxResult + LocalFile.Extension;
-                        string newPath = LocalFile.FullName.Replace(LocalFile.Name, newFileName);
+                        string newPath = Path.Combine(LocalFile.DirectoryName, newFileName);
                         LocalFile.MoveTo(newPath);
                         this.SetSourceOfList(this.CurrentTab);
                     }
