@@ -16,6 +16,8 @@ namespace PelneRix.CustomFileExplorer
     {
       get
       {
+        if ( _CountTask != null )
+          _CountTask.Wait();
         lock( _CountLock )
         {
           return _NumberOfLines;
@@ -27,6 +29,7 @@ namespace PelneRix.CustomFileExplorer
     public char SepIs = ',';
 
     Object _CountLock = new Object();
+    Task _CountTask;
 
     #region PUBLIC_METHODS
     public LocalTextFileInfo(FileInfo fileInfo)
@@ -56,7 +59,7 @@ namespace PelneRix.CustomFileExplorer
       }
       
 
-      System.Threading.Tasks.Task.Run( () =>
+      _CountTask = System.Threading.Tasks.Task.Run( () =>
       {
         GetLineQtyOfFile();
       } );
@@ -65,7 +68,7 @@ namespace PelneRix.CustomFileExplorer
     #endregion PUBLIC_METHODS
 
     // this could take several seconds on a large file, so push it to a background thread.
-    // _CountLock keeps callers of NumberOfLines waiting while the count is taken.
+    // _CountTask keeps callers of NumberOfLines waiting until the count is taken.
     void GetLineQtyOfFile()
     {
       int count = HeaderCount;
