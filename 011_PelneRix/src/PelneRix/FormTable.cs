@@ -190,6 +190,7 @@ namespace PelneRix
 
         public string GetStr(int Ndx, string tag)
         {
+            AdjNdx(ref Ndx);
             string retStr = "";
             try
             {
