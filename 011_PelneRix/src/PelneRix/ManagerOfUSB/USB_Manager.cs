@@ -20,6 +20,8 @@ namespace PelneRix.ManagerOfUSB
 
         public string ThumbDrivePath;
 
+        private readonly object ScanLock = new object();
+
         public USB_Manager()
         {
             Task.Run(() =>
@@ -44,14 +46,20 @@ namespace PelneRix.ManagerOfUSB
         {
             // Null is raised only when no writable drive is found. If another drive is found, the
             // scan itself has already raised the event with that path.
-            if (LookForThumbDrive(false) == false)
+            lock (ScanLock)
             {
-                DeviceChanged?.Invoke(null);
+                if (LookForThumbDrive(false) == false)
+                {
+                    DeviceChanged?.Invoke(null);
+                }
             }
         }
         private void USBhubInsertWatcher(object sender, EventArrivedEventArgs e)
         {
-            LookForThumbDrive(true);
+            lock (ScanLock)
+            {
+                LookForThumbDrive(true);
+            }
         }
         private bool LookForThumbDrive(bool inserted)
         {
@@ -76,7 +84,8 @@ namespace PelneRix.ManagerOfUSB
                             try
                             {
                                 // Check to see if it is writable
-                                string TestPath = Path.Combine(s.RootDirectory.FullName, "Test.txt");
+                                string TestPath = Path.Combine(s.RootDirectory.FullName, Path.GetRandomFileName());
+                                if (File.Exists(TestPath)) { continue; }
                                 // A drive counts only if a test file can be written to it.
                                 // Failures on read-only or not-ready drives are swallowed by the
                                 // empty catch, and the next drive is tried.
