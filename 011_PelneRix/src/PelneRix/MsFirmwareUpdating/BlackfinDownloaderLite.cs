@@ -220,8 +220,8 @@ namespace PelneRix.MsFirmwareUpdating
         /// <summary>
         /// Connects to m_IPport and then sends a probe. If the probe send throws, the command
         /// socket is closed and a second connection is made on m_IPportAlt. A failed connect on
-        /// either port is only logged and leaves rtsSocket unconnected, which FirmwareLoader
-        /// checks.
+        /// either port is logged and closes the socket, leaving rtsSocket unconnected, which
+        /// FirmwareLoader checks.
         /// </summary>
         private void SetupRtsConnection()
         {
@@ -239,6 +239,7 @@ namespace PelneRix.MsFirmwareUpdating
             catch (Exception e)
             {
                 Log("BlackfinDownloaderLite:SetupRtsConnection(): Error occurred while setting up RTS connection.", e);
+                rtsSocket.Close();
                 return;
             }
 
@@ -259,6 +260,7 @@ namespace PelneRix.MsFirmwareUpdating
                 catch (Exception e)
                 {
                     Log("BlackfinDownloaderLite:SetupRtsConnection(): Error occurred while setting up RTS connection (part 2).", e);
+                    rtsSocket.Close();
                     return;
                 }
             }
@@ -266,8 +268,8 @@ namespace PelneRix.MsFirmwareUpdating
         }
 
         /// <summary>
-        /// Always uses m_IPportAlt, whatever m_IPport holds. A failed connect is only logged, so
-        /// ConnectToBFDevice decides success from tcpSocket.Connected.
+        /// Always uses m_IPportAlt, whatever m_IPport holds. A failed connect is logged and closes
+        /// the socket, so ConnectToBFDevice decides success from tcpSocket.Connected.
         /// </summary>
         private void SetupIPconnection()
         {
@@ -284,6 +286,7 @@ namespace PelneRix.MsFirmwareUpdating
             catch (Exception e)
             {
                 Log("BlackfinDownloaderLite:SetupIPconnection(): Error occurred while setting up TCP connection.", e);
+                tcpSocket.Close();
             }
 
         }
@@ -423,6 +426,7 @@ namespace PelneRix.MsFirmwareUpdating
             System.IO.FileStream filestream = System.IO.File.OpenRead(m_AppPath);
             MemoryStream data = new MemoryStream();
             filestream.CopyTo(data);
+            filestream.Close();
             var binaryData = data.ToArray();
             data.Read(binaryData, 0, binaryData.Length);
             return data;
@@ -574,7 +578,7 @@ namespace PelneRix.MsFirmwareUpdating
 					if (response.Contains("COMP;"))
 					{
 						bFinalResponse = true;
-						ProgressBarData = total - ProgressBarData;
+						ProgressBarData = total;
 						UpdateProgress(ProgressBarData, total);
 					}
 
@@ -612,7 +616,13 @@ namespace PelneRix.MsFirmwareUpdating
                 {
                     try
                     {
-                        this.tcpSocket.Receive(recBuf, recBuf.Length, SocketFlags.None);
+                        if (this.tcpSocket.Receive(recBuf, recBuf.Length, SocketFlags.None) == 0)
+                        {
+                            UpdateStatus("Lost connection to the unit. Check the unit's connection and try again.");
+                            Log("BlackfinDownloaderLite:DoExecuteDownload(): Connection closed before Program Complete response. Closing TCP socket.");
+                            tcpSocket.Close();
+                            return false;
+                        }
                         string response = System.Text.Encoding.ASCII.GetString(recBuf);
                         if (response.Contains("COMP;"))
                         {
