@@ -111,9 +111,19 @@ namespace PelneRix.MsFirmwareUpdating
 
                 Task.Run(async () =>
                 {
-                    // Repeats until the detection handler sets Canceled or the scanner is null.
+                    // Repeats until the detection handler sets Canceled, the scanner is null or
+                    // the search has run well past its expected time (about 30 seconds).
+                    DateTime searchDeadline = DateTime.UtcNow.AddSeconds(120);
                     while (_DeviceDetector != null && !_DeviceDetector.Canceled)
                     {
+                        if (DateTime.UtcNow >= searchDeadline)
+                        {
+                            _DeviceDetector.Canceled = true;
+                            SetStatusMessage("Bootloader device was not found. Check the connection and try again.");
+                            TriggerUpdateInterrupted();
+                            LaunchConnectionScreen?.Invoke(false);
+                            break;
+                        }
                         _DeviceDetector.SendOutSearch();
                         await Task.Delay(400);
                     }
