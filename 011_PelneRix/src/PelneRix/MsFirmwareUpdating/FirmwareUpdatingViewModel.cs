@@ -147,6 +147,7 @@ namespace PelneRix.MsFirmwareUpdating
                 SoftwareUpdateCol = _DisplayUpdateFirmware ? 1 : 0;
                 SoftwareUpdateColSpan = _DisplayUpdateFirmware ? 4 : 1;
                 NotifyPropertyChanged("DisplayUpdateFirmware");
+                NotifyPropertyChanged("SoftwareUpdateCol");
                 NotifyPropertyChanged("SoftwareUpdateColSpan");
             }
         }
