@@ -223,7 +223,10 @@ namespace PelneRix
             }
             if (e.Key == Key.Decimal || e.Key == Key.OemPeriod)
             {
-                AddKey(DecimalChar);
+                if (!InputStr.Contains(DecimalChar) || IsEmpty())
+                {
+                    AddKey(DecimalChar);
+                }
             }
             if (e.Key == Key.Add)
             {
@@ -343,6 +346,10 @@ namespace PelneRix
                     string[] array2 = array[0].Split(DecimalChar[0]);
                     num = double.Parse(array2[0]);
                     num2 = double.Parse(array2[1]);
+                    if (array2[0].Trim().StartsWith("-"))
+                    {
+                        num2 = -num2;
+                    }
                 }
                 else
                 {
