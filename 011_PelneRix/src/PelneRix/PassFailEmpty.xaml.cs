@@ -31,9 +31,9 @@ namespace PelneRix
         public PassFailEmpty()
         {
             InitializeComponent();
-            // Makes the control its own binding source, so the XAML bindings read this class's
-            // properties.
-            DataContext = this;
+            // Makes the control the binding source of its content, so the XAML bindings read this
+            // class's properties while the control itself keeps the inherited DataContext.
+            ((FrameworkElement)Content).DataContext = this;
         }
 
         public string
@@ -57,7 +57,7 @@ namespace PelneRix
 
             set
             {
-                _pfe = value;
+                SetValue(PfeProperty, value);
             }
         }
 
