@@ -93,8 +93,12 @@ namespace PelneRix.PdfUtility
             SelectedMode = mode;
             try
             {
+                try
+                {
                 if (elementToUse == null)
                     throw new ArgumentException("Parameter cannot be null.", nameof(elementToUse));
+                OriginalScale = elementToUse.LayoutTransform;
+                OriginalMargins = elementToUse.Margin;
 
                 elementToUse.UpdateLayout();
                 _TheFixedPage = WrapWithFixedPage(elementToUse);
@@ -135,9 +139,15 @@ namespace PelneRix.PdfUtility
                             break;
                     }
                 }
-                _TheFixedPage.Children.Clear();
-                elementToUse.LayoutTransform = OriginalScale; //Restoring the original
-                elementToUse.Margin = OriginalMargins;
+                }
+                finally
+                {
+                _TheFixedPage?.Children.Clear();
+                if (elementToUse != null)
+                {
+                    elementToUse.LayoutTransform = OriginalScale; //Restoring the original
+                    elementToUse.Margin = OriginalMargins;
+                }
 
                 foreach (var hiddenItemInfo in OriginalHiddenItems)
                     hiddenItemInfo.Visibility = Visibility.Hidden;
@@ -163,6 +173,7 @@ namespace PelneRix.PdfUtility
                     {
                         File.Delete(PagesForPrinting[i]);
                     }
+                }
             }
             catch (Exception ex)
             {
@@ -222,6 +233,7 @@ namespace PelneRix.PdfUtility
         public static void ExportVisualAsPdf(Visual visual, string tempPath = null)
         {
             string fileName = tempPath ?? GetFileFullName(".pdf", "PDF Documents (.pdf)|*.pdf");
+            if (fileName == null) return;
             using (MemoryStream ms = new MemoryStream())
             {
                 
@@ -240,6 +252,7 @@ namespace PelneRix.PdfUtility
         public static void ExportVisualAsXps(Visual visual)
         {
             string fileName = GetFileFullName(".xps", "XPS Documents (.xps)|*.xps");
+            if (fileName == null) return;
             XpsDocument doc = new XpsDocument(fileName, FileAccess.Write);
             XpsDocument.CreateXpsDocumentWriter(doc).Write(visual);
             doc.Close();
@@ -248,6 +261,7 @@ namespace PelneRix.PdfUtility
         public static void ExportFixedDocumentAsXps(FixedDocument fixedDocument)
         {
             string fileName = GetFileFullName(".xps", "XPS Documents (.xps)|*.xps");
+            if (fileName == null) return;
             XpsDocument doc = new XpsDocument(fileName, FileAccess.Write);
             XpsDocument.CreateXpsDocumentWriter(doc).Write(fixedDocument);
             doc.Close();
@@ -281,6 +295,7 @@ namespace PelneRix.PdfUtility
         public static void ExportFixedDocumentAsPdf(FixedDocument fixedDocument)
         {
             string fileName = GetFileFullName(".pdf", "PDF Documents (.pdf)|*.pdf");
+            if (fileName == null) return;
             using (MemoryStream ms = new MemoryStream())
             {
                 var package = System.IO.Packaging.Package.Open(ms, FileMode.Create);
@@ -330,18 +345,18 @@ namespace PelneRix.PdfUtility
 
                 if (allNodes[i] is ScrollViewer scrollViewer)
                 {
+                    OriginalScrollViewerInfo.Add(new ScrollViewerInfoClass
+                    {
+                        ScrollViewerReference = scrollViewer,
+                        WidthAnHeight = new Size(scrollViewer.Width, scrollViewer.Height),
+                        MaxWidthAnHeight = new Size(scrollViewer.MaxWidth, scrollViewer.MaxHeight),
+                        VerticalState = scrollViewer.VerticalScrollBarVisibility,
+                        HorizontalState = scrollViewer.HorizontalScrollBarVisibility
+                    });
                     if (scrollViewer.Content is FrameworkElement scrollViewerChild)
                     {
                         if(scrollViewer.DesiredSize.Height != scrollViewerChild.DesiredSize.Height)
                         {
-                            OriginalScrollViewerInfo.Add(new ScrollViewerInfoClass
-                            {
-                                ScrollViewerReference = scrollViewer,
-                                WidthAnHeight = new Size(scrollViewer.Width, scrollViewer.Height),
-                                MaxWidthAnHeight = new Size(scrollViewer.MaxWidth, scrollViewer.MaxHeight),
-                                VerticalState = scrollViewer.VerticalScrollBarVisibility,
-                                HorizontalState = scrollViewer.HorizontalScrollBarVisibility
-                            });
                             scrollViewer.Height = double.NaN;
                             scrollViewer.Width = double.NaN;
                             scrollViewer.MaxHeight = scrollViewerChild.DesiredSize.Height;
@@ -557,7 +572,7 @@ namespace PelneRix.PdfUtility
                             continue;
                         }
                         
-                        if (elementToPrint.DesiredSize.Height > SelectedPaperHeight )
+                        if (elementToPrint.DesiredSize.Height > SelectedPaperHeight && thisTime.Count > 0)
                         {
                             allNodes[val].Visibility = Visibility.Collapsed;
                             i = localAddToQueue();
@@ -606,7 +621,7 @@ namespace PelneRix.PdfUtility
         private bool NotAnAncestorOfList(List<int> keepingList, FrameworkElement targetItem, List<FrameworkElement> frameworkElements)
         {
             bool foundAnUncollapsedHierachicalChild = true;
-            if (keepingList != null && keepingList.Count > 1)  //This include the targetItem itself
+            if (keepingList != null && keepingList.Count > 0)  //Pending nodes only
             {
                 for (int i = 0; i < keepingList.Count; i++)
                 {
@@ -632,7 +647,7 @@ namespace PelneRix.PdfUtility
                     Filter = filter
                 };
                 if (saveFileDialog.ShowDialog() != true) return null;
-                _OutputNameNoExtension = saveFileDialog.FileName;
+                return Path.ChangeExtension(saveFileDialog.FileName, defaultExt);
             }
             return Path.ChangeExtension(_OutputNameNoExtension, defaultExt);
         }
