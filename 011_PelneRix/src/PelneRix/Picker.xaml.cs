@@ -266,7 +266,6 @@ namespace PelneRix
             {
                 return; // No, return
             }
-            DialogResult = true; // If the enter key is pressed it will look gone unless we close the ctrl first. Replaced later as needed.
             // The keypad is handed the text box and its current text before ShowDialog blocks
             // until the user finishes.
             NumberPad kp = new NumberPad();
@@ -287,6 +286,7 @@ namespace PelneRix
                     tempTxtBox.Text = kp.ResultValue + kp.m_Units;
                     EnterValue = tempTxtBox.Text;
                     RetValStr = EnterValue;
+                    DialogResult = true;
                     Close();
                 }
                 else // Clear the red border that actually belongs to the highlighted list item? But its gone now. (Changed TB Focus on event)
