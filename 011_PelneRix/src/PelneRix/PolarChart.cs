@@ -359,12 +359,18 @@ namespace PelneRix
                 {
                     v.m_Amp = mg.DoubleTryParse(mg.ValueModel.GetPmmReading("Pmm.V" + (ii + 1).ToString() + ".Amp"));
                     v.m_Angle = mg.DoubleTryParse(mg.ValueModel.GetPmmReading("Pmm.V" + (ii + 1).ToString() + ".Phase"));
+                }
+                else
+                {
+                    v.LoadFromPool();
+                }
+                if (m_bLiveUpdate && i.m_AmpTag == null)
+                {
                     i.m_Amp = mg.DoubleTryParse(mg.ValueModel.GetPmmReading("Pmm.I" + (ii + 1).ToString() + ".Amp"));
                     i.m_Angle = mg.DoubleTryParse(mg.ValueModel.GetPmmReading("Pmm.I" + (ii + 1).ToString() + ".Phase"));
                 }
                 else
                 {
-                    v.LoadFromPool();
                     i.LoadFromPool();
                 }
                 if (v.m_Amp > m_VMax)
@@ -499,6 +505,9 @@ namespace PelneRix
         {
             if (m_Line != null)
             {
+                m_Chart.PcCanvas.Children.Remove(m_Line);
+                m_Chart.PcCanvas.Children.Remove(m_Head);
+                m_Chart.PcCanvas.Children.Remove(m_Label);
                 m_Line = null;
                 m_Head = null;
                 m_Label = null;
@@ -753,6 +762,7 @@ namespace PelneRix
             catch
             {
                 ShutDown();
+                UDP_ClientList.Clear();
                 Canceled = false;
                 SetupUdpClient(0);
             }
