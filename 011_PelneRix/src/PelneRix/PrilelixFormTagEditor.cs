@@ -63,8 +63,11 @@ namespace PelneRix
 
                     TagEditorLogger.Log("Chosen Automation Version: " + automationInstance);
                     _prilelixAutoType = Type.GetTypeFromProgID(automationInstance);
-                    _prilelixAutoInstance = Activator.CreateInstance(_prilelixAutoType);
-                    attachResult = true;
+                    if (_prilelixAutoType != null)
+                    {
+                        _prilelixAutoInstance = Activator.CreateInstance(_prilelixAutoType);
+                        attachResult = true;
+                    }
                 }
             }
             return attachResult;
@@ -93,14 +96,13 @@ namespace PelneRix
                 List<Tuple<Process, DateTime>> tuples = new List<Tuple<Process, DateTime>>();
                 foreach (Process proc in prilelixProcs)
                 {
-                    // Exited processes are left out of the choice but are still logged on the next
-                    // line. If reading StartTime or MainModule throws, the whole search falls into
-                    // the catch.
+                    // Exited processes are left out of the choice and are not logged. If reading
+                    // StartTime or MainModule throws, the whole search falls into the catch.
                     if (!proc.HasExited)
                     {
                         tuples.Add(new Tuple<Process, DateTime>(proc, proc.StartTime));
+                        TagEditorLogger.Log($"Version: {proc.MainModule.FileVersionInfo.ProductVersion}; Started: {proc.StartTime}; PID: {proc.Id}; Exited: {proc.HasExited.ToString()}");
                     }
-                    TagEditorLogger.Log($"Version: {proc.MainModule.FileVersionInfo.ProductVersion}; Started: {proc.StartTime}; PID: {proc.Id}; Exited: {proc.HasExited.ToString()}");
                 }
 
                 // Sorting by start time ascending and taking Last picks the most recently launched
@@ -147,6 +149,11 @@ namespace PelneRix
         /// </summary>
         public void Read(ObservableCollection<TagMapRecord> tagMap)
         {
+            if (!CanRunPrilelixAutomationFunction())
+            {
+                new MessageWindow(_noPrilelixConnMsg, "30");
+                return;
+            }
             foreach (TagMapRecord tmr in tagMap)
             {
                 bool bGoodRead = true;
@@ -154,8 +161,6 @@ namespace PelneRix
                 {
                     continue;
                 }
-                // Without a connection this returns null. Null is not a string, so it passes the
-                // blank test and is stored as the value.
                 object oReadValue = GetTagOnForm(tmr.Name);
 
                 // treat a single space as an empty test?
