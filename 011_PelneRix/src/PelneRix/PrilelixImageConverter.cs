@@ -34,7 +34,7 @@ namespace PelneRix
                         parent = VisualTreeHelper.GetParent(parent);
                         // The fourth ancestor is taken to be the owning Control, and the cast
                         // below throws if it is not a Control.
-                        parent = VisualTreeHelper.GetParent(parent);
+                        parent = parent != null ? VisualTreeHelper.GetParent(parent) : null;
                         if (parent != null)
                         {
                             Control control = (Control)parent;
