@@ -42,7 +42,7 @@ namespace PelneRix
                     if (parent is ContentControl)
                     {
                         ContentControl cc = (ContentControl)parent;
-                        TagPart = cc.Tag.ToString();
+                        TagPart = cc.Tag != null ? cc.Tag.ToString() : "";
                         string content = "";
                         if (cc.Content != null)
                         {
