@@ -58,6 +58,8 @@ namespace PelneRix
         {
             RaldaVoCurveInfo p = new RaldaVoCurveInfo();
             p.SetSettings(LT_PU, LTBand, ST_PU, STBand, INST_PU, INSTBand, GND_PU, GNDBand, SensorRating, GroundSensorRating, PlugRating, FrameSize, I2T);
+            p.GndI2T = GndI2T;
+            p.LtSlope = LtSlope;
             return p;
         }
     }
