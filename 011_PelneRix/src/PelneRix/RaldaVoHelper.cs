@@ -695,6 +695,7 @@ namespace PelneRix
                 string[] parts = ParamStr.Split(',');
 
                 string decimalsFormat = "2";
+                bool decimalsGiven = false;
                 List<string> values = new List<string>();
                 double min = 0, max = 0, step = 0;
                 string DefaultToUse, DefStr;
@@ -711,7 +712,7 @@ namespace PelneRix
                         if (key == "min") min = value;
                         if (key == "max") max = value;
                         if (key == "step") step = value;
-                        if (key == "decimals") decimalsFormat = kv[1];
+                        if (key == "decimals") { decimalsFormat = kv[1].Trim(); decimalsGiven = true; }
                         if (key == "default") DefaultToUse = kv[1];
 
                     }
@@ -732,11 +733,15 @@ namespace PelneRix
                 {
                     // Determine decimal format
                     double fraction = (step) - (int)(step);
-                    if (fraction == 0.000)
+                    if (decimalsGiven)
+                    {
+                        // Keep the decimals given in the options
+                    }
+                    else if (fraction == 0.000)
                     {
                         decimalsFormat = "0";
                     }
-                    else if (fraction < 0.1)
+                    else if (!FloatApproxEqual(fraction * 10, Math.Round(fraction * 10)))
                     {
                         decimalsFormat = "2";
                     }
@@ -895,6 +900,10 @@ namespace PelneRix
                     ci.LoadSettingsFromInfo(PRILELIXCurveInfo);
 
                     ci.RunGetSettings();
+                    if (CheckOptionsForPercent(ci.GetVbScriptParams().GroundPickupOptions))
+                    {
+                        PRILELIXCurveInfo.GND_PU = (MegSupplemental.DoubleTryParseUnits(PRILELIXCurveInfo.GND_PU) / 100).ToString();
+                    }
 
                     ci.LoadSettingsFromInfo(PRILELIXCurveInfo);
 
@@ -946,6 +955,12 @@ namespace PelneRix
                     VbScriptParams vbsInUse = ci.GetVbScriptParams();
                     SetVbParamWithDefault(ref vbsInUse, ref info);
                     ci.LoadSettingsFromInfo(info);
+                    vbsInUse = ci.GetVbScriptParams();
+                    vbsInUse.SensorRating = SensorRating;
+                    if (bIsGround)
+                    {
+                        vbsInUse.GroundSensorRating = SensorRating;
+                    }
 
 
                     List<CurvePoint> MinPts = new List<CurvePoint>();
