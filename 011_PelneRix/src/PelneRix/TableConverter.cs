@@ -39,6 +39,7 @@ namespace PelneRix
                         TableName = prefix + TableName;
                     }
                     Table = mg.ValueModel.GetTable(TableName);
+                    bool created = Table == null;
                     if (Table == null)
                     {
                         Table = new FormTable(TableName);
@@ -59,7 +60,10 @@ namespace PelneRix
                                 Table.AutoHeader = true;
                                 // The header row is added at the moment the option is read, so its
                                 // position depends on option order.
-                                Table.Add();
+                                if (created)
+                                {
+                                    Table.Add();
+                                }
                             }
                             if (Param == "autonewrow")
                             {
@@ -71,7 +75,7 @@ namespace PelneRix
                                 // A value that does not parse leaves numrows at 0, and zero or
                                 // negative counts add no rows.
                                 int.TryParse(param[1], out numrows);
-                                for (int iRow = 0; iRow < numrows; iRow++)
+                                for (int iRow = 0; created && iRow < numrows; iRow++)
                                 {
                                     Table.Add();
                                 }
