@@ -219,6 +219,8 @@ namespace PelneRix
             catch
             {
                 //Just parsing lines the best we can;
+                Mouse.OverrideCursor = null;
+                new MessageWindow(Properties.Resources.FileReadFailed);
             }
 
             Mouse.OverrideCursor = null;
@@ -361,6 +363,7 @@ namespace PelneRix
             catch (Exception e) //catch all just so we keep going
             {
                 Console.Write($"Issue reading PrilelixXml {e}");
+                new MessageWindow(Properties.Resources.XamlReadFailed);
             }
         }
 
@@ -640,7 +643,7 @@ namespace PelneRix
         {
             try
             {
-                m_TagMap.LoadTagMap(FileName,ref m_FormGuid);
+                m_FullTagMap.LoadTagMap(FileName,ref m_FormGuid);
                 Refresh();
                 LastFile = FileName;
             }
@@ -686,7 +689,7 @@ namespace PelneRix
 
         private string MakePrilelixVar()
         {
-            return (m_TagMap.MakePrilelixVar());
+            return (m_FullTagMap.MakePrilelixVar());
         }
         private void OnNew(object sender, RoutedEventArgs e)
         {
