@@ -251,7 +251,7 @@ namespace PelneRix
       m_DefaultName = defaultName;
       m_AlternateName = alternate;
       m_Parent = parent;
-      if (m_Parent != null)
+      if (m_Parent != null && Map != null)
       {
         TagMapRecord Existing = Map.FindTag(m_DefaultName, true);
         if (Existing != null)
@@ -277,6 +277,7 @@ namespace PelneRix
       if (Description == "")
       {
         Description = defaultName;
+        m_Description = Description;
       }
     }
     public void Set(string Description, string Default, string Alternate)
@@ -394,7 +395,7 @@ namespace PelneRix
           }
           else
           {
-            ret = (int)_Value;
+            ret = Convert.ToInt32(_Value);
           }
         }
         catch { }
@@ -422,7 +423,7 @@ namespace PelneRix
           }
           else
           {
-            ret = (double)_Value;
+            ret = Convert.ToDouble(_Value);
           }
         }
         catch { }
