@@ -238,6 +238,7 @@ namespace PelneRix
                 }
             }
             Tag = tags[0];
+            PrilelixBox = control;
             string sHeader = "";
             foreach (string s in tags)
             {
