@@ -58,8 +58,12 @@ namespace PelneRix
 
         public double SetUnitAndConvert(string SrcUnit, double SrcValue)
         {
+            UnitClass unitClass = Find((UnitClass x) => x.m_Name.Equals(SrcUnit.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (unitClass == null)
+            {
+                return SrcValue;
+            }
             m_Unit = SrcUnit;
-            UnitClass unitClass = Find((UnitClass x) => x.m_Name.Equals(SrcUnit, StringComparison.OrdinalIgnoreCase));
             return SrcValue / unitClass.m_k;
         }
 
