@@ -85,6 +85,12 @@ namespace PelneRix
         {
             _PresentValueTimer.Stop();
             _PresentValueTimer.Dispose();
+            if (timer1 != null)
+            {
+                timer1.Stop();
+                timer1.Dispose();
+                timer1 = null;
+            }
         }
 
         private void ClearFocus()
@@ -346,7 +352,7 @@ namespace PelneRix
 
             timer1.Stop();
 
-            foreach (FileInfo x in ActiveFormsList)
+            foreach (FileInfo x in ActiveFormsList.ToArray())
             {
                 FileInfo f = new FileInfo(x.FullName);
                 if (f.Exists && (f.LastWriteTime != x.LastWriteTime))
@@ -358,12 +364,12 @@ namespace PelneRix
 
             System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (FilesHaveChanged)
+                if (FilesHaveChanged && timer1 != null)
                 {
                     LoadForm(Path.ChangeExtension(ActiveFormsList[0].Name,null));
                 }
 
-                timer1.Start();
+                timer1?.Start();
 
             }));
         }
@@ -398,7 +404,8 @@ namespace PelneRix
                     {
                         if (x.Code.Length > 0)
                         {
-                            bHasOnUpdate = x.Code.Contains("OnUpdate(");
+                            bool bFormHasOnUpdate = x.Code.Contains("OnUpdate(");
+                            bHasOnUpdate = bHasOnUpdate || bFormHasOnUpdate;
 
                             bool bFormHasLoadFunction = x.Code.Contains("OnLoad");
 
@@ -411,7 +418,7 @@ namespace PelneRix
                                     LoadCalls += "call OnLoad(\"main\" )\r\n";
                                 }
 
-                                if (bHasOnUpdate)
+                                if (bFormHasOnUpdate)
                                 {
                                     OnUpdateCallCode += "call OnUpdate(\"main\" )\r\n";
                                 }
@@ -430,7 +437,7 @@ namespace PelneRix
                                     LoadCalls += "call " + x.m_BaseName + ".OnLoad(\"" + x.Prefix + "\" )\r\n";
                                 }
 
-                                if (bHasOnUpdate)
+                                if (bFormHasOnUpdate)
                                 {
                                     OnUpdateCallCode += "call " + x.m_BaseName + ".OnUpdate(\"" + x.Prefix + "\" )\r\n";
                                 }
@@ -625,7 +632,7 @@ namespace PelneRix
                 }
 
                 OneOfTheFormsHasLoaded = false;
-                p = new StreamReader(new MemoryStream(Encoding.ASCII.GetBytes(FormContents)));
+                p = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(FormContents)));
                 XamlReader reader = new XamlReader();
                 reader.LoadCompleted += new AsyncCompletedEventHandler(XamlLoadDone);
                 SubLoadCounter++;
@@ -1038,6 +1045,10 @@ namespace PelneRix
                                             TagValue tagInfo = rowInfo.TagValues[j];
                                             string IndexStr = (i + 1).ToString();
                                             TagValue value = TagValueConverter.GetTagValue($"{tableName}__{tagInfo.Tag}_{IndexStr}", mg.ValueModel.SingleValues);
+                                            if (value == null)
+                                            {
+                                                continue;
+                                            }
 
                                             if (j < tr.TagValues.Count)
                                             {
@@ -1357,6 +1368,11 @@ namespace PelneRix
             {
                 string fileName = data[1];
                 string path = m_FormDirectory + "\\" + data[1];
+                string formRoot = Path.GetFullPath(m_FormDirectory).TrimEnd('\\') + "\\";
+                if (!Path.GetFullPath(path).StartsWith(formRoot, StringComparison.OrdinalIgnoreCase))
+                {
+                    return;
+                }
 
                 DateTime.TryParse(data[2], out DateTime ts);
                 bool bFileNotFound = !System.IO.File.Exists(path);
