@@ -26,11 +26,11 @@ namespace PelneRix
     public partial class UserFormWindow : Window
     {
         /// <summary>
-        /// The chained constructor runs first, so the form is already initialised before the Win32
-        /// owner handle is assigned. Setting the owner keeps this WPF window above its non-WPF host
+        /// The Win32 owner handle is assigned first, then the form is initialised once.
+        /// Setting the owner keeps this WPF window above its non-WPF host
         /// window.
         /// </summary>
-        public UserFormWindow(List<ScriptObject> objects, System.IntPtr hWnd, string StartupForm,string FormDir, string DataDir) : this(objects,StartupForm, FormDir,DataDir)
+        public UserFormWindow(List<ScriptObject> objects, System.IntPtr hWnd, string StartupForm,string FormDir, string DataDir)
         {
             WindowInteropHelper helper = new WindowInteropHelper(this);
             helper.Owner = hWnd;
@@ -40,6 +40,7 @@ namespace PelneRix
         }
         public UserFormWindow(List<ScriptObject> objects, Window window, string StartupForm, string FormDir, string DataDir) : this(objects,StartupForm, FormDir, DataDir)
         {
+            this.Owner = window;
         }
         public UserFormWindow(List<ScriptObject> objects, string StartupForm, string FormDir, string DataDir)
         {
