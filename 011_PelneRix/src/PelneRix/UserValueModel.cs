@@ -800,7 +800,7 @@ namespace PelneRix
 				if (tagValue.IsLiveRead)
 				{
 					tagValue.ReadPmm();
-					tagValue.ReadPmm();
+					tagValue.ReadPmmGroup();
 				}
 			}
 
@@ -978,14 +978,19 @@ namespace PelneRix
 					// put back; a form whose parent is not a Grid produces no PDF and no message.
 					p.Children.Remove(UserFormControl);
 
-					SavingAnPrintingPDF PDFValueOutput = new SavingAnPrintingPDF(UserFormControl, MSPageSize.Letter, OutputMode.SaveToPDF, fileName, true);
+					try
+					{
+						SavingAnPrintingPDF PDFValueOutput = new SavingAnPrintingPDF(UserFormControl, MSPageSize.Letter, OutputMode.SaveToPDF, fileName, true);
 
-					if (!string.IsNullOrEmpty(PDFValueOutput.ErrorMessage)) 
-					{ 
-						mg.Message(PDFValueOutput.ErrorMessage); 
+						if (!string.IsNullOrEmpty(PDFValueOutput.ErrorMessage)) 
+						{ 
+							mg.Message(PDFValueOutput.ErrorMessage); 
+						}
 					}
-
-					p.Children.Add(UserFormControl);
+					finally
+					{
+						p.Children.Add(UserFormControl);
+					}
 				}
 			}
 			catch (Exception ex)
