@@ -25,16 +25,20 @@ namespace PelneRix
                 foreach (ScriptObject o in Objects)
                     m_ScriptObj.AddObject(o.Name, o.Object);
             }
-            catch
+            catch (Exception ex)
             {
                 string desc = "";
                 string[] lines = code.Split('\n');
-                int l = m_ScriptObj.Error.line;
+                int l = m_ScriptObj == null ? -1 : m_ScriptObj.Error.line;
                 if(l > 0)
                     l--;
-                if (l >= 0)
+                if (l >= 0 && l < lines.Length)
                 {
                     mg.Message("" + Properties.Resources.ScriptError + "\n" + m_ScriptObj.Error.description + "\n" + "Line " + (l + 1) + "\n" + "Column " + m_ScriptObj.Error.column + "\n" + lines[l]);
+                }
+                else
+                {
+                    mg.Message("" + Properties.Resources.ScriptError + "\n" + ex.Message);
                 }
             }
         }
@@ -59,7 +63,7 @@ namespace PelneRix
                     int l = m_ScriptObj.Error.line;
                     if (l > 0)
                         l--;
-                    if (l >= 0)
+                    if (l >= 0 && l < lines.Length)
                     {
                         mg.Message("" + Properties.Resources.ScriptError + "\n" + m_ScriptObj.Error.description + "\n" + "Line " + (l + 1) + "\n" + "Column " + m_ScriptObj.Error.column + "\n" + lines[l]);
                     }
@@ -137,9 +141,9 @@ namespace PelneRix
                 VbTagValue vtv = new VbTagValue(tv);
                 m_ScriptObj.AddObject(tv.Tag, vtv);
             }
-            catch
+            catch (Exception ex)
             {
-
+                mg.Message("" + Properties.Resources.ScriptError + "\n" + tv.Tag + "\n" + ex.Message);
             }
         }
         public void AddTable(FormTable table)
@@ -149,9 +153,9 @@ namespace PelneRix
                 VbTable vt = new VbTable(table);
                 m_ScriptObj.AddObject(table.Name, vt);
             }
-            catch
+            catch (Exception ex)
             {
-
+                mg.Message("" + Properties.Resources.ScriptError + "\n" + table.Name + "\n" + ex.Message);
             }
         }
 
