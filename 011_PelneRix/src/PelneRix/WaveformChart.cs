@@ -146,8 +146,10 @@ namespace PelneRix
                 m_Data.TogglePeakSample();
                 Refresh();
             }
-            catch
+            catch (Exception ex)
             {
+                Mouse.OverrideCursor = null;
+                mg.Message(ex.Message, false);
             }
         }
 
@@ -171,6 +173,8 @@ namespace PelneRix
         {
             var timeSpan = m_Data.m_MaxTime - m_Data.m_MinTime;
             var max = m_Data.m_MaxTime;
+            if (m_Samples == null || m_Samples.Count == 0)
+                return;
             var maxSample = m_Samples.Last().Time;
             if (max + timeSpan > maxSample)
                 max = maxSample - timeSpan;
