@@ -9,7 +9,7 @@ namespace PelneRix
   /// </summary>
   public partial class TestPicker : Window
   {
-    public bool Canceled = false;
+    public bool Canceled = true;
     public int SelectedIndex = 0;
     public TestPicker(List<string> options)
     {
