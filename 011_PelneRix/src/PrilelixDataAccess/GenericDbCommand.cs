@@ -1,6 +1,7 @@
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Data.OleDb;
+using System.Linq;
 
 namespace PrilelixDataAccess
 {
@@ -58,15 +59,16 @@ namespace PrilelixDataAccess
         public static string GetCommandText(DbCommand command)
         {
             var returnStr = command.CommandText;
-            for (int i = 0; i < command.Parameters.Count; i++)
+            var parameters = command.Parameters.Cast<DbParameter>().OrderByDescending(p => p.ParameterName.Length).ToArray();
+            for (int i = 0; i < parameters.Length; i++)
             {
-                if (command.Parameters[i].Value != null)
+                if (parameters[i].Value != null)
                 {
-                    returnStr = returnStr.Replace(command.Parameters[i].ParameterName, "'" + command.Parameters[i].Value.ToString() + "'");
+                    returnStr = returnStr.Replace(parameters[i].ParameterName, "'" + parameters[i].Value.ToString() + "'");
                 }
                 else
                 {
-                    returnStr = returnStr.Replace(command.Parameters[i].ParameterName, "NULL");
+                    returnStr = returnStr.Replace(parameters[i].ParameterName, "NULL");
                 }
             }
             return returnStr;
