@@ -69,8 +69,7 @@ namespace PrilelixDataAccess
         //Private methods to convert DbType to OleDbType and SqlDbType
         //Need to do because the OleDbType and SqlDbType don't match up with DbType and you cannot get an equivilent for certian types
         //because they are different types.
-        //However, if the value is the same then you maintain the type cast in the function.  If the value isn't the same, 
-        //you'll have to do your own conversion.
+        //Any other type takes the mapping that the provider's own parameter gives it.
 
         private static OleDbType GetOleDbType(System.Data.DbType dbType)
         {
@@ -87,7 +86,7 @@ namespace PrilelixDataAccess
             else if (dbType == System.Data.DbType.Double)
                 return OleDbType.Double;
             else
-                return (OleDbType)dbType;
+                return new OleDbParameter { DbType = dbType }.OleDbType;
         }
 
         private static SqlDbType GetSqlDbType(System.Data.DbType dbType)
@@ -105,7 +104,7 @@ namespace PrilelixDataAccess
             else if (dbType == System.Data.DbType.Double)
                 return SqlDbType.Float;
             else
-                return (SqlDbType)dbType;
+                return new SqlParameter { DbType = dbType }.SqlDbType;
         }
 
     }
