@@ -40,7 +40,7 @@ namespace PrilelixXmlGenerator.Common
 			else if(value is double || value is float || value is long) return DataType.Float;
 			else if(value is int) return DataType.Int;
 			else if(value is bool) return DataType.Bool;
-			else if(value is byte) return DataType.Binary;
+			else if(value is byte[] || value is byte) return DataType.Binary;
 			else return DataType.Unknown;
 		}
 
