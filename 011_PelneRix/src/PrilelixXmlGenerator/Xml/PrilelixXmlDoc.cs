@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -85,7 +86,7 @@ namespace PrilelixXmlGenerator.Xml
 		{
 			int ndx = GetResultNdx(resultGuid);
 			int numFormats = Enum.GetNames(typeof(DecimalFormat)).Length;
-			if(ndx >= 0 && format <= numFormats)
+			if(ndx >= 0 && format >= 0 && format < numFormats)
             {
 				this.ResultHeaders[ndx].DecimalFormat = (DecimalFormat)format;
             }
@@ -303,14 +304,14 @@ namespace PrilelixXmlGenerator.Xml
 				
 				if(this.AssetHeader.AssetModDate.HasValue)
 				{
-					schemaWriter.WriteAttributeString("moddate", this.AssetHeader.AssetModDate.Value.ToString("MM/dd/yyyy HH:mm:ss"));
+					schemaWriter.WriteAttributeString("moddate", this.AssetHeader.AssetModDate.Value.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
 				}
 
 				// Result headers
 				foreach(var resultHeader in this.ResultHeaders)
 				{
 					schemaWriter.WriteStartElement("test");
-					schemaWriter.WriteAttributeString("date", (resultHeader.TestDate.HasValue ? resultHeader.TestDate.Value.ToString("MM/dd/yyyy HH:mm:ss") : ""));
+					schemaWriter.WriteAttributeString("date", (resultHeader.TestDate.HasValue ? resultHeader.TestDate.Value.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) : ""));
 					schemaWriter.WriteAttributeString("resultsguid", resultHeader.ResultGuid);
 					schemaWriter.WriteAttributeString("numformat", ((int)resultHeader.DecimalFormat).ToString());
 
