@@ -190,8 +190,8 @@ namespace MMessageBox
 					break;
 			}
 
-			if(m_eStartBtn == eMBResults.NO || m_eStartBtn == eMBResults.CANCEL) btn2.Focus();
-			else btn1.Focus();
+			if(m_eStartBtn == eMBResults.NO || m_eStartBtn == eMBResults.CANCEL) btn2.Select();
+			else btn1.Select();
 
 			if(m_fnt != null)
 			{
@@ -333,6 +333,7 @@ namespace MMessageBox
 				btn1.Left = iOffset;
 				btn2.Left = iOffset + btn1.Width + 12;
 			}
+			gr.Dispose();
 		}
 
 		/// <summary>
@@ -398,6 +399,7 @@ namespace MMessageBox
 			ptFrom = new PointF(ctrl.ClientRectangle.X + ctrl.ClientRectangle.Width, ctrl.ClientRectangle.Y);
 			ptTo = new PointF(ctrl.ClientRectangle.X + ctrl.ClientRectangle.Width, ctrl.ClientRectangle.Y + ctrl.ClientRectangle.Height);
 			e.Graphics.DrawLine(pen, ptFrom, ptTo);
+			pen.Dispose();
 		}
 
 		#endregion
@@ -545,7 +547,7 @@ namespace MMessageBox
 		{
 			get
 			{
-				return this.Font;
+				return m_fnt ?? this.Font;
 			}
 			set
 			{
