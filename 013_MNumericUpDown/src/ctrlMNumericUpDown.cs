@@ -459,7 +459,7 @@ namespace MNumericUpDown
 
             if (m_dValue < m_dMaxValue)
             {
-                m_dValue += m_dIncDecValue;
+                m_dValue = Math.Min(m_dValue + m_dIncDecValue, m_dMaxValue);
                 this.vShow_text();
                 // The caret goes to the end so the next TextChanged check looks at the last
                 // character.
@@ -476,7 +476,7 @@ namespace MNumericUpDown
 
             if (m_dValue > m_dMinValue)
             {
-                m_dValue -= m_dIncDecValue;
+                m_dValue = Math.Max(m_dValue - m_dIncDecValue, m_dMinValue);
                 this.vShow_text();
                 txtNumber.SelectionStart = txtNumber.Text.Length;
 
@@ -529,7 +529,7 @@ namespace MNumericUpDown
                             txtNumber.SelectionStart -= 1;
                             this.bUpdate_value_from_text();
                         }
-                        break;
+                        return true;
 
                     case Keys.Right:
                         if (txtNumber.SelectionStart < txtNumber.Text.Length)
@@ -537,7 +537,7 @@ namespace MNumericUpDown
                             txtNumber.SelectionStart += 1;
                             this.bUpdate_value_from_text();
                         }
-                        break;
+                        return true;
 
                     // Removes the selection, or one character at the caret when nothing is
                     // selected, then restores the caret because setting Text moves it.
@@ -556,14 +556,14 @@ namespace MNumericUpDown
                             txtNumber.Text = txtNumber.Text.Remove(txtNumber.SelectionStart, iLen);
                             txtNumber.SelectionStart = iSS;
                         }
-                        break;
+                        return true;
 
                     case Keys.Enter:
                         this.bUpdate_value_from_text();
                         break;
                 }
             }
-            // Every key-down is passed on and its result returned, whichever case ran above.
+            // Other key-downs are passed on and their result returned.
             return base.ProcessCmdKey(ref msg, keyData);
         }
 
