@@ -138,7 +138,7 @@ namespace DorroNix
                 }
                 catch
                 {
-                    dtRecvRsp = DateTime.Now;
+                    dtRecvRsp = dtConnAttempt; // Failed attempt, not counted as a response time
                 }
                 if (iCntTest == 0)
                 {
@@ -155,6 +155,14 @@ namespace DorroNix
                 }
                 if ((((DateTime.Now.Ticks - TicsStart.Ticks) / TimeSpan.TicksPerMillisecond) > c_uiTestTime)) break;
             }
+            try
+            {
+                vClose_connection();
+            }
+            catch
+            {
+            }
+            m_sSock = null;
             if (uiTickCnt > 0)
             {
                 m_uiAvgTimePerMsg = uiTickSum / uiTickCnt;
@@ -192,6 +200,7 @@ namespace DorroNix
         {
             vClose_connection();
             m_sSock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            m_sSock.ReceiveTimeout = (int)c_uiTestTime;
             m_sSock.Connect(m_strIPAddr, m_clsCfg.m_iPort);
             m_sSock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
             return m_sSock.Connected;
@@ -281,10 +290,11 @@ namespace DorroNix
         public PingErrors ePing(string strIPAddr)
         {
             PingErrors eErr;
+            Ping Png = null;
 
             try
             {
-                Ping Png = new Ping();
+                Png = new Ping();
                 PingOptions PngOpts = new PingOptions();            
                 PngOpts.DontFragment = true;
                 PingReply Reply;
@@ -315,6 +325,13 @@ namespace DorroNix
             {
                 eErr = PingErrors.NO_NET_LINK;
                 vLog("bIs_valid_ip_addr Exception: " + e.Message);
+            }
+            finally
+            {
+                if (Png != null)
+                {
+                    Png.Dispose();
+                }
             }
             return eErr;
         }
@@ -885,7 +902,7 @@ namespace DorroNix
                         strFinalAddr = strStartAddr;
                     }
                 }
-                if (ePngErr == PingErrors.NO_NET_LINK)
+                if (ePngErr != PingErrors.SUCCESS)
                 {
                     eErr = eError.ERR_ETHERNET_NO_LINK;
                 }
