@@ -362,13 +362,14 @@ namespace DorroNix
 
                     string line;
 
-                    sr = new StreamReader(strFilePath);
+                    using (sr = new StreamReader(strFilePath))
+                    {
+                        b1stModeGot = false;
+                        if ((line = sr.ReadLine()) != null)
+                            m_iSequenceNum = Convert.ToInt32(line);
 
-                    b1stModeGot = false;
-                    if ((line = sr.ReadLine()) != null)
-                        m_iSequenceNum = Convert.ToInt32(line);
-
-                    sr.Close();
+                        sr.Close();
+                    }
 
                     b_ret = true;
                 }
@@ -403,6 +404,12 @@ namespace DorroNix
             m_iNumPrevValues = 0;
             m_bHighWinding = false;
             m_bLowWinding = false;
+            m_iNumHWindings = 0;
+            m_iNumXWindings = 0;
+            m_iNumYWindings = 0;
+            m_bPrimary = false;
+            m_bSecondary = false;
+            m_bTertiary = false;
 
             m_iErr = eError.ERR_NONE;
             m_strErr = "";
@@ -499,9 +506,15 @@ namespace DorroNix
 
                 // Validate
                 if (m_strAction == "")
+                {
                     m_iErr = eError.ERR_CMD_FILE_NO_ACTION;
+                    b_ret = false;
+                }
                 else if (m_strXfrmrStd == "")
+                {
                     m_iErr = eError.ERR_CMD_FILE_NO_XFRMR_STD;
+                    b_ret = false;
+                }
 
                 // VectorGroup and TapTest are not required for InstrInfo
                 else if (m_strAction != clsCmdFile.c_strActionInstrInfo)
@@ -537,6 +550,8 @@ namespace DorroNix
                                     m_strTapTestSeq =
                                         m_strTapTestSeq.Substring(i + 1);
                                 }
+                                else
+                                    m_strTapSideTestSequence = "";
 
                             }
                             i = 0;
@@ -1120,7 +1135,7 @@ namespace DorroNix
                     if (m_dStabLevel == -1)
                         writer.WriteElementString(c_strResStabLevel, "");
                     else
-                        writer.WriteElementString(c_strResStabLevel, m_dStabLevel.ToString());
+                        writer.WriteElementString(c_strResStabLevel, m_dStabLevel.ToString(m_nfiUS));
                 }
                 if (m_bSettHaveResTimLim)
                 {
@@ -1187,7 +1202,7 @@ namespace DorroNix
                     writer.WriteElementString(c_strYWinding, m_strYWinding2);
                 }
                 if (m_strTapSideTestSequence == "" || m_strTapTestSeq == "")
-                    writer.WriteElementString(c_strTapTestSeq, "");
+                    writer.WriteElementString(c_strTapTestSeq, m_strTapTestSeq);
                 else
                 writer.WriteElementString(c_strTapTestSeq, m_strTapSideTestSequence +
                         "," + m_strTapTestSeq );
