@@ -42,6 +42,9 @@ namespace DorroNix
 
     public void vRe_init(string strLanguage, string strAltPath)
     {
+      m_bLanguage_read = true;
+      m_bError = m_bErrorAlt = m_bErrorEng = m_bErrorEngAlt = false;
+      m_strError = m_strErrorAlt = m_strErrorEng = m_strErrorEngAlt = "";
       if (!bRead_error_file(strAltPath, strLanguage))
       {
         m_bLanguage_read = false;
