@@ -1981,7 +1981,7 @@ namespace DorroNix
 						// error
 						if(bValidate)
 						{
-							iErr = iValidate_resp(uiData);
+							iErr = iValidate_resp(m_uiStsVRly);
 						}
 						else
 						{
@@ -2538,9 +2538,9 @@ namespace DorroNix
 									try
 									{
 										// Everything up to and including the first '-' is dropped,
-										// so "-1065353216" parses as 1065353216; text that is
-										// still not a whole number lands in the catch below.
-										if ((iIdx = m_strEEPromData.IndexOf('-')) >= 0)
+										// so "-1065353216" parses as 1065353216; "-1" (unset) is kept and,
+										// like text that is still not a whole number, lands in the catch below.
+										if ((iIdx = m_strEEPromData.IndexOf('-')) >= 0 && m_strEEPromData.Substring(iIdx).Trim() != "-1")
 										{
 											m_strEEPromData = m_strEEPromData.Substring(iIdx+1); // -1 shows failed cal
 										}
@@ -2574,7 +2574,7 @@ namespace DorroNix
 											//EEP_BYTE_READ
 											iErr = eError.ERR_EEPROM_BYTE_READ; 
 										}
-										iErr = iHandle_socket_exception(null, eInt16Conv);
+										iHandle_socket_exception(null, eInt16Conv);
 									}
 								}
 							}
@@ -3536,7 +3536,7 @@ namespace DorroNix
 			// Finds the field label and takes the text between the next '=' and '<': "0x" text is
 			// read as hex, text containing a 'b' keeps what comes before it, minus the character
 			// just before the 'b', with spaces removed, so " 0000 0011 b" becomes "00000011",
-			// which is 3. Any base other than 16 is converted with uConvert_to_binary. A label at
+			// which is 3, read as binary; any other text is read as decimal. A label at
 			// index 0, or no '<' after it, returns 0.
 			int		iStartIdx;
 			int		iEndIdx;
@@ -3560,6 +3560,7 @@ namespace DorroNix
 					{
 						strSts = strSts.Substring(0, iStartIdx - 1);
 						strSts = strSts.Trim();
+						iBase = 2;
 						while((iStartIdx = strSts.IndexOf(' ')) > 0)
 						{
 							strSts = strSts.Remove(iStartIdx, 1);
@@ -3573,6 +3574,10 @@ namespace DorroNix
 					if(iBase == 16)
 					{
 						uiSts = clsMConvert.uConvert_to_hex(strSts);
+					}
+					else if(iBase == 10)
+					{
+						uiSts = clsMConvert.uConvert_to_ushort(strSts.Trim());
 					}
 					else
 					{
@@ -4110,7 +4115,7 @@ namespace DorroNix
 				if(uData == c_uADCNormalOpMode/*0x07*/)
 				{			
 					strMsg = c_strTestScript1
-						+ "Awadc8"
+						+ "wadc8"
 						+ "%3D0x0" 
 						+ RegisterSelect.MODE.ToString("X") 
 						+ "%0D%0A" 
@@ -4118,6 +4123,7 @@ namespace DorroNix
 						+ "%3D0x" 
 						+ c_uADCNormalOpMode.ToString("x")
 						+ c_strTestScript2;
+					m_strCmdResp = "";
 				}
 					//INTZCAL
 				else if((uData & c_uADCModeMask) == c_uADCInternalZeroCalib/*0x80 */)
@@ -4220,7 +4226,7 @@ namespace DorroNix
 					m_uiStsVRly = uiData;
 					if( ! bValidate )
 					{
-						m_uiRespValue = (ushort) uiData;
+						m_uiRespValue = uiData;
 					}
 					break;
 
