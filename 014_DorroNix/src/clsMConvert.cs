@@ -338,7 +338,7 @@ namespace DorroNix
       {
         try
         {
-          if ((index = strValue.IndexOf("-1")) >= 0)
+          if (strValue.Trim() == "-1")
           {
             s_eError = eError.ERR_EEPROM_UNINITIALIZED;
             return (0.0F);
