@@ -147,6 +147,7 @@ namespace DorroNix
         if (m_ispc.MuxState == IPSC.IPSCMuxState.COMERR)
         {
           eConnSts = eMWAConnSts.NO_CONNECTION;
+          m_eConnSts = eMWAConnSts.NO_CONNECTION;
           m_bMTOSerialPortFound = false;
           m_ispc.PortName = "";
           m_strErr = m_ispc.Status;
