@@ -481,8 +481,8 @@ namespace DorroNix
 				dVolt = dGet_volt_for_relay(dCurrent);
 				if (bResTest)
 				{
-					dResistance = dVolt / dCurrent;
-					if (m_bMeasureResistance)
+					dResistance = (dCurrent != 0) ? dVolt / dCurrent : 0;
+					if (m_bMeasureResistance && (dElapsedMin > 0))
 					{
 						dResistance = dResistance * Math.Pow(dElapsedMin, -.207);
 					}
@@ -889,11 +889,11 @@ namespace DorroNix
 					{
 						dVolt = m_dVoltsNegX[m_iVReadNegIndex];
 					}
-					else if (m_uiRelay == m_uiVPosRlyXWinding2)
+					else if ((m_uiRelay == m_uiVPosRlyXWinding2) && (m_dVoltsPosXWinding2 != null)) // dry out & 50A support
 					{
 						dVolt = m_dVoltsPosXWinding2[m_iVReadPosIndexWinding2];
 					}
-					else if (m_uiRelay == m_uiVNegRlyXWinding2)
+					else if ((m_uiRelay == m_uiVNegRlyXWinding2) && (m_dVoltsNegXWinding2 != null)) // dry out & 50A support
 					{
 						dVolt = m_dVoltsNegXWinding2[m_iVReadNegIndexWinding2];
 					}
@@ -908,11 +908,11 @@ namespace DorroNix
 					{
 						dVolt = m_dVoltsNegX[m_iVReadNegIndex++];
 					}
-					else if (m_uiRelay == m_uiVPosRlyXWinding2)
+					else if ((m_uiRelay == m_uiVPosRlyXWinding2) && (m_dVoltsPosXWinding2 != null)) // dry out & 50A support
 					{
 						dVolt = m_dVoltsPosXWinding2[m_iVReadPosIndexWinding2++];
 					}
-					else if (m_uiRelay == m_uiVNegRlyXWinding2)
+					else if ((m_uiRelay == m_uiVNegRlyXWinding2) && (m_dVoltsNegXWinding2 != null)) // dry out & 50A support
 					{
 						dVolt = m_dVoltsNegXWinding2[m_iVReadNegIndexWinding2++];
 					}
