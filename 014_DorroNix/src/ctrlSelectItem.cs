@@ -179,10 +179,12 @@ namespace DorroNix
                         if (keyData == Keys.Up)
                         {
                             if (lstItems.SelectedIndex > 0) lstItems.SelectedIndex -= 1;
+                            return true;
                         }
                         else if (keyData == Keys.Down)
                         {
                             if (lstItems.SelectedIndex < m_straItems.Length - 1) lstItems.SelectedIndex += 1;
+                            return true;
                         }
                         // Compares the raw virtual key rather than keyData, so Enter with Shift or
                         // Ctrl also closes the control.
@@ -190,6 +192,7 @@ namespace DorroNix
                         {
                             m_bClosedByEnterKey = true;
                             vClose_control();
+                            return true;
                         }
                         break;
                     }
