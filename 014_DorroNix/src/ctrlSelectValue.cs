@@ -138,6 +138,7 @@ namespace DorroNix {
 			// "1,234.50".
 			string strMaxValue = MaxValue.ToString("N" + m_iNumDecPlaces.ToString());
 			SizeF fsize1 = g.MeasureString(strMaxValue, ctrlNumUpDown.NumFont);
+			g.Dispose();
 			ctrlNumUpDown.vSet_size((int)Math.Round(fsize1.Width, 0));
 			lblUnits.Left += ctrlNumUpDown.Right + 1;
 			iWidth = ctrlNumUpDown.Width + 1;
