@@ -98,7 +98,8 @@ namespace MTOPerformanceSetup
             string strTextFile = m_strTCPIPConfigFilePath + "\\" + c_strTCPIPTextConfigFile;
             if (File.Exists(strTextFile) == true)
             {
-                bConvert_text_to_xml();
+                bSuccess = bConvert_text_to_xml();
+                m_iNumChangedAdapters = m_alAdapters.Count;
             }
             else
             {
@@ -284,6 +285,8 @@ namespace MTOPerformanceSetup
                     {
                         File.Delete(strTextFile);
                     }
+                    else
+                        bSuccess = false;
                 }
             }
             else
