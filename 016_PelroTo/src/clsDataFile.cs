@@ -269,8 +269,8 @@ namespace PelroTo
                                 xw.WriteElementString(c_str10mA, Program.clsEEPrm.m_fCalICtrlLevLow.ToString("N7", Program.s_nfiUS));
                                 xw.WriteElementString(c_str100mA, Program.clsEEPrm.m_fCalICtrlLevMedLow.ToString("N7", Program.s_nfiUS));
                             }
-                            xw.WriteElementString(c_str1A, Program.clsEEPrm.m_fCalICtrlLevMedHi.ToString("N7", Program.s_nfiUS));
-                            xw.WriteElementString(c_str10A, Program.clsEEPrm.m_fCalICtrlLevHi.ToString("N7", Program.s_nfiUS));
+                            xw.WriteElementString(c_str1A, (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 ? Program.clsEEPrm.m_fCalICtrlLevMedLow : Program.clsEEPrm.m_fCalICtrlLevMedHi).ToString("N7", Program.s_nfiUS));
+                            xw.WriteElementString(c_str10A, (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250 ? Program.clsEEPrm.m_fCalICtrlLevMedHi : Program.clsEEPrm.m_fCalICtrlLevHi).ToString("N7", Program.s_nfiUS));
                             if (Program.s_eMTOModel == eMTOModel.MODEL_MTO_250)
                             {
                                 xw.WriteElementString(c_str25A, Program.clsEEPrm.m_fCalICtrlLevHi25A.ToString("N7", Program.s_nfiUS));
@@ -894,7 +894,7 @@ namespace PelroTo
 
             double dValue = iValue;
             dValue /= Math.Pow(10.0, (double)iNumDecPlaces);
-            strResult = dValue.ToString("N" + iNumDecPlaces.ToString());
+            strResult = dValue.ToString("N" + iNumDecPlaces.ToString(), Program.s_nfiUS);
 
             return (strResult);
         }
