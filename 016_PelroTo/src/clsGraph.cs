@@ -89,15 +89,18 @@ namespace PelroTo
             {
                 case 0:
                     m_fGrphData1 = faData;
-                    m_fa1 = faData;
+                    m_fa1 = new float[iLen];
+                    Array.Copy(faData, iStartIndex, m_fa1, 0, iLen);
                     break;
                 case 1:
                     m_fGrphData2 = faData;
-                    m_fa2 = faData;
+                    m_fa2 = new float[iLen];
+                    Array.Copy(faData, iStartIndex, m_fa2, 0, iLen);
                     break;
                 case 2:
                     m_fGrphData3 = faData;
-                    m_fa3 = faData;
+                    m_fa3 = new float[iLen];
+                    Array.Copy(faData, iStartIndex, m_fa3, 0, iLen);
                     break;
             }
         }
