@@ -56,10 +56,11 @@ namespace PelroTo
 		{
 			bool bReturn = true;
 			m_strErrMsg = "";
+			StreamWriter mtoDiagLog = null;
 
 			try
 			{			
-				StreamWriter mtoDiagLog = new StreamWriter(clsLog.s_strLogFileAndPath, true);
+				mtoDiagLog = new StreamWriter(clsLog.s_strLogFileAndPath, true);
 
 				// Write errors that occurred close to end of action to log file.
 				// Do it first so performance data write is preserved in log report, if executed.
@@ -79,6 +80,13 @@ namespace PelroTo
 			{		
 				bReturn = false;
 				m_strErrMsg = exc.Message;
+			}
+			finally
+			{
+				if (mtoDiagLog != null)
+				{
+					mtoDiagLog.Dispose();
+				}
 			}
 			if (bMaintainFiles)
 			{
@@ -112,7 +120,7 @@ namespace PelroTo
 
             if (Program.s_bInstrument)
 			{
-                astrAllLogFiles = Directory.GetFiles(s_strLogFilePath, "MTO_Log*.txt");
+                astrAllLogFiles = astrGet_log_files();
                 if (astrAllLogFiles.Length > c_iNumOnBoardLogFiles)
                 {
                     // Create arrays to sort file names by date/time.
@@ -142,7 +150,7 @@ namespace PelroTo
 			}
 			else
 			{
-                astrAllLogFiles = Directory.GetFiles(s_strLogFilePath, "MTO_Log*.txt");
+                astrAllLogFiles = astrGet_log_files();
                 if (astrAllLogFiles.Length > c_iNumPCLogFiles)
                 {
                     // Create arrays to sort file names by date/time.
@@ -252,6 +260,13 @@ namespace PelroTo
 
 		#region Private Methods
 
+		// Get the log files, excluding the demag log files.
+		private string[] astrGet_log_files()
+		{
+			return Array.FindAll<string>(Directory.GetFiles(s_strLogFilePath, "MTO_Log*.txt"),
+				delegate(string s) { return !Path.GetFileName(s).StartsWith(c_strLogFileNameDemag); });
+		}
+
 		// Create the log folders and delete the log file if it exists.
 		//////////////////////////////////////
 		private void vLog_init()
@@ -281,15 +296,15 @@ namespace PelroTo
 				}
 				catch
 				{
-					if ( !Directory.Exists(clsLog.s_strLogFilePath))
+					if (Directory.Exists(clsLog.s_strLogFilePath))
 					{
 						clsLog.s_strErrLogFilePath = clsLog.s_strLogFilePath;
-						clsLog.s_strErrLogFileAndPath = clsLog.s_strLogFileAndPath;
+						clsLog.s_strErrLogFileAndPath = clsLog.s_strLogFilePath + "\\" + Path.GetFileName(clsLog.s_strErrLogFileAndPath);
 					}
 					else
 					{
-						clsLog.s_strLogFilePath = Directory.GetCurrentDirectory();
-						clsLog.s_strLogFileAndPath = clsLog.s_strLogFilePath + "\\" + m_strDiagFileName;
+						clsLog.s_strErrLogFilePath = Directory.GetCurrentDirectory();
+						clsLog.s_strErrLogFileAndPath = clsLog.s_strErrLogFilePath + "\\" + Path.GetFileName(clsLog.s_strErrLogFileAndPath);
 					}
 				}
 			}
@@ -312,7 +327,7 @@ namespace PelroTo
 					}
 					catch
 					{
-						clsLog.s_strLogFilePath = Directory.GetCurrentDirectory();
+						m_strLogFilePathDemag = Directory.GetCurrentDirectory();
 						clsLog.s_strLogFileAndPathDemag = m_strLogFilePathDemag + "\\" + m_strDiagFileNameDemag;
 					}
 				}
@@ -360,7 +375,7 @@ namespace PelroTo
 		{
 			if (Program.s_clsCF.m_strAction == "DeMag")
 			{
-				if (Program.s_strCmdDataFilePath != null)
+				if (Program.s_strCmdDataFilePath != null && Program.s_strCmdDataFilePath != "")
 				{
 					this.m_strLogFilePathDemag = Program.s_strCmdDataFilePath;
 				}
@@ -401,6 +416,8 @@ namespace PelroTo
 			/////////////////////////////
 			astrMsgParts = strLine.Split(achSeps);
 
+			try
+			{
 			if (astrMsgParts.Length > 0)
 			{
 				strLog = "";
@@ -419,7 +436,10 @@ namespace PelroTo
 
 					// Remove the last comma and add a End of Line.
 					///////////////////////////////////////////////
-					strLog = strLog.Substring(0, strLog.Length - 1);
+					if (strLog.Length > 0)
+					{
+						strLog = strLog.Substring(0, strLog.Length - 1);
+					}
 					strLog += "\n";
 
                     vMake_file_name (true);
@@ -443,7 +463,7 @@ namespace PelroTo
 				{
 					if ((iIndex = astrMsgParts[i].IndexOf(':')) > 0)
 					{
-						strLog += astrMsgParts[i].Substring(iIndex+2) + ",";
+						strLog += astrMsgParts[i].Substring(Math.Min(iIndex+2, astrMsgParts[i].Length)) + ",";
 					}
 				}
 			
@@ -461,6 +481,14 @@ namespace PelroTo
 
 				mtoDiagLog.Close();
 				mtoDiagLog.Dispose();
+			}
+			}
+			finally
+			{
+				if (mtoDiagLog != null)
+				{
+					mtoDiagLog.Dispose();
+				}
 			}
 		}
 		
