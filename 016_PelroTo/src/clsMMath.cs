@@ -399,7 +399,7 @@ namespace PelroTo
             // 8060/61
             else
             {
-                fRetVal = (float)uVolt * 50.5F / 65535.0F;
+                fRetVal = (float)uVolt * 50.0F / 65535.0F;
                 fRetVal += 5.0F;   // 5.0V base
             }
             return fRetVal;
