@@ -611,10 +611,10 @@ namespace PelroTo
           else
           {
             // zero current setup
-            iGet_zero_current_offset();
+            iErr = iGet_zero_current_offset();
 
 
-            if (bRampupI == true)
+            if (iErr == 0 && bRampupI == true)
             {
               ushort uModsToEnable;
               switch (uLevel)
@@ -960,6 +960,7 @@ namespace PelroTo
               Program.clsRW.iSet_20K_resistor(false);
             }
           }
+          iErrFinal = iErr;
         }
         // MTO250 version
         else if (Program.s_eMTOType == eMTOType.MTO_250)
@@ -1241,6 +1242,8 @@ namespace PelroTo
                   vRaise_status_event("Discharge Sense: 0x" + (Program.s_clsIO.Inp & 0x40).ToString("X"));
                   if ((Program.s_clsIO.Inp & 0x40) == 0)
                   {
+                    Thread.Sleep(100);
+                    Application.DoEvents();
                     continue;
                   }
                   vRaise_status_event("Done discharge, Discharge Sense: 0x" + (Program.s_clsIO.Inp & 0x40).ToString("X"));
