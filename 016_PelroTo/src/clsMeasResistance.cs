@@ -2620,7 +2620,7 @@ namespace PelroTo
 
                     if (m_b2WindingsAtOnce)
                     {
-                        if (eDataType == eMTODataType.MRD_EXT_RH_SETTLE)
+                        if (eDataType == eMTODataType.MRD_RH_SETTLE)
                         {
                             m_bHSettledWinding1 = false;
                         }
@@ -2830,7 +2830,7 @@ namespace PelroTo
 
                     if (m_b2WindingsAtOnce)
                     {
-                        if (eDataType == eMTODataType.MRD_EXT_RX_SETTLE)
+                        if (eDataType == eMTODataType.MRD_RX_SETTLE)
                         {
                             m_bXSettledWinding1 = false;
                         }
@@ -3239,7 +3239,7 @@ namespace PelroTo
 
                         if (m_b2WindingsAtOnce)
                         {
-                            if (eDataType == eMTODataType.MRD_EXT_RH_SETTLE)
+                            if (eDataType == eMTODataType.MRD_RH_SETTLE)
                             {
                                 m_bHSettledWinding1 = false;
                             }
@@ -3505,12 +3505,12 @@ namespace PelroTo
                     {
                         if (eDataType == eMTODataType.MRD_RX_SETTLE)
                         {
-                            m_strLastDigitStartValueX = clsMMath.strFmt_resistance(dCurrentValue, ref m_emuRX);
+                            m_strLastDigitStartValueX = clsMMath.strFmt_resistance(dValue, ref m_emuRX);
                             m_bXResSettledWinding1 = false;
                         }
                         else if (eDataType == eMTODataType.MRD_RX_SETTLE_WINDING_2)
                         {
-                            m_strLastDigitStartValueX1 = clsMMath.strFmt_resistance(dCurrentValue, ref m_emuRX1);
+                            m_strLastDigitStartValueX1 = clsMMath.strFmt_resistance(dValue, ref m_emuRX1);
                             m_bXResSettledWinding2 = false;
                         }
 
@@ -3522,7 +3522,7 @@ namespace PelroTo
 
                         if (m_b2WindingsAtOnce)
                         {
-                            if (eDataType == eMTODataType.MRD_EXT_RX_SETTLE)
+                            if (eDataType == eMTODataType.MRD_RX_SETTLE)
                             {
                                 m_bXSettledWinding1 = false;
                             }
@@ -3741,8 +3741,8 @@ namespace PelroTo
                     }
                     else
                     {
-                        Program.clsTD.m_uIPosRelay = Program.clsXFD.uiGet_210_IRelays(true, strWinding, "");
-                        Program.clsTD.m_uINegRelay = Program.clsXFD.uiGet_210_IRelays(false, strWinding, "");
+                        Program.clsTD.m_uIPosRelay = Program.clsXFD.uiGet_210_IRelays(true, "", strWinding);
+                        Program.clsTD.m_uINegRelay = Program.clsXFD.uiGet_210_IRelays(false, "", strWinding);
 
                         Program.clsXFD.vGet_210_VRelay_index(strWinding, out Program.clsTD.m_uVPosRlyIndexX, out Program.clsTD.m_uVNegRlyIndexX);
                     }
@@ -4038,10 +4038,10 @@ namespace PelroTo
                                 {
                                     if ((i = item.IndexOf("error=", i)) > 0)
                                     {
-                                        if ((j = item.IndexOf("<br>", i)) > 0)
+                                        if ((j = item.Length) > i + 6)
                                         {
                                             string strTemp;
-                                            strTemp = item.Substring(i + 6, j - i);
+                                            strTemp = item.Substring(i + 6, j - i - 6);
                                             iErr = (eError) DorroNix.clsMConvert.iConvert_to_int(strTemp);
                                         }
                                     }
@@ -4104,7 +4104,11 @@ namespace PelroTo
 
             Program.clsRW.vEnable_DischargeSense_checks(false);
 
-            iErr = Program.s_clsIO.iSend_cmd("RunScriptFromPC", 0u);
+            eError iScriptErr = Program.s_clsIO.iSend_cmd("RunScriptFromPC", 0u);
+            if (iErr == eError.ERR_NONE)
+            {
+                iErr = iScriptErr;
+            }
 
             return iErr;
         }
