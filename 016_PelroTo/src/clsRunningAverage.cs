@@ -96,8 +96,9 @@ namespace PelroTo
             }
             else
             {
-                if (m_bFilter && m_uNumPntsInAvgArray >= m_uMaxPtsToAvg)
+                if (m_bFilter && m_uMaxPtsToAvg > 4 && m_uNumPntsInAvgArray >= m_uMaxPtsToAvg)
                 {
+                    m_dSum = m_dSum - m_dValues[m_uIndex] + dNewValue;
                     m_dValues[m_uIndex] = dNewValue;
                     m_dAvg = dSort_avg();
                 }
@@ -274,11 +275,11 @@ namespace PelroTo
             if (half > 0)
             {
                 dAvg = 0;
-                for (i = half; i < m_dValues.Length; i++)
+                for (i = half; i < m_uNumPntsInAvgArray; i++)
                 {
                     dAvg = dAvg + m_dValues[i];
                 }
-                dAvg = dAvg / (m_dValues.Length - half);
+                dAvg = dAvg / (m_uNumPntsInAvgArray - half);
             }
             return dAvg;
         }
