@@ -147,9 +147,9 @@ namespace PelroTo
         {
             bool bRetval = false;
 
-            if ((m_structTestSetup[0].bHasData && m_structTestSetup[0].iTestPartH == m_frmExtTest.m_iTestPartH) ||
-                (m_structTestSetup[1].bHasData && m_structTestSetup[1].iTestPartH == m_frmExtTest.m_iTestPartH) ||
-                (m_structTestSetup[2].bHasData && m_structTestSetup[2].iTestPartH == m_frmExtTest.m_iTestPartH))
+            if ((m_structTestSetup[0].bHasData && m_structTestSetup[0].iTestPartH == m_frmExtTest.m_iTestPartH && (m_frmExtTest.m_iTestPartH != 0 || m_structTestSetup[0].iTestPartX == m_frmExtTest.m_iTestPartX)) ||
+                (m_structTestSetup[1].bHasData && m_structTestSetup[1].iTestPartH == m_frmExtTest.m_iTestPartH && (m_frmExtTest.m_iTestPartH != 0 || m_structTestSetup[1].iTestPartX == m_frmExtTest.m_iTestPartX)) ||
+                (m_structTestSetup[2].bHasData && m_structTestSetup[2].iTestPartH == m_frmExtTest.m_iTestPartH && (m_frmExtTest.m_iTestPartH != 0 || m_structTestSetup[2].iTestPartX == m_frmExtTest.m_iTestPartX)))
                     bRetval = true;
 
             return bRetval;
@@ -161,8 +161,9 @@ namespace PelroTo
 
             for (int ii = 0; ii < m_structTestSetup.Length; ii++)
             {
-                if ((iTestPartH > 0 && m_structTestSetup[ii].iTestPartH == iTestPartH) ||
-                    (iTestPartX > 0 && m_structTestSetup[ii].iTestPartX == iTestPartX))
+                if (m_structTestSetup[ii].bHasData &&
+                    ((iTestPartH > 0 && m_structTestSetup[ii].iTestPartH == iTestPartH) ||
+                    (iTestPartX > 0 && m_structTestSetup[ii].iTestPartX == iTestPartX)))
                 {
                     vGet_test_setup_item(ii);
                     bRetval = true;
