@@ -473,6 +473,7 @@ namespace PelroTo
             p1 = new System.Drawing.PointF(ctrl.ClientRectangle.X + ctrl.ClientRectangle.Width, ctrl.ClientRectangle.Y);
             p2 = new System.Drawing.PointF(ctrl.ClientRectangle.X + ctrl.ClientRectangle.Width, ctrl.ClientRectangle.Y + ctrl.ClientRectangle.Height);
             e.Graphics.DrawLine(pen, p1, p2);
+            pen.Dispose();
         }
         
         private void InitializeThreadProc()
@@ -801,7 +802,7 @@ namespace PelroTo
         {
             m_bResistanceThreadDone = false;
 
-            if ((m_bFormClosing == false) || (Program.m_bCancelTest == false))
+            if ((m_bFormClosing == false) && (Program.m_bCancelTest == false))
             {
                 SetProp(true, 0, eControlProp.FP_FOCUS, btnCancelTest);
 
