@@ -105,7 +105,6 @@ namespace PelroTo
 
 			sFld.btn = btnTest;
 
-			m_etsTestState = eTestState.TS_FINISH;
 			if (m_etsTestState == eTestState.TS_LAST)
 			{
 				m_etsTestState = eTestState.TS_FINISH;
@@ -113,6 +112,7 @@ namespace PelroTo
 			}
 			else
 			{
+				m_etsTestState = eTestState.TS_FINISH;
 				m_bIdle = false;
 				while (m_bIdleThreadDone == false)
 				{
@@ -316,7 +316,7 @@ namespace PelroTo
 				System.TimeSpan tsTimeInInterval = dtNow - m_dtPrevInterval;
 				m_dtPrevCheckTime = dtNow;
 
-				m_uiSecInInterval = (uint)(tsTimeInInterval.Minutes * 60 + tsTimeInInterval.Seconds);
+				m_uiSecInInterval = (uint)tsTimeInInterval.TotalSeconds;
 				m_uiElapsedIntervalTime = m_uiSecInInterval / 60;
 				string strTimeSaved;
 
