@@ -561,6 +561,8 @@ namespace PelroTo
                 SetProp(false, 0, eControlProp.FP_TOP_MOST, this);
 
                 // Run the program in a separate process.               
+                if (m_ProcessRun != null)
+                    m_ProcessRun.Dispose();
                 m_ProcessRun = new Process();
                 m_ProcessRun.StartInfo.UseShellExecute = true;
                 m_ProcessRun.StartInfo.WorkingDirectory = System.Environment.CurrentDirectory;
@@ -640,6 +642,7 @@ namespace PelroTo
                         frm.Jumper = false;
                         frm.Focus();
                         frm.ShowDialog();
+                        frm.Dispose();
 
                         SetProp(true, 0, eControlProp.FP_ENABLE, this);
                         SetProp(true, 0, eControlProp.FP_FOCUS, this);
