@@ -610,7 +610,9 @@ namespace PelroTo
 
                 m_ctrlSelValue.InitialLocation = new System.Drawing.Point(grpbxTestSetupSettings.Left + btnAmbResistance.Left, grpbxTestSetupSettings.Top + btnAmbResistance.Bottom);
                 m_ctrlSelValue.ParentRight = grpbxTestSetupSettings.Left + btnAmbResistance.Right;
-                m_ctrlSelValue.MaxValue = c_dMaxTemperature;
+                m_ctrlSelValue.MaxValue = Math.Min(int.MaxValue, Program.s_clsCfg.m_dMaxResistance *
+                                          ((Program.s_clsCfg.m_strAmbResistanceUnits == "Micro") ? 1000000.0 :
+                                           ((Program.s_clsCfg.m_strAmbResistanceUnits == "Milli") ? 1000.0 : 1.0)));
                 m_ctrlSelValue.MinValue = 0;
                 m_ctrlSelValue.NumDecimalPlaces = 0;
                 m_ctrlSelValue.FixedDecPlaces = false;
