@@ -54,7 +54,7 @@ namespace PelroTo
             DateTime dtNow = DateTime.Now;
             TimeSpan tsElapsedTime = dtNow - m_dtTRef;
 
-            strElapsedTime = tsElapsedTime.Hours.ToString("D2") + ":" + tsElapsedTime.Minutes.ToString("D2");
+            strElapsedTime = ((int)tsElapsedTime.TotalHours).ToString("D2") + ":" + tsElapsedTime.Minutes.ToString("D2");
 
             clsTapData objTapData = m_clsDF.m_clsaTapData[m_iDOCycle];
             objTapData.m_strDateTime =
