@@ -921,19 +921,28 @@ namespace PelroTo
 				{
 					case 1:
 						if ((m_b2WindingsAtOnce == true && m_clsCF.m_strTestType == "Quick") || m_clsCF.m_strHWinding == "")
+						{
 							iTestPartTempH = 0;
+							m_uHTestWindings = 0;
+						}
 						else if (m_clsTestSetup.bGet_test_setup(iTestPartTempH, 0) == false)
 							m_uHTestWindings = (ushort)ePhase.A;
 						break;
 					case 2:
 						if (m_clsCF.m_strHWinding1 == "")
+						{
 							iTestPartTempH = 0;
+							m_uHTestWindings = 0;
+						}
 						else if (m_clsTestSetup.bGet_test_setup(iTestPartTempH, 0) == false)
 							m_uHTestWindings = (ushort)ePhase.B;
 						break;
 					case 3:
 						if (m_clsCF.m_strHWinding2 == "")
+						{
 							iTestPartTempH = 0;
+							m_uHTestWindings = 0;
+						}
 						else if (m_clsTestSetup.bGet_test_setup(iTestPartTempH, 0) == false)
 							m_uHTestWindings = (ushort)ePhase.C;
 						break;
