@@ -333,7 +333,8 @@ namespace PelroTo
                     else
                     {
 
-                        System.Drawing.Graphics A_g = fldUpd.lbl.CreateGraphics();
+                        using (System.Drawing.Graphics A_g = fldUpd.lbl.CreateGraphics())
+                        {
                         cfStringSize = A_g.MeasureString(strText, fldUpd.lbl.Font);
                         if (fldUpd.lbl.Width < (int)(cfStringSize.Width + 1))
                         {
@@ -345,6 +346,7 @@ namespace PelroTo
                             cfStringSize = A_g.MeasureString(strText, fldUpd.lbl.Font);
                             if (fldUpd.lbl.Width < (int)(cfStringSize.Width + 1))
                                 fldUpd.lbl.Font = fntCreate_status_font(c_fMediumFont);
+                        }
                         }
                     }
 
@@ -543,7 +545,7 @@ namespace PelroTo
                         }
 
                         iGetsPos = strX.IndexOf('>');
-                        if (iGetsPos == 0)
+                        if (iGetsPos >= 0)
                             iGetsPos += 1;
                         else
                             iGetsPos = 0;
@@ -605,6 +607,7 @@ namespace PelroTo
 
                             A_frmLeadConnections.Focus();
                             A_frmLeadConnections.ShowDialog();
+                            A_frmLeadConnections.Dispose();
                             SetProp(true, 0, eControlProp.FP_FORM_ACTIVATE, this);
                             SetProp(true, 0, eControlProp.FP_ENABLE, this);
                             SetProp(true, 0, eControlProp.FP_FOCUS, this);
