@@ -34,6 +34,7 @@ namespace PelroTo
 				ptTop = new System.Drawing.PointF(ctrl.ClientRectangle.X+ctrl.ClientRectangle.Width, ctrl.ClientRectangle.Y);
 				ptBottom=new System.Drawing.PointF(ctrl.ClientRectangle.X+ctrl.ClientRectangle.Width, ctrl.ClientRectangle.Y+ctrl.ClientRectangle.Height);
 				e.Graphics.DrawLine(p, ptTop, ptBottom);
+				p.Dispose();
 
 		}
 
@@ -387,7 +388,7 @@ namespace PelroTo
 						while((strRec=Program.s_clsCfg.strGet_current_for_type(ref iNum,strType))!="")
 						{
 							f2=clsMConvert.fConvert_to_single_US(strRec);
-							if(fLast<0) fLast=f2;
+							fLast=f2;
 							if(f1==f2)
 							{
 								fSelected=f1;
