@@ -309,7 +309,7 @@ namespace PelroTo
                 if (bClearFields)
                     SetPropText("", m_txtRx1);
 
-                if (lblRx.Text != "")
+                if (lblRx1.Text != "")
                     SetProp(true, 0, eControlProp.FP_BACKCOLOR, m_txtRx1);
             }
             else
@@ -317,7 +317,7 @@ namespace PelroTo
                 if (bClearFields)
                     SetPropText("", m_txtRx2);
 
-                if (lblRx.Text != "")
+                if (lblRx2.Text != "")
                     SetProp(true, 0, eControlProp.FP_BACKCOLOR, m_txtRx2);
             }
             if (m_txtRxWinding2 != null)
@@ -538,6 +538,8 @@ namespace PelroTo
             SetProp(false, 0, eControlProp.FP_ENABLE, this);
             SetProp(false, 0, eControlProp.FP_TOP_MOST, this);
 
+            if (m_ProcessRun != null)
+                m_ProcessRun.Dispose();
             m_ProcessRun = new System.Diagnostics.Process();
             m_ProcessRun.StartInfo.UseShellExecute = true;
 
@@ -623,7 +625,7 @@ namespace PelroTo
                 {   // return H0Y
                     strRet += strWinding.Substring(strWinding.Length - 1, 1);
                 }
-                else
+                else if (strWinding.Length > 1)
                 {   // return H1Y
                     strRet += strWinding.Substring(1, 1);
                 }
