@@ -135,11 +135,11 @@ namespace PelroTo
                 }
                 if (m_bAutoDataRecord)
                 {
-                    Program.s_clsLang.strGet_text(eLanguageID.ON);
+                    vDisplay_form_data(Program.s_clsLang.strGet_text(eLanguageID.AUTO_DATA_REC) + " " + Program.s_clsLang.strGet_text(eLanguageID.ON), eMTODataType.MRD_STATUS);
                 }
                 else
                 {
-                    Program.s_clsLang.strGet_text(eLanguageID.OFF);
+                    vDisplay_form_data(Program.s_clsLang.strGet_text(eLanguageID.AUTO_DATA_REC) + " " + Program.s_clsLang.strGet_text(eLanguageID.OFF), eMTODataType.MRD_STATUS);
                 }
             }
         }
