@@ -662,8 +662,9 @@ namespace PelroTo
             {
                 try
                 {
-                    System.IO.StreamReader file = new System.IO.StreamReader(
-                            openFileDialog1.FileName);
+                    using (System.IO.StreamReader file = new System.IO.StreamReader(
+                            openFileDialog1.FileName))
+                    {
 
                     string strLine;
                     string strSide = "";
@@ -816,6 +817,7 @@ namespace PelroTo
                     }
 
                     file.Close();
+                    }
 
                 }
                 catch (Exception ex)
@@ -1029,6 +1031,7 @@ namespace PelroTo
 
                         SetProp(false, 0, eControlProp.FP_ENABLE, btnMakeBreak);
                     }
+                    frmDBBW.Dispose();
                 }
                 else
                 {
