@@ -213,10 +213,12 @@ namespace PelroTo
                 if (m_clsCF.m_bTapSideH && !Program.clsTD.m_xfmrCfgData.m_bHSide)
                 {
                     m_clsCF.m_iNumTaps = 1;
+                    m_clsDF.m_iNumTaps = 1;
                 }
                 else if (!m_clsCF.m_bTapSideH && !Program.clsTD.m_xfmrCfgData.m_bXSide)
                 {
                     m_clsCF.m_iNumTaps = 1;
+                    m_clsDF.m_iNumTaps = 1;
                 }
             }
             if (m_clsDF.m_iNumTaps > 1)
