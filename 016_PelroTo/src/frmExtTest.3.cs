@@ -465,7 +465,10 @@ namespace PelroTo
                                         break;
                                     }
                                 }
-                                Thread.Sleep(1000);
+                                else
+                                {
+                                    Thread.Sleep(1000);
+                                }
                             }  // while m_bIdle loop
                         }
                         else
