@@ -809,6 +809,7 @@ namespace PelroTo
 							vAdd_test_status("Ethernet messages are too slow: " + Program.s_clsChkEnet.AvgTimePerMsg.ToString());
 							frmEnetSlow frmES = new frmEnetSlow();
 							DialogResult dlgRslt = frmES.ShowDialog();
+							frmES.Dispose();
 							if (dlgRslt == System.Windows.Forms.DialogResult.Cancel)
 							{
 								//run ethernet performance setup program
@@ -1131,7 +1132,7 @@ namespace PelroTo
 			string			strMsg, strData;
 			eMTOTypeFW		eFWType;
 			bool			bChangedCurrentControl = false;
-			ushort			uMTOVersion, uCurrentCtrlLow;
+			ushort			uMTOVersion = 0, uCurrentCtrlLow;
 
 			strMsg = lblStatus.Text;
 
@@ -1197,7 +1198,10 @@ namespace PelroTo
 					}
 				}
 
-				eRtn = Program.s_clsIO.iSend_IAM(m_bResetMTO, out uMTOVersion);
+				if (eRtn == eError.ERR_NONE)
+				{
+					eRtn = Program.s_clsIO.iSend_IAM(m_bResetMTO, out uMTOVersion);
+				}
 				if (eRtn == eError.ERR_NONE)
 				{
 					if (Program.bIs_MTO250())
