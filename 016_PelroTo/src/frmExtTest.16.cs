@@ -171,7 +171,7 @@ namespace PelroTo
             if (bEnable == false)
             {
                 SetProp(false, 0, eControlProp.FP_ENABLE, btnTest);
-                SetProp(false, 0, eControlProp.FP_FOCUS, btnCancelTest);
+                SetProp(true, 0, eControlProp.FP_FOCUS, btnCancelTest);
                 SetProp(false, 0, eControlProp.FP_ENABLE, btnContinue);
                 SetProp(false, 0, eControlProp.FP_ENABLE, btnRepeat);
                 SetProp(false, 0, eControlProp.FP_ENABLE, btnStability);

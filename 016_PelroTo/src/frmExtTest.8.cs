@@ -217,7 +217,7 @@ namespace PelroTo
                               ctrl.BackColor = Color.Salmon;
                         } // if
                         else if (ctrl == btnDisableBB4M)
-                           m_bBB4MButtonEnabled = true;
+                           m_bBB4MButtonEnabled = bSet;
                      } // if
 
                      break;
@@ -268,8 +268,13 @@ namespace PelroTo
 
                      if (bSetProperty == true)
                      { // if
-                        ctrl.Focus();
-                        m_ctrlFocused = ctrl;
+                        if (bSet == true)
+                        { // if
+                           ctrl.Focus();
+                           m_ctrlFocused = ctrl;
+                        } // if
+                        else if (ctrl.Focused == true)
+                           this.ActiveControl = null;
                      } // if
 
                      break;
