@@ -256,7 +256,7 @@ namespace PelroTo
                 }
                 else
                 {
-                    if (m_bMonitor && !Program.m_bCancelTest)
+                    if (m_bMonitor)
                     {
                         bMonitorSaved = true;
                     }
@@ -338,8 +338,8 @@ namespace PelroTo
                     System.Windows.Forms.Application.DoEvents();
 
                     m_bSaveResults = true;
+                    SetText(Program.s_clsLang.strGet_text(eLanguageID.SAVE_RESULTS), eMTODataType.MRD_TEST_BUTTON, fldUpd);
                 }
-                SetText(Program.s_clsLang.strGet_text(eLanguageID.SAVE_RESULTS), eMTODataType.MRD_TEST_BUTTON, fldUpd);
                 SetProp(true, 0, eControlProp.FP_ENABLE, btnTest);
                 SetProp(true, 0, eControlProp.FP_FOCUS, btnTest);
                 SetPropText(Program.s_clsLang.strGet_text(eLanguageID.EXIT), btnCancelTest);
