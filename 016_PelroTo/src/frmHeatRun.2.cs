@@ -47,6 +47,7 @@ namespace PelroTo
             end_point = new PointF((ctrl.ClientRectangle.X + ctrl.ClientRectangle.Width),
                                         (ctrl.ClientRectangle.Y + ctrl.ClientRectangle.Height));
             e.Graphics.DrawLine(focus_pen, start_point, end_point);
+            focus_pen.Dispose();
 
         }
         #endregion
@@ -447,7 +448,7 @@ namespace PelroTo
         private void ResistanceThreadProc()
         {
             m_bResistanceThreadDone = false;
-            if (!m_bFormClosing || !Program.m_bCancelTest)
+            if (!m_bFormClosing && !Program.m_bCancelTest)
             {
                 SetProp(true, 0, eControlProp.FP_FOCUS, btnCancelTest);
                 // Start the timer that will send status request.
@@ -606,6 +607,7 @@ namespace PelroTo
                             vAdd_test_status("Ethernet messages are too slow: " + Program.s_clsChkEnet.AvgTimePerMsg.ToString());
                             frmEnetSlow f = new frmEnetSlow();
                             DialogResult dlgrslt = f.ShowDialog();
+                            f.Dispose();
                             if (dlgrslt == DialogResult.Cancel)
                             {
                                 vRun_performance_setup_program();
