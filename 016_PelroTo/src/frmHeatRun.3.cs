@@ -46,7 +46,7 @@ namespace PelroTo
             }
             if (ctrl == this.btnDisableBB4M)
             {
-              this.m_bBB4MButtonEnabled = true;
+              this.m_bBB4MButtonEnabled = bSet;
             }
             break;
           case eControlProp.FP_BACKCOLOR:
@@ -163,7 +163,7 @@ namespace PelroTo
 
       if (Program.s_clsCfg.HeatRunDuration > 0)
       {
-        dTest_interval = Program.s_clsCfg.HeatRunDuration * c_iHeatRunDurationMax % Program.s_clsCfg.HeatRunDuration;
+        dTest_interval = Program.s_clsCfg.HeatRunDuration * c_iHeatRunDurationMax % Program.s_clsCfg.HeatRunInterval;
       }
       else
       {
@@ -638,11 +638,7 @@ namespace PelroTo
         }
         else
         {
-          ctrl.txtbx.Text = strData;
-          if (ctrl.txtbx1 != null)
-          {
-            ctrl.txtbx1.Text = strData;
-          }
+          SetText(strData, eDataType, ctrl);
         }
       }
       else if (ctrl.btn != null)
@@ -714,6 +710,7 @@ namespace PelroTo
               fldUpd.lbl.Font = this.fntCreate_status_font(false);
             }
           }
+          gGraphics.Dispose();
         }
 
         if (eDT == eMTODataType.MRD_ERROR)
