@@ -21,7 +21,7 @@ namespace PelroTo
             uiMin  = uiSec / 60;
             uiSec -= (uiMin * 60);
 
-            strET = uiMin.ToString("D2") + ":" + uiSec.ToString("D2");
+            strET = (uiHour > 0 ? uiHour.ToString() + ":" : "") + uiMin.ToString("D2") + ":" + uiSec.ToString("D2");
 
             System.TimeSpan diff   = new System.TimeSpan((int)uiHour,(int)uiMin,(int)uiSec);
             System.DateTime dt     = (m_dtTRef + diff);
@@ -225,7 +225,8 @@ namespace PelroTo
 
                 if (bGooddata) 
                 {
-                    clsMMath.strFmt_resistance(dMeas, ref m_emuRH);
+                    if (m_emuRH == clsMMath.eMeasurementUnits.NONE)
+                        clsMMath.strFmt_resistance(dMeas, ref m_emuRH);
                     vDisplay_form_data(clsMMath.strFmt_value(dMeas, m_emuRH), eMTODataType.MRD_RH_WINDING_2);
                 }
             }
@@ -284,7 +285,8 @@ namespace PelroTo
 
                 if (bGooddata) 
                 {
-                    clsMMath.strFmt_resistance(dMeas, ref m_emuRX);
+                    if (m_emuRX == clsMMath.eMeasurementUnits.NONE)
+                        clsMMath.strFmt_resistance(dMeas, ref m_emuRX);
                     vDisplay_form_data(clsMMath.strFmt_value(dMeas, m_emuRX), eMTODataType.MRD_RX_WINDING_2);
                 }
             }
