@@ -312,6 +312,8 @@ namespace PelroTo
                 Program.s_sRPD.m_bTestBtnState = btnTest.Enabled;
                 SetProp(false, 0, eControlProp.FP_ENABLE, btnTest);
                 SetProp(false, 0, eControlProp.FP_TOP_MOST, this);
+                if (m_ProcessRun != null)
+                    m_ProcessRun.Dispose();
                 m_ProcessRun = new Process();
                 m_ProcessRun.StartInfo.UseShellExecute = true;
                 m_ProcessRun.StartInfo.WorkingDirectory = System.Environment.CurrentDirectory;
@@ -620,7 +622,7 @@ namespace PelroTo
                         strWind2 = strCurrent.Substring(iDash + 1);
                     }
 
-                    if ((iGT = strVoltage1.IndexOf('>')) == 0) // O-D>V.X1-X2,V.X2-X3)
+                    if ((iGT = strVoltage1.IndexOf('>')) >= 0) // O-D>V.X1-X2,V.X2-X3)
                         iGT++;
                     else
                         iGT = 0;
@@ -699,6 +701,7 @@ namespace PelroTo
                         dlg.Jumper = bJumper;
                         dlg.Focus();
                         dlg.ShowDialog();
+                        dlg.Dispose();
                         SetProp(true, 0, eControlProp.FP_ENABLE, this);
                         SetProp(true, 0, eControlProp.FP_FOCUS, this);
                     }
