@@ -53,7 +53,7 @@ namespace PelroTo
                 {
                     strWindingNum += strWinding.Substring((strWinding.Length - 1), 1);
                 }
-                else
+                else if (strWinding.Length > 1)
                 {
                     strWindingNum += strWinding.Substring(1, 1);
                 }
@@ -532,6 +532,7 @@ namespace PelroTo
 
                 m_eSettingChg = eSettingChange.Current;
                 m_btnActiveButton = btnCurrent;
+                m_bBtnRefTimeEnabled = btnStartRefTime.Enabled;
 
                 SetProp(false, (int)eControlType.CONTROL_BUTTON, eControlProp.FP_ENABLE, btnStartRefTime);
 
