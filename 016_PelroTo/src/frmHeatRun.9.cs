@@ -707,6 +707,7 @@ namespace PelroTo
                     {
                         vDisable_BB4M(true);
                     }
+                    fdbw.Dispose();
                 }
                 else
                 {
