@@ -393,15 +393,19 @@ namespace PelroTo
 			if (Program.clsTD.m_xfmrCfgData.m_bHSide)
 			{
 				iMid = (lblHKey.Bottom - lblHKey.Top)/2 + lblHKey.Top;
-				Pen hTestKeyPen = new Pen(Color.Red,2);
-				e.Graphics.DrawLine(hTestKeyPen, lblHKey.Right+4, iMid, lblHKey.Right + 50, iMid);
+				using (Pen hTestKeyPen = new Pen(Color.Red,2))
+				{
+					e.Graphics.DrawLine(hTestKeyPen, lblHKey.Right+4, iMid, lblHKey.Right + 50, iMid);
+				}
 			}
 
 			if (Program.clsTD.m_xfmrCfgData.m_bXSide)
 			{
 				iMid = (lblXKey.Bottom - lblXKey.Top)/2 + lblXKey.Top;
-				Pen xTestKeyPen = new Pen(Color.Blue,2);
-				e.Graphics.DrawLine(xTestKeyPen, lblXKey.Right+4, iMid, lblXKey.Right + 50, iMid);
+				using (Pen xTestKeyPen = new Pen(Color.Blue,2))
+				{
+					e.Graphics.DrawLine(xTestKeyPen, lblXKey.Right+4, iMid, lblXKey.Right + 50, iMid);
+				}
 			}
 		}
 
