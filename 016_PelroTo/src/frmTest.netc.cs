@@ -420,6 +420,12 @@ namespace PelroTo
                     }
                     else
                     {
+                        if ((eDataType == eMTODataType.MRD_TEST_BUTTON) &&
+                            (text == Program.s_clsLang.strGet_text(eLanguageID.SAVE_RESULTS)) &&
+                            (Program.s_clsIO.m_b250HaveRemote) && (Program.m_bXfrmrCharged == true))
+                        {
+                            text = Program.s_clsLang.strGet_text(eLanguageID.PRESS_REMOTE_TO_SAVE);
+                        }
                         fldUpd.btn.Text = text;
                     }
 
