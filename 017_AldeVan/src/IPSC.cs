@@ -100,7 +100,7 @@ namespace AldeVan
 
 
         /// <summary>
-        /// The name of COMMAND_ERR is compared with the whole reply line in InstControl, and a
+        /// The name of COMMAND_ERR is compared with the trimmed reply line in InstControl, and a
         /// reply equal to it turns the call into a failure.
         /// </summary>
         [Flags]
@@ -645,7 +645,6 @@ namespace AldeVan
         {
             if (portexists())
             {
-                SerialPortFixer.Execute(_PortName);
                 using (Myport sP = new Myport())
                 {
                     try
@@ -653,6 +652,11 @@ namespace AldeVan
                         // Opens at 9600 baud, 8 data bits, no parity and one stop bit, then closes
                         // straight away. WORKING means only that the open succeeded, and this is
                         // the only place that sets WORKING.
+                        if (PortIOFixed == false)
+                        {
+                            SerialPortFixer.Execute(_PortName);
+                            PortIOFixed = true;
+                        }
                         sP.PortName = _PortName;
                         sP.BaudRate = 9600;
                         sP.Parity = System.IO.Ports.Parity.None;
@@ -849,9 +853,9 @@ namespace AldeVan
                     }
                     if (ipscStat == false)
                     {
-                        // Only a reply exactly equal to "COMMAND_ERR" counts as an error reported
+                        // Only a reply equal to "COMMAND_ERR" once trimmed counts as an error reported
                         // by the device. comresult keeps that text, and it is appended to _Status.
-                        if (comresult == IPSCCommandResult.COMMAND_ERR.ToString())
+                        if (comresult.Trim() == IPSCCommandResult.COMMAND_ERR.ToString())
                         {
                             _Status = _Status + comresult;
                             ipscStat = true;
