@@ -92,7 +92,7 @@ public class OilFormat: INotifyPropertyChanged
             // Opening with FileShare.None fails if another process holds the file. Any exception,
             // including a missing file, is reported with the in-use message and the method returns
             // null.
-            FileStream stream = new FileStream(inputSheet, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+            FileStream stream = new FileStream(inputSheet, FileMode.Open, FileAccess.Read, FileShare.None);
             stream.Close();
         }
         catch (Exception ex)
@@ -130,7 +130,7 @@ public class OilFormat: INotifyPropertyChanged
         ObservableCollection<OilFormat> _LabFormat = new ObservableCollection<OilFormat>();
         try
         {
-            FileStream stream = new FileStream(inputSheet, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+            FileStream stream = new FileStream(inputSheet, FileMode.Open, FileAccess.Read, FileShare.None);
             stream.Close();
         }
         catch (Exception ex)
@@ -202,6 +202,7 @@ public class OilFormat: INotifyPropertyChanged
                 LabFormat = n.Name
             });
         }
+        if (root == doc.DocumentElement) return _LabFormat;
         // Next adds the names of the EQUIPMENT element's children, stopping at the first TEST
         // element. These rows are given no Background.
         foreach (System.Xml.XmlNode n in root.ChildNodes)
