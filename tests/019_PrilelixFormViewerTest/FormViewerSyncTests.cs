@@ -48,7 +48,7 @@ namespace Tests
         public async Task FailingCallIsSwallowedAndFreesTheDocker()
         {
             var docker = new object();
-            Assert.True(await docker.RunWhenIdleAsync(() => throw new InvalidOperationException()));
+            Assert.False(await docker.RunWhenIdleAsync(() => throw new InvalidOperationException()));
             Assert.True(await docker.RunIfNotBusyAsync(() => throw new InvalidOperationException()));
             Assert.False(docker.IsRequestPending());
         }

@@ -40,7 +40,7 @@ namespace PrilelixFormViewer.Common.Extensions
 			}
 			catch (Exception ex)
 			{
-
+				Trace.WriteLine($"RunIfNotBusyAsync: Action {action.Method} on object {syncObject.GetType()} failed: {ex}");
 			}
 			finally
 			{
@@ -66,7 +66,8 @@ namespace PrilelixFormViewer.Common.Extensions
 			}
 			catch (Exception ex)
 			{
-
+				Trace.WriteLine($"RunWhenIdleAsync: Action {action.Method} on object {syncObject.GetType()} failed: {ex}");
+				return false;
 			}
 			finally
 			{
@@ -96,12 +97,7 @@ namespace PrilelixFormViewer.Common.Extensions
 		/// <returns><see cref="SemaphoreSlim"/> associated with the object.</returns>
 		public static SemaphoreSlim GetSemaphore(this object syncObject)
 		{
-			if (!_SemaphoreLookup.TryGetValue(syncObject, out SemaphoreSlim ret))
-			{
-				ret = new SemaphoreSlim(1, 1);
-				_SemaphoreLookup.Add(syncObject, ret);
-			}
-			return ret;
+			return _SemaphoreLookup.GetValue(syncObject, _ => new SemaphoreSlim(1, 1));
 		}
 		
 		public static void DisposeSemaphore(this object syncObject)
