@@ -57,11 +57,12 @@ namespace PrilelixFormViewerTest
 			{
 				dc.CloseForm();
 			}
+			NamedPipeServerStream namedPipeServer = null;
 			try
 			{
 				string ID = "FormDocker" + ((App)Application.Current).ParentProcessId;
 
-				NamedPipeServerStream namedPipeServer = new NamedPipeServerStream(ID, PipeDirection.InOut, 1, PipeTransmissionMode.Byte);
+				namedPipeServer = new NamedPipeServerStream(ID, PipeDirection.InOut, 1, PipeTransmissionMode.Byte);
 
 				StreamReader reader = new StreamReader(namedPipeServer);
 				namedPipeServer.WaitForConnection();
@@ -270,6 +271,13 @@ namespace PrilelixFormViewerTest
 			catch (Exception ex)
 			{
 				Console.WriteLine(ex.ToString());
+			}
+			finally
+			{
+				if (namedPipeServer != null)
+				{
+					namedPipeServer.Dispose();
+				}
 			}
 			formCheckTimer.Enabled = true;
 
