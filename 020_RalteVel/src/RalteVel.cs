@@ -220,7 +220,8 @@ namespace RalteVel
                     // asset and assetID with no separator, then plant and substation.
                     string[] GuidValue = new string[] { ValueSet.data[i].guid, ValueSet.data[i].asset + ValueSet.data[i].assetID, ValueSet.data[i].plant, ValueSet.data[i].substation };
 
-                    this.addStringsToList(GuidValue);
+                    if (gridJobItems != null)
+                        this.addStringsToList(GuidValue);
 
                     lstGuidsIn.Add(ValueSet.data[i].guid);
                 }
@@ -381,7 +382,8 @@ namespace RalteVel
 
         private void buttonCancel_Click(object sender, EventArgs e)
         {
-            Application.Exit();
+            this.DialogResult = DialogResult.Cancel;
+            this.Close();
         }
 
         private void webBrowserGPS_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
@@ -675,7 +677,7 @@ namespace RalteVel
                     {
                         row.Cells[i].Value = clmnStrings[i - 1];
 
-                        row.Cells[i].ToolTipText = row.Cells[i].Value.ToString();
+                        row.Cells[i].ToolTipText = Convert.ToString(row.Cells[i].Value);
                     }
                     i++;
                 }
