@@ -69,14 +69,14 @@ namespace PrilelixMergePdfFiles
                     MergeWorkerFunctions.CopyPages(one, outPdf);
                     MergeWorkerFunctions.CopyPages(two, outPdf);
 
-                    outPdf.Save(@"E:\Documents\Visual Studio 2013\Projects\PrilelixMergePdfFiles\PrilelixMergePdfFiles\bin\Debug\Merged.pdf");
+                    outPdf.Save(Path.Combine(System.Windows.Forms.Application.StartupPath, "Merged.pdf"));
                 }
             }
         }
 
         private void btnMergeWordPdf_Click(object sender, EventArgs e)
         {
-            string inWord = @"E:\Documents\Visual Studio 2013\Projects\PrilelixMergePdfFiles\PrilelixMergePdfFiles\bin\Debug\WordDoc.docx";
+            string inWord = Path.Combine(System.Windows.Forms.Application.StartupPath, "WordDoc.docx");
             string inPDF = txtBoxPDFFilePath1.Text;
             string dbName = "DALLATIA_MASTER_V11";
             string dbServer = "dbserver.example";
@@ -95,22 +95,29 @@ namespace PrilelixMergePdfFiles
                 Microsoft.Office.Interop.Word._Application oWord;
                 oWord = new Microsoft.Office.Interop.Word.Application();
 
-                Microsoft.Office.Interop.Word.Documents oDocs = oWord.Documents;
+                try
+                {
+                    Microsoft.Office.Interop.Word.Documents oDocs = oWord.Documents;
 
-                //open the document
-                _Document oDoc = oDocs.Open(inWord);
-                oDoc.Activate();
+                    //open the document
+                    _Document oDoc = oDocs.Open(inWord);
+                    oDoc.Activate();
 
-                //save the document as a pdf
-                oDoc.SaveAs2(outPDF, WdSaveFormat.wdFormatPDF);
+                    //save the document as a pdf
+                    oDoc.SaveAs2(outPDF, WdSaveFormat.wdFormatPDF);
 
-                //close the document
-                oDoc.Close();
+                    //close the document
+                    oDoc.Close();
+                }
+                finally
+                {
+                    oWord.Quit();
+                }
 
                 // The merge runs only if Word actually wrote the PDF file.
                 if (File.Exists(outPDF))
                 {
-                    MergeWorkerFunctions.MergePDFs(outPDF, inPDF, "E:\\Documents\\Visual Studio 2013\\Projects\\PrilelixMergePdfFiles\\PrilelixMergePdfFiles\\bin\\Debug");
+                    MergeWorkerFunctions.MergePDFs(outPDF, inPDF, System.Windows.Forms.Application.StartupPath);
                 }
 
             }

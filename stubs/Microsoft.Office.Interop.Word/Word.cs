@@ -24,6 +24,8 @@ namespace Microsoft.Office.Interop.Word
     public interface _Application
     {
         Documents Documents { get; }
+
+        void Quit();
     }
 
     /// <summary>
@@ -32,6 +34,10 @@ namespace Microsoft.Office.Interop.Word
     public class Application : _Application
     {
         public Documents Documents { get; } = new Documents();
+
+        public void Quit()
+        {
+        }
     }
 
     public class Documents

@@ -14,12 +14,10 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Form1's jobs under Mono and Xvfb, in a scratch working directory that holds the folders of the
-    /// form's fixed E:\ paths (MONO_IOMAP maps them below it). Pages are told apart by their widths.
+    /// Form1's jobs under Mono and Xvfb, in a scratch working directory. Pages are told apart by their widths.
     /// </summary>
     public class MergePdfFilesTests : IDisposable
     {
-        private const string OUT_FOLDER = @"E:\Documents\Visual Studio 2013\Projects\PrilelixMergePdfFiles\PrilelixMergePdfFiles\bin\Debug";
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "mergepdf-" + Guid.NewGuid().ToString("N"));
         private readonly string _oldDir = Environment.CurrentDirectory;
 
@@ -27,8 +25,6 @@ namespace Tests
         {
             Directory.CreateDirectory(_dir);
             Environment.CurrentDirectory = _dir;
-            // Mono 6.8 maps backslashes for files but not for Directory.CreateDirectory.
-            Directory.CreateDirectory(OUT_FOLDER.Replace('\\', '/'));
         }
 
         public void Dispose()
@@ -68,7 +64,8 @@ namespace Tests
         [Fact]
         public void MergeButtonWritesFirstFilesPagesThenSeconds()
         {
-            string merged = Path.Combine(OUT_FOLDER, "Merged.pdf");
+            string merged = Path.Combine(System.Windows.Forms.Application.StartupPath, "Merged.pdf");
+            File.Delete(merged);
             using (Form1 form = new Form1())
             {
                 Set(form, "txtBoxPDFFilePath1", MakePdf("one.pdf", 301, 302, 303));
@@ -80,6 +77,7 @@ namespace Tests
             }
 
             Assert.Equal(new[] { 301, 302, 303, 401, 402 }, PageWidths(merged));
+            File.Delete(merged);
         }
 
         [Fact]
