@@ -74,7 +74,7 @@ namespace PrilelixSyncClientLib
 
 		protected override void WndProc(ref Message m)
 		{
-			if (m.Msg == /*WM_ACTIVATEAPP*/ 0x001C && m_OperationInterface != null)
+			if (m.Msg == /*WM_ACTIVATEAPP*/ 0x001C && m.WParam != IntPtr.Zero && m_OperationInterface != null)
 			{
 				Trace.WriteLine("Activating server window due to WM_ACTIVATEAPP");
 				m_OperationInterface.DoActivate(m_OperationID);
