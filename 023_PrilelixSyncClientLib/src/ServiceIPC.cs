@@ -74,54 +74,54 @@ namespace PrilelixSyncClientLib
 
         protected void Activate(Guid operationID)
         {
+            OperationStatus<OpType> status;
             lock (m_ActiveOperations)
             {
-                if (!m_ActiveOperations.TryGetValue(operationID, out var status)) { log.ErrorFormat("ServiceIPC.Activate - Unknown operation {0}", operationID); throw new Exception("Unknown operation!"); }
-
-                if (status.MainWindow != null)
-                {
-                    m_Dispatcher.Invoke((Action)(() =>
-                    {
-                        if (status.MainWindow.Activate()) { status.MainWindow.Topmost = false; return; }
-
-                        log.Info("Unable to activate the server window! Setting topmost...");
-                        status.MainWindow.Topmost = true;
-                    }));
-                }
+                if (!m_ActiveOperations.TryGetValue(operationID, out status)) { log.ErrorFormat("ServiceIPC.Activate - Unknown operation {0}", operationID); throw new Exception("Unknown operation!"); }
             }
+
+            m_Dispatcher.Invoke((Action)(() =>
+            {
+                if (status.MainWindow == null) return;
+
+                if (status.MainWindow.Activate()) { status.MainWindow.Topmost = false; return; }
+
+                log.Info("Unable to activate the server window! Setting topmost...");
+                status.MainWindow.Topmost = true;
+            }));
         }
 
         protected void GetActivatePermission(Guid operationID, int processID)
         {
+            OperationStatus<OpType> status;
             lock (m_ActiveOperations)
             {
-                if (!m_ActiveOperations.TryGetValue(operationID, out var status)) { log.ErrorFormat("ServiceIPC.GetActivatePermission - Unknown operation {0}", operationID); throw new Exception("Unknown operation!"); }
-
-                if (status.MainWindow != null)
-                {
-                    m_Dispatcher.Invoke((Action)(() =>
-                    {
-                        if (!Extensions.AllowSetForegroundWindow(processID)) log.InfoFormat("ServiceIPC.GetActivatePermission - AllowSetForegroundWindow({0}) failed ({1}) for operation {2}!", processID, Marshal.GetLastWin32Error(), operationID);
-                    }));
-                }
+                if (!m_ActiveOperations.TryGetValue(operationID, out status)) { log.ErrorFormat("ServiceIPC.GetActivatePermission - Unknown operation {0}", operationID); throw new Exception("Unknown operation!"); }
             }
+
+            m_Dispatcher.Invoke((Action)(() =>
+            {
+                if (status.MainWindow == null) return;
+
+                if (!Extensions.AllowSetForegroundWindow(processID)) log.InfoFormat("ServiceIPC.GetActivatePermission - AllowSetForegroundWindow({0}) failed ({1}) for operation {2}!", processID, Marshal.GetLastWin32Error(), operationID);
+            }));
         }
 
         protected void CloseWindow(Guid operationID)
         {
+            OperationStatus<OpType> status;
             lock (m_ActiveOperations)
             {
-                if (!m_ActiveOperations.TryGetValue(operationID, out var status)) { log.ErrorFormat("ServiceIPC.CloseWindow - Unknown operation {0}", operationID); throw new Exception("Unknown operation!"); }
-
-                if (status.MainWindow != null)
-                {
-                    m_Dispatcher.Invoke((Action)(() =>
-                    {
-                        status.MainWindow.Close();
-                        status.MainWindow = null;
-                    }));
-                }
+                if (!m_ActiveOperations.TryGetValue(operationID, out status)) { log.ErrorFormat("ServiceIPC.CloseWindow - Unknown operation {0}", operationID); throw new Exception("Unknown operation!"); }
             }
+
+            m_Dispatcher.Invoke((Action)(() =>
+            {
+                if (status.MainWindow == null) return;
+
+                status.MainWindow.Close();
+                status.MainWindow = null;
+            }));
         }
 
         protected Guid StartOperation(OpType opCode, WindowPos? ownerCenter, Func<InterfaceType, Window, Task> opFunc)
@@ -155,8 +155,8 @@ namespace PrilelixSyncClientLib
                             var m = PresentationSource.FromVisual(opStatus.MainWindow).CompositionTarget.TransformFromDevice;
                             opPos = m.Transform(opPos);
 
-                            opStatus.MainWindow.Left = opPos.X - opStatus.MainWindow.Width / 2;
-                            opStatus.MainWindow.Top = opPos.Y - opStatus.MainWindow.Height / 2;
+                            opStatus.MainWindow.Left = opPos.X - opStatus.MainWindow.ActualWidth / 2;
+                            opStatus.MainWindow.Top = opPos.Y - opStatus.MainWindow.ActualHeight / 2;
                         }
                         else
                         {
