@@ -101,7 +101,7 @@ namespace BelteTec
             // Then show the selected diagram
             foreach (Canvas cv in Cv_HighSide_Inside.Children)
             {
-                if (cv.Name.IndexOf(PrimaryDiagram) >= 0)
+                if ("Cv_" + PrimaryDiagram + "_Inside" == cv.Name)
                 {
                     bFound = true;
                     cv.Visibility = Visibility.Visible;
@@ -114,7 +114,8 @@ namespace BelteTec
             }
             if (bFound)
             {
-                m_SecondaryReturnValue = "Cv_" + SecondaryDiagram + "_Inside";
+                if (SecondaryDiagram != strStandard + "_LowSide_")
+                    m_SecondaryReturnValue = "Cv_" + SecondaryDiagram + "_Inside";
             }
             else if (m_Standard == Standard.STD_AUS)
             {
