@@ -331,7 +331,7 @@ namespace BelteTec
             bool existSecondary = false;
             foreach (Canvas C in Cv_LowSide_Inside.Children)
             {
-                if (C.Name.IndexOf(strReturnValSecondaryClone) >= 0)
+                if (C.Name == "Cv_" + strReturnValSecondaryClone + "_Inside")
                     existSecondary = true;
 
             }
@@ -341,7 +341,7 @@ namespace BelteTec
 
                 foreach (Canvas C in Cv_LowSide_Inside.Children)
                 {
-                    if (C.Name.IndexOf(strReturnValSecondaryClone) >= 0)
+                    if (C.Name == "Cv_" + strReturnValSecondaryClone + "_Inside")
                         C.Visibility = Visibility.Visible;
                     else
                         C.Visibility = Visibility.Hidden;
