@@ -53,7 +53,7 @@ namespace BelteTec
         /// <summary>
         /// Store the thread type to call
         /// </summary>
-        private ThreadType m_eType;
+        private volatile ThreadType m_eType;
 
         /// <summary>
         /// Store active thread
@@ -119,6 +119,7 @@ namespace BelteTec
 
                     // Invoke function with delegate
                     setProcessDpiAwareness((int)awareness);
+                    bOK = true;
 
                     // Free library handle
                     NativeMethods.FreeLibrary(hHandle);
@@ -154,6 +155,7 @@ namespace BelteTec
             m_eType = ThreadType.TT_INIT;
             m_Thread = new Thread(new ThreadStart(this.ThreadSwitch));
             m_Thread.SetApartmentState(ApartmentState.STA);
+            m_Thread.IsBackground = true;
             m_Thread.Start();
         }
 
