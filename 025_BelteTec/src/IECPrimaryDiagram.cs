@@ -114,7 +114,8 @@ namespace BelteTec
             }
             if (bNotPhaseShift)
             {
-                m_SecondaryReturnValue = "Cv_" + SecondaryDiagram + "_Inside";
+                if (SecondaryDiagram != stdName + "_LowSide_")
+                    m_SecondaryReturnValue = "Cv_" + SecondaryDiagram + "_Inside";
             }
             else if (m_Standard == Standard.STD_IEC)
             {
