@@ -258,7 +258,7 @@ namespace BelteTec
 
             foreach (Canvas Ghrp in Cv_LowSide_Inside.Children)
             {
-                if (Ghrp.Name.IndexOf(SecondaryDiagram) >= 0)
+                if (Ghrp.Name == "Cv_" + SecondaryDiagram + "_Inside")
                 {
                     wasFound = true;
                 }
@@ -268,7 +268,7 @@ namespace BelteTec
             {
                 foreach (Canvas Ghrp in Cv_LowSide_Inside.Children)
                 {
-                    if (Ghrp.Name.IndexOf(SecondaryDiagram) >= 0)
+                    if (Ghrp.Name == "Cv_" + SecondaryDiagram + "_Inside")
                     {
                         Ghrp.Visibility = Visibility.Visible;
 
