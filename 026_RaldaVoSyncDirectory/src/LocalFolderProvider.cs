@@ -99,7 +99,7 @@ namespace RaldaVo.Sync.Directory
       byte[] result;
 
       // Throws if the file no longer exists rather than returning null.
-      using (FileStream fs = new FileStream(CombineWithinBase(BasePath, fileName), System.IO.FileMode.Open))
+      using (FileStream fs = new FileStream(CombineWithinBase(BasePath, fileName), System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
       {
         if (position < fs.Length)
         {
