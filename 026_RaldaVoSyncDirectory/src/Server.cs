@@ -48,7 +48,7 @@ namespace RaldaVo.Sync.Directory
           cmd.Parameters.Add(new OleDbParameter("NameText", PRILELIX_CFG_DIR_SYNC_SOURCES));
 
           // A missing row and a null value both become "", giving an empty source list.
-          sources = (string)cmd.ExecuteScalar() ?? "";
+          sources = cmd.ExecuteScalar() as string ?? "";
         }
       }
 
