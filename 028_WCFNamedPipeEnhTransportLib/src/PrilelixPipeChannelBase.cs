@@ -178,9 +178,11 @@ namespace WCF_NamedPipeEnhTransportLib
                 throw ConvertException(ex);
             }
 
-            // The encoder reads the message from the pooled buffer before the buffer goes back to
-            // the pool.
-            var buffer = new ArraySegment<byte>(bytes, 0, count);
+            // The encoder owns a pooled copy of the bytes and returns it when the message is
+            // closed; the read buffer goes back to the pool here.
+            var messageBytes = bufferManager.TakeBuffer(count);
+            Buffer.BlockCopy(bytes, 0, messageBytes, 0, count);
+            var buffer = new ArraySegment<byte>(messageBytes, 0, count);
             var message = encoder.ReadMessage(buffer, bufferManager);
             bufferManager.ReturnBuffer(bytes);
             return message;
