@@ -4,6 +4,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Threading;
 using System.Threading.Tasks;
 using WCF_NamedPipeEnhLib;
 
@@ -110,7 +111,7 @@ namespace WCF_NamedPipeEnhTransportLib
                     // The rejected client is dropped, but m_serverPipe stays in place for the next
                     // connection.
                     m_serverPipe.DisconnectClient(); // Client is executing from an unauthorized dir/location
-                    throw new Exception("Unauthorized client!");
+                    throw new CommunicationException("Unauthorized client!");
                 }
 
 
@@ -159,9 +160,9 @@ namespace WCF_NamedPipeEnhTransportLib
             if (pipe == null)
                 throw new ObjectDisposedException("PrilelixPipeReplyChannelListener");
 
-            // The timeout is cast straight to int, so TimeSpan.MaxValue is not mapped to infinite
-            // here as it is in ConvertTimeoutToInt.
-            return pipe.WaitForConnection((int)timeout.TotalMilliseconds);
+            // TimeSpan.MaxValue, or any timeout beyond int range, is mapped to infinite here as it
+            // is in ConvertTimeoutToInt.
+            return pipe.WaitForConnection(timeout.TotalMilliseconds >= int.MaxValue ? Timeout.Infinite : (int)timeout.TotalMilliseconds);
         }
 
         protected override void OnAbort()
@@ -210,7 +211,8 @@ namespace WCF_NamedPipeEnhTransportLib
 
         protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state)
         {
-            ThrowIfDisposedOrNotOpen();
+            if (State != CommunicationState.Closing)
+                ThrowIfDisposedOrNotOpen();
 
             var asyncResult = Task.Factory.StartNew(_ => OnClose(timeout), state);
             if (callback != null)

@@ -93,7 +93,7 @@ namespace Tests
                     if (strDir == strOwnDir)
                         Assert.NotNull(listener.AcceptChannel(TimeSpan.FromSeconds(10)));
                     else
-                        Assert.Equal("Unauthorized client!", Assert.Throws<Exception>(() => listener.AcceptChannel(TimeSpan.FromSeconds(10))).Message);
+                        Assert.Equal("Unauthorized client!", Assert.Throws<CommunicationException>(() => listener.AcceptChannel(TimeSpan.FromSeconds(10))).Message);
                 }
                 finally
                 {
