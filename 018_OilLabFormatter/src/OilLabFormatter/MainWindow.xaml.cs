@@ -1022,17 +1022,17 @@ namespace OilLabFormatter
         }
 
         /// <summary>
-        /// Tries an exclusive read-write open and closes it at once. Any failure, including a
-        /// missing file, denied access or a read-only file, counts as locked.
+        /// Tries an exclusive read open and closes it at once. Any failure, including a missing
+        /// file or denied access, counts as locked.
         /// </summary>
         private bool IsFileLocked(string filePath)
         {
             bool locked = false;
             try
             {
-                using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.None))
                 {
-                    locked = !fs.CanWrite;
+                    locked = !fs.CanRead;
                 }
             }
             catch
