@@ -117,7 +117,8 @@ namespace BelteTec
             }
             if (bFound)
             {
-                m_SecondaryReturnValue = "Cv_" + SecondaryDiagram + "_Inside";
+                if (SecondaryDiagram != strStandard + "_LowSide_")
+                    m_SecondaryReturnValue = "Cv_" + SecondaryDiagram + "_Inside";
             }
             else if (m_Standard == Standard.STD_ANSI)
             {

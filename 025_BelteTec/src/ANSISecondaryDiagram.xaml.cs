@@ -262,7 +262,7 @@ namespace BelteTec
 
             foreach (Canvas c in this.Cv_LowSide_Inside.Children)
             {
-                if (c.Name.IndexOf(SecondaryDiagram) >= 0)
+                if (c.Name == "Cv_" + SecondaryDiagram + "_Inside")
                 {
                     secondaryDiagramFound = true;
                 }
@@ -272,7 +272,7 @@ namespace BelteTec
             {
                 foreach (Canvas c in this.Cv_LowSide_Inside.Children)
                 {
-                    if (c.Name.IndexOf(SecondaryDiagram) >= 0)
+                    if (c.Name == "Cv_" + SecondaryDiagram + "_Inside")
                     {
                         c.Visibility = System.Windows.Visibility.Visible;
                     }
