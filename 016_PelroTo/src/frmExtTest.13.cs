@@ -383,7 +383,7 @@ namespace PelroTo
                 {
                     SetPropText("", m_txtRh1);
                 }
-				if(lblRh.Text != "")
+				if(lblRh1.Text != "")
 				{
 					SetProp(true, 0, eControlProp.FP_BACKCOLOR, m_txtRh1);
 				}
@@ -395,7 +395,7 @@ namespace PelroTo
                     SetPropText("", m_txtRh2);
                 }
 
-				if(lblRh.Text != "")
+				if(lblRh2.Text != "")
 				{
 					SetProp(true, 0, eControlProp.FP_BACKCOLOR, m_txtRh2);
 				}
