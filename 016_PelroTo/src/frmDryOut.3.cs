@@ -57,6 +57,7 @@ namespace PelroTo
                         vAdd_test_status("Ethernet messages are too slow: " + Program.s_clsChkEnet.AvgTimePerMsg.ToString());
                         frmEnetSlow frm = new frmEnetSlow();
                         DialogResult dlgres = frm.ShowDialog();
+                        frm.Dispose();
                         if (dlgres == DialogResult.Cancel)
                         {
                             vRun_performance_setup_program();
