@@ -54,6 +54,13 @@ namespace Tests
             Assert.Equal(path, file.ToString());
         }
 
+        [Fact]
+        public void ConnectionStringsKeepAUidLoginAndAConnectTimeout()
+        {
+            Assert.DoesNotContain("integrated security", new SqlConnectionString("server=db;uid=sa;pwd=x").Full);
+            Assert.DoesNotContain("Timeout=60", new SqlConnectionString("server=db;connect timeout=5").Full);
+        }
+
         internal static void ReadNamedEntry()
         {
             AppDomain.CurrentDomain.SetData("Full", new SqlConnectionString("name=Master").Full);
