@@ -81,6 +81,22 @@ namespace Tests
             Assert.Equal(Archive.Exception.CAUSE.END_OF_FILE, ex.m_eCause);
         }
 
+        // a network, pipe or compressed stream may return fewer bytes than asked for
+        class TrickleStream : MemoryStream
+        {
+            public TrickleStream(byte[] data) : base(data) { }
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
+        }
+
+        [Fact]
+        public void ArchiveLoadsFromAStreamThatReturnsShortReads()
+        {
+            var back = new Item();
+            back.Serialize(new Archive(new TrickleStream(new Item { Name = "abc", Count = 42 }.ToByteArray()), Archive.MODE.LOAD));
+            Assert.Equal("abc", back.Name);
+            Assert.Equal(42, back.Count);
+        }
+
         [DefineSchema(1)]
         public class DocV1 : IArchiveable
         {
@@ -242,6 +258,18 @@ namespace Tests
             {
                 s.SaveAsXml(path);
                 Assert.Equal("n", XmlExtensions.LoadFromXml<Settings>(path).Name);
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void XmlExtensionsLoadAListSavedWithTheDefaultRoot()
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                new List<int> { 1, 2 }.SaveAsXml(path);
+                Assert.Equal(new[] { 1, 2 }, XmlExtensions.LoadFromXml<List<int>>(path));
             }
             finally { File.Delete(path); }
         }
