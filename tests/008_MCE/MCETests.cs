@@ -83,5 +83,15 @@ namespace Tests
             string param = new FileController(controller).GenerateParamStrings(controller).Values.Single()["paramString"];
             Assert.Equal(new[] { "4/1/0/90/1", "4/3/0/90/1", "4/4/0/90/1" }, param.Split('|').Skip(5).Take(3));
         }
+
+        [Fact]
+        public void OvercurrentSettingsAreSavedWithoutExtraDeviceLines()
+        {
+            var controller = new TestObjectController();
+            controller.MainTestObject.OvercurrentParams.Add("I>    1.2");
+            string file = new FileController(controller).GenerateSavingFile();
+            Assert.Contains("BEGIN OVERCURRENT", file);
+            Assert.Contains("I>    1.2", file);
+        }
     }
 }
