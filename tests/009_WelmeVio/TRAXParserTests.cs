@@ -48,5 +48,21 @@ namespace Tests
             Assert.False(parser.ShowPowerTransformerSection());
             Assert.Equal(0, parser.GetNumTests(4, 0));
         }
+
+        [Fact]
+        public void CTMeasurementsWithoutACTBlockKeepTheLaterSections()
+        {
+            var parser = new PRILELIXManagedTRAXParser();
+            parser.ParseJSONData("{\"measurements\":{\"ctwrm\":[{}],\"wrm\":[{}]}}");
+            Assert.EndsWith("CTWRM1__Trax_Test_CTWrm,WRM1__Trax_Test_WRM,__Comments", parser.CreateFormList(0));
+        }
+
+        [Fact]
+        public void ASingleTapWindingShowsItsFirstTapVoltage()
+        {
+            var parser = new PRILELIXManagedTRAXParser();
+            parser.ParseJSONData("{\"transformer\":{\"windings\":[{\"taps\":1,\"tapFirstU\":480,\"tapLastU\":480}]},\"measurements\":{\"ttr\":[{\"results\":[{\"tapId\":{\"index\":1,\"winding\":0},\"data\":{\"voltage\":100.0}}]}]}}");
+            Assert.Equal("480", parser.GetTTRData(0, 0, 1));
+        }
     }
 }
