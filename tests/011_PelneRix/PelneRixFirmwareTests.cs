@@ -67,5 +67,16 @@ namespace Tests
             Assert.Empty(result.connectionScreen);
             File.Delete(received);
         }
+
+        [Fact]
+        public void ProgressEndsAtFullWhenTheUnitReportsCompletion()
+        {
+            string received = Path.GetTempFileName();
+            var result = Update(new DeviceSettings { ReceivedFile = received }, new byte[700]);
+
+            Assert.True(result.done);
+            Assert.Equal(100, result.progress.Last());
+            File.Delete(received);
+        }
     }
 }

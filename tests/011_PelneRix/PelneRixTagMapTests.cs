@@ -142,6 +142,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ModifiedCurveFileThatFailsToParseStaysInTheCatalog()
+        {
+            string dir = TempDir();
+            string crv = Path.Combine(dir, "t1.crv");
+            File.WriteAllText(crv, "not a curve");
+            var old = new CurveFileInfo { m_FilePath = crv, m_Mfg = "ABB", m_Family = "Tmax", m_ModelList = new List<string> { "T1" }, m_LastModTime = new DateTime(2020, 1, 1) };
+            string catalog = Path.Combine(dir, "CurveCatalog.json");
+            File.WriteAllText(catalog, JsonConvert.SerializeObject(new List<CurveFileInfo> { old }));
+
+            var list = new CurveFileList(dir);
+            Assert.Equal("ABB Tmax T1", list.m_PickList.Select(p => p.m_Col1 + " " + p.m_Col2 + " " + p.m_Col3).Single());
+            Assert.Single(JsonConvert.DeserializeObject<List<CurveFileInfo>>(File.ReadAllText(catalog)));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void MoldedCaseCatalogIsKeptAsJsonAndExpandedForThePicker()
         {
             string dir = TempDir();

@@ -65,6 +65,28 @@ namespace Tests
         }
 
         [Fact]
+        public void DatesKeepTheirSlashesInAGermanCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var doc = new Generator();
+                doc.SetTestGUID(0, "FIRST");
+                doc.SetResultTestDate("FIRST", new DateTime(2024, 3, 14, 9, 5, 30));
+                doc.SetAssetModDate(new DateTime(2024, 3, 15, 10, 0, 0));
+                var xml = new XmlDocument();
+                xml.LoadXml(doc.GetCurrentPrilelixXml());
+                Assert.Equal("03/14/2024 09:05:30", xml.SelectSingleNode("//test/@date").Value);
+                Assert.Equal("03/15/2024 10:00:00", xml.SelectSingleNode("/raldavo.testdata/form/@moddate").Value);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void OnlyPdbxmlOfTheInstrumentsDevicesIsCompatible()
         {
             WpfTypeNames.Install();
