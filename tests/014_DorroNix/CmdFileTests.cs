@@ -85,5 +85,22 @@ namespace Tests
             Assert.False(cf.bRead());
             Assert.Equal(eError.ERR_CMD_FILE_NO_VECTOR_GRP, cf.m_iErr);
         }
+
+        [Fact]
+        public void ATapSequenceWithoutASideIsWrittenBackOnce()
+        {
+            File.WriteAllText(Path.Combine(m_strDir, clsCmdFile.c_strCommandFile),
+                "<MTOCommand><MTOModel>300</MTOModel><XfrmrStd>ANSI</XfrmrStd><Action>ResMeas</Action>" +
+                "<Data><VectorGroup>Dyn1</VectorGroup><TapTestSeq>1,2,3</TapTestSeq></Data></MTOCommand>");
+            clsCmdFile cf = new clsCmdFile(m_strDir);
+            Assert.True(cf.bRead(), cf.m_strErr);
+            Assert.Equal("", cf.m_strTapSideTestSequence);
+            Assert.True(cf.bWriteCmd(null), cf.m_strErr);
+
+            clsCmdFile cf2 = new clsCmdFile(m_strDir);
+            Assert.True(cf2.bRead(), cf2.m_strErr);
+            Assert.Equal("1,2,3", cf2.m_strTapTestSeq);
+            Assert.Equal(3, cf2.m_iNumTaps);
+        }
     }
 }

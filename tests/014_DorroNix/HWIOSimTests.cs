@@ -51,6 +51,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ADashPrefixedCalibrationConstantIsNotTakenAsUninitialised()
+        {
+            // 1065353216 is the bit pattern of 1.0f; a lone -1 marks an unset entry
+            Assert.Equal(1.0f, clsMConvert.fConvert_long_to_float_bytes("-1065353216"));
+            Assert.Equal(eError.ERR_NONE, clsMConvert.s_eError);
+            Assert.Equal(0.0f, clsMConvert.fConvert_long_to_float_bytes("-1"));
+            Assert.Equal(eError.ERR_EEPROM_UNINITIALIZED, clsMConvert.s_eError);
+        }
+
+        [Fact]
         public void TestSetupRampsTheCurrentAndOpcodeZeroStopsIt()
         {
             m_io.iSend(clsHWIO.c_uAddr0x310, clsHWIO.c_uCurrentControlMedH, true);
