@@ -47,5 +47,26 @@ namespace Tests
             Assert.Equal("1", File.ReadAllLines(Path.Combine(m_strDir, "DataReady.txt"))[0]);
             Assert.Single(Directory.GetFiles(Path.Combine(m_strDir, "MTOData"), "Data*.xml"));
         }
+
+        // MTO-250: its EEPROM keeps the 1A and 10A factors in MedLow and MedHi, the 50A one in Hi
+        [Fact]
+        public void Mto250CalibDataGives1AAnd10AFromTheirOwnFactors()
+        {
+            Program.s_eMTOModel = eMTOModel.MODEL_MTO_250;
+            Program.clsEEPrm.m_fCalICtrlLevMedLow = 1.5f;
+            Program.clsEEPrm.m_fCalICtrlLevMedHi = 2.5f;
+            Program.clsEEPrm.m_fCalICtrlLevHi = 4.5f;
+            clsDataFile df = new clsDataFile(1, 0, m_strDir);
+            df.m_clsCF = Program.s_clsCF;
+
+            Assert.True(df.bWrite(), df.m_strErr);
+            Assert.True(df.bSetup_data_files(), df.m_strErr);
+
+            XmlDocument xd = new XmlDocument();
+            xd.Load(Path.Combine(m_strDir, "Data.xml"));
+            Assert.Equal("1.5000000", xd.SelectSingleNode("/MTOData/CalibData/Calib1A").InnerText);
+            Assert.Equal("2.5000000", xd.SelectSingleNode("/MTOData/CalibData/Calib10A").InnerText);
+            Assert.Equal("4.5000000", xd.SelectSingleNode("/MTOData/CalibData/Calib50A").InnerText);
+        }
     }
 }

@@ -39,5 +39,28 @@ namespace Tests
             // no error: no copy in MTOErrLog
             Assert.Empty(Directory.GetFiles(Path.Combine(m_strDir, clsLog.c_strErrLogFileSubDir)));
         }
+
+        // the demag logs lie in the same folder: only a DeMag action keeps their number down
+        [Fact]
+        public void LogMaintenanceLeavesTheDemagLogs()
+        {
+            string strLogDir = Path.Combine(m_strDir, clsLog.c_strLogFileSubDir);
+            string strDemag = Path.Combine(strLogDir, clsLog.c_strLogFileNameDemag + " old.txt");
+            File.WriteAllText(strDemag, "old");
+            File.SetLastWriteTime(strDemag, DateTime.Now.AddDays(-40));
+            for (int i = 0; i < 20; i++)
+            {
+                string strOld = Path.Combine(strLogDir, "MTO_Log old" + i + ".txt");
+                File.WriteAllText(strOld, "old");
+                File.SetLastWriteTime(strOld, DateTime.Now.AddDays(-30 + i));
+            }
+
+            Program.s_clsLog.m_eErr = eError.ERR_NONE;
+            Assert.True(Program.s_clsLog.bDump_log_file(Program.s_clsCF, null, true));
+
+            Assert.True(File.Exists(strDemag));
+            Assert.False(File.Exists(Path.Combine(strLogDir, "MTO_Log old0.txt")));
+            Assert.True(File.Exists(Path.Combine(strLogDir, "MTO_Log old1.txt")));
+        }
     }
 }

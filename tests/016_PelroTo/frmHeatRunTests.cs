@@ -146,6 +146,16 @@ namespace Tests
             Assert.Equal("3", xdCfg.SelectSingleNode("//HeatRunDuration").InnerText);
         }
 
+        // two minutes at a reading every 7 s: readings at 0, 7, ... 119 s and one more at the end of the duration
+        [Fact]
+        public void ADurationNotAMultipleOfTheIntervalKeepsRoomForTheLastReading()
+        {
+            vStart("SEMI_AUTO_1PH");
+            vSet_value("btnInterval", 7);
+            Assert.Equal(120 / 7 + 2, tGet<int>("m_iNumHeatRunCycles"));
+            Assert.Equal(120 / 7 + 2, tGet<clsDataFile>("m_clsDF").m_clsaTapData.Length);
+        }
+
         // a setting button pressed, a new value typed into its selector and saved with its save picture
         private void vSet_value(string strButton, double dValue)
         {
