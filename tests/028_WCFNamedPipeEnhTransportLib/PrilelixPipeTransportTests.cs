@@ -102,5 +102,35 @@ namespace Tests
                 }
             }
         }
+
+        [Fact]
+        public void AcceptWaitsWithAnInfiniteTimeout()
+        {
+            var address = NewAddress();
+            var binding = Binding(null);
+            var listener = binding.BuildChannelListener<IReplyChannel>(new Uri(address));
+            listener.Open();
+            var factory = binding.BuildChannelFactory<IRequestChannel>();
+            factory.Open();
+            try
+            {
+                factory.CreateChannel(new EndpointAddress(address)).Open();
+                Assert.NotNull(listener.AcceptChannel(TimeSpan.MaxValue));
+            }
+            finally
+            {
+                factory.Abort();
+                listener.Abort();
+            }
+        }
+
+        [Fact]
+        public void ListenerClosesAsynchronously()
+        {
+            var listener = Binding(null).BuildChannelListener<IReplyChannel>(new Uri(NewAddress()));
+            listener.Open();
+            listener.EndClose(listener.BeginClose(null, null));
+            Assert.Equal(CommunicationState.Closed, listener.State);
+        }
     }
 }
