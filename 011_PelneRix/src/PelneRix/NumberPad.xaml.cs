@@ -74,22 +74,22 @@ namespace PelneRix
             {
                 InputStr = value;
                 _InitialValue = value;
-                string value2 = value.Trim();
-                string text = mg.StripToNum(value2);
-                string text2 = mg.RemoveNumber(value2);
-                if (text2.Length > 0)
+                string trimmed = value.Trim();
+                string number = mg.StripToNum(trimmed);
+                string unitName = mg.RemoveNumber(trimmed);
+                if (unitName.Length > 0)
                 {
-                    m_ActiveUnit = GetActiveUnit(text2);
+                    m_ActiveUnit = GetActiveUnit(unitName);
                     if (m_ActiveUnit == null)
                     {
-                        m_ActiveUnit = new UnitClass(text2);
+                        m_ActiveUnit = new UnitClass(unitName);
                     }
                 }
                 else if (m_UnitObjList != null)
                 {
                     m_ActiveUnit = m_UnitObjList[0];
                 }
-                _InitialValue = text + m_Units;
+                _InitialValue = number + m_Units;
                 InputStr = _InitialValue;
             }
         }
@@ -113,9 +113,9 @@ namespace PelneRix
             if (m_UnitObjList.Count > 1)
             {
                 Picker picker = new Picker(initData, 200.0);
-                foreach (UnitClass m_UnitObj in m_UnitObjList)
+                foreach (UnitClass unit in m_UnitObjList)
                 {
-                    picker.Items.Add(new PickerItem(m_UnitObj.m_Name, m_UnitObj, 200.0));
+                    picker.Items.Add(new PickerItem(unit.m_Name, unit, 200.0));
                 }
                 if (picker.ShowDialog() == true)
                 {
@@ -131,11 +131,11 @@ namespace PelneRix
         {
             if (textBox.Tag != null)
             {
-                string text = textBox.Tag.ToString();
-                if (text.Contains("Units "))
+                string tag = textBox.Tag.ToString();
+                if (tag.Contains("Units "))
                 {
-                    text = text.Replace("Units ", "");
-                    m_UnitObjList = new UnitListClass(text);
+                    tag = tag.Replace("Units ", "");
+                    m_UnitObjList = new UnitListClass(tag);
                 }
             }
         }
@@ -190,18 +190,18 @@ namespace PelneRix
 
         private void AddKey(string key)
         {
-            string text = TouchPadDisplay.Content.ToString();
-            text = InputStr;
+            string input = TouchPadDisplay.Content.ToString();
+            input = InputStr;
             if (IsEmpty())
             {
-                text = "";
+                input = "";
                 if (key == DecimalChar)
                 {
-                    text += "0";
+                    input += "0";
                 }
             }
-            text += key;
-            InputStr = text;
+            input += key;
+            InputStr = input;
             _InitialValue = "";
         }
 
@@ -212,14 +212,14 @@ namespace PelneRix
 
         private void TouchPadDisplay_KeyDown(object sender, KeyEventArgs e)
         {
-            decimal num = (decimal)(int)e.Key;
-            if (num >= 74.0m && num <= 83.0m)
+            decimal keyCode = (int)e.Key;
+            if (keyCode >= 74.0m && keyCode <= 83.0m)
             {
-                AddKey((num - 74.0m).ToString());
+                AddKey((keyCode - 74.0m).ToString());
             }
-            if (num >= 34.0m && num <= 43.0m)
+            if (keyCode >= 34.0m && keyCode <= 43.0m)
             {
-                AddKey((num - 34.0m).ToString());
+                AddKey((keyCode - 34.0m).ToString());
             }
             if (e.Key == Key.Decimal || e.Key == Key.OemPeriod)
             {
@@ -276,36 +276,36 @@ namespace PelneRix
                 }
                 else
                 {
-                    string text = (string)button.Content;
-                    string text2 = TouchPadDisplay.Content as string;
-                    if (text.Equals(DecimalChar))
+                    string buttonText = (string)button.Content;
+                    string displayText = TouchPadDisplay.Content as string;
+                    if (buttonText.Equals(DecimalChar))
                     {
-                        if (!text2.Contains(DecimalChar) || IsEmpty())
+                        if (!displayText.Contains(DecimalChar) || IsEmpty())
                         {
-                            AddKey(text);
+                            AddKey(buttonText);
                         }
                     }
-                    else if (text.Equals("/"))
+                    else if (buttonText.Equals("/"))
                     {
-                        if (!text2.Contains("/"))
+                        if (!displayText.Contains("/"))
                         {
                             TouchPadDisplay.Content = TouchPadDisplay.Content?.ToString() + "/";
                         }
                     }
-                    else if (text.Equals("-"))
+                    else if (buttonText.Equals("-"))
                     {
-                        if (!text2.Contains("-"))
+                        if (!displayText.Contains("-"))
                         {
-                            TouchPadDisplay.Content = text2.Insert(0, "-");
+                            TouchPadDisplay.Content = displayText.Insert(0, "-");
                         }
                     }
-                    else if (text.Equals("+"))
+                    else if (buttonText.Equals("+"))
                     {
-                        TouchPadDisplay.Content = text2.Replace("-", "");
+                        TouchPadDisplay.Content = displayText.Replace("-", "");
                     }
-                    else if (text.IndexOfAny(charToCompar) != -1)
+                    else if (buttonText.IndexOfAny(charToCompar) != -1)
                     {
-                        AddKey(text);
+                        AddKey(buttonText);
                     }
                 }
             }
@@ -336,29 +336,29 @@ namespace PelneRix
             }
             try
             {
-                double num = 0.0;
-                double num2 = 0.0;
-                double num3 = 0.0;
-                string[] array = Result.Split('/');
-                num3 = double.Parse(array[1]);
-                if (array[0].Contains(DecimalChar))
+                double whole = 0.0;
+                double numerator = 0.0;
+                double denominator = 0.0;
+                string[] fractionParts = Result.Split('/');
+                denominator = double.Parse(fractionParts[1]);
+                if (fractionParts[0].Contains(DecimalChar))
                 {
-                    string[] array2 = array[0].Split(DecimalChar[0]);
-                    num = double.Parse(array2[0]);
-                    num2 = double.Parse(array2[1]);
-                    if (array2[0].Trim().StartsWith("-"))
+                    string[] wholeAndNumerator = fractionParts[0].Split(DecimalChar[0]);
+                    whole = double.Parse(wholeAndNumerator[0]);
+                    numerator = double.Parse(wholeAndNumerator[1]);
+                    if (wholeAndNumerator[0].Trim().StartsWith("-"))
                     {
-                        num2 = -num2;
+                        numerator = -numerator;
                     }
                 }
                 else
                 {
-                    num2 = int.Parse(array[0]);
+                    numerator = int.Parse(fractionParts[0]);
                 }
-                if (num3 > 0.0)
+                if (denominator > 0.0)
                 {
-                    num = num + num2 / num3;
-                    Result = num.ToString("N4");
+                    whole = whole + numerator / denominator;
+                    Result = whole.ToString("N4");
                 }
                 else
                 {

@@ -8,14 +8,14 @@ namespace PelneRix
 
         public UnitClass(string InitStr)
         {
-            string[] array = InitStr.Split(':');
-            m_Name = array[0];
-            if (array.Length > 1)
+            string[] parts = InitStr.Split(':');
+            m_Name = parts[0];
+            if (parts.Length > 1)
             {
-                m_Decimals = mg.IntTryParse(array[1]);
-                if (array.Length > 2)
+                m_Decimals = mg.IntTryParse(parts[1]);
+                if (parts.Length > 2)
                 {
-                    m_k = mg.DoubleTryParse(array[2]);
+                    m_k = mg.DoubleTryParse(parts[2]);
                 }
             }
             GetDefaults();
@@ -23,39 +23,39 @@ namespace PelneRix
 
         protected void GetDefaults()
         {
-            int num = 1;
-            double num2 = 1.0;
+            int defaultDecimals = 1;
+            double defaultFactor = 1.0;
             switch (m_Name)
             {
                 case "ms":
-                    num2 = 1000.0;
+                    defaultFactor = 1000.0;
                     break;
                 case "s":
-                    num = 3;
+                    defaultDecimals = 3;
                     break;
                 case "cy":
-                    num2 = mg.m_BaseFreq;
+                    defaultFactor = mg.m_BaseFreq;
                     break;
                 case "kA":
-                    num2 = 0.001;
+                    defaultFactor = 0.001;
                     break;
                 case "A":
-                    num = 1;
+                    defaultDecimals = 1;
                     break;
                 case "kV":
-                    num2 = 0.001;
+                    defaultFactor = 0.001;
                     break;
                 case "V":
-                    num = 0;
+                    defaultDecimals = 0;
                     break;
             }
             if (m_Decimals == -1)
             {
-                m_Decimals = num;
+                m_Decimals = defaultDecimals;
             }
             if (double.IsNaN(m_k))
             {
-                m_k = num2;
+                m_k = defaultFactor;
             }
         }
 

@@ -29,27 +29,27 @@ namespace PelneRix
         public UnitListClass(string InitStr)
         {
             m_InitStr = InitStr;
-            string[] array = InitStr.Split('|');
-            string text = array[0];
-            if (array.Length == 2)
+            string[] parts = InitStr.Split('|');
+            string unitsText = parts[0];
+            if (parts.Length == 2)
             {
-                string[] array2 = array[1].Split(':');
-                m_Min = mg.DoubleTryParse(array2[0]);
-                m_Max = mg.DoubleTryParse(array2[1]);
+                string[] range = parts[1].Split(':');
+                m_Min = mg.DoubleTryParse(range[0]);
+                m_Max = mg.DoubleTryParse(range[1]);
             }
-            text = text.Replace(" toggle", "");
-            string[] array3 = text.Split('/');
-            foreach (string text2 in array3)
+            unitsText = unitsText.Replace(" toggle", "");
+            string[] unitSpecs = unitsText.Split('/');
+            foreach (string unitSpec in unitSpecs)
             {
-                string[] array4 = text2.Split(':');
-                UnitClass unitClass = new UnitClass(array4[0]);
-                if (array4.Length >= 2)
+                string[] unitFields = unitSpec.Split(':');
+                UnitClass unitClass = new UnitClass(unitFields[0]);
+                if (unitFields.Length >= 2)
                 {
-                    unitClass.m_Decimals = mg.IntTryParse(array4[1]);
+                    unitClass.m_Decimals = mg.IntTryParse(unitFields[1]);
                 }
-                if (array4.Length > 2)
+                if (unitFields.Length > 2)
                 {
-                    unitClass.m_k = mg.DoubleTryParse(array4[2]);
+                    unitClass.m_k = mg.DoubleTryParse(unitFields[2]);
                 }
                 Add(unitClass);
             }
@@ -70,8 +70,7 @@ namespace PelneRix
         public string GetValueUnitStr(double value)
         {
             UnitClass unitClass = Find((UnitClass x) => x.m_Name.Equals(m_Unit.Trim(), StringComparison.OrdinalIgnoreCase));
-            double num = value * unitClass.m_k;
-            return num.ToString("F" + unitClass.m_Decimals) + " " + m_Unit;
+            return (value * unitClass.m_k).ToString("F" + unitClass.m_Decimals) + " " + m_Unit;
         }
     }
 }
