@@ -296,12 +296,12 @@ namespace PelneRix
                             {
                                 try
                                 {
-                                    TagMapRecord tag2 =
+                                    TagMapRecord tagRecord =
                                         FindTag(tag.TagName); //find our internal record of this variable, if found
-                                    if (tag2 != null)
+                                    if (tagRecord != null)
                                     {
-                                        if (tag2.m_NameplateData)
-                                            tag2.m_sValue = tag.TagValue
+                                        if (tagRecord.m_NameplateData)
+                                            tagRecord.m_sValue = tag.TagValue
                                                 .ToString(); //set the value of found, which will set the internal double as well
                                     }
                                 }
@@ -348,12 +348,12 @@ namespace PelneRix
                                     LoadFromPrilelixVar(tagVal); 
                                 }
 
-                                TagMapRecord tag2 =
+                                TagMapRecord tagRecord =
                                     FindTag(tag.TagName); //find our internal record of this variable, if found
-                                if (tag2 != null)
+                                if (tagRecord != null)
                                 {
-                                    tag2.m_sValue = tagVal; //set the value of found, which will set the internal double as well
-                                    double val = tag2.m_dValue;
+                                    tagRecord.m_sValue = tagVal; //set the value of found, which will set the internal double as well
+                                    double val = tagRecord.m_dValue;
                                 }
                             }
                         }

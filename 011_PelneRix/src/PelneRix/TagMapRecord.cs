@@ -371,7 +371,7 @@ namespace PelneRix
       }
       set
       {
-        _Value = (object)value;
+        _Value = value;
       }
     }
 
@@ -403,7 +403,7 @@ namespace PelneRix
       }
       set
       {
-        _Value = (object)value;
+        _Value = value;
       }
     }
 
@@ -431,7 +431,7 @@ namespace PelneRix
       }
       set
       {
-        _Value = (object)value;
+        _Value = value;
       }
     }
 

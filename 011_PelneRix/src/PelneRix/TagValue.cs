@@ -429,12 +429,12 @@ namespace PelneRix
                 }
                 if (IsRowNum)
                 {
-                    int num = tableRow.RowNdx + 1;
+                    int rowNumber = tableRow.RowNdx + 1;
                     if (tableRow.Parent.AutoHeader)
                     {
-                        num--;
+                        rowNumber--;
                     }
-                    return num.ToString();
+                    return rowNumber.ToString();
                 }
                 if (Format != "" && Value != "")
                 {

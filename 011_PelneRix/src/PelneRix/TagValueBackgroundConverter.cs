@@ -26,10 +26,10 @@ namespace PelneRix
                     return "WHITE";
                 }
                 string ctag = control.Tag.ToString();
-                string altags = TagValueConverter.ParseTag(ctag);
+                string tag = TagValueConverter.ParseTag(ctag);
                 // The third argument asks for a TagValue to be created when none exists, so the
                 // flag checks below normally run.
-                TagValue stored = TagValueConverter.GetTagValue(altags, control, true);
+                TagValue stored = TagValueConverter.GetTagValue(tag, control, true);
                 if (stored != null)
                 {
                     // The order of checks sets precedence. A header or row-number cell is light
