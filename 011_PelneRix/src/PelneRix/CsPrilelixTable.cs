@@ -69,7 +69,7 @@ namespace PelneRix
                             System.Windows.Controls.Label l = values[1] as System.Windows.Controls.Label;
                             l.MouseLeftButtonUp -= new System.Windows.Input.MouseButtonEventHandler(dxc.OnDynamicPicker_Click);
                             l.MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(dxc.OnDynamicPicker_Click);
-                            l.Tag = (object)s;
+                            l.Tag = s;
                             if (FoundField.IsCheckBox())
                                 RetVal = (ret.m_sValue == "1" ? "X" : "");
                         }
@@ -78,7 +78,7 @@ namespace PelneRix
                             System.Windows.Controls.TextBox l = values[1] as System.Windows.Controls.TextBox;
                             l.LostFocus -= new RoutedEventHandler(dxc.TextBox_LostFocus);
                             l.LostFocus += new RoutedEventHandler(dxc.TextBox_LostFocus);
-                            l.Tag = (object)s;
+                            l.Tag = s;
                         }
                     }
                 }
