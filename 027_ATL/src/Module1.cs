@@ -5,22 +5,23 @@ using Microsoft.Win32.SafeHandles;
 using ATL;
 
 /// <summary>
-/// Managed stand-ins for the native module functions of the original C++/CLI build: pp and pt
-/// copy and clear a smart handle, and ks waits on a wait handle while window messages keep flowing.
+/// Managed stand-ins for the native module functions of the original C++/CLI build: CopyHandle and
+/// ClearHandle copy and clear a smart handle, and WaitPumpingMessages waits on a wait handle while
+/// window messages keep flowing.
 /// </summary>
 internal static class Module1
 {
-    public static unsafe void pp(NativeHandle* target, NativeHandle* source)
+    public static unsafe void CopyHandle(NativeHandle* target, NativeHandle* source)
     {
         *target = *source;
     }
 
-    public static unsafe void pt(NativeHandle* handle)
+    public static unsafe void ClearHandle(NativeHandle* handle)
     {
         *handle = default(NativeHandle);
     }
 
-    public static unsafe void ks(void* handle)
+    public static unsafe void WaitPumpingMessages(void* handle)
     {
         using (var waitHandle = new NativeWaitHandle((IntPtr)handle))
         {

@@ -13,13 +13,13 @@ namespace ATL
         [SpecialName]
         public static unsafe void Assign(NativeHandle* target, NativeHandle* source)
         {
-            Module1.pp(target, source);
+            Module1.CopyHandle(target, source);
         }
 
         [SpecialName]
         public static unsafe void Release(NativeHandle* handle)
         {
-            Module1.pt(handle);
+            Module1.ClearHandle(handle);
         }
     }
 }
@@ -87,7 +87,7 @@ internal class CppSyncHelper
     /// </summary>
     public static unsafe void WaitForCompletion(Task task)
     {
-        Module1.ks((void*)((IAsyncResult)task).AsyncWaitHandle.Handle);
+        Module1.WaitPumpingMessages((void*)((IAsyncResult)task).AsyncWaitHandle.Handle);
         task.Wait(1000);
     }
 }
