@@ -51,11 +51,7 @@ internal class CppSyncHelper
             // The old client is disposed before the new one is made, so two never coexist.
             if (m_SyncClient != null)
             {
-                IDisposable temp = m_SyncClient;
-                if (temp != null)
-                {
-                    temp.Dispose();
-                }
+                m_SyncClient.Dispose();
 
                 m_SyncClient = null;
             }
@@ -71,11 +67,7 @@ internal class CppSyncHelper
     {
         if (m_SyncClient != null)
         {
-            IDisposable temp = m_SyncClient;
-            if (temp != null)
-            {
-                temp.Dispose();
-            }
+            m_SyncClient.Dispose();
 
             m_SyncClient = null;
         }
