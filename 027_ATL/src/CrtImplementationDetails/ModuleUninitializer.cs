@@ -5,7 +5,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Security;
 using System.Threading;
 
-namespace b
+namespace CrtImplementationDetails
 {
     /// <summary>
     /// Handlers are kept on a stack, so unload runs them newest first.
@@ -56,12 +56,12 @@ namespace b
         [SecuritySafeCritical]
         private ModuleUninitializer()
         {
-            EventHandler temp = this.SingletonDomainUnload;
+            EventHandler unloadHandler = this.SingletonDomainUnload;
 
-            AppDomain.CurrentDomain.DomainUnload += temp;
+            AppDomain.CurrentDomain.DomainUnload += unloadHandler;
             // The same handler is hooked to domain unload and process exit, since the default
             // domain raises only process exit.
-            AppDomain.CurrentDomain.ProcessExit += temp;
+            AppDomain.CurrentDomain.ProcessExit += unloadHandler;
         }
 
         [SecurityCritical]
