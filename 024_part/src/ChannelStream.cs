@@ -12,19 +12,19 @@ public partial class ChannelStream : Stream
 
 	public unsafe ChannelStream()
 	{
-		bool flag = false;
+		bool constructed = false;
 		try
 		{
 			this.m_pChannel = null;
 			this.m_ReadTimeoutMs = uint.MaxValue;
 			this.m_WriteTimeoutMs = uint.MaxValue;
-			flag = true;
+			constructed = true;
 		}
 		finally
 		{
 			// Only reached if an assignment above threw; the stream is then disposed rather than
 			// left half-built.
-			if (!flag)
+			if (!constructed)
 			{
 				base.Dispose(true);
 			}
@@ -97,15 +97,15 @@ public partial class ChannelStream : Stream
 	{
 		get
 		{
-			uint num = this.m_ReadTimeoutMs;
+			uint timeoutMs = this.m_ReadTimeoutMs;
 			int result;
-			if (num == uint.MaxValue)
+			if (timeoutMs == uint.MaxValue)
 			{
 				result = -1;
 			}
 			else
 			{
-				result = (int)num;
+				result = (int)timeoutMs;
 			}
 			// uint.MaxValue stands for infinite and is reported as -1, the Stream convention. A
 			// stored value above int.MaxValue other than uint.MaxValue cannot arise, since the
@@ -130,15 +130,15 @@ public partial class ChannelStream : Stream
 	{
 		get
 		{
-			uint num = this.m_WriteTimeoutMs;
+			uint timeoutMs = this.m_WriteTimeoutMs;
 			int result;
-			if (num == uint.MaxValue)
+			if (timeoutMs == uint.MaxValue)
 			{
 				result = -1;
 			}
 			else
 			{
-				result = (int)num;
+				result = (int)timeoutMs;
 			}
 			return result;
 		}
