@@ -658,7 +658,7 @@ LOG ON
       // it, so the rows can be read through only once.
       var result = m_PerformQuery( typeof( T ), query, parameters );
 
-      return new LambdaEnumerable<T>( () => new LambdaEnumerator<T>( result.GetEnumerator(), (Func<object, T>)null ) );
+      return new LambdaEnumerable<T>( () => new LambdaEnumerator<T>( result.GetEnumerator(), null ) );
     } // SqlQuery
 
     private static readonly ILog log = LogManager.GetLogger( MethodBase.GetCurrentMethod().DeclaringType );

@@ -181,7 +181,7 @@ namespace PrilelixEnhSyncLoader
                                 return;
                             }
 
-                            log.InfoFormat("User selected master connection \"{0}\"", (object)masterConn ?? (object)"<null>");
+                            log.InfoFormat("User selected master connection \"{0}\"", (object)masterConn ?? "<null>");
                         }
                     }
                 }
@@ -190,7 +190,7 @@ namespace PrilelixEnhSyncLoader
             }
             catch (Exception ex)
             {
-                log?.InfoFormat("Error during startup: {0}", (object)ex);
+                log?.InfoFormat("Error during startup: {0}", ex);
 
                 if (!isSilent)
                 {

@@ -4330,7 +4330,7 @@ namespace DorroNix
 			// reset length to exact number of tuples found
 			if(straParsedResp.Length > iResponse)
 			{
-				Array.Resize(ref straParsedResp, (int) (iResponse));
+				Array.Resize(ref straParsedResp, iResponse);
 			}
 
 			return;
@@ -4377,7 +4377,7 @@ namespace DorroNix
 			// reset length to exact number of tuples found
 			if(straParsedResp.Length > iResponse)
 			{
-				Array.Resize(ref straParsedResp, (int) (iResponse));
+				Array.Resize(ref straParsedResp, iResponse);
 			}
 
 			return;

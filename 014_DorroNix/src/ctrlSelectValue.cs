@@ -197,7 +197,7 @@ namespace DorroNix {
 			// always clears it.
 			if(bSaveValue)
 			{
-				m_dValue = (double)ctrlNumUpDown.Value;
+				m_dValue = ctrlNumUpDown.Value;
 				if(m_dValue != m_dStartValue) { m_bHaveNewValue = true; }
 			}
 			else

@@ -280,7 +280,7 @@ namespace RalteVel
 
             for (i = 0; i < gridJobItems.Rows.Count; i++)
             {
-                DataGridViewRow row = gridJobItems.Rows[i] as DataGridViewRow;
+                DataGridViewRow row = gridJobItems.Rows[i];
 
                 cell = row.Cells[1];
 
@@ -665,13 +665,13 @@ namespace RalteVel
 
                 DataGridViewCheckBoxCell checkBoxCell = new DataGridViewCheckBoxCell(false);
 
-                row.Cells.Add((DataGridViewCell)checkBoxCell);
+                row.Cells.Add(checkBoxCell);
 
                 int i = 1;
 
                 while (i < 5)
                 {
-                    row.Cells.Add((DataGridViewCell)new DataGridViewTextBoxCell());
+                    row.Cells.Add(new DataGridViewTextBoxCell());
 
                     if (i <= clmnStrings.Length)
                     {

@@ -33,7 +33,7 @@ namespace PrilelixSyncClientLib
         public static SqlConnectionString[] GetRecentLocalConnections(string appName)
         {
             var connections = GetRecentConnections(appName, REG_LOCAL_DBS);
-            return connections?.Select(c => (SqlConnectionString)c.DbConnectionString)?.Where(c => c != null)?.ToArray();
+            return connections?.Select(c => c.DbConnectionString)?.Where(c => c != null)?.ToArray();
         }
 
         public static void UpdateRecentLocalConnections(string appName, SqlConnectionString connection)
@@ -44,7 +44,7 @@ namespace PrilelixSyncClientLib
         public static SqlConnectionString[] GetRecentIntermediateConnections(string appName)
         {
             var connections = GetRecentConnections(appName, REG_INTERMEDIATE_DBS);
-            return connections?.Select(c => (SqlConnectionString)c.DbConnectionString)?.Where(c => c != null)?.ToArray();
+            return connections?.Select(c => c.DbConnectionString)?.Where(c => c != null)?.ToArray();
         }
 
         public static void UpdateRecentIntermediateConnections(string appName, SqlConnectionString connection)
@@ -55,7 +55,7 @@ namespace PrilelixSyncClientLib
         public static SqlConnectionString[] GetRecentMasterDbConnections(string appName)
         {
             var connections = GetRecentConnections(appName, REG_MASTER_DBS);
-            return connections?.Select(c => (SqlConnectionString)c.DbConnectionString)?.Where(c => c != null)?.ToArray();
+            return connections?.Select(c => c.DbConnectionString)?.Where(c => c != null)?.ToArray();
         }
 
         public static void UpdateRecentMasterDbConnections(string appName, SqlConnectionString connection)
