@@ -234,15 +234,15 @@ namespace DorroNix
 
         // PC Interface to MTO Server.
         public string m_strTCPAddr = "203.0.113.1";             // MTO default TCP/IP address.
-        public int m_iPort = 80;                                // MTO defaule port number.
+        public int m_iPort = c_iDefPort;                        // MTO defaule port number.
 
         // PC to MTO top panel camera server
         public string m_strTCPAddrTopPanelServer = "169.254.1.21";   // MTO defaule top panel camera server IP address.
-        public int m_iTopPanelServerSetupTime = 12;
+        public int m_iTopPanelServerSetupTime = c_iTopPanelServerSetupTimeDef;
         public const int c_iTopPanelServerSetupTimeDef = 12;
 
         // Calculation and communication parameters.
-        public double m_dCurrentSlopeMin = 6.0;
+        public double m_dCurrentSlopeMin = c_dDefCurrentSlopeMin;
         public string m_strLanguage = "en-US";                  // en-US/es-MX.
         public string m_strVersion = "";
         public string m_strProgVersion = "";
