@@ -586,8 +586,8 @@ namespace DorroNix
                             {
                                 vRaise_connection_event("20.50.95.1");
                                 vDoEvents();
-                                strStart = "" + 169 + "." + 254 + "." + 1 + ".";
-                                for (iA = 1; iA <= 10; iA++)
+                                strStart = "" + clsEthernet.c_bytIPAddrByte1 + "." + clsEthernet.c_bytIPAddrByte2 + "." + clsEthernet.c_bytIPAddrByte3 + ".";
+                                for (iA = clsEthernet.c_bytMinEnetMTO; iA <= clsEthernet.c_bytMaxEnetMTO; iA++)
                                 {
                                     Thread.Sleep(50);
                                     vDoEvents();
@@ -949,8 +949,8 @@ namespace DorroNix
             try
             {
                 #region 169.254.1.x
-                strStart = "" + 169 + "." + 254 + "." + 1 + ".";
-                for (iA = 121; iA <= 130; iA++)
+                strStart = "" + clsEthernet.c_bytIPAddrByte1 + "." + clsEthernet.c_bytIPAddrByte2 + "." + clsEthernet.c_bytIPAddrByte3 + ".";
+                for (iA = clsEthernet.c_bytMinEnetTopPanel; iA <= clsEthernet.c_bytMaxEnetTopPanel; iA++)
                 {
                     Thread.Sleep(50);
                     vDoEvents();
