@@ -38,7 +38,7 @@ namespace GraphCtrl
         {
             // This gives room for curves 0 to 5. Each curve's list stays null until its first note
             // is added, so every reader checks for null.
-            m_aalAnnotations = new ArrayList[6];
+            m_aalAnnotations = new ArrayList[GraphCtrl.MAXCURVES];
         }
 
         /// <summary>
