@@ -114,7 +114,7 @@ namespace BelteTec
             {
                 if (C.Name == "Cv_" + strReturnVal2OnlyLow + "_Diags")
                 {
-                    foreach (FrameworkElement subE in (C as Canvas).Children)
+                    foreach (FrameworkElement subE in C.Children)
                     {
                         if (subE.Name == "Cv_" + strReturnVal2OnlyLow + "_Arcs")
                         {
@@ -151,7 +151,7 @@ namespace BelteTec
             {
                 if (C.Name == "Cv_" + strReturnVal1OnlyHours + "_Diags")
                 {
-                    foreach (FrameworkElement subE in (C as Canvas).Children)
+                    foreach (FrameworkElement subE in C.Children)
                     {
                         if (subE.Name == "Cv_" + strReturnVal1OnlyHours + "_Arcs")
                         {

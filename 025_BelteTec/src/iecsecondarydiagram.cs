@@ -138,19 +138,19 @@ namespace BelteTec
         /// </summary>
         private void Cv_LowSide_Cancel_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            bool flag = false;
+            bool subDiagramsHidden = false;
 
             foreach (Canvas subGhrp in GetSecondaryCanvasByStandard().Children)
             {
-                string tmp1 = subGhrp.Name;
-                int tmp2 = tmp1.Length - tmp1.Replace("_", "").Length;
-                if (tmp1.IndexOf("_Diags") == tmp1.Length - 6 && tmp2 == 5 && subGhrp.Visibility == Visibility.Visible)
+                string groupName = subGhrp.Name;
+                int underscoreCount = groupName.Length - groupName.Replace("_", "").Length;
+                if (groupName.IndexOf("_Diags") == groupName.Length - 6 && underscoreCount == 5 && subGhrp.Visibility == Visibility.Visible)
                 {
                     subGhrp.Visibility = Visibility.Collapsed;
-                    flag = true;
+                    subDiagramsHidden = true;
                 }
             }
-            if (flag == true)
+            if (subDiagramsHidden == true)
                 Expand_Secondary_Diagrams();
             else
             {
@@ -312,17 +312,17 @@ namespace BelteTec
 
             foreach (Canvas st in GetSecondaryCanvasByStandard().Children)
             {
-                foreach (UIElement subst in (st as Canvas).Children)
+                foreach (UIElement subst in st.Children)
                 {
-                    if ((subst as UIElement) is Canvas)
+                    if (subst is Canvas)
                     {
-                        Canvas substC = (subst as UIElement) as Canvas;
+                        Canvas substC = subst as Canvas;
 
                         if (substC.Name.IndexOf("Arcs") < 0)
                         {
                             foreach (UIElement subsubst in substC.Children)
                             {
-                                if ((subsubst as UIElement) is Label)
+                                if (subsubst is Label)
                                 {
                                     (subsubst as Label).Content = (subsubst as Label).Content.ToString().Replace(oldLetter, newLetter);
                                 }
