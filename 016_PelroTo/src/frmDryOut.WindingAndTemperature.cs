@@ -93,7 +93,7 @@ namespace PelroTo
                         {
                             fActualCurrent = clsMConvert.fConvert_to_single_US(strCurr);
 
-                            if (fLargestCurrent < 0)
+                            if (fLargestCurrent < fActualCurrent)
                             {
                                 fLargestCurrent = fActualCurrent;
                             }

@@ -189,7 +189,7 @@ namespace PelroTo
                                 {
                                     fAvailCurrent = clsMConvert.fConvert_to_single_US(strAvailCurrent);
 
-                                    if (fSelCurrentMax < 0)
+                                    if (fSelCurrentMax < fAvailCurrent)
                                     {
                                         fSelCurrentMax = fAvailCurrent;
                                     }
