@@ -353,6 +353,11 @@ IF EXISTS (SELECT *
 					bIsNullable = true;
 					break;
 
+				case System.Data.SqlDbType.Decimal:
+					// Plain DECIMAL has scale 0; this is the scale Entity Framework gives a decimal.
+					strLen = "(18,2)";
+					break;
+
 				case System.Data.SqlDbType.Variant:
 					strType = "SQL_VARIANT";
 					bIsNullable = true;

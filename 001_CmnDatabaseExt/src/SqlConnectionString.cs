@@ -130,7 +130,8 @@ namespace CmnDatabaseExt {
     /// <summary>
     /// Example: "Server=x;Database=y" has a server key and no user or integrated security key. It
     /// gains ";integrated security=True;MultipleActiveResultSets=True;Connection Timeout=60". A
-    /// value with no ';', '=', '\', '/' or '.' is returned as it is.
+    /// value with no ';', '=', '\', '/' or '.' is a database name on the default LocalDB server,
+    /// as Collapse leaves it.
     /// </summary>
     protected virtual String Expand(String nameOrConnectionString) {
       if (String.IsNullOrEmpty(nameOrConnectionString)) {
@@ -173,6 +174,8 @@ namespace CmnDatabaseExt {
         if (!keyValuePairs.ContainsKey("connection timeout") && !keyValuePairs.ContainsKey("connect timeout") && !keyValuePairs.ContainsKey("timeout")) nameOrConnectionString += ";Connection Timeout=60";
       } else if (nameOrConnectionString.IndexOfAny(new char[] {'\\', '/', '.'}) >= 0) {
         nameOrConnectionString = $"data source={DefaultLocalDbServer};AttachDbFilename={System.IO.Path.GetFullPath(nameOrConnectionString)};integrated security=True;MultipleActiveResultSets=True;Connection Timeout=60;";
+      } else if (nameOrConnectionString.Length > 0) {
+        nameOrConnectionString = $"data source={DefaultLocalDbServer};initial catalog={nameOrConnectionString};integrated security=True;MultipleActiveResultSets=True;Connection Timeout=60;";
       }
       return nameOrConnectionString;
     }

@@ -52,6 +52,11 @@ namespace Tests
             Assert.True(file.IsLocalDB);
             Assert.Equal(path, file.GetDatabaseName());
             Assert.Equal(path, file.ToString());
+
+            SqlConnectionString catalog = $"data source={SqlConnectionString.DefaultLocalDbServer};initial catalog=Sales";
+            Assert.Equal("Sales", catalog.ToString());
+            Assert.True(new System.Data.SqlClient.SqlConnectionStringBuilder(catalog.Full).EquivalentTo(
+                new System.Data.SqlClient.SqlConnectionStringBuilder(new SqlConnectionString(catalog.ToString()).Full)));
         }
 
         [Fact]
@@ -123,6 +128,7 @@ namespace Tests
 
             procBase.DeclareTableType(true, typeof(Document));
             Assert.Equal("CREATE TYPE [dbo].[_pdbtype_Document] AS TABLE ([Id] INT NOT NULL, [Title] NVARCHAR(50) NULL, [Rank] SMALLINT NULL, [Saved] DATETIME2 NOT NULL, [Body] VARBINARY(MAX) NULL);", commands.Single());
+            Assert.Equal("DECIMAL(18,2) NOT NULL", ProcBase.GetSqlTypeName(typeof(decimal), null, ProcBase.SqlTypeStrFlags.WithNull));
 
             procBase.DeclareConstant(true, "Limit", 10);
             procBase.ExecuteCmd("SELECT TOP {Limit} * FROM [{Document}] WHERE Rank = {Rank}", new Dictionary<string, object> { { "Rank", 1 } });
