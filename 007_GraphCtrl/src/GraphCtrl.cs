@@ -1577,7 +1577,7 @@ namespace GraphCtrl
 								if (CUR2POS < 0)
 									CUR2POS = 0 ;
 							}
-							else	//Curves
+							else if (GRSELECT - 2 < MAXCURVES)	//Curves; GRSELCURNONE selects nothing
 							{
 								// A trace's X offset stays within plus or minus XCENTER, which is
 								// half of MAXPOINTS.
@@ -1610,7 +1610,7 @@ namespace GraphCtrl
 								if (CUR2POS >= MAXPOINTS)
 									CUR2POS  = MAXPOINTS - 1;
 							}
-							else	//Curves
+							else if (GRSELECT - 2 < MAXCURVES)	//Curves
 							{
 								if (XOFFSET[GRSELECT - 2] < XCENTER)
 									XOFFSET[GRSELECT - 2]+= KEYACCEL ;
@@ -1628,7 +1628,7 @@ namespace GraphCtrl
 						else
 						{
 							// Up and Down move only traces; cursors ignore them in select mode.
-							if (GRSELECT > GRSELCUR2)
+							if ((GRSELECT > GRSELCUR2) && (GRSELECT - 2 < MAXCURVES))
 							{
 								// A trace's Y offset stays within plus or minus YCENTER.
 								if (YOFFSET[GRSELECT - 2] < YCENTER)
@@ -1646,7 +1646,7 @@ namespace GraphCtrl
 						}
 						else
 						{
-							if (GRSELECT > GRSELCUR2)
+							if ((GRSELECT > GRSELCUR2) && (GRSELECT - 2 < MAXCURVES))
 							{
 								if (YOFFSET[GRSELECT - 2] > -YCENTER)
 									YOFFSET[GRSELECT - 2]-= KEYACCEL ;
@@ -2102,7 +2102,8 @@ namespace GraphCtrl
 			// mode uses as the spacing.
 			if (m_bHaveMinorTicks == false)
 			{
-				m_iMajorTickRate = iAvaPixels / (int)m_fXMaxTickValue - 1;
+				if ((int)m_fXMaxTickValue > 0)
+					m_iMajorTickRate = iAvaPixels / (int)m_fXMaxTickValue - 1;
 				fTickRate = m_iNumMajorTicks;
 				m_bDrawMinorTicks = false;
 				m_iXAxisTickRateSeconds = iAvaPixels / m_iNumMajorTicks;
@@ -3473,7 +3474,7 @@ namespace GraphCtrl
 						int iXCurv = (int)((float)e.X / XSCALE) - XOFFSET[Indx];
 						// The point under the mouse is mouse X divided by XSCALE, less the trace's
 						// X offset.
-						if (iXCurv < ARRDATA[Indx].Length)
+						if ((iXCurv >= 0) && (iXCurv < ARRDATA[Indx].Length))
 						{
 							int iPnt = (int)ARRDATA[Indx][iXCurv] ;
 
@@ -3861,6 +3862,8 @@ namespace GraphCtrl
 						if ((ARRDATA[Indx] != null) && ((e.X >= m_iFirstPoint) && (e.X <= m_iLastPoint)))
 						{
 							int iDtaPnt = (e.X - m_iFirstPoint) / m_iPixelsPerPoint;
+							// The last point's extent may come from a longer trace.
+							if (iDtaPnt >= ARRDATA[Indx].Length) continue;
 							int iYD = ToYPanelCoords (((float)ARRDATA[Indx][iDtaPnt]), YOffset[Indx]);
 
 							if ((e.Y < iYD + 10) && (e.Y > iYD - 10))
@@ -4198,7 +4201,7 @@ namespace GraphCtrl
 							// drawing.
 							int iIndx = stAnnotate.iDataPntIndex - m_iZoomLeft;
 
-							if ((iIndx >= m_iZoomLeft ) && ( iIndx < ARRDATA[iCurve].Length))
+							if ((iIndx >= 0) && ( iIndx < ARRDATA[iCurve].Length))
 							{
 								iYCoord = ToYPanelCoords(ARRDATA[iCurve][iIndx], YOffset[iCurve]);
 								iXCoord = ToXPanelCoords( iIndx, 0);

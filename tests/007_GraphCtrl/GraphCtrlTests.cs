@@ -40,6 +40,22 @@ namespace Tests
 
         private static int XPixel(Graph g, int point) => g.ToXPanelCoords(point, 0);
 
+        private static Bitmap Paint(Graph g)
+        {
+            var bmp = new Bitmap(g.Width, g.Height);
+            using (var gr = Graphics.FromImage(bmp))
+                Handler(g, "panel_Paint", new PaintEventArgs(gr, new Rectangle(0, 0, g.Width, g.Height)));
+            return bmp;
+        }
+
+        private static bool Same(Bitmap a, Bitmap b)
+        {
+            for (int x = 0; x < a.Width; x++)
+                for (int y = 0; y < a.Height; y++)
+                    if (a.GetPixel(x, y) != b.GetPixel(x, y)) return false;
+            return true;
+        }
+
         [Fact]
         public void TracesAreLoadedAndCleared()
         {
@@ -81,6 +97,14 @@ namespace Tests
             Key(g, Keys.F12);
             Assert.Equal(6, changed);           // every key but F12 tells the host
             Assert.Equal(1, tabs);
+
+            // with no selection, select mode moves nothing
+            int right = g.RightCurPos;
+            g.CursorSel = Graph.GRSELCURNONE;
+            Key(g, Keys.Left);
+            Key(g, Keys.Up);
+            Assert.Equal(right, g.RightCurPos);
+            Assert.Equal(0, g.YOffset[0]);
         }
 
         [Fact]
@@ -190,6 +214,40 @@ namespace Tests
             g.vGet_rect_Y(out int top, out int bottom);
             Assert.InRange(bottom, 1, top - 1);
             Assert.InRange(top, bottom + 1, 200);
+        }
+
+        [Fact]
+        public void APlotScaledWiderThanItsDataReadsAndDrawsOnlyItsPoints()
+        {
+            // a fixed scale without minor ticks and without a maximum tick value
+            var g = NewGraph(Ramp(100));
+            g.DrawFixedXAxisScale = true;
+            g.HaveMinorTicks = false;
+            Paint(g);
+
+            // the value readout at the last drawn pixel, beyond the data's last point
+            g = NewGraph(Ramp(100));
+            Paint(g);
+            g.ValueAtCursor = true;
+            int last = (int)typeof(Graph).GetField("m_iLastPoint", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g);
+            Mouse(g, "Move", last, g.iGet_Y_panel_coord(99, 0));
+
+            // the selected trace moved right and grabbed left of its first point
+            g.ValueAtCursor = false;
+            g.TraceSel = 0;
+            Key(g, Keys.Return);
+            Key(g, Keys.Right);
+            g.VPositioning = true;
+            Mouse(g, "Move", 0, 50);
+
+            // an annotation near the start of a zoomed view
+            g = NewGraph(Ramp(100));
+            g.vInit_annotations(GraphCtrl.eAnnotationSize.NORMAL);
+            g.ZoomLeft = 10;
+            g.vAdd_annotation(0, 15, "tap 1");
+            Bitmap without = Paint(g);
+            g.vEnable_annotations(true, 0);
+            Assert.False(Same(without, Paint(g)));
         }
 
         [Fact]
