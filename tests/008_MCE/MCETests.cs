@@ -82,6 +82,13 @@ namespace Tests
 
             string param = new FileController(controller).GenerateParamStrings(controller).Values.Single()["paramString"];
             Assert.Equal(new[] { "4/1/0/90/1", "4/3/0/90/1", "4/4/0/90/1" }, param.Split('|').Skip(5).Take(3));
+
+            // the grounding factor goes as selected
+            controller.MainTestObject.GroundingFactors = (int)eGroundingFactors.RERL_XEXL;
+            controller.MainTestObject.dRERL = "2";
+            controller.MainTestObject.dXEXL = "3";
+            var zoneParams = new FileController(controller).GenerateParamStrings(controller).Values.Single();
+            Assert.Equal(("2", "3"), (zoneParams["fGCMagOrR"], zoneParams["fGCAngOrX"]));
         }
 
         [Fact]

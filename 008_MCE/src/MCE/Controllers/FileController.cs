@@ -821,8 +821,12 @@ namespace MCE.Controllers
                 TempZoneStringMapping.Add("paramString", tempParamString);
                 TempZoneStringMapping.Add("FaultCat", tempFaultCat.ToString());
                 TempZoneStringMapping.Add("CurrentZoneNdx", ZoneNdx.ToString());
-                TempZoneStringMapping.Add("fGCMagOrR", _HELPERS.SuffixStringToDouble(MainTestObjectController.MainTestObject.dKL_Mag).ToString());
-                TempZoneStringMapping.Add("fGCAngOrX", MainTestObjectController.MainTestObject.dKL_Angle.ToString());
+                // The grounding factor as selected: KL or Z0/Z1 as magnitude and angle, RE/RL and XE/XL as R and X.
+                Models.TestObject TheTestObject = MainTestObjectController.MainTestObject;
+                TempZoneStringMapping.Add("fGCMagOrR", _HELPERS.SuffixStringToDouble(TheTestObject.GroundingFactors == 1 ? TheTestObject.dRERL :
+                    TheTestObject.GroundingFactors == 2 ? TheTestObject.dZ0Z1_Mag : TheTestObject.dKL_Mag).ToString());
+                TempZoneStringMapping.Add("fGCAngOrX", (TheTestObject.GroundingFactors == 1 ? _HELPERS.SuffixStringToDouble(TheTestObject.dXEXL) :
+                    TheTestObject.GroundingFactors == 2 ? TheTestObject.dZ0Z1_Angle : TheTestObject.dKL_Angle).ToString());
                 ZonesParamStringMapping.Add(ZoneID, TempZoneStringMapping);
             }
             return ZonesParamStringMapping;
