@@ -117,5 +117,16 @@ namespace Tests
             Assert.All(guids, g => Assert.Matches(new Regex("^[A-Z2-7]{20}$"), g));
             Assert.Equal(50, guids.Distinct().Count());
         }
+
+        [Fact]
+        public void APassFailResultTakesTheFirstResultAndKeepsAFail()
+        {
+            var result = PFE.EMPTY;
+            result.Update(PFE.PASS);
+            Assert.Equal(PFE.PASS, result);
+            result.Update(PFE.FAIL);
+            result.Update(PFE.PASS);
+            Assert.Equal(PFE.FAIL, result);
+        }
     }
 }

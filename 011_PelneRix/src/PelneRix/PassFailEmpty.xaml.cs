@@ -130,7 +130,7 @@ namespace PelneRix
 
     public static class PFEExtensions
     {
-        public static void Update(this PFE original, PFE newValue)
+        public static void Update(this ref PFE original, PFE newValue)
         {
             if (original == PFE.EMPTY)
             {
