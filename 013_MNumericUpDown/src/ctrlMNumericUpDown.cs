@@ -422,9 +422,9 @@ namespace MNumericUpDown
 
         private void vShow_text()
         {
-            // Zero is shown as an empty box; parsing that empty text later fails and sets m_dValue
-            // to Minimum.
-            if (this.m_dValue == 0)
+            // Zero is shown as an empty box when it is the Minimum, which parsing the empty text
+            // later gives back.
+            if (this.m_dValue == 0 && this.m_dMinValue == 0)
             {
                 this.txtNumber.Text = "";
             }

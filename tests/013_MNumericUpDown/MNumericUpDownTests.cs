@@ -42,6 +42,13 @@ namespace Tests
             Key(c, Keys.Down);
             Key(c, Keys.Down);
             Assert.Equal(4.9, c.Value, 6);
+
+            // with a negative Minimum the steps go on through zero
+            var negative = NewControl(0.1);
+            negative.Minimum = -1;
+            Key(negative, Keys.Down);
+            Key(negative, Keys.Down);
+            Assert.Equal(-0.1, negative.Value, 6);
         }
 
         [Fact]
