@@ -939,8 +939,8 @@ namespace DorroNix
                     {
                         m_strVersion = m_strProgVersion;
                     } // if
-                    bCreate_cnf_file();
-                    bRead_cnf_file();
+                    // A file that can't be created is not read again, which would repeat forever.
+                    b_ret = bCreate_cnf_file() && bRead_cnf_file();
                 }
             }
             catch (Exception e)
@@ -2020,7 +2020,6 @@ namespace DorroNix
             {
                 astr_split = m_alDemagPhaseCurrent[i].ToString().Split(ac_sep);
                 fCurrentCfg = clsMConvert.fConvert_to_single_US(astr_split[0]);
-                fCurrentStart = clsMConvert.fConvert_to_single_US(strStartLevel);
                 if (Math.Abs(fCurrentCfg) <= fCurrentStart)
                 {
                     iCnt = 0;

@@ -58,6 +58,17 @@ namespace Tests
             Assert.True(cfg.bGet_demag_current_levels(eMTOType.MTO_250, "1.0", out straLevels, out straCtrl));
             Assert.Equal(9, straLevels.Length);
             Assert.Equal("-0.01", straLevels[8]);
+            // A start level given as a negative current counts by its size.
+            Assert.True(cfg.bGet_demag_current_levels(eMTOType.MTO_3XX, "-1.0", out straLevels, out straCtrl));
+            Assert.Equal(16, straLevels.Length);
+        }
+
+        [Fact]
+        public void AConfigThatCannotBeCreatedIsReported()
+        {
+            clsConfig cfg = new clsConfig { CmdDataFilePath = Path.Combine(m_strDir, "missing") };
+            Assert.False(cfg.bRead());
+            Assert.NotEqual("", cfg.m_strErr);
         }
     }
 }
