@@ -131,7 +131,7 @@ namespace PelroTo
                 {
                     Thread.Sleep(25);
 
-                    if (Program.s_eMTOType == eMTOType.MTO_250 && Program.s_uMTOVersion > 800)
+                    if (Program.s_eMTOType == eMTOType.MTO_250 && Program.s_uMTOVersion >= 816)
                     {
                         if ((iStatus = iWrite(eEEPROMData.EEP_CAL_100MA, m_fCalICtrlLevLow)) == eError.ERR_NONE)  // units of 100mV, example 9.87 => 10.813A
                         {
@@ -341,7 +341,7 @@ namespace PelroTo
                         iStatus = iRead (eEEPROMData.EEP_CAL_25V, out m_fCal25V);
                     }
 
-                    if (Program.s_eMTOType == eMTOType.MTO_250 && uVersion >= 816)
+                    if (iStatus == eError.ERR_NONE && Program.s_eMTOType == eMTOType.MTO_250 && uVersion >= 816)
                     {
                         Thread.Sleep(25);
                         if ((iStatus = iRead(eEEPROMData.EEP_CAL_2_5V_LOWSIDE, out m_fCal2_5V_LowSide)) == eError.ERR_NONE && !Program.m_bCancelTest)

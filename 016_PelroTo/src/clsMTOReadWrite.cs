@@ -454,7 +454,7 @@ namespace PelroTo
 
         public eError iRead_current(out double dI)
         {
-            eError iError;
+            eError iError = eError.ERR_NONE;
 
             UInt32 uADCData = 0;
             UInt16 uNumAttemps = 0;
@@ -518,7 +518,12 @@ namespace PelroTo
                     }
                 }
 
-                iError = iGet_ESD_state();
+                // A failed read keeps its error; the ESD state is brought up to date either way.
+                eError iESDError = iGet_ESD_state();
+                if (iError == eError.ERR_NONE)
+                {
+                    iError = iESDError;
+                }
 
                 if (uNumAttemps >= 3)
                 {
@@ -3769,10 +3774,11 @@ namespace PelroTo
                 }
 
                 vRaise_status_event("iReadADC_data(): Error: " + iError.ToString());
-                if ((iError = Program.s_clsIO.iSend(Registers.WrZeroCalib,
-                    0x00ffffff, false)) == eError.ERR_NONE)
+                // The recovery's own result does not replace the read error.
+                if (Program.s_clsIO.iSend(Registers.WrZeroCalib,
+                    0x00ffffff, false) == eError.ERR_NONE)
                 {
-                    iError = iSet_adc_norm_op_mode();
+                    iSet_adc_norm_op_mode();
                     System.Threading.Thread.Sleep(100);
                 }
             }
@@ -3795,10 +3801,10 @@ namespace PelroTo
                     break;
                 }
 
-                if ((iError = Program.s_clsIO.iSend(Registers.WrZeroCalib,
-                    0x00ffffff, false)) == eError.ERR_NONE)
+                if (Program.s_clsIO.iSend(Registers.WrZeroCalib,
+                    0x00ffffff, false) == eError.ERR_NONE)
                 {
-                    iError = iSet_adc_norm_op_mode();
+                    iSet_adc_norm_op_mode();
                     System.Threading.Thread.Sleep(100);
                 }
             }

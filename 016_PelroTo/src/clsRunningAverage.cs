@@ -33,7 +33,13 @@ namespace PelroTo
 
         public ushort uMaxPtsToAvg
         {
-            set { m_uMaxPtsToAvg = value; }
+            set
+            {
+                m_uMaxPtsToAvg = value;
+                // The values array grows with the number of points to average.
+                if (m_uMaxPtsToAvg > m_dValues.Length)
+                    System.Array.Resize(ref m_dValues, m_uMaxPtsToAvg);
+            }
             get { return m_uMaxPtsToAvg; }
         }
 

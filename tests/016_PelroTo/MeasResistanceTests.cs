@@ -50,6 +50,16 @@ namespace Tests
             return false;
         }
 
+        // the running average of the readings keeps the last readings up to the number it is set to
+        [Fact]
+        public void TheRunningAverageKeepsAsManyReadingsAsItIsSetTo()
+        {
+            clsRunningAverage clsRAvg = new clsRunningAverage();
+            clsRAvg.uMaxPtsToAvg = 12;
+            for (int i = 1; i <= 13; i++) clsRAvg.dRunningAvg(i);
+            Assert.Equal(7.5, clsRAvg.dAvg, 6);
+        }
+
         [Fact]
         public void ReadingsThatVaryMoreThanTheStabilityLevelDoNotSettle()
         {
