@@ -3,7 +3,7 @@
  * template columns from the header line of an embedded template, and lets each row be mapped to
  * one template column. It then writes a new CSV in template column order. Mappings and
  * LabFormatColumns are static and both start with a blank entry at index 0, which the export
- * relies on when it skips index 0 and subtracts one from positions. The last chosen input path is
+ * relies on when it skips Mappings' index 0 and subtracts one from its positions. The last chosen input path is
  * kept in OilLabFormatter\options.txt under the working directory and reread at startup and
  * whenever a template is picked.
  */
@@ -847,9 +847,9 @@ namespace OilLabFormatter
                         List<int> mapIndexes = new List<int>();
                         // mapIndexes[i - 1] is the source column for template column i, or -1 when
                         // no row maps to it. The first row j holding that mapping is used. Its
-                        // LabFormat is looked up in LabFormatColumns, and position k minus one
-                        // (for the leading blank) becomes the column index. If the LabFormat is
-                        // not found there, row index j is used instead.
+                        // LabFormat is looked up in the source header, whose position k becomes
+                        // the column index. If the LabFormat is not found there, row index j is
+                        // used instead.
                         for (int i = 1; i < Mappings.Count; i++)
                         {
                             bool found = false;
@@ -857,12 +857,12 @@ namespace OilLabFormatter
                             {
                                 if (FormatCollection[j].SelectedMap != null && Mappings[i].MapText == FormatCollection[j].SelectedMap.MapText)
                                 {
-                                    for (int k = 1; k < LabFormatColumns.Count; k++)
+                                    for (int k = 0; k < headers.Length; k++)
                                     {
-                                        if (LabFormatColumns[k] == FormatCollection[j].LabFormat)
+                                        if (headers[k] == FormatCollection[j].LabFormat)
                                         {
                                             found = true;
-                                            mapIndexes.Add(k - 1);
+                                            mapIndexes.Add(k);
                                             break;
                                         }
                                     }
@@ -881,8 +881,8 @@ namespace OilLabFormatter
                             }
                         }
                         // Example: template blank, A, B, C; row 0 is lab column X mapped to C and
-                        // row 1 is Y mapped to A. LabFormatColumns blank, X, Y gives mapIndexes 1,
-                        // -1, 0, so the source line x1,y1 is written as "y1",,"x1".
+                        // row 1 is Y mapped to A. The source header X,Y gives mapIndexes 1, -1, 0,
+                        // so the source line x1,y1 is written as "y1",,"x1".
                         for (int i = 1; i < lines.Length; i++)
                         {
                             string[] nLine = SplitCsv(lines[i]);
