@@ -26,6 +26,7 @@ namespace RalteVel
         private string[] m_arrGuidsToRemove = new string[0]; // when a user removes an asset in the Regional Map window, we pass that list back to RaldaVo
         
         private PrilelixSettings m_Settings;
+        private static bool s_bTextRenderingSet;
 
         #region Interop Functions
 
@@ -45,8 +46,13 @@ namespace RalteVel
 
             // The calling thread must be STA, because many UI components require this
             System.Windows.Forms.Application.EnableVisualStyles();
-            // Must run before any window is created on this process, or the call throws.
-            System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+            // Must run before any window is created on this process, or the call throws, so only
+            // the first call sets it.
+            if (!s_bTextRenderingSet)
+            {
+                System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+                s_bTextRenderingSet = true;
+            }
 
             // A dedicated STA thread is used because the COM caller's thread apartment is not
             // known and the form needs STA.
