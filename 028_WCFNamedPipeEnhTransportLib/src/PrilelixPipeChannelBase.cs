@@ -152,7 +152,7 @@ namespace WCF_NamedPipeEnhTransportLib
             int count;
             try
             {
-                // A fixed request size of headers plus 4096 bytes. With MaxSizeOfHeaders at 4096,
+                // A first request size of headers plus 4096 bytes. With MaxSizeOfHeaders at 4096,
                 // that is 8192 bytes.
                 count = MaxSizeOfHeaders + 4096;
                 // A configured MaxReceivedMessageSize below 8192 makes every read fail before
@@ -164,14 +164,28 @@ namespace WCF_NamedPipeEnhTransportLib
                 // The timeout is applied per call, because the same pipe serves requests with
                 // different timeouts.
                 m_pipe.ReadTimeout = ConvertTimeoutToInt(timeout);
-                for (int offset = 0; offset < count; count = offset)
+                int offset = 0, pending;
+                do
                 {
                     var i = m_pipe.Read(bytes, offset, count - offset);
                     // A zero-byte read means the other end closed the pipe mid-message.
                     if (i == 0)
                         throw new CommunicationException(String.Format("Unexpected end of message after {0} of {1} bytes.", offset, count));
                     offset += i;
-                }
+                    // The rest of a longer message, or of one that arrives over more than one
+                    // read, is still waiting in the pipe: the buffer grows to hold it.
+                    if ((pending = m_pipe.GetPendingMessageSize()) > count - offset)
+                    {
+                        count = offset + pending;
+                        if (count > maxReceivedMessageSize)
+                            throw new Exception(String.Format("Message exceeds maximum size: {0} > {1}.", count, maxReceivedMessageSize));
+                        var larger = bufferManager.TakeBuffer(count);
+                        Buffer.BlockCopy(bytes, 0, larger, 0, offset);
+                        bufferManager.ReturnBuffer(bytes);
+                        bytes = larger;
+                    }
+                } while (pending > 0);
+                count = offset;
             }
             catch (Exception ex)
             {

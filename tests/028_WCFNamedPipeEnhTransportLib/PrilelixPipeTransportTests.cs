@@ -54,18 +54,23 @@ namespace Tests
             host.Open();
             try
             {
-                var request = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, "http://tempuri.org/IEcho/Echo",
-                    XmlReader.Create(new StringReader("<Echo xmlns=\"http://tempuri.org/\"><text>hi</text></Echo>")));
-                request.Headers.To = new Uri(address);
-                request.Headers.MessageId = new UniqueId();
-                request.Headers.ReplyTo = new EndpointAddress(EndpointAddress.AnonymousUri);
-                var buffer = new TextMessageEncodingBindingElement().CreateMessageEncoderFactory().Encoder
-                    .WriteMessage(request, 65536, BufferManager.CreateBufferManager(0, 65536));
-                using (var pipe = new NamedPipeClientStreamEnh(new Uri(address).AbsolutePath))
+                // a short request, and one longer than the first read of 8192 bytes
+                foreach (var text in new[] { "hi", new string('x', 8000) })
                 {
-                    pipe.Write(buffer.Array, buffer.Offset, buffer.Count);
-                    Assert.True(EchoService.s_called.WaitOne(10000));
-                    Assert.Equal("hi", EchoService.s_strLast);
+                    EchoService.s_called.Reset();
+                    var request = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, "http://tempuri.org/IEcho/Echo",
+                        XmlReader.Create(new StringReader("<Echo xmlns=\"http://tempuri.org/\"><text>" + text + "</text></Echo>")));
+                    request.Headers.To = new Uri(address);
+                    request.Headers.MessageId = new UniqueId();
+                    request.Headers.ReplyTo = new EndpointAddress(EndpointAddress.AnonymousUri);
+                    var buffer = new TextMessageEncodingBindingElement().CreateMessageEncoderFactory().Encoder
+                        .WriteMessage(request, 65536, BufferManager.CreateBufferManager(0, 65536));
+                    using (var pipe = new NamedPipeClientStreamEnh(new Uri(address).AbsolutePath))
+                    {
+                        pipe.Write(buffer.Array, buffer.Offset, buffer.Count);
+                        Assert.True(EchoService.s_called.WaitOne(10000));
+                        Assert.Equal(text, EchoService.s_strLast);
+                    }
                 }
             }
             finally
