@@ -3212,9 +3212,10 @@ namespace GraphCtrl
 		//Draw data points inside a clipped region
 		public void vClipped_data(PaintEventArgs e)
 		{
-			// Redraws only the part of each trace under the clip rectangle. Clip pixels are
-			// divided by XSCALE to get point indices, 5 points of slack are added, the slice is
-			// copied and then scaled with its start index so it lines up with the full trace.
+			// Redraws only the part of each trace under the clip rectangle. Clip pixels less the
+			// left margin are divided by XSCALE to get point indices, 5 points of slack are added,
+			// the slice is copied and then scaled with its start index so it lines up with the full
+			// trace.
 			int iIndx = 0;
 			int iCurveDisp = 0;
 			while (iIndx < ARRDATA.Length)
@@ -3229,17 +3230,18 @@ namespace GraphCtrl
 					int iStartPnt, iEndPnt;
 					if (XOFFSET[iIndx] == 0)
 					{
-						// For example, a clip at X 100 and 20 wide with a scale of 2 gives points
-						// 50 to 60, and drawing 15 points covers 50 to 64.
-						iStartPnt = (int) (((float)e.ClipRectangle.X) / XSCALE);
-						iEndPnt = (int) ( ((float)(e.ClipRectangle.X + e.ClipRectangle.Width)) / XSCALE);
+						// For example, a clip at X 100 and 20 wide with no margin and a scale of 2
+						// gives points 50 to 60, and drawing 15 points covers 50 to 64.
+						iStartPnt = (int) (((float)(e.ClipRectangle.X - m_iXOffsetForYLabels)) / XSCALE);
+						if (iStartPnt < 0) iStartPnt = 0;
+						iEndPnt = (int) ( ((float)(e.ClipRectangle.X - m_iXOffsetForYLabels + e.ClipRectangle.Width)) / XSCALE);
 					}
 					else
 					{
-						iStartPnt = (int) (((float)e.ClipRectangle.X) / XSCALE) - XOFFSET[iIndx];
+						iStartPnt = (int) (((float)(e.ClipRectangle.X - m_iXOffsetForYLabels)) / XSCALE) - XOFFSET[iIndx];
 						if (iStartPnt < 0) iStartPnt = 0;
 
-						iEndPnt = (int) ( ((float)(e.ClipRectangle.X + e.ClipRectangle.Width)) / XSCALE);
+						iEndPnt = (int) ( ((float)(e.ClipRectangle.X - m_iXOffsetForYLabels + e.ClipRectangle.Width)) / XSCALE);
 					}
 
 					// The count is clamped to the end of the array.
@@ -3334,12 +3336,12 @@ namespace GraphCtrl
 					if (m_bPinLastPointToLastPixel == false)
 					{
 						points[i] = new Point( ToXPanelCoords(iStartPnt + i, iXOffset),
-							ToYPanelCoords(indata[i], yoffset));
+							iGet_Y_panel_coord1(indata[i], yoffset));
 					}
 					else
 					{
 						points[i] = new Point( ToXPanelCoords_pin(iStartPnt + i, iXOffset),
-							ToYPanelCoords(indata[i], yoffset));
+							iGet_Y_panel_coord1(indata[i], yoffset));
 					}
 				}
 			}
@@ -3703,9 +3705,7 @@ namespace GraphCtrl
 						// redraw.
 						m_bInhibitCursorDraw = true;
 
-						// No left margin is subtracted here, so the conversion matches
-						// ToXPanelCoords only when the margin is 0.
-						LeftCurPos = (int)((float)e.X / XSCALE);
+						LeftCurPos = (int)((float)(e.X - m_iXOffsetForYLabels) / XSCALE);
 						if (LeftCurPos >= RightCurPos)
 						{
 							LeftCurPos = RightCurPos - 1 ;
@@ -3743,7 +3743,7 @@ namespace GraphCtrl
 					// MaxDataPoints, and the event fires only after the redraw.
 					m_bInhibitCursorDraw = true;
 
-					RightCurPos = (int)((float)e.X / XSCALE);
+					RightCurPos = (int)((float)(e.X - m_iXOffsetForYLabels) / XSCALE);
 					if (RightCurPos < LeftCurPos)
 					{
 						RightCurPos = LeftCurPos + 1 ;

@@ -40,11 +40,11 @@ namespace Tests
 
         private static int XPixel(Graph g, int point) => g.ToXPanelCoords(point, 0);
 
-        private static Bitmap Paint(Graph g)
+        private static Bitmap Paint(Graph g, Rectangle? clip = null)
         {
             var bmp = new Bitmap(g.Width, g.Height);
             using (var gr = Graphics.FromImage(bmp))
-                Handler(g, "panel_Paint", new PaintEventArgs(gr, new Rectangle(0, 0, g.Width, g.Height)));
+                Handler(g, "panel_Paint", new PaintEventArgs(gr, clip ?? new Rectangle(0, 0, g.Width, g.Height)));
             return bmp;
         }
 
@@ -131,6 +131,39 @@ namespace Tests
             Mouse(g, "Move", XPixel(g, 5), 50);
             Mouse(g, "Up", XPixel(g, 5), 50);
             Assert.Equal(g.LeftCurPos + 1, right[right.Count - 1]);
+
+            // a vertical scale's left margin: the cursors land under the mouse
+            g = NewGraph(Ramp(200));
+            g.YAxisTickRate = 20;
+            Paint(g);
+            g.LeftCurPos = 20;
+            g.RightCurPos = 120;
+            Mouse(g, "Move", XPixel(g, 20), 50);
+            Mouse(g, "Down", XPixel(g, 20), 50);
+            Mouse(g, "Move", XPixel(g, 60), 50);
+            Mouse(g, "Up", XPixel(g, 60), 50);
+            Assert.InRange(g.LeftCurPos, 59, 61);
+            Mouse(g, "Move", XPixel(g, 120), 50);
+            Mouse(g, "Down", XPixel(g, 120), 50);
+            Mouse(g, "Move", XPixel(g, 150), 50);
+            Mouse(g, "Up", XPixel(g, 150), 50);
+            Assert.InRange(g.RightCurPos, 149, 151);
+        }
+
+        [Fact]
+        public void ACursorStripRepaintsTheTraceWhereTheFullPaintDrewIt()
+        {
+            // a vertical scale's left margin and a trace raised by a Y offset
+            var g = NewGraph(Ramp(200));
+            g.YAxisTickRate = 20;
+            g.YOffset[0] = 20;
+            g.SetColor(0, Color.Blue);
+            Paint(g);
+            var strip = new Rectangle(XPixel(g, 100) - 5, 0, 10, g.Height);
+            Bitmap full = Paint(g), part = Paint(g, strip);
+            for (int x = strip.Left; x < strip.Right; x++)
+                for (int y = 0; y < g.Height; y++)
+                    Assert.Equal(full.GetPixel(x, y), part.GetPixel(x, y));
         }
 
         [Fact]
