@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using System.Security;
 using System.Collections;
 using System.Globalization;      // Used to convert strings from E-Net to double/float.
 
@@ -1445,15 +1446,15 @@ namespace DorroNix
                 XmlElement elemMain = doc.CreateElement(string.Empty, "MTO3xx", string.Empty);
                 doc.AppendChild(elemMain);
 
-                vAdd_element(c_strVersion, m_strVersion, doc);
-                vAdd_element(c_strTCPAddr, m_strTCPAddr, doc);
+                vAdd_element(c_strVersion, SecurityElement.Escape(m_strVersion), doc);
+                vAdd_element(c_strTCPAddr, SecurityElement.Escape(m_strTCPAddr), doc);
                 vAdd_element(c_strPort, m_iPort.ToString(), doc);
                 vAdd_element(c_strNormalWindow, m_bNormalWindow.ToString(), doc);
                 vAdd_element(c_strCurrentSlopeMin, m_dCurrentSlopeMin.ToString("N2", nfi), doc);
-                vAdd_element(c_strFolderCalibVerif, m_strFolderCalibVerif, doc);
-                vAdd_element(c_strFolderCalibVerif50, m_strFolderCalibVerif50, doc);
-                vAdd_element(c_strFolderEEPROMData, m_strFolderEEPROMData, doc);
-                vAdd_element(c_strLanguage, m_strLanguage, doc);
+                vAdd_element(c_strFolderCalibVerif, SecurityElement.Escape(m_strFolderCalibVerif), doc);
+                vAdd_element(c_strFolderCalibVerif50, SecurityElement.Escape(m_strFolderCalibVerif50), doc);
+                vAdd_element(c_strFolderEEPROMData, SecurityElement.Escape(m_strFolderEEPROMData), doc);
+                vAdd_element(c_strLanguage, SecurityElement.Escape(m_strLanguage), doc);
                 vAdd_element(c_strRampupStepsI10mA, m_uiRampupStepsI10mA.ToString(), doc);
                 vAdd_element(c_strRampupStepsI100mA, m_uiRampupStepsI100mA.ToString(), doc);
                 vAdd_element(c_strRampupStepsI1A, m_uiRampupStepsI1A.ToString(), doc);
@@ -1466,17 +1467,17 @@ namespace DorroNix
                 vAdd_element(c_strPosVoltMinLimit, m_uiPosVoltMinLimit.ToString(), doc);
                 vAdd_element(c_strPosVoltNumOfReads, m_uiPosVoltNumOfReads.ToString(), doc);
                 vAdd_element(c_strVICORVolts, m_fVICORVolts.ToString("N2", nfi), doc);
-                vAdd_element(c_strCalibResFile, m_strCalibResFile, doc);
-                vAdd_element(c_strCalibResFile50, m_strCalibResFile50, doc);
+                vAdd_element(c_strCalibResFile, SecurityElement.Escape(m_strCalibResFile), doc);
+                vAdd_element(c_strCalibResFile50, SecurityElement.Escape(m_strCalibResFile50), doc);
                 vAdd_element(c_strRampupIMinSlope, m_dRampupIMinSlope.ToString("N7", nfi), doc);
                 vAdd_element(c_strRampupZeroTimeOut, m_uiRampupZeroTimeOut.ToString(), doc);
                 vAdd_element(c_strRampupMinSlopTimeOut, m_uiRampupMinSlopTimeOut.ToString(), doc);
                 vAdd_element(c_strRisingIWithNegSlopeRetries, m_uiRisingIWithNegSlopeRetries.ToString(), doc);
                 vAdd_element(c_strBkB4MkTransSens, m_uiBkB4MkTransSens.ToString(), doc);
-                vAdd_element(c_strBkB4MkTransSensDisplay, m_strBkB4MkTransSensDisplay, doc);
+                vAdd_element(c_strBkB4MkTransSensDisplay, SecurityElement.Escape(m_strBkB4MkTransSensDisplay), doc);
                 vAdd_element(c_strBreakB4MakeBit, m_uBreakB4MakeBit.ToString("X"), doc);
-                vAdd_element(c_strCurrentLevel, m_strCurrentLevel, doc);
-                vAdd_element(c_strResStabLevel, m_strResStabLevelPct, doc);
+                vAdd_element(c_strCurrentLevel, SecurityElement.Escape(m_strCurrentLevel), doc);
+                vAdd_element(c_strResStabLevel, SecurityElement.Escape(m_strResStabLevelPct), doc);
                 vAdd_element(c_strResTimLim, m_uiResTimLim.ToString(), doc);
                 vAdd_element(c_strAutoDataRec, m_bAutoDataRec.ToString(), doc);
                 vAdd_element(c_strMaxEnetRespTime, m_uiMaxEnetRespTime.ToString(), doc);
@@ -1492,11 +1493,11 @@ namespace DorroNix
                 vAdd_element(c_strFactory, c_strFactoryEnabled, doc);
                 vAdd_element(c_strFwVersionLatest, m_uFwVersion.ToString("X"), doc);
                 vAdd_element(c_strFwVersionReminder, m_bFwVersionReminder.ToString(), doc);
-                vAdd_element(c_strLastMTOConnected, m_strLastMTOConnected, doc);
+                vAdd_element(c_strLastMTOConnected, SecurityElement.Escape(m_strLastMTOConnected), doc);
                 vAdd_element(c_strUseIVCmd, m_bUseIVCmd.ToString(), doc);
                 vAdd_element(c_strUseRampupICmd, m_bUseRampupICmd.ToString(), doc);
                 vAdd_element(c_strUnderBitResetTimes, m_uUnderBitResetTimes.ToString(), doc);
-                vAdd_element(c_strMaxCurrent, m_strMaxCurrent, doc);
+                vAdd_element(c_strMaxCurrent, SecurityElement.Escape(m_strMaxCurrent), doc);
                 vAdd_element(c_strPosVoltMinLimit50, m_uiPosVoltMinLimit50.ToString(), doc);
                 vAdd_element(c_strOscillationCorrection, m_bOscillationCorrection.ToString(), doc);
                 vAdd_element(c_strCurrents, strWrite_currents(), doc);
@@ -1519,14 +1520,14 @@ namespace DorroNix
                 vAdd_element(c_strResTimeLen, m_iResTimeLen.ToString(), doc);
                 vAdd_element(c_strRemoteSwitchDelay, m_iRemoteSwitchDelay.ToString(), doc);
                 vAdd_element(c_strRemoteSwitchLoopDelay, m_iRemoteSwitchLoopDelay.ToString(), doc);
-                vAdd_element(c_strTCPAddrTopPanelServer, m_strTCPAddrTopPanelServer, doc);
+                vAdd_element(c_strTCPAddrTopPanelServer, SecurityElement.Escape(m_strTCPAddrTopPanelServer), doc);
                 vAdd_element(c_strTopPanelServerSetupTime, m_iTopPanelServerSetupTime.ToString(), doc);
                 vAdd_element(c_strSocketTimeout, m_iSocketTimeout.ToString(), doc);
                 vAdd_element(c_strVOXLowerVoltCnt, m_uVOXLowerVoltCnt.ToString(), doc);
                 vAdd_element(c_strRawReadingPntsToAvg, m_uRawReadingPntsToAvg.ToString(), doc);
                 vAdd_element(c_strResistancePntsToAvg, m_uResistancePntsToAvg.ToString(), doc);
                 vAdd_element(c_strPctIToStopRampup, m_dPctIToStopRampup.ToString("N2", nfi), doc);
-                vAdd_element(c_strPrevDevice, m_strPrevDevice, doc);
+                vAdd_element(c_strPrevDevice, SecurityElement.Escape(m_strPrevDevice), doc);
                 vAdd_element(c_strCurrentLevelToStopBB4M, m_dCurrentLevelToStopBB4M.ToString("N2", nfi), doc);
                 vAdd_element(c_strVoltDiffPct, m_dVoltDiffPct.ToString("N2", nfi), doc);
                 vAdd_element(c_strMaxResistance, m_dMaxResistance.ToString("N2", nfi), doc);
@@ -1548,7 +1549,7 @@ namespace DorroNix
                 vAdd_element(c_strDryOutDurationMin, m_iDryOutDurationMin.ToString(), doc);
                 vAdd_element(c_strDryOutDurationMax, m_iDryOutDurationMax.ToString(), doc);
                 vAdd_element(c_strSettings, strWrite_settings(), doc);
-                vAdd_element(c_strDryOutDataFileType, m_strDryOutDataFileType, doc);
+                vAdd_element(c_strDryOutDataFileType, SecurityElement.Escape(m_strDryOutDataFileType), doc);
 
                 // for each tag
                 XmlTextWriter xtw = new XmlTextWriter(m_strConfigFile, System.Text.Encoding.UTF8);

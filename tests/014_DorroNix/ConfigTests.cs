@@ -39,6 +39,15 @@ namespace Tests
             Assert.Equal("127.0.0.1", cfg2.m_strTCPAddr);
             Assert.Equal(8080, cfg2.m_iPort);
             Assert.Equal(99.9, cfg2.m_dStabLevelPct, 6);
+
+            // a newer program rewrites the file, keeping a folder whose name holds XML's special characters
+            cfg2.m_strFolderCalibVerif = @"C:\R&D\<calib>";
+            Assert.True(cfg2.bWrite(), cfg2.m_strErr);
+            clsConfig cfg3 = new clsConfig { CmdDataFilePath = m_strDir, m_strProgVersion = "2.0" };
+            Assert.True(cfg3.bRead(), cfg3.m_strErr);
+            clsConfig cfg4 = new clsConfig { CmdDataFilePath = m_strDir, m_strProgVersion = "2.0" };
+            Assert.True(cfg4.bRead(), cfg4.m_strErr);
+            Assert.Equal(@"C:\R&D\<calib>", cfg4.m_strFolderCalibVerif);
         }
 
         [Fact]
